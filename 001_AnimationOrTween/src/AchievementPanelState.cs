@@ -1,0 +1,9 @@
+/// <summary>
+/// Only one of these three states applies at any time.
+/// </summary>
+public enum AchievementPanelState
+{
+    OnLoadingScreen,
+    InTown,
+    InDungeon
+}

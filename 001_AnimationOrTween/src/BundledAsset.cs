@@ -1,0 +1,11 @@
+using System;
+using Photon.MmoDemo.Common;
+
+[Serializable]
+public sealed class BundledAsset {
+    public int Id;
+
+    public string FileGuid;
+
+    public string AssetName;
+}

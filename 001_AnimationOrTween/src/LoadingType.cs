@@ -1,0 +1,8 @@
+/// <summary>
+/// Synchronous is the first member, so it is the default.
+/// </summary>
+public enum LoadingType
+{
+    Synchronous,
+    Async
+}

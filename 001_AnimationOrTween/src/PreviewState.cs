@@ -1,0 +1,9 @@
+/// <summary>
+/// Members are ordered from placeholder to final model.
+/// </summary>
+public enum PreviewState
+{
+    Silhouette,
+    Loading,
+    Model
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Event is the first member, so an unset field reads as Event.
+/// </summary>
+public enum RewardsPanelMode
+{
+    Event,
+    Leaderboard
+}

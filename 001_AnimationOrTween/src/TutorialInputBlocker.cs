@@ -1,0 +1,5 @@
+/// <summary>
+/// Has no members; all behaviour comes from NGPanel.
+/// </summary>
+public class TutorialInputBlocker : NGPanel { 
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace Photon.MmoDemo.Common
+{
+    /// <summary>
+    /// Each member's XmlEnum text is its numeric value, so the XML form can be read back to the
+    /// same number.
+    /// </summary>
+    [Serializable]
+    public enum CrystalSummonQuality
+    {
+        [System.Xml.Serialization.XmlEnum("-1")]
+        Tutorial = -1,
+        [System.Xml.Serialization.XmlEnum("0")]
+        Dull = 0,
+        [System.Xml.Serialization.XmlEnum("1")]
+        Normal = 1,
+        [System.Xml.Serialization.XmlEnum("2")]
+        Shiny = 2,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Photon.MmoDemo.Common
+{
+    [System.Serializable]
+    public class GoldDropModifierDef : ActionEffect
+    {
+        public float GoldDropModifier = 0;
+
+        public GoldDropModifierDef() { }
+    }
+}
