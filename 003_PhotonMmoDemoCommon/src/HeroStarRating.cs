@@ -1,0 +1,10 @@
+namespace Photon.MmoDemo.Common
+{
+    /// <summary>
+    /// The star rating shown on a hero card.
+    /// </summary>
+    public enum HeroStarRating
+    {
+        OneStar
+    }
+}

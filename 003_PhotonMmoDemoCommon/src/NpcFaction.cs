@@ -1,0 +1,10 @@
+namespace Photon.MmoDemo.Common
+{
+    /// <summary>
+    /// The faction an NPC fights for.
+    /// </summary>
+    public enum NpcFaction
+    {
+        Critter
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Photon.MmoDemo.Common
+{
+    [Serializable]
+    public class StunDef : ActionEffect
+    {
+    }
+}
