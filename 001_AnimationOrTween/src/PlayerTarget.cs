@@ -48,7 +48,7 @@ public class PlayerTarget : MonoBehaviour
     {
         return x.Item.Interactable.HasBeenSet &&
                x.Item.Interactable.Value &&
-               (x.Item.Type != Photon.MmoDemo.Client.ItemType.NonPlayerCharacter ||
+               (x.Item.Type != (byte)ItemType.NonPlayerCharacter ||
                 (x.Item.Health.HasBeenSet && x.Item.Health.Value > 0));
     }
 
@@ -81,7 +81,7 @@ public class PlayerTarget : MonoBehaviour
 
     private PriorityTargetType GetPriorityTargetTypeForItem(Photon.MmoDemo.Client.Item item)
     {
-        if (item.Type == Photon.MmoDemo.Client.ItemType.NonPlayerCharacter)
+        if (item.Type == (byte)ItemType.NonPlayerCharacter)
         {
             if (item.Friendly)
             {
@@ -92,7 +92,7 @@ public class PlayerTarget : MonoBehaviour
                 return PriorityTargetType.NonAggroEnemy;
             }
         }
-        else if (item.Type == Photon.MmoDemo.Client.ItemType.Resource)
+        else if (item.Type == (byte)ItemType.Resource)
         {
             return PriorityTargetType.NonAggroEnemy;
         }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Photon.MmoDemo.Common;
+using Photon.MmoDemo.Client;
 
 /// <summary>
 /// This is not a MonoBehaviour, take care to instantiate this somewhere.

@@ -97,7 +97,74 @@ public enum AnalyticsEvents
     VISIT_SELL_TAB,
     VISIT_BUY_SLOTS_TAB,   
 	LOG_EXCEPTION,
-	LOG_ERROR
+	LOG_ERROR,
+	FacebookSwitchAccount,
+	GUILD_INFO,
+	HeroButtonTapped,
+	HeroSlotStoreOpened,
+	SHOW_MENU,
+	/// <summary>
+	/// Second spellings callers use; each shares its event's value, so ToString gives one fixed
+	/// name per value and the event series does not split.
+	/// </summary>
+	AchievementsPanelOpened = VISIT_ACHIEVEMENTS_PANEL,
+	AchievementRewardClaimed = CLAIM_ACHIEVEMENT_REWARD,
+	AchievementSkipped = SKIP_ACHIEVEMENT,
+	AchievementCouldNotBeSkipped = SKIP_ACHIEVEMENT_FAILURE,
+	GUILD_JOIN_REQUEST = GUILD_REQUEST_INVITE,
+	IAPGetDefinitionsFailure = IAPLIST_FAILED,
+	IAPPurchasingProduct = IAP_STARTED,
+	IAPPurchaseCancelled = IAP_CANCELED,
+	IAPPurchaseFailure = IAP_FAILED,
+	IAPVerifyingProductTransaction = IAP_VALIDATE,
+	IAPVerifyingProductTransactionSuccess = IAP_VALIDATION_SUCCESS,
+	IAPVerifyingProductTransactionFailure = IAP_VALIDATION_FAILED,
+	IAPPurchaseSuccess = IAP_SUCCESS,
+	IAPPurchaseFatalError = IAP_FATAL_ERROR,
+	storeConfirm = BUY_CURRENCY_PACK,
+	storePurchaseCompleted = BUY_CURRENCY_PACK_SUCCESS,
+	storePurchaseFailed = BUY_CURRENCY_PACK_FAIL,
+	PurchaseSummonCrystalFailed = SUMMONING_CRYSTAL_PURCHASE_FAIL,
+	PurchaseSummonCrystalCompleted = SUMMONING_CRYSTAL_PURCHASED,
+	addSlotConfirm = HERO_SLOT_STORE_PURCHASE,
+	addSlotSuccess = HERO_SLOT_STORE_PURCHASE_SUCCESS,
+	addSlotFail = HERO_SLOT_STORE_PURCHASE_FAIL,
+	Store_Opened = HeroSlotStoreOpened,
+	SlotPurchaseTapped = SUMMON_SLOT_PURCHASE_START,
+	SlotPurchased = SUMMON_SLOT_PURCHASE_SUCCESS,
+	SlotPurchaseFailed = SUMMON_SLOT_PURCHASE_FAILED,
+	StartCrystalCook = SUMMON_HERO_START,
+	SlotRushUsed = SUMMON_HERO_SPEEDUP_PRESSED,
+	FinishCrystalCook = SUMMON_HERO_SPEEDUP_RUBIES,
+	CrystalCookTimeChange = SUMMON_HERO_SPEEDUP_ADVERT,
+	HeroSold = HERO_SOLD,
+	Hero_Evolved = HERO_EVOLVED,
+	TooManyHeroesOptionTapped = PLAYER_TOO_MANY_HEROES,
+	NameChanged = NAME_SELECT,
+	FacebookLogin = FB_LOGIN_RESULT,
+	Facebook_Upgrade = FACEBOOK_UPGRADE,
+	Facebook_UpgradeError = FACEBOOK_UPGRADE_FAILED_OTHER,
+	PLAYER_EMOTE = EMOTE,
+	CLICKED_EMAIL_SUPPORT = EMAIL_SUPPORT,
+	presentStore = VISIT_BANK,
+	SummoningMenuOpened = VISIT_BUY_CRYSTALS_PAGE,
+	VisitSummonHeroPage = VISIT_SUMMON_HERO_PAGE,
+	LeaderboardsViewed = VISIT_LEADERBOARDS,
+	Rewards_Opened = VISIT_PRIZES,
+	SettingsOpened = VISIT_SETTINGS,
+	VisitCreditsPage = VISIT_CREDITS,
+	ChangeNameSettingsButtonTapped = VISIT_NAME_CHANGE,
+	CLICKED_MORE_APPS = VISIT_MORE_APPS,
+	EveryPlay = VISIT_EVERYPLAY,
+	VisitMap = VISIT_MAP,
+	ViewGuildFinder = VISIT_SEARCH_GUILD,
+	Viewed_Decks = VISIT_LOADOUT_TAB,
+	Viewed_Train = VISIT_TRAIN_TAB,
+	Viewed_Evolve = VISIT_EVOLVE_TAB,
+	Viewed_Sell = VISIT_SELL_TAB,
+	WaitSpinnerTimeout = WAIT_SPINNER_TIMEOUT,
+	ExceptionOccured = LOG_EXCEPTION,
+	ErrorOccured = LOG_ERROR,
 }
 
 /// <summary>
@@ -184,13 +251,93 @@ public enum TutorialAnalyticSteps
 	INBOX_COLLECT,
 	INBOX_CLOSE_STORE,
 	INBOX_CALL_TO_ACTION,
-	INBOX_COMPLETE	
+	INBOX_COMPLETE,
+	DefeatedBoss,
+	FB_ACCEPT_UPGRADE_PANEL,
+	FacebookAutoLogin,
+	/// <summary>
+	/// Second spellings the tutorials use, one per step above; they send that step's number.
+	/// Some point at Obsolete steps that the older dungeon tutorial still logs.
+	/// </summary>
+#pragma warning disable 612
+	Intro_1 = INTRODUNGEON_INTRO_1_POPUP,
+	Intro = INTRODUNGEON_INTRO_1_POPUP,
+	Intro_2 = INTRODUNGEON_INTRO_2_POPUP,
+	GachaPull = INTRODUNGEON_GACHA_PULL,
+	Intro_3 = INTRODUNGEON_INTRO_3_POPUP,
+	GachaDisplayPopup = INTRODUNGEON_INTRO_3_POPUP,
+	GachaPullHUD = INTRODUNGEON_GACHA_PULL_SCREEN,
+	GachaPullScreenshotFinish = INTRODUNGEON_GACHA_PULL_SCREEN,
+	GachaSkipped = INTRODUNGEON_GACHA_PULL_CONTINUE_CLICKED,
+	GachaPopupPullFinished = INTRODUNGEON_GACHA_PULL_CONTINUE_CLICKED,
+	Movement = INTRODUNGEON_MOVEMENT_POPUP,
+	Goal = INTRODUNGEON_GOAL_POPUP,
+	Poi = INTRODUNGEON_POI_POPUP,
+	PreCombat = INTRODUNGEON_PRE_COMBAT_POPUP,
+	BattlePre = INTRODUNGEON_PRE_COMBAT_POPUP,
+	PostCombat = INTRODUNGEON_POST_COMBAT_POPUP,
+	BattlePost = INTRODUNGEON_POST_COMBAT_POPUP,
+	Throwable = INTRODUNGEON_THROWABLE_POPUP,
+	GearIntro = INTRODUNGEON_THROWABLE_POPUP,
+	ThrowablePickedUp = INTRODUNGEON_THROWABLE_PICKED_UP_POPUP,
+	GearInventoryEmpty = INTRODUNGEON_THROWABLE_PICKED_UP_POPUP,
+	ThrowableSkipped = INTRODUNGEON_THROWABLE_SKIPPED,
+	GearSkip = INTRODUNGEON_THROWABLE_SKIPPED,
+	Chest = INTRODUNGEON_CHEST_POPUP,
+	ChestIntro = INTRODUNGEON_CHEST_POPUP,
+	ChestOpened = INTRODUNGEON_CHEST_OPENED,
+	ChestSkipped = INTRODUNGEON_CHEST_SKIPPED,
+	ChestSkip = INTRODUNGEON_CHEST_SKIPPED,
+	SpecialAttack = INTRODUNGEON_SPECIAL_ATTACK_POPUP,
+	FinalStretch = INTRODUNGEON_FINAL_STRETCH_POPUP,
+	DestroySpire = INTRODUNGEON_DESTROY_SPIRE_POPUP,
+	VortexIntro = INTRODUNGEON_DESTROY_SPIRE_POPUP,
+	Talk = INTRODUNGEON_TALK_POPUP,
+	ReachTheEnd = INTRODUNGEON_EXIT_PORTAL_POPUP,
+	Finish = INTRODUNGEON_EXIT_PORTAL_REACHED,
+	TutorialComplete = INTRODUNGEON_EXIT_PORTAL_REACHED,
+	EnteredName = SELECT_NAME_PANEL_NAME_PICKED,
+	FreeSummonTutorialOpenSummonHeroesPanelPopup = SUMMON_INTRO_OPEN_SUMMON_HEROES_PANEL,
+	FreeSummonTutorialOpenedSummonHeroesPanel = SUMMON_HEROES_PANEL_OPENED,
+	FreeSummonTutorialDraggedCrystalIntoSlot = SUMMON_DRAG_CRYSTAL_FINISHED,
+	FreeSummonTutorialEnteredAlsoPopup = SUMMON_SPEEDUP_PANEL_OPENED,
+	FreeSummonTutorialSummonHeroPressed = SUMMON_HERO_INITIATED,
+	FreeSummonTutorialCompletedCrystalMorph = SUMMON_GACHA_PULL_FINISHED,
+	FreeSummonTutorialErrorNoCrystalAfterDroppingCrystalInSlot = SUMMON_ERROR_STATE_NO_CRYSTALS_OR_SLOTS,
+	FreeSummonTutorialOpenedCloseHeroesPanel = SUMMON_CLOSE_SUMMON_HEROES_PANEL,
+	FreeSummonTutorialFinished = SUMMON_HERO_TUTORIAL_COMPLETE,
+	DECK_TUTORIAL_BASIC_STARTED = LOADOUT_INTRO_OPEN_HEROES_PANEL,
+	DECK_TUTORIAL_BASIC_MENU_OPENED = LOADOUT_HEROES_PANEL_OPENED,
+	DECK_TUTORIAL_BASIC_FIRST_HERO_SET = LOADOUT_DRAG_NEW_HERO_TO_LEAD_SLOT_FINISHED,
+	DECK_TUTORIAL_BASIC_SECOND_HERO_SET = LOADOUT_DRAG_OLD_HERO_TO_SECONDARY_SLOT_FINISHED,
+	DECK_TUTORIAL_BASIC_CANT_START_NO_HEROES = LOADOUT_ERROR_NOT_ENOUGH_HEROES,
+	DECK_TUTORIAL_BASIC_COMPLETE = LOADOUT_TUTORIAL_COMPLETE,
+	EnterDungeonPlayButton = ENTER_DUNGEON_PRESS_PLAY,
+	EnterDungeonMapStageButton = ENTER_DUNGEON_SELECT_STAGE1,
+	EnterDungeonMapPlayButton = ENTER_DUNGEON_SELECT_PLAY_STAGE,
+	EnterDungeonComplete = ENTER_DUNGEON_COMPLETE,
+	TrainHeroIntro = TRAINING_INTRO_OPEN_HEROES_PANEL,
+	TrainHeroViewIntro = TRAINING_HEROES_PANEL_OPENED,
+	TrainHeroMoveTo = TRAINING_OPENED_TRAINING_TAB,
+	TrainHeroDrag = TRAINING_DRAG_HERO_FINISHED,
+	TrainHeroPress = TRAINING_PRESS_TRAINING_BUTTON,
+	TrainHeroExitSucess = TRAINING_TUTORIAL_COMPLETE,
+	FinishMessage = TUTORIAL_END_INTRO_GO_FORTH,
+	FacebookLogin = TUTORIAL_END_UPGRAGE_FACEBOOK_PANEL,
+	FacebookFinish = TUTORIAL_END_COMPLETE_FACEBOOK,
+	InboxPrecursorViewed = INBOX_WORLD_ENTERED,
+	InboxContentsViewed = INBOX_OPEN_INBOX,
+	InboxContentsCollected = INBOX_COLLECT,
+	InboxCompleted = INBOX_COMPLETE,
+#pragma warning restore 612
 }
 
 public enum DungeonQuitLocation
 {
 	MENU,
-	DEATH
+	DEATH,
+	GameMenu = MENU,
+	Panel = DEATH
 }
 
 public enum VisitBankLocation
@@ -208,13 +355,20 @@ public enum VisitBankLocation
 public enum FacebookUpgradeLocation
 {
 	DUNGEON_COMPLETE,
-	GAME_MENU
+	GAME_MENU,
+	/// <summary>
+	/// Anywhere but the game menu, i.e. the end-of-tutorial offer.
+	/// </summary>
+	CharacterSelectPanel = DUNGEON_COMPLETE,
+	GameMenuPanel = GAME_MENU
 }
 
 public enum HeroSlotStoreOpenedLocation
 {
 	TOO_MANY_HEROES_PANEL,
-	HERO_MANAGEMENT_PANEL
+	HERO_MANAGEMENT_PANEL,
+	Out_Of_Heroes_Popup = TOO_MANY_HEROES_PANEL,
+	HeroSelectP1Panel = HERO_MANAGEMENT_PANEL
 }
 
 public enum TooManyHeroesLocation
@@ -222,7 +376,11 @@ public enum TooManyHeroesLocation
 	MAP_PANEL,
 	RUSH_SUMMON_HERO,
 	SUMMON_HERO,
-	INVALID
+	INVALID,
+	GoldAlert,
+	SummonPanel,
+	MainMenu = MAP_PANEL,
+	SummonHero = SUMMON_HERO
 }
 
 public enum FlurryAdPlacement
@@ -262,5 +420,8 @@ public enum NameSelectResult
 	INVALID_NAME_LENGTH = 0x00,
 	INVALID_NAME_PROFANITY = 0x01,
 	INVALID_NAME_ALREADY_EXISTS = 0x02,
-	VALID = 0x03
+	VALID = 0x03,
+	FailedToSubmit = 0x04,
+	Success = VALID,
+	TakenName = INVALID_NAME_ALREADY_EXISTS
 }

@@ -5,7 +5,7 @@ namespace Photon.MmoDemo.Common
         public static readonly int MaxGuildNameLength = 20;
         public static readonly int MaxGuildDescriptionLength = 80;
         
-        public enum MemberStatus { None, Member, Admin };
+        public enum MemberStatus { None, Member, Admin, Left };
 
         public enum Privacy { Public, Private };
 

@@ -14,5 +14,16 @@ namespace Photon.MmoDemo.Common
         ServerShutdownCountdown = 8,
         ServerWelcome = 9,
         ServerDebug = 10,
+        LinkGuardian = 11,
+        Level = 12,
+        ZodiacSignEvolution = 13,
+        /// <summary>
+        /// Second names the guild chat uses for the types above.
+        /// </summary>
+        Chat = Normal,
+        Kick = GuildAdminKick,
+        Promote = GuildAdminPromote,
+        Join = GuildAdminJoin,
+        Leave = GuildAdminLeave,
     }
 }

@@ -36,6 +36,14 @@ namespace Photon.MmoDemo.Common
             get { return new SerializableVector3(0, 0, 0); }
         }
 
+        /// <summary>
+        /// X, Y, Z order, as the constructor reads them (WorldEntered unpacks velocities so).
+        /// </summary>
+        public static explicit operator float[](SerializableVector3 v)
+        {
+            return new[] { v.X, v.Y, v.Z };
+        }
+
         public override string ToString()
         {
             return string.Format("({0:0.00}, {1:0.00}, {2:0.00})", X, Y, Z);

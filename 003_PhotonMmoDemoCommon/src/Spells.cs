@@ -10,6 +10,21 @@ namespace Photon.MmoDemo.Common
         AreaOfEffectUntargeted,
         Trap,
         SelfTarget,
+        Base,
+        Buff,
+        Debuff,
+        Healing,
+        TargetedPlayer,
+        /// <summary>
+        /// Second names callers use for the kinds above.
+        /// </summary>
+        Self = SelfTarget,
+        Target = SingleTarget,
+        TargetedEnemy = SingleTarget,
+        TargetedAoE = AreaOfEffectTargeted,
+        AreaAtTargetPosition = AreaOfEffectTargeted,
+        UntargetedAoE = AreaOfEffectUntargeted,
+        AreaAtSelfPosition = AreaOfEffectUntargeted,
     }
 
     public enum TargetSelector
@@ -35,11 +50,16 @@ namespace Photon.MmoDemo.Common
         DamageTaken,
         EnemyDamaged,
         EnemyKilled,
+        Damaged = DamageTaken,
+        DamageDelivered = EnemyDamaged,
+        Killed = EnemyKilled,
     }
 
     public enum ProcOrigin
     {
         BySelf,
-        ByParty
+        ByParty,
+        self = BySelf,
+        Party = ByParty,
     }
 }

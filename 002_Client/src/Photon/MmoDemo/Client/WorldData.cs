@@ -8,7 +8,7 @@ namespace Photon.MmoDemo.Client
     /// This class wraps the gathering of data for a new world when a world join
     /// is received.
     /// </summary>
-    public class WorldData
+    public class WorldData : IDefinition
     {
         /// <summary>
         /// Constructs a data container representing a world from the incoming event parameters.
@@ -95,6 +95,10 @@ namespace Photon.MmoDemo.Client
         /// Gets or sets the expected combat power for the stage.
         /// </summary>
         public int ExpectedDeckPower { get; set; }
+
+        // As a definition (WorldCache): the world's id, and its name.
+        public int Id { get { return this.WorldId; } set { this.WorldId = value; } }
+        public string Name { get; set; }
       
 		#region Overrides
 

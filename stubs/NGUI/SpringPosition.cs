@@ -1,0 +1,62 @@
+// Replaces NGUI: SpringPosition, which glides an object to a target position frame by frame.
+using UnityEngine;
+
+public class SpringPosition : MonoBehaviour
+{
+    public delegate void OnFinished();
+
+    public Vector3 target = Vector3.zero;
+    public float strength = 10f;
+    public bool worldSpace = false;
+    /// <summary>Refresh the scroll bars of the scroll view above while moving.</summary>
+    public bool updateScrollView = false;
+    public OnFinished onFinished;
+
+    void Update()
+    {
+        Transform t = transform;
+        Vector3 pos = worldSpace ? t.position : t.localPosition;
+        pos = Vector3.Lerp(pos, target, NGUIMath.SpringLerp(strength, Time.deltaTime));
+        bool done = (pos - target).sqrMagnitude < 0.01f;
+        if (done)
+        {
+            pos = target;
+            enabled = false;
+        }
+        if (worldSpace)
+        {
+            t.position = pos;
+        }
+        else
+        {
+            t.localPosition = pos;
+        }
+        if (updateScrollView)
+        {
+            UIScrollView sv = NGUITools.FindInParents<UIScrollView>(gameObject);
+            if (sv != null)
+            {
+                sv.UpdateScrollbars(true);
+            }
+        }
+        if (done && onFinished != null)
+        {
+            onFinished();
+        }
+    }
+
+    /// <summary>Starts (or redirects) the glide of the object to the local position.</summary>
+    public static SpringPosition Begin(GameObject go, Vector3 pos, float strength)
+    {
+        SpringPosition sp = go.GetComponent<SpringPosition>();
+        if (sp == null)
+        {
+            sp = go.AddComponent<SpringPosition>();
+        }
+        sp.target = pos;
+        sp.strength = strength;
+        sp.onFinished = null;
+        sp.enabled = true;
+        return sp;
+    }
+}

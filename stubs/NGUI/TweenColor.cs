@@ -1,0 +1,59 @@
+// Replaces NGUI: TweenColor, which fades the colour of its object's widget (or renderer's material) from one colour to another.
+using UnityEngine;
+
+public class TweenColor : UITweener
+{
+    public Color from = Color.white;
+    public Color to = Color.white;
+
+    public Color value
+    {
+        get
+        {
+            UIWidget w = GetComponent<UIWidget>();
+            if (w != null)
+            {
+                return w.color;
+            }
+            Renderer r = GetComponent<Renderer>();
+            return r != null && r.material != null ? r.material.color : Color.black;
+        }
+        set
+        {
+            UIWidget w = GetComponent<UIWidget>();
+            if (w != null)
+            {
+                w.color = value;
+                return;
+            }
+            Renderer r = GetComponent<Renderer>();
+            if (r != null && r.material != null)
+            {
+                r.material.color = value;
+            }
+        }
+    }
+
+    protected override void OnUpdate(float factor, bool isFinished)
+    {
+        value = Color.Lerp(from, to, factor);
+    }
+
+    public override void SetStartToCurrentValue()
+    {
+        from = value;
+    }
+
+    public static TweenColor Begin(GameObject go, float duration, Color color)
+    {
+        TweenColor comp = Begin<TweenColor>(go, duration);
+        comp.from = comp.value;
+        comp.to = color;
+        if (duration <= 0f)
+        {
+            comp.Sample(1f, true);
+            comp.enabled = false;
+        }
+        return comp;
+    }
+}

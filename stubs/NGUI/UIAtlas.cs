@@ -1,0 +1,31 @@
+// Replaces NGUI: UIAtlas, a named list of sprites. There is no art here: the list holds whatever the start puts in it.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIAtlas : MonoBehaviour
+{
+    [SerializeField] List<UISpriteData> mSprites = new List<UISpriteData>();
+
+    public List<UISpriteData> spriteList
+    {
+        get { return mSprites; }
+        set { mSprites = value; }
+    }
+
+    /// <summary>The sprite of this name, or null if the atlas has none.</summary>
+    public UISpriteData GetSprite(string name)
+    {
+        if (string.IsNullOrEmpty(name))
+        {
+            return null;
+        }
+        foreach (UISpriteData s in mSprites)
+        {
+            if (s != null && s.name == name)
+            {
+                return s;
+            }
+        }
+        return null;
+    }
+}

@@ -1,0 +1,147 @@
+// Replaces NGUI: UIPanel, which groups widgets and clips them to a region. It keeps its alpha, depth and clip region (base region plus the offset a scroll view moves it by); nothing is drawn.
+using UnityEngine;
+
+public class UIPanel : UIRect
+{
+    /// <summary>A hint that the widgets never move; kept only.</summary>
+    public bool widgetsAreStatic = false;
+
+    [SerializeField] float mAlpha = 1f;
+    [SerializeField] int mDepth = 0;
+    /// <summary>Centre x, y and size x, y; a zero size means the panel does not clip.</summary>
+    [SerializeField] Vector4 mClipRange = Vector4.zero;
+    [SerializeField] Vector2 mClipOffset = Vector2.zero;
+
+    public override float alpha
+    {
+        get { return mAlpha; }
+        set { mAlpha = Mathf.Clamp01(value); }
+    }
+
+    public int depth
+    {
+        get { return mDepth; }
+        set { mDepth = value; }
+    }
+
+    public Vector4 baseClipRegion
+    {
+        get { return mClipRange; }
+        set { mClipRange = value; }
+    }
+
+    /// <summary>How far the clip region has been moved from its base (by scrolling).</summary>
+    public Vector2 clipOffset
+    {
+        get { return mClipOffset; }
+        set { mClipOffset = value; }
+    }
+
+    public bool hasClipping
+    {
+        get { return mClipRange.z > 0f && mClipRange.w > 0f; }
+    }
+
+    /// <summary>The visible area in the panel's space: the clip region, or the screen.</summary>
+    public Vector4 finalClipRegion
+    {
+        get
+        {
+            Vector2 size = GetViewSize();
+            Vector2 centre = hasClipping ? new Vector2(mClipRange.x, mClipRange.y) : Vector2.zero;
+            return new Vector4(centre.x + mClipOffset.x, centre.y + mClipOffset.y, size.x, size.y);
+        }
+    }
+
+    public Vector2 GetViewSize()
+    {
+        return hasClipping ? new Vector2(mClipRange.z, mClipRange.w) : new Vector2(Screen.width, Screen.height);
+    }
+
+    public float width
+    {
+        get { return GetViewSize().x; }
+    }
+
+    public float height
+    {
+        get { return GetViewSize().y; }
+    }
+
+    public Vector3[] localCorners
+    {
+        get
+        {
+            Vector4 r = finalClipRegion;
+            float x0 = r.x - r.z * 0.5f;
+            float y0 = r.y - r.w * 0.5f;
+            float x1 = x0 + r.z;
+            float y1 = y0 + r.w;
+            return new Vector3[] { new Vector3(x0, y0, 0f), new Vector3(x0, y1, 0f), new Vector3(x1, y1, 0f), new Vector3(x1, y0, 0f) };
+        }
+    }
+
+    public override Vector3[] worldCorners
+    {
+        get
+        {
+            Vector3[] c = localCorners;
+            Matrix4x4 m = cachedTransform.localToWorldMatrix;
+            for (int i = 0; i < 4; ++i)
+            {
+                c[i] = m.MultiplyPoint(c[i]);
+            }
+            return c;
+        }
+    }
+
+    /// <summary>
+    /// How far content spanning [min, max] (panel space) must move to fill the visible area, or to
+    /// stay inside it if smaller.
+    /// </summary>
+    public Vector3 CalculateConstrainOffset(Vector2 min, Vector2 max)
+    {
+        Vector4 r = finalClipRegion;
+        Vector2 areaMin = new Vector2(r.x - r.z * 0.5f, r.y - r.w * 0.5f);
+        Vector2 areaMax = new Vector2(r.x + r.z * 0.5f, r.y + r.w * 0.5f);
+        Vector2 offset = NGUIMath.ConstrainRect(min, max, areaMin, areaMax);
+        return new Vector3(offset.x, offset.y, 0f);
+    }
+
+    /// <summary>
+    /// Moves the target so its widgets lie within the panel: at once, or by a spring. Returns
+    /// whether it had to move.
+    /// </summary>
+    public bool ConstrainTargetToBounds(Transform target, bool immediate)
+    {
+        Bounds b = NGUIMath.CalculateRelativeWidgetBounds(cachedTransform, target);
+        Vector3 offset = CalculateConstrainOffset(b.min, b.max);
+        if (offset.sqrMagnitude <= 0f)
+        {
+            return false;
+        }
+        if (immediate)
+        {
+            target.localPosition += offset;
+        }
+        else
+        {
+            SpringPosition.Begin(target.gameObject, target.localPosition + offset, 13f);
+        }
+        return true;
+    }
+
+    /// <summary>The panel the transform belongs to (the nearest in its parents).</summary>
+    public static UIPanel Find(Transform trans)
+    {
+        return NGUITools.FindInParents<UIPanel>(trans);
+    }
+
+    protected override void OnAnchor()
+    {
+        Vector4 r = finalClipRegion;
+        Vector4 rect = new Vector4(r.x - r.z * 0.5f, r.y - r.w * 0.5f, r.x + r.z * 0.5f, r.y + r.w * 0.5f);
+        rect = AnchorRect(rect, cachedTransform);
+        mClipRange = new Vector4((rect.x + rect.z) * 0.5f - mClipOffset.x, (rect.y + rect.w) * 0.5f - mClipOffset.y, rect.z - rect.x, rect.w - rect.y);
+    }
+}

@@ -1,0 +1,268 @@
+// Replaces NGUI: UIWidget, the base of everything drawn in the UI. Nothing is drawn here: it keeps colour, alpha, size, depth and pivot, and computes its rectangle.
+using UnityEngine;
+
+public class UIWidget : UIRect
+{
+    /// <summary>Which point of the rectangle the transform's position is.</summary>
+    public enum Pivot
+    {
+        TopLeft,
+        Top,
+        TopRight,
+        Left,
+        Center,
+        Right,
+        BottomLeft,
+        Bottom,
+        BottomRight,
+    }
+
+    public delegate void OnDimensionsChanged();
+
+    /// <summary>Called when the width or height changes.</summary>
+    public OnDimensionsChanged onChange;
+
+    [SerializeField] protected Color mColor = Color.white;
+    [SerializeField] protected Pivot mPivot = Pivot.Center;
+    [SerializeField] protected int mWidth = 100;
+    [SerializeField] protected int mHeight = 100;
+    [SerializeField] protected int mDepth = 0;
+    [SerializeField] protected Material mMat;
+
+    /// <summary>Set when something visible changed since the widget was last drawn.</summary>
+    protected bool mChanged = true;
+    UIPanel mPanel;
+
+    public Color color
+    {
+        get { return mColor; }
+        set
+        {
+            if (!mColor.Equals(value))
+            {
+                mColor = value;
+                mChanged = true;
+            }
+        }
+    }
+
+    public override float alpha
+    {
+        get { return mColor.a; }
+        set
+        {
+            Color c = mColor;
+            c.a = value;
+            color = c;
+        }
+    }
+
+    public int width
+    {
+        get { return mWidth; }
+        set { SetDimensions(value, mHeight); }
+    }
+
+    public int height
+    {
+        get { return mHeight; }
+        set { SetDimensions(mWidth, value); }
+    }
+
+    public void SetDimensions(int w, int h)
+    {
+        w = Mathf.Max(w, 0);
+        h = Mathf.Max(h, 0);
+        if (w == mWidth && h == mHeight)
+        {
+            return;
+        }
+        mWidth = w;
+        mHeight = h;
+        mChanged = true;
+        if (onChange != null)
+        {
+            onChange();
+        }
+    }
+
+    /// <summary>
+    /// Changing the pivot moves the transform so the rectangle stays where it was.
+    /// </summary>
+    public Pivot pivot
+    {
+        get { return mPivot; }
+        set
+        {
+            if (mPivot == value)
+            {
+                return;
+            }
+            Vector2 before = NGUIMath.GetPivotOffset(mPivot);
+            Vector2 after = NGUIMath.GetPivotOffset(value);
+            mPivot = value;
+            Vector3 shift = new Vector3((after.x - before.x) * mWidth, (after.y - before.y) * mHeight, 0f);
+            cachedTransform.position = cachedTransform.localToWorldMatrix.MultiplyPoint(shift);
+            mChanged = true;
+        }
+    }
+
+    public Vector2 pivotOffset
+    {
+        get { return NGUIMath.GetPivotOffset(mPivot); }
+    }
+
+    public int depth
+    {
+        get { return mDepth; }
+        set
+        {
+            if (mDepth != value)
+            {
+                mDepth = value;
+                mChanged = true;
+            }
+        }
+    }
+
+    /// <summary>The panel the widget belongs to (the nearest in its parents).</summary>
+    public UIPanel panel
+    {
+        get
+        {
+            if (mPanel == null)
+            {
+                mPanel = NGUITools.FindInParents<UIPanel>(cachedGameObject);
+            }
+            return mPanel;
+        }
+    }
+
+    public virtual Material material
+    {
+        get { return mMat; }
+        set
+        {
+            if (mMat != value)
+            {
+                mMat = value;
+                mChanged = true;
+            }
+        }
+    }
+
+    public virtual Texture mainTexture
+    {
+        get { return mMat != null ? mMat.mainTexture : null; }
+        set
+        {
+            if (mMat != null)
+            {
+                mMat.mainTexture = value;
+            }
+            mChanged = true;
+        }
+    }
+
+    /// <summary>Sliced border (left, bottom, right, top).</summary>
+    public virtual Vector4 border
+    {
+        get { return Vector4.zero; }
+    }
+
+    public bool hasBoxCollider
+    {
+        get { return GetComponent<BoxCollider>() != null; }
+    }
+
+    /// <summary>Fits the box collider to the widget's rectangle.</summary>
+    public void ResizeCollider()
+    {
+        BoxCollider box = GetComponent<BoxCollider>();
+        if (box == null)
+        {
+            return;
+        }
+        Vector3[] c = localCorners;
+        box.center = new Vector3((c[0].x + c[2].x) * 0.5f, (c[0].y + c[2].y) * 0.5f, box.center.z);
+        box.size = new Vector3(c[2].x - c[0].x, c[2].y - c[0].y, box.size.z);
+    }
+
+    /// <summary>Corners in the widget's own space: bottom-left, top-left, top-right, bottom-right.</summary>
+    public Vector3[] localCorners
+    {
+        get
+        {
+            Vector2 p = pivotOffset;
+            float x0 = -p.x * mWidth;
+            float y0 = -p.y * mHeight;
+            float x1 = x0 + mWidth;
+            float y1 = y0 + mHeight;
+            return new Vector3[] { new Vector3(x0, y0, 0f), new Vector3(x0, y1, 0f), new Vector3(x1, y1, 0f), new Vector3(x1, y0, 0f) };
+        }
+    }
+
+    public override Vector3[] worldCorners
+    {
+        get
+        {
+            Vector3[] c = localCorners;
+            Matrix4x4 m = cachedTransform.localToWorldMatrix;
+            for (int i = 0; i < 4; ++i)
+            {
+                c[i] = m.MultiplyPoint(c[i]);
+            }
+            return c;
+        }
+    }
+
+    public Bounds CalculateBounds()
+    {
+        return CalculateBounds(null);
+    }
+
+    /// <summary>The rectangle's bounds in relativeParent's space (the widget's own space if null).</summary>
+    public Bounds CalculateBounds(Transform relativeParent)
+    {
+        Vector3[] c = relativeParent == null ? localCorners : worldCorners;
+        if (relativeParent != null)
+        {
+            for (int i = 0; i < 4; ++i)
+            {
+                c[i] = relativeParent.InverseTransformPoint(c[i]);
+            }
+        }
+        return NGUIMath.BoundsOf(c);
+    }
+
+    /// <summary>Rounds the position to whole pixels; sprites and textures also take their art's size.</summary>
+    public virtual void MakePixelPerfect()
+    {
+        Vector3 pos = cachedTransform.localPosition;
+        cachedTransform.localPosition = new Vector3(Mathf.Round(pos.x), Mathf.Round(pos.y), Mathf.Round(pos.z));
+    }
+
+    public virtual void MarkAsChanged()
+    {
+        mChanged = true;
+    }
+
+    /// <summary>Forgets the cached panel after the widget moved to another parent.</summary>
+    public void ParentHasChanged()
+    {
+        mPanel = null;
+        mChanged = true;
+    }
+
+    protected override void OnAnchor()
+    {
+        Transform parent = cachedTransform.parent;
+        Vector3 pos = cachedTransform.localPosition;
+        Vector2 p = pivotOffset;
+        float left = pos.x - p.x * mWidth;
+        float bottom = pos.y - p.y * mHeight;
+        Vector4 r = AnchorRect(new Vector4(left, bottom, left + mWidth, bottom + mHeight), parent);
+        cachedTransform.localPosition = new Vector3(Mathf.Lerp(r.x, r.z, p.x), Mathf.Lerp(r.y, r.w, p.y), pos.z);
+        SetDimensions(Mathf.RoundToInt(r.z - r.x), Mathf.RoundToInt(r.w - r.y));
+    }
+}

@@ -1,0 +1,26 @@
+// Stand-in for the Everyplay video-recording SDK (video sharing is not rebuilt): not supported here.
+public static class Everyplay
+{
+    public static bool IsSupported()
+    {
+        return false;
+    }
+
+    public static bool IsRecordingSupported()
+    {
+        return false;
+    }
+
+    public static bool FaceCamIsVideoRecordingSupported()
+    {
+        return false;
+    }
+
+    public static void Show()
+    {
+    }
+
+    public static void ShowSharingModal()
+    {
+    }
+}

@@ -1,0 +1,171 @@
+// Stand-in for the Unity engine (UnityEngine): Rect, Bounds, Ray, Plane, RaycastHit and LayerMask.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    /// <summary>A 2D rectangle from (x, y) with width and height.</summary>
+    [Serializable]
+    public struct Rect
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+
+        public Rect(float x, float y, float width, float height)
+        {
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+
+        public float xMin { get { return Mathf.Min(this.x, this.x + this.width); } }
+        public float xMax { get { return Mathf.Max(this.x, this.x + this.width); } }
+        public float yMin { get { return Mathf.Min(this.y, this.y + this.height); } }
+        public float yMax { get { return Mathf.Max(this.y, this.y + this.height); } }
+
+        /// <summary>True when the point's x and y are inside (min edges included, max edges excluded).</summary>
+        public bool Contains(Vector3 point)
+        {
+            return point.x >= this.xMin && point.x < this.xMax && point.y >= this.yMin && point.y < this.yMax;
+        }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", this.x, this.y, this.width, this.height);
+        }
+    }
+
+    /// <summary>An axis-aligned box given by its center and extents (half size).</summary>
+    [Serializable]
+    public struct Bounds
+    {
+        private Vector3 m_Center;
+        private Vector3 m_Extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            this.m_Center = center;
+            this.m_Extents = size * 0.5f;
+        }
+
+        public Vector3 center
+        {
+            get { return this.m_Center; }
+            set { this.m_Center = value; }
+        }
+
+        public Vector3 extents
+        {
+            get { return this.m_Extents; }
+            set { this.m_Extents = value; }
+        }
+
+        public Vector3 size
+        {
+            get { return this.m_Extents * 2f; }
+            set { this.m_Extents = value * 0.5f; }
+        }
+
+        public Vector3 min { get { return this.m_Center - this.m_Extents; } }
+        public Vector3 max { get { return this.m_Center + this.m_Extents; } }
+
+        /// <summary>Grows the box to include the point.</summary>
+        public void Encapsulate(Vector3 point)
+        {
+            Vector3 lo = Vector3.Min(this.min, point);
+            Vector3 hi = Vector3.Max(this.max, point);
+            this.m_Center = (lo + hi) * 0.5f;
+            this.m_Extents = (hi - lo) * 0.5f;
+        }
+
+        public override string ToString()
+        {
+            return "Center: " + this.m_Center + ", Extents: " + this.m_Extents;
+        }
+    }
+
+    /// <summary>A half-line from origin along a unit direction.</summary>
+    public struct Ray
+    {
+        private Vector3 m_Origin;
+        private Vector3 m_Direction;
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            this.m_Origin = origin;
+            this.m_Direction = direction.normalized;
+        }
+
+        public Vector3 origin { get { return this.m_Origin; } }
+        public Vector3 direction { get { return this.m_Direction; } }
+
+        public Vector3 GetPoint(float distance)
+        {
+            return this.m_Origin + this.m_Direction * distance;
+        }
+    }
+
+    /// <summary>A plane: points p with Dot(normal, p) + distance == 0.</summary>
+    public struct Plane
+    {
+        private Vector3 m_Normal;
+        private float m_Distance;
+
+        public Plane(Vector3 inNormal, Vector3 inPoint)
+        {
+            this.m_Normal = inNormal.normalized;
+            this.m_Distance = -Vector3.Dot(this.m_Normal, inPoint);
+        }
+
+        public Plane(Vector3 inNormal, float d)
+        {
+            this.m_Normal = inNormal.normalized;
+            this.m_Distance = d;
+        }
+
+        public Vector3 normal { get { return this.m_Normal; } }
+        public float distance { get { return this.m_Distance; } }
+
+        public float GetDistanceToPoint(Vector3 point)
+        {
+            return Vector3.Dot(this.m_Normal, point) + this.m_Distance;
+        }
+
+        /// <summary>Distance along the ray to the plane; false when parallel or behind (enter is then 0 or negative).</summary>
+        public bool Raycast(Ray ray, out float enter)
+        {
+            float vdot = Vector3.Dot(ray.direction, this.m_Normal);
+            float ndot = -Vector3.Dot(ray.origin, this.m_Normal) - this.m_Distance;
+            if (Mathf.Approximately(vdot, 0f))
+            {
+                enter = 0f;
+                return false;
+            }
+            enter = ndot / vdot;
+            return enter > 0f;
+        }
+    }
+
+    /// <summary>Result of a physics raycast (the stand-in's raycasts hit nothing, so these stay empty).</summary>
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+    }
+
+    /// <summary>Layer names: Unity's built-in ones; other names are unknown (-1).</summary>
+    public struct LayerMask
+    {
+        private static readonly string[] builtIn = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
+
+        public static int NameToLayer(string layerName)
+        {
+            return layerName == null ? -1 : Array.IndexOf(builtIn, layerName);
+        }
+    }
+}
