@@ -1,0 +1,151 @@
+// Stands in for the game's server: the definitions it answers from (a small built-in set, or tables read from a folder).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Photon.MmoDemo.Common;
+
+namespace GameServerStandIn
+{
+    /// <summary>
+    /// What the stand-in knows of the game's definitions: new-player values, the stats the client
+    /// asks for, heroes, crystals, packs, purchases and the current event. Built-in values by default;
+    /// Load replaces each table found as a DefinitionFile XML in a folder.
+    /// </summary>
+    public sealed class GameData
+    {
+        public GameData()
+        {
+            Rpg = new ServerRpgStats { Id = 1, Name = "Default", StartingSoftCurrency = 1000, StartingPremiumCurrency = 100, StartingHeroListSize = 20, WalkSpeed = 2f, RunSpeed = 5f };
+            Rpg.NewPlayerInventoryItemIds.AddRange(new[] { 1, 2 });
+            Rpg.NewPlayerInventoryItemQuantities.AddRange(new[] { 1, 2 });
+            Stats = new StaticRPGStats { HealthToDamageMultiplierPlayer = 0.1f, HealthGrowthPerLevel = 0.1f, MaxHeroListSize = 100, NormalSpeedupSeconds = 1800, ShinySpeedupSeconds = 900, DullSpeedupSeconds = 3600, SellValuePerLeftoverExperience = 0.1f };
+            foreach (HeroRarity rarity in Enum.GetValues(typeof(HeroRarity)))
+            {
+                Rpg.BasePlayerHealthPerRarity[rarity] = 100 * (1 + (int)rarity);
+                Stats.MaxLevelPerRarity[rarity] = 10 * (1 + (int)rarity);
+                Stats.SellValuePerRarity[rarity] = 100 << (int)rarity;
+            }
+
+            Heroes = new List<HeroDefinition>
+            {
+                new HeroDefinition { Id = 1, Name = "Hero1", AffinityType = Affinity.Fire, Rarity = HeroRarity.Common },
+                new HeroDefinition { Id = 2, Name = "Hero2", AffinityType = Affinity.Water, Rarity = HeroRarity.Uncommon },
+                new HeroDefinition { Id = 3, Name = "Hero3", AffinityType = Affinity.Earth, Rarity = HeroRarity.Rare }
+            };
+            Items = new List<InventoryItemDefinition>
+            {
+                new InventoryItemDefinition { Id = 1, Name = "TutorialCrystal", Type = InventoryItemType.TemporaryInventoryItem, Quality = CrystalSummonQuality.Tutorial },
+                new InventoryItemDefinition { Id = 2, Name = "DullFireCrystal", Type = InventoryItemType.TemporaryInventoryItem, Quality = CrystalSummonQuality.Dull },
+                new InventoryItemDefinition { Id = 3, Name = "ShinyWaterCrystal", Type = InventoryItemType.TemporaryInventoryItem, Quality = CrystalSummonQuality.Shiny, AffinityType = Affinity.Water }
+            };
+            Packs = new List<PremiumPackDefinition>
+            {
+                new PremiumPackDefinition { Id = 1, Name = "DullFireCrystal", PremiumCurrencyCost = 10, SoftCurrencyCost = 500, Items = { new PremiumItem { ItemId = 2, Quantity = 1 } } },
+                new PremiumPackDefinition { Id = 2, Name = "ShinyWaterCrystal", PremiumCurrencyCost = 30, SoftCurrencyCost = 2000, Items = { new PremiumItem { ItemId = 3, Quantity = 1 } } },
+                new PremiumPackDefinition { Id = 3, Name = "HeroSlots", PremiumCurrencyCost = 20 },
+                new PremiumPackDefinition { Id = 4, Name = "RevivePlayer", PremiumCurrencyCost = 5 }
+            };
+            Iaps = new List<IAPDefinition> { new IAPDefinition { Id = 1, Name = "PremiumSmall", AppSpecificCurrencyAmount = 100 } };
+            HeroSlotPackId = 3;
+            HeroSlotsPerPack = 5;
+            ExperiencePerLevelUp = 100;
+
+            Event = new EventDefinition { Id = 1, Name = "Event", DisplayName = "EVENT_NAME", MapAssetId = 1, Duration = 7 * 24 * 60 };
+            foreach (EventDifficulty difficulty in Enum.GetValues(typeof(EventDifficulty)))
+            {
+                for (int i = 1; i <= 3; i++)
+                {
+                    int id = 10 * ((int)difficulty + 1) + i;
+                    Event.BlockDefinitions.Add(new EventBlockDefinition { BlockId = id, Name = "Stage" + id, DisplayName = "Stage" + id, BlockDifficulty = difficulty, ExpectedDeckPower = 1000 * ((int)difficulty + i), WorldIdList = { 100 + id } });
+                }
+            }
+
+            var tier = new EventTierRewardBundle { EventPointThreshold = 100 };
+            tier.RewardItems.Add(new EventRewardItem { ItemId = 2, Quantity = 1 });
+            var top = new EventLeaderboardRewardBundle { LeaderboardRankBest = 1, LeaderboardRankWorst = 10 };
+            top.RewardHeroes.Add(3);
+            Event.RewardBundles.Add(tier);
+            Event.RewardBundles.Add(top);
+            Event.EventInfoBundles.Add(new EventInfoBundle { iconId = 1, heroId = 3, textLocKey = "EVENT_INFO" });
+        }
+
+        public ServerRpgStats Rpg { get; set; }
+
+        public StaticRPGStats Stats { get; set; }
+
+        public List<HeroDefinition> Heroes { get; set; }
+
+        // Summoning crystals among them are what BeginCrystalSummon and the packs hand out.
+        public List<InventoryItemDefinition> Items { get; set; }
+
+        public List<PremiumPackDefinition> Packs { get; set; }
+
+        public List<IAPDefinition> Iaps { get; set; }
+
+        public EventDefinition Event { get; set; }
+
+        // The pack GetHeroSlotPacks names; buying it adds HeroSlotsPerPack to the user's hero list size.
+        public int HeroSlotPackId { get; set; }
+
+        public int HeroSlotsPerPack { get; set; }
+
+        // Experience a LevelUpHero adds.
+        public int ExperiencePerLevelUp { get; set; }
+
+        public string TownScene = "Town";
+        public string TutorialScene = "TutorialDungeon";
+        public string DungeonScene = "Dungeon";
+
+        // Minutes a crystal of the quality takes to summon (0 for the tutorial crystal).
+        public int SummonMinutes(CrystalSummonQuality quality)
+        {
+            switch (quality)
+            {
+                case CrystalSummonQuality.Tutorial: return 0;
+                case CrystalSummonQuality.Shiny: return 480;
+                case CrystalSummonQuality.Normal: return 240;
+                default: return 60;
+            }
+        }
+
+        public HeroDefinition Hero(int id)
+        {
+            return Heroes.FirstOrDefault(x => x.Id == id);
+        }
+
+        public InventoryItemDefinition Item(int id)
+        {
+            return Items.FirstOrDefault(x => x.Id == id);
+        }
+
+        public PremiumPackDefinition Pack(int id)
+        {
+            return Packs.FirstOrDefault(x => x.Id == id);
+        }
+
+        // Replaces each table that the folder holds as DefinitionFile XML under its table name:
+        // ServerRpgStats.xml, Heroes.xml, InventoryItems.xml, PremiumPacks.xml, IAPDefinitions.xml, Events.xml.
+        public void Load(string folder)
+        {
+            Rpg = Table<ServerRpgStats>(folder, "ServerRpgStats").FirstOrDefault() ?? Rpg;
+            Heroes = Table(folder, "Heroes", Heroes);
+            Items = Table(folder, "InventoryItems", Items);
+            Packs = Table(folder, "PremiumPacks", Packs);
+            Iaps = Table(folder, "IAPDefinitions", Iaps);
+            Event = Table<EventDefinition>(folder, "Events", typeof(EventTierRewardBundle), typeof(EventLeaderboardRewardBundle)).FirstOrDefault() ?? Event;
+        }
+
+        private static List<T> Table<T>(string folder, string name, List<T> fallback)
+        {
+            var table = Table<T>(folder, name);
+            return table.Length > 0 ? table.ToList() : fallback;
+        }
+
+        private static T[] Table<T>(string folder, string name, params Type[] extraTypes)
+        {
+            var file = DefinitionFile<T>.LoadFromFile(Path.Combine(folder, name + ".xml"), extraTypes);
+            return file == null || file.Definitions == null ? new T[0] : file.Definitions;
+        }
+    }
+}
