@@ -120,6 +120,10 @@ namespace GameServerStandIn
             catch (ObjectDisposedException)
             {
             }
+            catch (InvalidOperationException)
+            {
+                // Stop came between two accepts: the listener is no longer listening.
+            }
         }
 
         internal void Ended(Session session)

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using ExitGames.Client.Photon;
+using GameServerStandIn;
 using Photon.MmoDemo.Client;
 using Photon.MmoDemo.Common;
 using Xunit;
@@ -10,8 +11,8 @@ using Xunit;
 namespace Tests.Client
 {
     /// <summary>
-    /// The network client's jobs, run from Game through the Photon replacement to loopback servers
-    /// and back into ServerEvents. One class: every test takes the game-server port.
+    /// The network client's jobs, run from Game through the Photon replacement to the game server
+    /// stand-in and back into ServerEvents. One collection: the tests take the game-server port.
     /// </summary>
     [Collection("Game server port 5055")]
     public class GameTests
@@ -22,19 +23,18 @@ namespace Tests.Client
             using (var s = new Session())
             {
                 var raised = new List<string>();
-                s.Game.ServerEvents.Loadbalance += () => raised.Add("Loadbalance");
-                s.Game.ServerEvents.Connected += () => raised.Add("Connected");
+                s.Game.ServerEvents.Loadbalance += () => raised.Add("Loadbalance " + s.Game.State);
+                s.Game.ServerEvents.Connected += () =>
+                {
+                    raised.Add("Connected " + s.Game.State);
+                    Operations.GetServerVersion();
+                };
+                s.Game.ServerEvents.ServerVersionReceived += v => raised.Add("Version " + v);
 
-                s.Connect();
-                s.Until(() => s.GameServer.ApplicationName != null);
+                s.BeginConnect();
+                s.Until(() => raised.Count == 3);
 
-                Assert.Equal(new[] { "Loadbalance", "Connected" }, raised);
-                var find = Assert.Single(s.Master.Requests);
-                Assert.Equal((byte)LoadBalancing.Common.Operations.OperationCode.ClientFindServer, find.OperationCode);
-                Assert.Equal(Session.ApiVersion, find.Parameters[1]);
-                Assert.Equal(Session.Secret, find.Parameters[2]);
-                Assert.Equal("Master", s.Master.ApplicationName);
-                Assert.Equal("MmoDemo", s.GameServer.ApplicationName);
+                Assert.Equal(new[] { "Loadbalance LoadBalancer", "Connected Connected", "Version 1.0-stand-in" }, raised);
             }
         }
 
@@ -43,34 +43,25 @@ namespace Tests.Client
         {
             using (var s = new Session())
             {
-                s.GameServer.Reply = r => LoopbackServer.Answer(r, ReturnCode.Ok, new Dictionary<byte, object>
-                {
-                    { (byte)ParameterCode.User, Session.User().Serialize() },
-                    { (byte)ParameterCode.LCN, "lcn" },
-                    { (byte)ParameterCode.Token, "token" },
-                    { (byte)ParameterCode.eventStartedSinceLastTimeInTown, true }
-                });
                 SerializableUser user = null;
                 string[] authenticated = null;
                 s.Game.ServerEvents.Connected += () => Operations.Authenticate(Session.Secret, "", Platform.Android);
                 s.Game.ServerEvents.UserInfoReceived += u => user = u;
                 s.Game.ServerEvents.Authenticated += (id, name, lcn, token) => authenticated = new[] { id, name, lcn, token };
 
-                s.Connect();
+                s.BeginConnect();
                 s.Until(() => authenticated != null);
 
-                var request = Assert.Single(s.GameServer.Requests);
-                Assert.Equal((byte)OperationCode.Authenticate, request.OperationCode);
-                Assert.Equal(Session.ApiVersion, request.Parameters[(byte)ParameterCode.ApiVersion]);
-                Assert.Equal(Session.Secret, request.Parameters[(byte)ParameterCode.PlayerCredentialSecret]);
-                Assert.Equal(new[] { "u1", "Ann", "lcn", "token" }, authenticated);
-                Assert.Equal(4, user.GetHeroByInstanceId("h1").HeroDefinitionId);
+                Assert.Equal(user.UserID, authenticated[0]);
+                Assert.NotEmpty(authenticated[3]);
                 Assert.Equal(20, user.MaxHeroListSize);
+                var leader = user.Decks[0].GetInstanceIdForSlot(DeckSlot.Leader);
+                Assert.Equal(s.Server.Data.Heroes[0].Id, user.GetHeroByInstanceId(leader).HeroDefinitionId);
             }
         }
 
         [Fact]
-        public void EnteringAWorldMakesTheAvatar()
+        public void EnteringTheStartingWorldMakesTheAvatar()
         {
             using (var s = new Session())
             {
@@ -81,14 +72,13 @@ namespace Tests.Client
 
                 s.EnterWorld();
 
-                Assert.Equal(3, world.WorldId);
+                Assert.Equal(WorldType.Dungeon, world.Type);
                 Assert.True(startingWorld);
-                Assert.False(s.Game.IsTutorialDungeon);
-                Assert.Equal(77, s.Game.Avatar.Id);
-                Assert.Equal(new float[] { 5, 0, 5 }, s.Game.Avatar.Position);
+                Assert.True(s.Game.IsTutorialDungeon);
                 Assert.Contains("OnNewAvatarSet", s.Listener.Calls);
-                Assert.True(s.Game.Avatar.MoveAbsolute(new float[] { 6, 0, 6 }, new float[] { 1, 0, 0, 0 }, new float[3]));
-                Assert.False(s.Game.Avatar.MoveAbsolute(new float[] { -1, 0, 6 }, new float[] { 1, 0, 0, 0 }, new float[3]));
+                Assert.Equal(new float[3], s.Game.Avatar.Position);
+                Assert.True(s.Game.Avatar.MoveAbsolute(new float[] { 6, 0, 6 }, new float[] { 0, 0, 0, 1 }, new float[3]));
+                Assert.False(s.Game.Avatar.MoveAbsolute(new float[] { 5000, 0, 6 }, new float[] { 0, 0, 0, 1 }, new float[3]));
             }
         }
 
@@ -97,172 +87,219 @@ namespace Tests.Client
         {
             using (var s = new Session())
             {
-                s.EnterWorld();
-                var guild = new SerializableGuild { Id = "g1", Name = "Owls", Description = "", Privacy = Guild.Privacy.Private, IconId = 2, MemberCount = 5, Ranking = -1, EventPoints = 40 };
-                s.GameServer.Reply = r => LoopbackServer.Answer(r, ReturnCode.Ok, new Dictionary<byte, object>
-                {
-                    { (byte)ParameterCode.GuildListData, new[] { guild.Serialize() } },
-                    { (byte)ParameterCode.OpenGuildList, false }
-                });
+                s.Server.Store.Guilds["g1"] = NewGuild("g1", "Owls");
                 List<SerializableGuild> guilds = null;
                 s.Game.ServerEvents.GuildListReceived += (list, openOnly) => guilds = list;
+                s.EnterWorld();
 
-                Operations.SearchGuilds("Ow");
+                Operations.SearchGuilds("ow");
                 s.Until(() => guilds != null);
 
-                Assert.Equal("Ow", s.GameServer.Requests.Last().Parameters[(byte)ParameterCode.Text]);
-                Assert.Equal("Owls", Assert.Single(guilds).Name);
-                Assert.Equal(Guild.Privacy.Private, guilds[0].Privacy);
-                Assert.Equal(40, guilds[0].EventPoints);
+                Assert.Equal(new[] { "g1 Owls" }, guilds.Select(g => g.Id + " " + g.Name));
             }
         }
 
         [Fact]
-        public void UpdatingADeckRaisesTheDeck()
+        public void UpdatingADeckRaisesDeckUpdateAndADeckOfUnknownHeroesIsUnexpected()
         {
             using (var s = new Session())
             {
-                s.EnterWorld();
-                s.GameServer.Reply = r => LoopbackServer.Answer(r, ReturnCode.Ok, new Dictionary<byte, object>
-                {
-                    { (byte)ParameterCode.HeroDeckIndex, r.Parameters[(byte)ParameterCode.DeckIndex] },
-                    { (byte)ParameterCode.UserHeroDeck, r.Parameters[(byte)ParameterCode.Deck] }
-                });
-                var deck = new SerializableDeck(new Dictionary<object, object>());
-                deck.SetHero(DeckSlot.Leader, "h1");
-                deck.SetHero(DeckSlot.Supporter2, "h2");
                 int index = -1;
                 SerializableDeck updated = null;
+                var unexpected = new List<string>();
                 s.Game.ServerEvents.DeckUpdate += (i, d) => { index = i; updated = d; };
+                s.Game.ServerEvents.UnassignedHandlerError += unexpected.Add;
+                s.EnterWorld();
+                string hero = s.User.Heroes[0].HeroInstanceId;
+                var deck = new SerializableDeck(new Dictionary<object, object>());
 
-                Operations.SendDeckUpdate(2, deck);
+                deck.SetHero(DeckSlot.Supporter2, hero);
+                Operations.SendDeckUpdate(1, deck);
                 s.Until(() => updated != null);
+                deck.SetHero(DeckSlot.Leader, "no-such-hero");
+                Operations.SendDeckUpdate(1, deck);
+                s.Until(() => unexpected.Count == 1);
 
-                Assert.Equal(2, index);
-                Assert.Equal("h1", updated.GetInstanceIdForSlot(DeckSlot.Active));
-                Assert.Equal(DeckSlot.Supporter2, updated.GetSlotForHeroInstanceId("h2"));
-                Assert.Equal(DeckSlot.PASSIVE_ABILITY, updated.GetSlotForHeroInstanceId("h3"));
+                Assert.Equal(1, index);
+                Assert.Equal(DeckSlot.Supporter2, updated.GetSlotForHeroInstanceId(hero));
+                Assert.Contains(ReturnCode.DeckUpdateFailed.ToString(), unexpected[0]);
             }
         }
 
         [Fact]
-        public void ARefusedMasterConnectionRaisesDisconnectedAndALaterConnectGoesToTheMaster()
+        public void RenamingThePlayerToATakenNameIsRejectedWithASuggestion()
         {
             using (var s = new Session())
             {
+                s.Server.Store.GetOrCreate("other", s.Server.Data).User.UserName = "Bob";
+                var raised = new List<string>();
+                s.Game.ServerEvents.PendingPlayerNameAccepted += () => raised.Add("Accepted");
+                s.Game.ServerEvents.PendingPlayerNameRejected += (suggested, code) => raised.Add(code + " " + suggested.StartsWith("Bob"));
+                s.EnterWorld();
+
+                Operations.ChangePlayerName("Ann");
+                Operations.ChangePlayerName("Bob");
+                s.Until(() => raised.Count == 2);
+
+                Assert.Equal(new[] { "Accepted", ReturnCode.AlreadyInUse + " True" }, raised);
+            }
+        }
+
+        [Fact]
+        public void CreatingAGuildWhoseNameIsUsedFailsAndAFreeNameMakesIt()
+        {
+            using (var s = new Session())
+            {
+                s.Server.Store.Guilds["g1"] = NewGuild("g1", "Owls");
+                var raised = new List<string>();
+                var events = s.Game.ServerEvents;
+                events.GuildCreated += g => raised.Add("Created " + g.Name);
+                events.GuildOperationComplete += c => raised.Add("Complete " + c);
+                events.UnassignedHandlerError += m => raised.Add("Unexpected");
+                s.EnterWorld();
+
+                Operations.CreateGuild("Owls", 1, "", Guild.Privacy.Public);
+                Operations.CreateGuild("Hawks", 1, "", Guild.Privacy.Public);
+                s.Until(() => raised.Count == 3);
+
+                Assert.Equal(new[] { "Complete " + ReturnCode.GuildAlreadyExists, "Created Hawks", "Complete " + ReturnCode.Success }, raised);
+            }
+        }
+
+        [Fact]
+        public void BuyingAPremiumPackFailsWithoutEnoughCurrency()
+        {
+            var data = new GameData();
+            data.Rpg.StartingPremiumCurrency = 0;
+            using (var s = new Session(data))
+            {
+                var raised = new List<string>();
+                var events = s.Game.ServerEvents;
+                events.PremiumPackPurchaseSuccess += () => raised.Add("Success");
+                events.PremiumPackPurchaseFailure += c => raised.Add("Failure " + c);
+                events.UnassignedHandlerError += m => raised.Add("Unexpected");
+                s.EnterWorld();
+
+                Operations.InitiatePremiumPackPurchase(1);
+                Operations.InitiatePremiumPackPurchase(2, true);
+                Operations.InitiatePremiumPackPurchase(1, true);
+                s.Until(() => raised.Count == 4);
+
+                Assert.Equal(new[] { "Failure " + ReturnCode.NotEnoughPremiumCurrency, "Failure " + ReturnCode.InsufficientBalance, "Unexpected", "Success" }, raised);
+            }
+        }
+
+        [Fact]
+        public void FailedGuildAndHeroRepliesRaiseTheirFailureEvents()
+        {
+            using (var s = new Session())
+            {
+                var raised = new List<string>();
+                var events = s.Game.ServerEvents;
+                events.GuildAdminLeaveFailed += () => raised.Add("GuildAdminLeaveFailed");
+                events.GuildJoinFailed += () => raised.Add("GuildJoinFailed");
+                events.GuildReceivedFailed += () => raised.Add("GuildReceivedFailed");
+                events.SellHeroError += c => raised.Add("SellHeroError " + c);
+                events.UnassignedHandlerError += m => raised.Add("Unexpected");
+                s.EnterWorld();
+                // The player is the only admin of a guild with another member.
+                var other = s.Server.Store.GetOrCreate("other", s.Server.Data);
+                var guild = NewGuild("g1", "Owls");
+                guild.Members[s.User.UserID] = Guild.MemberStatus.Admin;
+                guild.Members[other.User.UserID] = Guild.MemberStatus.Member;
+                s.Server.Store.ById[s.User.UserID].GuildId = other.GuildId = "g1";
+                s.Server.Store.Guilds["g1"] = guild;
+
+                Operations.LeaveGuild();
+                Operations.JoinGuild("Hawks");
+                Operations.GetGuild("Hawks", "");
+                Operations.SellHeroes("no-such-hero");
+                s.Until(() => raised.Count == 4);
+
+                Assert.Equal(new[] { "GuildAdminLeaveFailed", "GuildJoinFailed", "GuildReceivedFailed", "SellHeroError " + ReturnCode.BadParameter }, raised);
+            }
+        }
+
+        [Fact]
+        public void RefusedConnectionsRaiseDisconnected()
+        {
+            using (var s = new Session(gamePort: 0))
+            {
+                var raised = new List<string>();
+                s.Game.ServerEvents.Loadbalance += () => raised.Add("Loadbalance");
+                s.Game.ServerEvents.Disconnected += c => raised.Add("Disconnected " + c);
+
+                // No master server, then a master that sends the client to a game port no one listens on.
                 var closed = new TcpListener(IPAddress.Loopback, 0);
                 closed.Start();
-                int port = ((IPEndPoint)closed.LocalEndpoint).Port;
                 closed.Stop();
-                StatusCode? status = null;
-                s.Game.ServerEvents.Disconnected += c => status = c;
-
                 s.Game.Initialize();
-                s.Game.ConnectToInstance("127.0.0.1:" + port);
-                s.Until(() => status != null);
+                s.Game.ConnectToInstance("127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port);
+                s.Until(() => raised.Count == 2);
+                s.BeginConnect();
+                s.Until(() => raised.Count == 4);
 
-                Assert.Equal(StatusCode.Disconnect, status);
+                Assert.Equal(new[] { "Loadbalance", "Disconnected Disconnect", "Loadbalance", "Disconnected ExceptionOnConnect" }, raised);
                 Assert.Equal(GameState.Disconnected, s.Game.State);
-                s.Connect();
-                Assert.Single(s.Master.Requests);
             }
         }
 
         [Fact]
-        public void ADroppedMasterConnectionRaisesLoadbalanceDisconnected()
+        public void DroppedConnectionsRaiseLoadbalanceDisconnectedOrDisconnected()
         {
             using (var s = new Session())
             {
-                s.Master.Reply = r =>
+                var raised = new List<string>();
+                s.Game.ServerEvents.LoadbalanceDisconnected += c => raised.Add("LoadbalanceDisconnected " + (StatusCode)c + " " + s.Game.State);
+                s.Game.ServerEvents.Disconnected += c => raised.Add("Disconnected " + c + " " + s.Game.State);
+
+                // A master server of the test's own drops the client unanswered, then the game server goes.
+                var master = new TcpListener(IPAddress.Loopback, 0);
+                master.Start();
+                s.Game.Initialize();
+                s.Game.ConnectToInstance("127.0.0.1:" + ((IPEndPoint)master.LocalEndpoint).Port);
+                using (var client = master.AcceptTcpClient())
                 {
-                    s.Master.Drop();
-                    return null;
-                };
-                int? reason = null;
-                s.Game.ServerEvents.LoadbalanceDisconnected += c => reason = c;
+                    Protocol.ReadFrame(client.GetStream());
+                    Protocol.ReadFrame(client.GetStream());
+                }
 
-                s.Game.Initialize();
-                s.Game.ConnectToInstance("127.0.0.1:" + s.Master.Port);
-                s.Until(() => reason != null);
+                master.Stop();
+                s.Until(() => raised.Count == 1);
+                s.Authenticate();
+                s.Server.Stop();
+                s.Until(() => raised.Count == 2);
 
-                Assert.Equal((int)StatusCode.DisconnectByServer, reason);
-                Assert.Equal(GameState.Disconnected, s.Game.State);
-            }
-        }
-
-        [Fact]
-        public void ADroppedGameServerConnectionRaisesDisconnected()
-        {
-            using (var s = new Session())
-            {
-                s.Connect();
-                s.Until(() => s.GameServer.ApplicationName != null);
-                StatusCode? status = null;
-                s.Game.ServerEvents.Disconnected += c => status = c;
-
-                s.GameServer.Drop();
-                s.Until(() => status != null);
-
-                Assert.Equal(StatusCode.DisconnectByServer, status);
-                Assert.Equal(GameState.Disconnected, s.Game.State);
+                Assert.Equal(new[] { "LoadbalanceDisconnected DisconnectByServer Disconnected", "Disconnected DisconnectByServer Disconnected" }, raised);
             }
         }
 
         [Fact]
         public void RefusedAuthenticationRaisesItsEventOrDisconnects()
         {
-            using (var s = new Session())
+            var refusals = new Queue<ReturnCode>(new[] { ReturnCode.AlreadyBanned, ReturnCode.ErrorRequestNoAccess });
+            using (var s = new Session(gamePort: 0))
+            using (new LoopbackGameServer(r => refusals.Dequeue()))
             {
-                var refusals = new Queue<ReturnCode>(new[] { ReturnCode.AlreadyBanned, ReturnCode.ErrorRequestNoAccess });
-                s.GameServer.Reply = r => LoopbackServer.Answer(r, refusals.Dequeue());
                 var raised = new List<string>();
                 s.Game.ServerEvents.UserBanned += () => raised.Add("UserBanned");
-                s.Game.ServerEvents.UnassignedHandlerError += m => raised.Add("Unassigned");
+                s.Game.ServerEvents.UnassignedHandlerError += m => raised.Add("Unexpected");
                 s.Game.ServerEvents.Disconnected += c => raised.Add("Disconnected " + c);
 
-                s.Connect();
+                s.BeginConnect();
+                s.Until(() => s.Game.State == GameState.Connected);
                 Operations.Authenticate(Session.Secret, "", Platform.Android);
                 s.Until(() => raised.Count == 1);
                 Operations.Authenticate(Session.Secret, "", Platform.Android);
                 s.Until(() => raised.Count == 3);
 
-                Assert.Equal(new[] { "UserBanned", "Unassigned", "Disconnected Disconnect" }, raised);
+                Assert.Equal(new[] { "UserBanned", "Unexpected", "Disconnected Disconnect" }, raised);
             }
         }
 
-        [Fact]
-        public void FailedRepliesRaiseTheFailureEvents()
+        private static GuildRecord NewGuild(string id, string name)
         {
-            using (var s = new Session())
-            {
-                s.EnterWorld();
-                var codes = new Dictionary<OperationCode, ReturnCode>
-                {
-                    { OperationCode.SearchGuilds, ReturnCode.DbOperationFailed },
-                    { OperationCode.JoinGuild, ReturnCode.ErrorRequestNoAccess },
-                    { OperationCode.LeaveGuild, ReturnCode.GuildAdminCannotLeave },
-                    { OperationCode.SellHeroes, ReturnCode.ErrorHeroLocked },
-                    { OperationCode.GetGuild, ReturnCode.ErrorUserNotFound }
-                };
-                s.GameServer.Reply = r => LoopbackServer.Answer(r, codes[(OperationCode)r.OperationCode]);
-                var raised = new List<string>();
-                var events = s.Game.ServerEvents;
-                events.GuildListReceivedFailed += () => raised.Add("GuildListReceivedFailed");
-                events.GuildJoinFailed += () => raised.Add("GuildJoinFailed");
-                events.GuildAdminLeaveFailed += () => raised.Add("GuildAdminLeaveFailed");
-                events.SellHeroError += c => raised.Add("SellHeroError " + c);
-                events.GuildReceivedFailed += () => raised.Add("GuildReceivedFailed");
-                events.UnassignedHandlerError += m => raised.Add("Unassigned");
-
-                Operations.SearchGuilds("x");
-                Operations.JoinGuild("Owls");
-                Operations.LeaveGuild();
-                Operations.SellHeroes("h1");
-                Operations.GetGuild("Owls", "g1");
-                s.Until(() => raised.Count == 6);
-
-                Assert.Equal(new[] { "GuildListReceivedFailed", "GuildJoinFailed", "GuildAdminLeaveFailed", "SellHeroError " + ReturnCode.ErrorHeroLocked, "GuildReceivedFailed", "Unassigned" }, raised);
-            }
+            return new GuildRecord { Info = new SerializableGuild { Id = id, Name = name, Description = "" } };
         }
     }
 }
