@@ -16,6 +16,7 @@ namespace UnityEngine
         Task<byte[]> task;
         byte[] data;
         string failure;
+        AssetBundle bundle;
 
         public WWW(string url) : this(url, null)
         {
@@ -133,6 +134,22 @@ namespace UnityEngine
             {
                 Texture2D t = new Texture2D(2, 2);
                 return t.LoadImage(bytes) ? t : new Texture2D(8, 8);
+            }
+        }
+
+        /// <summary>
+        /// Bundles are built by Unity's editor and can't be read here: a download that succeeded gives an empty
+        /// bundle named after the file, one that failed gives null.
+        /// </summary>
+        public AssetBundle assetBundle
+        {
+            get
+            {
+                if (bundle == null && error == null)
+                {
+                    bundle = new AssetBundle { name = Path.GetFileNameWithoutExtension(new Uri(requestUrl).AbsolutePath) };
+                }
+                return bundle;
             }
         }
 
