@@ -15,12 +15,12 @@ public class Attachable : MonoBehaviour
     bool makeChild = true;
 
     /// <summary>
-    /// inheritParentRotation is not used.
+    /// preserveRotation is not used.
     /// </summary>
-    public void AttachTo(GameObject attachTo, bool makeChild = true, bool inheritParentRotation = true)
+    public void AttachTo(GameObject attachTo, bool stickToObj = true, bool preserveRotation = true)
     {
         this.attachTo = attachTo;
-        this.makeChild = makeChild;
+        this.makeChild = stickToObj;
         AttachToParent();
     }
 

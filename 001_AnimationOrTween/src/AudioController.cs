@@ -186,6 +186,22 @@ public class AudioController : MonoBehaviour
 		return obj;
 	}
 
+	/// <summary>
+	/// Play an sfx clip on picker (position is then local to it) or, when picker is null, at a world
+	/// position. The pitch is randomised with the given odds, and onlyIfNotPlaying skips a clip that
+	/// is already playing.
+	/// </summary>
+	public static GameObject PlaySfxClip(AudioClip clip, Component picker, Vector3 position, float oddsOfPitchUp, bool onlyIfNotPlaying)
+	{
+		Transform parentTransform = picker != null ? picker.transform : null;
+		bool useRandomPitch = Random.value < oddsOfPitchUp;
+		if (onlyIfNotPlaying)
+		{
+			return PlaySfxClipNoOverlap(PreventMode.PREVENT_NEW, clip, parentTransform, position, 1.0f, useRandomPitch);
+		}
+		return PlaySfxClip(clip, parentTransform, position, 1.0f, useRandomPitch);
+	}
+
 	public static GameObject PlayUiClip(AudioClip clip, float volume = 1.0f)
 	{
 		if (clip == null)

@@ -38,6 +38,68 @@ public sealed class BundleLoader
         }
     }
 
+    /// <summary>
+    /// The download started by LoadBundle(url) or LoadBundleWithVersion, polled through
+    /// DownloadProgress, DownloadError and StandardBundle.
+    /// </summary>
+    private WWW download;
+
+    public string BundleFullUrl { get; private set; }
+
+    /// <summary>
+    /// Null while the download runs and once it has succeeded.
+    /// </summary>
+    public string DownloadError
+    {
+        get { return download == null ? Error : download.error; }
+    }
+
+    /// <summary>
+    /// From 0 to 1; 1 once the download has finished.
+    /// </summary>
+    public float DownloadProgress
+    {
+        get { return download == null ? 0f : download.progress; }
+    }
+
+    /// <summary>
+    /// The downloaded bundle, null until the download is done. It is kept as Bundle, so Unload
+    /// frees it.
+    /// </summary>
+    public AssetBundle StandardBundle
+    {
+        get
+        {
+            if (Bundle == null && !Unloaded && download != null && download.isDone)
+            {
+                Bundle = download.assetBundle;
+            }
+            return Bundle;
+        }
+    }
+
+    /// <summary>
+    /// Starts downloading the latest bundle at a full URL.
+    /// </summary>
+    public void LoadBundle(string bundleFullUrl)
+    {
+        StartDownload(bundleFullUrl, null);
+    }
+
+    /// <summary>
+    /// Starts downloading the bundle at a full URL through the cache, at the given version.
+    /// </summary>
+    public void LoadBundleWithVersion(string bundleFullUrl, int version)
+    {
+        StartDownload(bundleFullUrl, version);
+    }
+
+    private void StartDownload(string bundleFullUrl, int? version)
+    {
+        BundleFullUrl = bundleFullUrl;
+        download = Util.LoadFromCacheOrDownload(bundleFullUrl, version);
+    }
+
     public static string GetFullUrlForBundleName(string bundleName)
     {
 	    // Only spaces are escaped; other characters in a bundle name go into the URL unchanged.

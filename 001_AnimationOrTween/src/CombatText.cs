@@ -22,7 +22,10 @@ public class CombatText : MonoBehaviour
 		Negative,
 		Neutral,
 		Information,
-		Heal
+		Heal,
+		// Second names: the player's side (a hit on an enemy, a friendly spell) shows as Positive.
+		Viable = Positive,
+		Enhancement = Positive
 	}
 
 	public enum FloatDirection
@@ -120,6 +123,11 @@ public class CombatText : MonoBehaviour
 	private const float entrySolidTimeSecondsImportant = 0.85f;
 
 	private const float entryFadeOutTimeSeconds = 0.2f;
+
+	/// <summary>
+	/// How long a hit's camera shake lasts: the time a label takes to fade in.
+	/// </summary>
+	public const float Duration = entryFadeInTimeSeconds;
 
 	private const float scaleLow = 1f;
 

@@ -14,7 +14,7 @@ class DooberBounce : MonoBehaviour
 	private float lobHeight = 3F;
 	private float lobTime = .6f;
 
-	public float AnimateWithProperties(GameObject modelObject, Vector3 startPosition, Vector3 endPosition, bool useRandomDelay)
+	public float AnimateWithProperties(GameObject modelObject, Vector3 startPosition, Vector3 endPosition, bool useRandomDelay = false)
 	{
 		float delay = (useRandomDelay) ? UnityEngine.Random.Range(0, maxDelay) : 0;
 

@@ -5,12 +5,6 @@ using UnityEngine;
 using Photon.MmoDemo.Common;
 using Photon.MmoDemo.Client;
 
-public enum RewardsPanelMode
-{
-    SpecificEvent,
-    Leaderboard
-}
-
 /// <summary>
 /// Lists either tier rewards for the current event or rank-band rewards for the leaderboard, and
 /// scrolls to the entry the player currently qualifies for.

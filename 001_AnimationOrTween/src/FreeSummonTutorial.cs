@@ -331,7 +331,7 @@ public class FreeSummonTutorial : Tutorial
 		TutorialFullscreenPopup popup = uiManager.GetOrCreateMenuInstance<TutorialFullscreenPopup>();
 		popup.OnClose -= HandlePopupOnClose;
 		
-		this.Analytics.LogTutorial(TutorialAnalyticSteps.FreeSummonTutorialFinished);
+		Analytics.LogTutorial(TutorialAnalyticSteps.FreeSummonTutorialFinished);
 
 		Cleanup();
 	}

@@ -1,6 +1,7 @@
 using System;
 using Photon.MmoDemo.Common;
-using Photon.MmoDemo.Common.Weapon;
+using Attribute = Photon.MmoDemo.Common.Attribute;
+using static Photon.MmoDemo.Common.Weapon;
 using UnityEngine;
 
 class HeroHelper
@@ -164,7 +165,7 @@ class HeroHelper
         sprite.MarkAsChanged();
     }
 
-    public static void UpdateRarityIcon(UISprite sprite, HeroRarity rarity, int evolutionLevel)
+    public static void UpdateRarityIcon(UISprite sprite, HeroRarity rarity, int evolutionLevel = 0)
     {
         if (sprite == null)
         {

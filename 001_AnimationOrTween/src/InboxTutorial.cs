@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Photon.MmoDemo.Common;
 
 public class InboxTutorial : Tutorial {
 	private enum TutorialStep {

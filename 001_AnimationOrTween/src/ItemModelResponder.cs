@@ -549,12 +549,36 @@ public abstract class ItemModelResponder : MonoBehaviour
     }
     #endregion
 
+    /// <summary>
+    /// Turns an actor toward the local player; other responders keep their facing.
+    /// </summary>
+    public void FacePlayer()
+    {
+        Actor actor = this as Actor;
+        if (actor != null)
+        {
+            actor.FacePlayer();
+        }
+    }
+
+    /// <summary>
+    /// Lets an actor turned by FacePlayer rotate freely again.
+    /// </summary>
+    public void EndFacePlayer()
+    {
+        Actor actor = this as Actor;
+        if (actor != null)
+        {
+            actor.EndFacePlayer();
+        }
+    }
+
     #region CombatText Passthroughs
 
     /// <summary>
     /// Creates the combat text object on demand, so callers never have to set it up first.
     /// </summary>
-    public void AddCombatText(string text, CombatText.Style style, CombatText.Severity severity)
+    public void AddCombatText(string text, CombatText.Style style, CombatText.Severity severity = CombatText.Severity.Normal)
     {
         if (combatText == null)
         {

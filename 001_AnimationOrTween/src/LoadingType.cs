@@ -4,5 +4,6 @@
 public enum LoadingType
 {
     Synchronous,
+    Sync = Synchronous,
     Async
 }

@@ -272,6 +272,14 @@ public sealed class NGUIManager
     }
 
     /// <summary>
+    /// Pushes a panel that takes the UI input, i.e. an exclusive push (the default when null).
+    /// </summary>
+    public T PushMenu<T>(bool? uiInput) where T : NGPanel
+    {
+        return PushMenu<T>(uiInput ?? true);
+    }
+
+    /// <summary>
     /// Pushes a panel onto the menu stack. An exclusive push hides the panel below it (or the HUD),
     /// while a non-exclusive push stacks on top of it with a Z offset and a depth fix. Listeners
     /// are told only once the panel is visible.
@@ -549,9 +557,21 @@ public sealed class NGUIManager
         return false;
     }
 
+    /// <summary>A single-button box whose button only closes it.</summary>
+    public void ShowMessageBox(string title, string message, String buttonText)
+    {
+        ShowMessageBox(title, message, buttonText, null);
+    }
+
     public void ShowMessageBox(string title, string message, String buttonText, Action buttonCallback)
     {
         MessageBox.PushMessage(title, message, buttonText, buttonCallback);
+    }
+
+    /// <summary>A two-button box where the back button acts as button two.</summary>
+    public void ShowMessageBox(string title, string message, String buttonOneText, Action buttonOneCallback, String buttonTwoText, Action buttonTwoCallback)
+    {
+        ShowMessageBox(title, message, buttonOneText, buttonOneCallback, buttonTwoText, buttonTwoCallback, MessageBox.BackButtonEnum.ButtonTwo);
     }
 
     public void ShowMessageBox(string title, string message, String buttonOneText, Action buttonOneCallback, String buttonTwoText, Action buttonTwoCallback, MessageBox.BackButtonEnum backButton)
@@ -1225,7 +1245,7 @@ public sealed class NGUIManager
         return result > 0;
     }
 
-    public void ShowItemsPurchasedPopup(List<PremiumItem> itemList, Action onCloseCallback)
+    public void ShowItemsPurchasedPopup(List<PremiumItem> itemList, Action onCloseCallback = null)
     {
         ItemsPurchasedPopup itemsPurchasedPopup = this.PushMenu<ItemsPurchasedPopup>(exclusive: false);
         itemsPurchasedPopup.Populate(itemList, onCloseCallback);

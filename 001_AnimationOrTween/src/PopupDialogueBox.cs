@@ -80,7 +80,7 @@ public class PopupDialogueBox : MonoBehaviour
         transform.localPosition = startPosition;
     }
 
-    public void MoveIn(string text, UIWidget.Pivot offsetDirection, float tweenTime, Action callback)
+    public void MoveIn(string text, UIWidget.Pivot offsetDirection, float tweenTime, Action callback = null)
     {
         canButtonPress = false;
         // Each tween start replaces the pending callback, so the callback of a tween still in
@@ -129,7 +129,7 @@ public class PopupDialogueBox : MonoBehaviour
         AudioController.PlayUiClip(audioClipOnOpen, 1.0f);
     }
 
-    public void MoveOut(UIWidget.Pivot offsetDirection, float tweenTime, Action callback)
+    public void MoveOut(UIWidget.Pivot offsetDirection, float tweenTime, Action callback = null)
     {
         canButtonPress = false;
         tweenCallback = callback;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Photon.MmoDemo.Client;
 using Photon.MmoDemo.Common;
+using AvatarQuality = Photon.MmoDemo.Common.CrystalSummonQuality;
 using UnityEngine;
 
 public class PurchaseCrystalsPanel : NGPanel

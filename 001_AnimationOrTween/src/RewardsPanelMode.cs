@@ -4,5 +4,6 @@
 public enum RewardsPanelMode
 {
     Event,
+    SpecificEvent = Event,
     Leaderboard
 }

@@ -1,5 +1,6 @@
 using Photon.MmoDemo.Client;
 using Photon.MmoDemo.Common;
+using CardRarity = Photon.MmoDemo.Common.HeroRarity;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

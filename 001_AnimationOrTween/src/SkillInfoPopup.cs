@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Photon.MmoDemo.Common;
+using Attribute = Photon.MmoDemo.Common.Attribute;
 
 public class SkillInfoPopup : NGPanel
 {

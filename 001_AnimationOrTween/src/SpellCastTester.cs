@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Photon.MmoDemo.Common;
-using Photon.MmoDemo.Common.Weapon;
+using static Photon.MmoDemo.Common.Weapon;
 using UnityEngine;
 
 /// <summary>

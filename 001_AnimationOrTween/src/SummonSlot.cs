@@ -68,6 +68,7 @@ public class SummonSlot : MonoBehaviour
     {
         Unlocked,
         LockedAndAvailableToUnlock,
+        LockedButAvailableToUnlock = LockedAndAvailableToUnlock,
         LockedAndUnavailableToUnlock
     }
     #endregion REM

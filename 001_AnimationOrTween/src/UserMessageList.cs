@@ -55,7 +55,7 @@ public class UserMessageList : NGPanel
         CreateUserMessage("<" + source + "> " + message, messageColor);
     }
 
-    public void AddMessage(string text, bool skipDuplicates, CombatText.Style style)
+    public void AddMessage(string text, bool skipDuplicates = true, CombatText.Style style = CombatText.Style.Negative)
     {
         if (string.IsNullOrEmpty(text))
         {
