@@ -370,8 +370,6 @@ public class ConnectionPanel : NGPanel
 
             AudioController.Instance.RestoreMusicVolume();
 
-			// Always connects to Live here, overriding any selection loaded from prefs.
-			this.ServerTypeSelection = ServerType.Live;
             this.ForceCorrectContentConfigurationForServerType();
 
 			// Saved so the selection and content hosts are restored the next time the panel opens.
