@@ -686,6 +686,13 @@ public sealed class GameController : MonoBehaviour
         SelectedHeroData hero = this.SelectedHero;
         CharacterAppearance appearance = hero != null && hero.HeroDefinition != null ? hero.HeroDefinition.Appearance : new CharacterAppearance();
 
+        // The avatar plays the selected deck's leader. The player reads its hero as it spawns,
+        // before the server's HeroIdChanged can be handled (that comes once the world is entered).
+        if (hero != null && hero.HeroDefinition != null && !avatar.HeroDefinitionId.HasBeenSet)
+        {
+            avatar.HeroDefinitionId.Value = hero.HeroDefinition.Id;
+        }
+
         var playerObject = (GameObject)Instantiate(this.playerPrefab);
         this.PlayerComponent = playerObject.GetComponent<Player>();
         this.PlayerComponent.SpawnCharacter(avatar, appearance, this.NavigationController, null);

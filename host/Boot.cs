@@ -1,0 +1,207 @@
+// The start: does what Unity does when it opens the game. It builds the boot scene's objects (GameController,
+// AudioController, the UI root with NGUIManager and its UICamera), builds each level's objects as the level loads
+// (a UI root everywhere; nav mesh, camera and tutorial manager in worlds; the gacha stage), and runs frames through
+// the engine stand-in's PlayerLoop. Scenes and art are not written: what they hold is a blank placeholder.
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using LumenWorks.Framework.IO.Csv;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Boot
+    {
+        public const string DisconnectedLevel = "Disconnected";
+        public const string GachaLevel = "dng_castle_gacha";
+
+        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+        /// <summary>
+        /// Settings as they are on the device before the game opens: saved data under dataPath, and
+        /// ConnectionPanel's server type: localhost, or Custom with the given "host:port".
+        /// </summary>
+        public static void Configure(string dataPath, string serverAddress = null)
+        {
+            Application.persistentDataPath = dataPath;
+            Type serverType = typeof(ConnectionPanel).GetNestedType("ServerType", BindingFlags.NonPublic);
+            PlayerPrefs.SetInt("serverType", (int)Enum.Parse(serverType, serverAddress == null ? "localhost" : "Custom"));
+            if (serverAddress != null)
+            {
+                PlayerPrefs.SetString("address", serverAddress);
+            }
+
+            PlayerLoop.LevelLoading -= BuildLevel;
+            PlayerLoop.LevelLoading += BuildLevel;
+        }
+
+        /// <summary>The boot scene; its scripts wake now and start on the first frame.</summary>
+        public static GameController CreateScene()
+        {
+            RegisterPreconnectDictionaries();
+
+            GameObject audio = Placeholders.NewObject("AudioController");
+            Placeholders.Add(audio, typeof(AudioController));
+
+            GameObject uiRoot = CreateUIRoot();
+
+            GameObject controller = Placeholders.NewObject("GameController");
+            var gameController = controller.AddComponent<GameController>();
+            SetField(gameController, "actorPrefab", Placeholders.Prefab("Actor", typeof(Actor)));
+            SetField(gameController, "playerPrefab", Placeholders.Prefab("Player", typeof(Player), typeof(PlayerInput), typeof(PlayerTarget),
+                typeof(PlayerSoundController), typeof(PlayerWarningMessages), typeof(POIController), typeof(CausatumScheduler)));
+            Placeholders.Fill(gameController);
+
+            audio.SetActive(true);
+            Activate(uiRoot);
+            controller.SetActive(true);
+            return gameController;
+        }
+
+        /// <summary>PlayerLoop.LevelLoading: the objects of the level being loaded.</summary>
+        public static void BuildLevel(int index, string name, bool additive)
+        {
+            if (name == GachaLevel)
+            {
+                GameObject stage = Placeholders.NewObject("GachaPullVisualizer");
+                Placeholders.Add(stage, typeof(GachaPullVisualizer));
+                // The stage's crystal is a mesh; its script colours the mesh's material.
+                foreach (GachaSummoningCrystal crystal in stage.GetComponentsInChildren<GachaSummoningCrystal>(true))
+                {
+                    crystal.gameObject.AddComponent<MeshRenderer>();
+                }
+
+                stage.SetActive(true);
+                return;
+            }
+
+            GameObject uiRoot = CreateUIRoot();
+            if (name != DisconnectedLevel)
+            {
+                GameObject camera = Placeholders.NewObject("Main Camera");
+                camera.tag = "MainCamera";
+                camera.AddComponent<Camera>();
+                Placeholders.Add(camera, typeof(CameraController));
+                camera.SetActive(true);
+
+                GameObject navMesh = Placeholders.NewObject("NavMesh");
+                var holder = navMesh.AddComponent<NavMeshHolder>();
+                holder.DataContainer = ScriptableObject.CreateInstance<NavMeshDataContainer>();
+                holder.DataContainer.navMeshData = new byte[0];
+                navMesh.SetActive(true);
+
+                if (name.IndexOf("tutorial", StringComparison.OrdinalIgnoreCase) >= 0)
+                {
+                    GameObject tutorial = Placeholders.NewObject("TutorialDungeonManager");
+                    Placeholders.Add(tutorial, typeof(TutorialDungeonManager_V2));
+                    tutorial.SetActive(true);
+                }
+            }
+
+            Activate(uiRoot);
+        }
+
+        /// <summary>
+        /// Runs frames until the game quits, until stops (checked before each frame), or maxFrames;
+        /// sleepMs of real time after each frame lets network replies arrive. Returns the frames run.
+        /// </summary>
+        public static int Run(int maxFrames, Func<bool> stop = null, int sleepMs = 2)
+        {
+            int frames = 0;
+            while (frames < maxFrames && !PlayerLoop.HasQuit && (stop == null || !stop()))
+            {
+                PlayerLoop.RunFrame();
+                frames++;
+                if (sleepMs > 0)
+                {
+                    Thread.Sleep(sleepMs);
+                }
+            }
+
+            return frames;
+        }
+
+        /// <summary>Presses ConnectionPanel's Play button, as its button does, once it shows; true if pressed.</summary>
+        public static bool PressPlay()
+        {
+            NGUIManager ui = GameController.Instance != null ? GameController.Instance.UIManager : null;
+            var panel = ui != null ? ui.PeekMenu() as ConnectionPanel : null;
+            var playButton = panel != null ? (GameObject)typeof(ConnectionPanel).GetField("PlayButton", Private).GetValue(panel) : null;
+            if (playButton == null || !playButton.activeInHierarchy)
+            {
+                return false;
+            }
+
+            panel.OnConnectButtonPressed();
+            return true;
+        }
+
+        /// <summary>
+        /// The strings shown before the language file is downloaded come with the app, as the
+        /// resource "PreconnectDictionary_&lt;language&gt;": here, the served language files, copied
+        /// beside the program.
+        /// </summary>
+        private static void RegisterPreconnectDictionaries()
+        {
+            string folder = Path.Combine(AppContext.BaseDirectory, "Preconnect");
+            if (!Directory.Exists(folder))
+            {
+                return;
+            }
+
+            foreach (string file in Directory.GetFiles(folder, "*.csv"))
+            {
+                var dictionary = ScriptableObject.CreateInstance<PreconnectDictionary>();
+                using (var csv = new CsvReader(new StringReader(File.ReadAllText(file)), false))
+                {
+                    csv.MissingFieldAction = MissingFieldAction.ReplaceByNull;
+                    while (csv.ReadNextRecord())
+                    {
+                        dictionary.dictionary.Add(new LocalizationEntry { key = csv[0], value = csv[1] });
+                    }
+                }
+
+                Resources.Register("PreconnectDictionary_" + Path.GetFileNameWithoutExtension(file), dictionary);
+            }
+        }
+
+        /// <summary>The UI root (UIRoot, UIPanel, NGUIManager) with its camera (Camera, UICamera), not yet active.</summary>
+        private static GameObject CreateUIRoot()
+        {
+            GameObject root = Placeholders.NewObject("UI Root");
+            root.AddComponent<UIRoot>();
+            root.AddComponent<UIPanel>();
+            GameObject camera = Placeholders.NewObject("Camera", root);
+            camera.AddComponent<Camera>();
+            camera.AddComponent<UICamera>();
+            var manager = root.AddComponent<NGUIManager>();
+            SetField(manager, "cameraObject", camera);
+            Placeholders.Fill(manager);
+            return root;
+        }
+
+        /// <summary>
+        /// Wakes a UI root; then each panel type NGUIManager.Awake registered gets its component on
+        /// the prefab registered for it (the panels are made from the prefabs later).
+        /// </summary>
+        private static void Activate(GameObject uiRoot)
+        {
+            uiRoot.SetActive(true);
+            var manager = uiRoot.GetComponent<NGUIManager>();
+            var registry = (IDictionary)typeof(NGUIManager).GetField("MenuPrefabs", Private).GetValue(manager);
+            foreach (DictionaryEntry entry in registry)
+            {
+                var prefab = (GameObject)entry.Value.GetType().GetField("Prefab").GetValue(entry.Value);
+                Placeholders.Add(prefab, (Type)entry.Key);
+                PlayerLoop.MakePrefab(prefab);
+            }
+        }
+
+        private static void SetField(object target, string name, object value)
+        {
+            target.GetType().GetField(name, Private).SetValue(target, value);
+        }
+    }
+}
