@@ -282,8 +282,13 @@ public sealed class GameController : MonoBehaviour
         serverEvents.CurrentEventDataReceived += this.OnCurrentEventData;
         serverEvents.DifficultyBlockCompleted += difficulty => this.DifficultyBlockCompletedInThisWorld = difficulty;
 
-        // Both listen to the Game from their constructors.
-        IAPManager.Instantiate();
+        // The guild chat window shows the cache: lines asked for and lines said are kept there first.
+        serverEvents.GuildChatMessagesReceived += (messages, serverTime) => Array.ForEach(messages, json => GuildMessageCache.Instance.AddMessage(GuildMessage.Create(json)));
+        serverEvents.ChatMessage += args => GuildMessageCache.Instance.AddMessage(GuildMessage.Create(args));
+
+        // Both listen to the Game from their constructors. A store purchase goes on to the server's
+        // verification as soon as the store reports it.
+        IAPManager.Instantiate().AutoVerifyTransactions = true;
         FacebookUtil.Init();
     }
 

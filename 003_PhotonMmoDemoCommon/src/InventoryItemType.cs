@@ -1,7 +1,8 @@
 namespace Photon.MmoDemo.Common
 {
     /// <summary>
-    /// The kinds of inventory item. SummmoningCrystal is a second spelling of SummoningCrystal.
+    /// The kinds of inventory item. A summoning crystal is a TemporaryInventoryItem (as the definitions and
+    /// CrystalInfoHelper have it), also read as HeroCrystal, SummonCrystal and SummoningCrystal (SummmoningCrystal).
     /// </summary>
     public enum InventoryItemType
     {
@@ -15,9 +16,9 @@ namespace Photon.MmoDemo.Common
         CurrencySkillPoints,
         CurrencyExperiencePoints,
         TemporaryInventoryItem,
-        HeroCrystal,
-        SummonCrystal,
-        SummoningCrystal,
+        HeroCrystal = TemporaryInventoryItem,
+        SummonCrystal = TemporaryInventoryItem,
+        SummoningCrystal = TemporaryInventoryItem,
         SummmoningCrystal = SummoningCrystal
     }
 }

@@ -16,6 +16,12 @@ public class UIDragDropItem : MonoBehaviour
     protected int mTouchID = int.MinValue;
     protected UIDragScrollView mDragScrollView;
 
+    /// <summary>The transform is known from creation: items are placed in their slots before their first frame.</summary>
+    protected virtual void Awake()
+    {
+        mTrans = transform;
+    }
+
     protected virtual void Start()
     {
         mTrans = transform;

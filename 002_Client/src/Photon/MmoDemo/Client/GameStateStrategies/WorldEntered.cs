@@ -315,6 +315,7 @@ namespace Photon.MmoDemo.Client.GameStateStrategies
                     break;
 
                 case (byte)OperationCode.InitiatePremiumPackPurchase:
+                case (byte)OperationCode.PurchaseCrystalSummonNow:
                 case (byte)OperationCode.InitiateServiceItemPurchase:
                 case (byte)OperationCode.RedeemGameCenterGift:
                 case (byte)OperationCode.OpenServiceItemPack:
@@ -392,6 +393,7 @@ namespace Photon.MmoDemo.Client.GameStateStrategies
                     HandleOperationResponseGetGuild(game, response);
                     break;
 
+                case (byte)OperationCode.GetTopGuilds:
                 case (byte)OperationCode.SearchGuilds:
                     HandleOperationResponseSearchGuilds(game, response);
                     break;

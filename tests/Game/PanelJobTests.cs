@@ -1,0 +1,436 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GameServerStandIn;
+using Host;
+using Photon.MmoDemo.Client;
+using Photon.MmoDemo.Common;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Jobs
+{
+    /// <summary>
+    /// Jobs 15, 17, 18, 22, 26, 29, 30, 32 and 35, driven in the town through the panels as the player drives them. Where a
+    /// prefab's layout can't be guessed by the placeholders (lists of slots, row prefabs, NGUI's own references), the
+    /// test gives it first.
+    /// </summary>
+    [Collection("Game server port 5055")]
+    public class PanelJobTests
+    {
+        private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        [Fact]
+        public void SummonCrystalInASlotGivesTheUserANewHero()
+        {
+            using (var h = new GameHarness())
+            {
+                UserRecord record = InTown(h);
+                NGUIManager ui = h.Controller.UIManager;
+                // The prefab's layout: crystal tiles, a page of them, one slot per server slot.
+                var prefab = PanelPrefab<SummonHeroesPanel>(ui).GetComponent<SummonHeroesPanel>();
+                Set(prefab, "iconButtonPrefab", Placeholders.Prefab("IconButton", typeof(SummonHeroesGridItem)));
+                Set(prefab, "maxGridItemsPerPage", 8);
+                var slots = Get<List<SummonSlot>>(prefab, "summonSlots");
+                for (int i = 0; i < GameConstants.MaxSummonSlots; i++)
+                {
+                    slots.Add(AddChild<SummonSlot>(prefab.gameObject, "SummonSlot" + i, "parent", prefab, "summonSlotIndex", i));
+                }
+
+                var panel = ui.PushMenu<SummonHeroesPanel>(true);
+                int heroes = record.User.Heroes.Count;
+                SummonSlot slot = Get<List<SummonSlot>>(panel, "summonSlots")[0];
+                // The tutorial crystal (item 1) summons at once.
+                var crystal = panel.GetComponentsInChildren<SummonHeroesGridItem>().Single(x => x.ItemDef.Id == 1);
+                Drag(crystal.GetComponentInChildren<DragDropCrystal>(), slot.CrystalSlot.gameObject);
+                Assert.Equal(PriroRex.String("UI_USE_SUMMON_CRYSTAL_TITLE"), MessageBox.current.Title);
+                ClickBoxButton("buttonOne");
+                h.RunUntil(() => slot.IsComplete);
+                Assert.Equal(0, record.Inventory[1]);
+
+                slot.OnSummonHeroButtonPressed();
+                h.RunUntil(() => h.TopPanel is GachaPullVisualizerHUD);
+
+                Assert.Equal(heroes + 1, record.User.Heroes.Count);
+                Assert.Equal(record.User.Heroes.Last().HeroInstanceId, h.Controller.UserInformation.Heroes.Last().HeroInstanceId);
+                Assert.Equal(0, record.User.CrystalSummons[0].ItemId);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void CrystalWithTooLittlePremiumCurrencyFailsAndGrantsNothing()
+        {
+            using (var h = new GameHarness())
+            {
+                UserRecord record = InTown(h);
+                NGUIManager ui = h.Controller.UIManager;
+                Set(PanelPrefab<PurchaseCrystalsPanel>(ui).GetComponent<PurchaseCrystalsPanel>(), "gridItemPrefab", Placeholders.Prefab("GridItem", typeof(PurchaseCrystalsGridItem)));
+                record.Premium = 0;
+                int heroes = record.User.Heroes.Count, items = record.Inventory.Values.Sum();
+
+                var panel = ui.PushMenu<PurchaseCrystalsPanel>(true);
+                UICamera.Click(panel.GetComponentsInChildren<PurchaseCrystalsGridItem>().Single(x => Get<InventoryItemDefinition>(x, "crystalDef").Id == 3).gameObject);
+                Assert.Equal(3, panel.CandidateCrystalId);
+                panel.PurchaseCrystalWithPremiumCurrency();
+                h.RunUntil(() => h.MessageText != null);
+
+                Assert.Equal(PriroRex.String("UI_SERVICES_DOWN_PURCHASE"), h.MessageText);
+                Assert.Same(panel, h.TopPanel);
+                Assert.Equal(0, record.Premium);
+                Assert.Equal(heroes, record.User.Heroes.Count);
+                Assert.Equal(items, record.Inventory.Values.Sum());
+                Assert.Equal(heroes, h.Controller.UserInformation.Heroes.Count);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void BankPurchaseIsUnpaidAndGrantsNoCurrency()
+        {
+            ForgetBilling();
+            using (var h = new GameHarness())
+            {
+                UserRecord record = InTown(h);
+                long premium = record.Premium;
+                var bank = h.Controller.UIManager.PushMenu<BankPanel>(true);
+                h.Run(5);
+
+                bank.PurchaseCurrencyPack(IAPDefinitionController.Instance.FindById(1));
+                h.RunUntil(() => h.MessageText != null);
+
+                Assert.Equal(PriroRex.String("UI_IAP_FAILED_MESSAGE"), h.MessageText);
+                Assert.Equal(premium, record.Premium);
+                Assert.Empty(record.RedeemedIaps);
+                ClickBoxButton("buttonOne");
+                h.Run(2);
+                Assert.False(h.TopPanel is BankPanel);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void BankPurchasePaidByTheTestIsCreditedOnlyOnceTheServerAcceptsReceipts()
+        {
+            ForgetBilling();
+            using (var h = new GameHarness())
+            {
+                UserRecord record = InTown(h);
+                long premium = record.Premium;
+                h.Controller.UIManager.PushMenu<BankPanel>(true);
+                h.Run(5);
+
+                Pay("token-1");
+                h.RunUntil(() => h.MessageText != null);
+                Assert.Equal(PriroRex.String("UI_IAP_FAILED_MESSAGE"), h.MessageText);
+                Assert.Equal(premium, record.Premium);
+                ClickBoxButton("buttonOne");
+
+                h.Server.AcceptsPurchaseReceipts = true;
+                h.Controller.UIManager.PushMenu<BankPanel>(true);
+                Pay("token-2");
+                h.RunUntil(() => h.TopPanel is ItemsPurchasedPopup);
+
+                Assert.Equal(premium + 100, record.Premium);
+                Assert.Equal(new[] { 1 }, record.RedeemedIaps);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void SellingAHeroRemovesItAndPaysSoftCurrency()
+        {
+            using (var h = new GameHarness())
+            {
+                var spare = new SerializableHero { HeroDefinitionId = 2 };
+                UserRecord record = InTown(h, r => r.User.Heroes.Add(spare));
+                NGUIManager ui = h.Controller.UIManager;
+                var tab = PanelPrefab<HeroDeckTeamPanel>(ui).GetComponentsInChildren<SellHeroesTab>(true)[0];
+                Set(tab, "slots", new[] { AddChild<HeroDragDropContainer>(tab.gameObject, "SellSlot") });
+                // The previewer copies its material on waking; a placeholder can't make one.
+                Set(Get<GameObject>(ui, "HeroPreviewerPrefab").GetComponent<HeroPreviewer>(), "previewMaterial", new Material((Shader)null));
+                int soft = record.User.SoftCurrencyAmount;
+
+                var panel = ui.PushMenu<HeroDeckTeamPanel>(true);
+                panel.OnChangeStateToSell();
+                tab = panel.GetComponentInChildren<SellHeroesTab>();
+                var item = panel.GetComponentsInChildren<HeroDropItem>().Single(x => x.HeroInstanceId == spare.HeroInstanceId);
+                Drag(item, Get<HeroDragDropContainer[]>(tab, "slots")[0].gameObject);
+                Assert.True(Get<UIButton>(tab, "sellButton").isEnabled);
+                tab.OnSellHeroes();
+                h.RunUntil(() => h.TopPanel is ItemsPurchasedPopup && h.Controller.UserInformation.GetHeroByInstanceId(spare.HeroInstanceId) == null);
+
+                Assert.Null(record.User.GetHeroByInstanceId(spare.HeroInstanceId));
+                Assert.True(record.User.SoftCurrencyAmount > soft);
+                Assert.Equal(record.User.SoftCurrencyAmount, h.Controller.UserInformation.SoftCurrencyAmount);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void InboxListsAServerMessageAndCollectingGrantsItsItem()
+        {
+            using (var h = new GameHarness())
+            {
+                var message = new SerializableInboxMessage { id = "gift-1", type = InboxMessageTypeEnum.SystemMessageWithReward, header = "Gift", body = "Gift" };
+                message.payload.Add(new ItemPayload(2, 3));
+                UserRecord record = InTown(h, r => r.Inbox.Add(message));
+                int held = record.Inventory[2];
+                var rowPrefab = Get<InboxMessagePanel>(PanelPrefab<InboxPanel>(h.Controller.UIManager).GetComponent<InboxPanel>(), "messagePrefab");
+                Get<UISprite>(rowPrefab, "iconAtlas").atlas = AddChild<UIAtlas>(rowPrefab.gameObject, "Atlas");
+
+                var inbox = h.Controller.UIManager.PushMenu<InboxPanel>(true);
+                h.RunUntil(() => inbox.GetComponentsInChildren<InboxMessagePanel>().Any());
+                var row = inbox.GetComponentsInChildren<InboxMessagePanel>().Single();
+                Assert.Equal("gift-1", row.messageID);
+                Assert.True(row.acceptButton.gameObject.activeInHierarchy);
+
+                row.OnAcceptButtonClicked();
+                h.RunUntil(() => h.TopPanel is ItemsPurchasedPopup && record.Inbox.Count == 0);
+                h.RunUntil(() => h.Controller.InventoryController.GetNumItems(2) == held + 3);
+
+                Assert.Equal(held + 3, record.Inventory[2]);
+                Assert.Empty(inbox.GetComponentsInChildren<InboxMessagePanel>());
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void LeaderboardListsThePlayersByRank()
+        {
+            using (var h = new GameHarness())
+            {
+                InTown(h, r =>
+                {
+                    r.User.UserName = "Me";
+                    UserRecord rival = h.Server.Store.GetOrCreate("rival", h.Server.Data);
+                    rival.User.UserName = "Rival";
+                    rival.User.EventPoints = 50;
+                });
+                NGUIManager ui = h.Controller.UIManager;
+                Set(PanelPrefab<LeaderboardPanel>(ui).GetComponent<LeaderboardPanel>(), "userItemPrefab", Placeholders.Prefab("UserItem", typeof(LeaderboardPlayerListItem), typeof(UIToggle)));
+
+                var panel = ui.PushMenu<LeaderboardPanel>(true);
+                h.RunUntil(() => panel.GetComponentsInChildren<LeaderboardPlayerListItem>().Length == 2);
+
+                var rows = panel.GetComponentsInChildren<LeaderboardPlayerListItem>().OrderBy(x => x.playerRankLabel.text).ToList();
+                Assert.Equal(new[] { "1", "2" }, rows.Select(x => x.playerRankLabel.text));
+                Assert.Equal(new[] { "Rival", "Me" }, rows.Select(x => x.playerNameLabel.text));
+                Assert.True(rows[1].GetComponent<UIToggle>().startsChecked);
+                Assert.Equal(PriroRex.String("UI_RANKS_NUM_THROUGH_NUM", "1", "2"), Get<UILabel>(panel, "ranksDisplayedLabel").text);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void GuildsAreFoundAndAUsedNameIsRefusedBeforeANewGuildOpens()
+        {
+            using (var h = new GameHarness())
+            {
+                UserRecord record = InTown(h, r => NewGuild(h.Server.Store, "Knights", h.Server.Store.GetOrCreate("knight", h.Server.Data)));
+                NGUIManager ui = h.Controller.UIManager;
+                var searchPrefab = PanelPrefab<SearchGuildsPanel>(ui).GetComponent<SearchGuildsPanel>();
+                Set(searchPrefab, "listItemPrefab", Placeholders.Prefab("GuildItem", typeof(GuildListItem)));
+                var createPrefab = PanelPrefab<CreateGuildPanel>(ui).GetComponent<CreateGuildPanel>();
+                Set(createPrefab, "listItemPrefab", Placeholders.Prefab("IconItem", typeof(GuildIconItem)));
+                // NGUI's own references in the prefabs: each input's label.
+                foreach (UIInput input in new[] { Get<UIInput>(searchPrefab, "filterInput"), Get<UIInput>(createPrefab, "nameInput"), Get<UIInput>(createPrefab, "descriptionInput") })
+                {
+                    input.label = AddChild<UILabel>(input.gameObject, "Label");
+                }
+
+                var search = ui.PushMenu<SearchGuildsPanel>(true);
+                search.OnOpen();
+                search.AllowCreateGuild = true;
+                h.RunUntil(() => search.GetComponentsInChildren<GuildListItem>().Any());
+                Assert.Equal("Knights", search.GetComponentsInChildren<GuildListItem>().Single().GuildData.Name);
+
+                search.OnNewGuildButtonClicked();
+                var create = (CreateGuildPanel)h.TopPanel;
+                Get<UIInput>(create, "nameInput").value = "knights";
+                create.OnCreateGuildButtonClicked();
+                h.RunUntil(() => h.MessageText != null);
+                Assert.EndsWith(PriroRex.String("CREATEGUILD_GUILD_NAME_EXISTS"), h.MessageText);
+                Assert.Null(record.GuildId);
+                ClickBoxButton("buttonOne");
+
+                bool received = false;
+                h.Game.ServerEvents.GuildReceived += (guild, members, outstanding) => received = true;
+                Get<UIInput>(create, "nameInput").value = "Dragons";
+                create.OnCreateGuildButtonClicked();
+                h.RunUntil(() => received);
+
+                Assert.Equal("Dragons", Get<UILabel>(h.TopPanel, "guildNameLabel").text);
+                Assert.Equal(Photon.MmoDemo.Common.Guild.MemberStatus.Admin, h.Server.Store.Guilds[record.GuildId].Members[record.User.UserID]);
+                Assert.Equal(2, h.Server.Store.Guilds.Count);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void GuildChatLineSentComesBackInTheWindow()
+        {
+            using (var h = new GameHarness())
+            {
+                GuildRecord guild = null;
+                InTown(h, r => guild = NewGuild(h.Server.Store, "Knights", r));
+                // The scene's chat window, with the scroll view's panel and scroll bar and the input's label.
+                GameObject go = Placeholders.NewObject("ChatMessageWindow");
+                var chat = (ChatMessageWindow)Placeholders.Add(go, typeof(ChatMessageWindow));
+                var scrollView = Get<UIScrollView>(chat, "scrollView");
+                scrollView.gameObject.AddComponent<UIPanel>();
+                scrollView.verticalScrollBar = Placeholders.NewObject("ScrollBar", go).AddComponent<UIProgressBar>();
+                Get<UIInput>(chat, "chatInput").label = Placeholders.NewObject("Label", go).AddComponent<UILabel>();
+                go.transform.parent = h.Controller.UIManager.transform;
+                go.SetActive(true);
+                h.Run(5);
+
+                Get<UIInput>(chat, "chatInput").value = "hello guild";
+                chat.OnInputSubmit();
+                var table = Get<UITable>(chat, "scrollTable");
+                h.RunUntil(() => table.GetComponentsInChildren<UILabel>().Any(x => x.text.EndsWith(" hello guild", StringComparison.Ordinal)));
+
+                Assert.Single(guild.Chat);
+                Assert.Contains("hello guild", guild.Chat[0]);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void OptionsSavesTheSoundSettingToPlayerPrefs()
+        {
+            using (var h = new GameHarness())
+            {
+                h.EnterWorld();
+                var options = h.Controller.UIManager.PushMenu<OptionsPanel>(true);
+                h.Run(2);
+                var sound = Get<UIToggle>(options, "soundToggle");
+                EventDelegate.Add(sound.onChange, options.OnSoundToggled); // as the prefab wires it
+                Assert.True(sound.value);
+
+                UICamera.Click(sound.gameObject);
+                options.gameObject.SendMessage("OnCloseButtonPressed");
+
+                Assert.False(h.TopPanel is OptionsPanel);
+                Assert.Equal(0, PlayerPrefs.GetInt("soundToggle", 1));
+                Assert.Equal(0f, AudioController.Instance.SFXVolume);
+                Assert.Contains("i\tsoundToggle\t0", File.ReadAllLines(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")));
+                h.AssertNoExceptions();
+            }
+        }
+
+        /// <summary>
+        /// Logs in (the tutorial dungeon), lets prepare change the user's record on the server, then leaves the dungeon
+        /// for the town (whose world-entering reply carries the user).
+        /// </summary>
+        private static UserRecord InTown(GameHarness h, Action<UserRecord> prepare = null)
+        {
+            h.EnterWorld();
+            UserRecord record = h.Server.Store.ByKey["secret:" + h.Game.ClientSecret];
+            if (prepare != null)
+            {
+                prepare(record);
+            }
+
+            bool entered = false;
+            h.Game.ServerEvents.WorldEntered += first => entered = true;
+            Operations.ExitDungeon();
+            h.RunUntil(() => entered && h.Game.WorldData.Type == WorldType.Town);
+            return record;
+        }
+
+        private static GuildRecord NewGuild(Store store, string name, UserRecord member)
+        {
+            var guild = new GuildRecord { Info = new SerializableGuild { Id = name + "-id", Name = name, Description = name, Privacy = Photon.MmoDemo.Common.Guild.Privacy.Public } };
+            guild.Members[member.User.UserID] = Photon.MmoDemo.Common.Guild.MemberStatus.Admin;
+            member.GuildId = guild.Info.Id;
+            store.Guilds[guild.Info.Id] = guild;
+            return guild;
+        }
+
+        /// <summary>
+        /// The billing stand-in's events and purchases are static: forget the earlier games' IAPManagers (which would
+        /// verify a purchase again) and purchases.
+        /// </summary>
+        private static void ForgetBilling()
+        {
+            foreach (FieldInfo f in typeof(GoogleIABManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+            {
+                f.SetValue(null, null);
+            }
+
+            ((IList)typeof(GoogleIAB).GetField("owned", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+        }
+
+        /// <summary>The test's own purchase of the pack with Google's product id "premium_small".</summary>
+        private static void Pay(string token)
+        {
+            GoogleIABManager.SimulatePurchaseSucceeded(new GooglePurchase { productId = "premium_small", purchaseToken = token, originalJson = "{\"orderId\":\"" + token + "\"}", signature = "signed" });
+        }
+
+        private static void ClickBoxButton(string button)
+        {
+            UICamera.Click(Get<UIButton>(MessageBox.current, button).gameObject);
+        }
+
+        /// <summary>What a drag of the item onto the object sends: OnDragStart, then OnDragEnd over the object.</summary>
+        private static void Drag(Component item, GameObject onto)
+        {
+            UICamera.currentTouchID = -1;
+            UICamera.currentTouch = UICamera.GetTouch(-1);
+            UICamera.Notify(item.gameObject, "OnDragStart", null);
+            UICamera.hoveredObject = onto;
+            UICamera.Notify(item.gameObject, "OnDragEnd", null);
+        }
+
+        /// <summary>The prefab NGUIManager makes the panel from on its first push.</summary>
+        private static GameObject PanelPrefab<T>(NGUIManager ui)
+        {
+            object entry = Get<IDictionary>(ui, "MenuPrefabs")[typeof(T)];
+            return Get<GameObject>(entry, "Prefab");
+        }
+
+        /// <summary>A child of a prefab holding the script, with the given fields set and its other references filled.</summary>
+        private static T AddChild<T>(GameObject prefab, string name, params object[] fieldsAndValues) where T : Component
+        {
+            GameObject go = Placeholders.NewObject(name);
+            var component = go.AddComponent<T>();
+            for (int i = 0; i + 1 < fieldsAndValues.Length; i += 2)
+            {
+                Set(component, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
+            }
+
+            Placeholders.Fill(component);
+            go.transform.parent = prefab.transform;
+            PlayerLoop.MakePrefab(go);
+            return component;
+        }
+
+        private static T Get<T>(object target, string field)
+        {
+            return (T)Field(target.GetType(), field).GetValue(target);
+        }
+
+        private static void Set(object target, string field, object value)
+        {
+            Field(target.GetType(), field).SetValue(target, value);
+        }
+
+        private static FieldInfo Field(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                FieldInfo f = type.GetField(name, AnyInstance | BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    return f;
+                }
+            }
+
+            throw new MissingFieldException(name);
+        }
+    }
+}

@@ -1,0 +1,157 @@
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using GameServerStandIn;
+using Photon.MmoDemo.Client;
+using Photon.MmoDemo.Common;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Jobs
+{
+    /// <summary>Jobs 4, 6, 11, 19: name, move, leave a dungeon, edit decks; each from the world entered.</summary>
+    [Collection("Game server port 5055")]
+    public class PlayerTests
+    {
+        [Fact]
+        public void ChoosingANameTakesAValidOneAndRejectsTakenOrEmptyOnes()
+        {
+            using (var h = new GameHarness(setUp: s => s.Store.GetOrCreate("secret:other", s.Data).User.UserName = "Taken"))
+            {
+                h.EnterWorld();
+                var panel = h.Controller.UIManager.PushMenu<SelectNamePanel>();
+                h.Run(2);
+                var input = LoginTests.Field<UIInput>(panel, "nameInput");
+                var submit = LoginTests.Field<UIButton>(panel, "submitButton");
+                var error = LoginTests.Field<UILabel>(panel, "errorLabel");
+
+                Type(panel, input, "");
+                Assert.False(submit.isEnabled);
+                Assert.Equal(PriroRex.String("UI_INVALIDNAME_BODY", PriroRex.Number(GameConstants.PlayerNameMinLength), PriroRex.Number(GameConstants.PlayerNameMaxLength)), error.text);
+
+                Type(panel, input, "Taken");
+                Assert.True(submit.isEnabled);
+                panel.OnOkClicked();
+                h.RunUntil(() => h.MessageText != null);
+                Assert.Equal(PriroRex.String("UI_INVALIDNAME_EXISTS"), h.MessageText);
+                Assert.StartsWith("Taken", input.value);
+                Assert.NotEqual("Taken", input.value);
+                UICamera.Click(LoginTests.Field<UIButton>(MessageBox.current, "buttonOne").gameObject);
+                Assert.True(panel.gameObject.activeSelf);
+
+                Type(panel, input, "  Hero One ");
+                panel.OnOkClicked();
+                h.RunUntil(() => !(h.TopPanel is SelectNamePanel));
+                Assert.Equal("Hero One", h.Controller.UserInformation.UserName);
+                Assert.Equal("Hero One", h.Server.Store.ByKey["secret:" + h.Game.ClientSecret].User.UserName);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void TheJoystickWalksTheAvatarAndTheServerFollows()
+        {
+            using (var h = new GameHarness())
+            {
+                h.EnterWorld();
+                var input = h.Controller.PlayerComponent.GetComponent<PlayerInput>();
+                Vector3 start = h.Controller.PlayerComponent.transform.position;
+
+                input.OnInputJoystickMoveBegan(Vector3.right);
+                input.OnInputJoystickMoveUpdate(Vector3.right);
+                h.RunUntil(() => ServerPosition(h)[0] > start.x + 1f);
+                input.OnInputJoystickMoveEnded();
+                h.Run(20);
+
+                Vector3 end = h.Controller.PlayerComponent.transform.position;
+                Assert.True(end.x > start.x + 1f, "the avatar did not walk: " + end);
+                Assert.Equal(end.x, ServerPosition(h)[0], 1);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void DyingInTheDungeonAndQuittingLeavesForTown()
+        {
+            using (var h = new GameHarness())
+            {
+                h.EnterWorld();
+                bool entered = false;
+                h.Game.ServerEvents.WorldEntered += first => entered = true;
+
+                // Killed (the debug kill stands in for a monster): input stops. The death panel follows the death
+                // animation, which placeholder models lack, so it is pushed as Player.ShowDeathPanel does.
+                Operations.DebugKillPlayer();
+                h.RunUntil(() => !h.Controller.PlayerComponent.PlayerInput.enabled);
+                var death = h.Controller.UIManager.PushMenu<DeathPanel>(uiInput: true);
+                death.BeginCountDown();
+                h.Run(2);
+                death.OnQuitButtonPressed();
+                h.RunUntil(() => entered);
+
+                Assert.Equal(h.Server.Data.TownScene, h.Levels.Last());
+                Assert.Equal(WorldType.Town, h.Game.WorldData.Type);
+                Assert.True(h.Server.Store.ByKey["secret:" + h.Game.ClientSecret].TutorialDungeonDone);
+                Assert.False(h.TopPanel is DeathPanel);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void DraggingAHeroIntoTheDeckSavesItOnTheServer()
+        {
+            using (var h = new GameHarness())
+            {
+                var record = h.Server.Store.GetOrCreate("secret:" + h.Game.ClientSecret, h.Server.Data);
+                var second = new SerializableHero { HeroDefinitionId = h.Server.Data.Heroes[1].Id };
+                record.User.Heroes.Add(second);
+                h.EnterWorld();
+
+                var panel = h.Controller.UIManager.PushMenu<HeroDeckTeamPanel>(true);
+                h.Run(2);
+                var loadout = LoginTests.Field<LoadoutTab>(panel, "loadoutTab");
+                // The slots' ids, set in the prefab (placeholders leave them all Leader).
+                typeof(HeroDragDropContainer).GetField("slotId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(loadout.slot1Container, DeckSlot.Supporter1);
+                var card = panel.heroDropItemList.Select(x => x.GetComponent<HeroDropItem>()).Single(x => x.HeroInstanceId == second.HeroInstanceId);
+                Drag(card.gameObject, loadout.slot1Container.gameObject);
+                Assert.Same(card, loadout.slot1Container.ContainedItem);
+
+                panel.OnBackButtonClicked();
+                h.RunUntil(() => h.Controller.UserInformation.Decks[0].GetInstanceIdForSlot(DeckSlot.Supporter1) == second.HeroInstanceId);
+
+                Assert.Equal(second.HeroInstanceId, record.User.Decks[0].GetInstanceIdForSlot(DeckSlot.Supporter1));
+                Assert.Equal(record.User.Heroes[0].HeroInstanceId, record.User.Decks[0].GetInstanceIdForSlot(DeckSlot.Leader));
+                Assert.False(h.TopPanel is HeroDeckTeamPanel);
+                // Placeholder gaps: the previewer's material and the combat text's label are scene content.
+                h.AssertNoExceptions("HeroPreviewer.Awake", "UICombatText.SpawnText");
+            }
+        }
+
+        // What NGUI sends as the player drags an object onto another.
+        private static void Drag(GameObject item, GameObject onto)
+        {
+            UICamera.currentTouchID = -1;
+            UICamera.Notify(item, "OnDragStart", null);
+            UICamera.hoveredObject = onto;
+            UICamera.Notify(item, "OnDrag", Vector2.zero);
+            UICamera.Notify(item, "OnDragEnd", null);
+        }
+
+        // Where the server has the player's avatar (its session's position).
+        private static float[] ServerPosition(GameHarness h)
+        {
+            var online = (IDictionary)typeof(Server).GetField("Online", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(h.Server);
+            lock (typeof(Server).GetField("Sync", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(h.Server))
+            {
+                object session = online[h.Controller.UserInformation.UserID];
+                return (float[])((float[])session.GetType().GetField("Position").GetValue(session)).Clone();
+            }
+        }
+
+        private static void Type(SelectNamePanel panel, UIInput input, string text)
+        {
+            input.value = text;
+            panel.OnInputChange();
+        }
+    }
+}
