@@ -15,8 +15,7 @@ namespace Tests.Jobs
 {
     /// <summary>
     /// Jobs 15, 17, 18, 22, 26, 29, 30, 32 and 35, driven in the town through the panels as the player drives them. Where a
-    /// prefab's layout can't be guessed by the placeholders (lists of slots, row prefabs, NGUI's own references), the
-    /// test gives it first.
+    /// prefab sets a value or wires an event that the placeholders can't guess, the test gives it first.
     /// </summary>
     [Collection("Game server port 5055")]
     public class PanelJobTests
@@ -30,15 +29,8 @@ namespace Tests.Jobs
             {
                 UserRecord record = InTown(h);
                 NGUIManager ui = h.Controller.UIManager;
-                // The prefab's layout: crystal tiles, a page of them, one slot per server slot.
-                var prefab = PanelPrefab<SummonHeroesPanel>(ui).GetComponent<SummonHeroesPanel>();
-                Set(prefab, "iconButtonPrefab", Placeholders.Prefab("IconButton", typeof(SummonHeroesGridItem)));
-                Set(prefab, "maxGridItemsPerPage", 8);
-                var slots = Get<List<SummonSlot>>(prefab, "summonSlots");
-                for (int i = 0; i < GameConstants.MaxSummonSlots; i++)
-                {
-                    slots.Add(AddChild<SummonSlot>(prefab.gameObject, "SummonSlot" + i, "parent", prefab, "summonSlotIndex", i));
-                }
+                // The prefab's page size of crystal tiles.
+                Set(PanelPrefab<SummonHeroesPanel>(ui).GetComponent<SummonHeroesPanel>(), "maxGridItemsPerPage", 8);
 
                 var panel = ui.PushMenu<SummonHeroesPanel>(true);
                 int heroes = record.User.Heroes.Count;
@@ -68,7 +60,6 @@ namespace Tests.Jobs
             {
                 UserRecord record = InTown(h);
                 NGUIManager ui = h.Controller.UIManager;
-                Set(PanelPrefab<PurchaseCrystalsPanel>(ui).GetComponent<PurchaseCrystalsPanel>(), "gridItemPrefab", Placeholders.Prefab("GridItem", typeof(PurchaseCrystalsGridItem)));
                 record.Premium = 0;
                 int heroes = record.User.Heroes.Count, items = record.Inventory.Values.Sum();
 
@@ -148,15 +139,11 @@ namespace Tests.Jobs
                 var spare = new SerializableHero { HeroDefinitionId = 2 };
                 UserRecord record = InTown(h, r => r.User.Heroes.Add(spare));
                 NGUIManager ui = h.Controller.UIManager;
-                var tab = PanelPrefab<HeroDeckTeamPanel>(ui).GetComponentsInChildren<SellHeroesTab>(true)[0];
-                Set(tab, "slots", new[] { AddChild<HeroDragDropContainer>(tab.gameObject, "SellSlot") });
-                // The previewer copies its material on waking; a placeholder can't make one.
-                Set(Get<GameObject>(ui, "HeroPreviewerPrefab").GetComponent<HeroPreviewer>(), "previewMaterial", new Material((Shader)null));
                 int soft = record.User.SoftCurrencyAmount;
 
                 var panel = ui.PushMenu<HeroDeckTeamPanel>(true);
                 panel.OnChangeStateToSell();
-                tab = panel.GetComponentInChildren<SellHeroesTab>();
+                var tab = panel.GetComponentInChildren<SellHeroesTab>();
                 var item = panel.GetComponentsInChildren<HeroDropItem>().Single(x => x.HeroInstanceId == spare.HeroInstanceId);
                 Drag(item, Get<HeroDragDropContainer[]>(tab, "slots")[0].gameObject);
                 Assert.True(Get<UIButton>(tab, "sellButton").isEnabled);
@@ -179,8 +166,6 @@ namespace Tests.Jobs
                 message.payload.Add(new ItemPayload(2, 3));
                 UserRecord record = InTown(h, r => r.Inbox.Add(message));
                 int held = record.Inventory[2];
-                var rowPrefab = Get<InboxMessagePanel>(PanelPrefab<InboxPanel>(h.Controller.UIManager).GetComponent<InboxPanel>(), "messagePrefab");
-                Get<UISprite>(rowPrefab, "iconAtlas").atlas = AddChild<UIAtlas>(rowPrefab.gameObject, "Atlas");
 
                 var inbox = h.Controller.UIManager.PushMenu<InboxPanel>(true);
                 h.RunUntil(() => inbox.GetComponentsInChildren<InboxMessagePanel>().Any());
@@ -210,10 +195,7 @@ namespace Tests.Jobs
                     rival.User.UserName = "Rival";
                     rival.User.EventPoints = 50;
                 });
-                NGUIManager ui = h.Controller.UIManager;
-                Set(PanelPrefab<LeaderboardPanel>(ui).GetComponent<LeaderboardPanel>(), "userItemPrefab", Placeholders.Prefab("UserItem", typeof(LeaderboardPlayerListItem), typeof(UIToggle)));
-
-                var panel = ui.PushMenu<LeaderboardPanel>(true);
+                var panel = h.Controller.UIManager.PushMenu<LeaderboardPanel>(true);
                 h.RunUntil(() => panel.GetComponentsInChildren<LeaderboardPlayerListItem>().Length == 2);
 
                 var rows = panel.GetComponentsInChildren<LeaderboardPlayerListItem>().OrderBy(x => x.playerRankLabel.text).ToList();
@@ -231,18 +213,7 @@ namespace Tests.Jobs
             using (var h = new GameHarness())
             {
                 UserRecord record = InTown(h, r => NewGuild(h.Server.Store, "Knights", h.Server.Store.GetOrCreate("knight", h.Server.Data)));
-                NGUIManager ui = h.Controller.UIManager;
-                var searchPrefab = PanelPrefab<SearchGuildsPanel>(ui).GetComponent<SearchGuildsPanel>();
-                Set(searchPrefab, "listItemPrefab", Placeholders.Prefab("GuildItem", typeof(GuildListItem)));
-                var createPrefab = PanelPrefab<CreateGuildPanel>(ui).GetComponent<CreateGuildPanel>();
-                Set(createPrefab, "listItemPrefab", Placeholders.Prefab("IconItem", typeof(GuildIconItem)));
-                // NGUI's own references in the prefabs: each input's label.
-                foreach (UIInput input in new[] { Get<UIInput>(searchPrefab, "filterInput"), Get<UIInput>(createPrefab, "nameInput"), Get<UIInput>(createPrefab, "descriptionInput") })
-                {
-                    input.label = AddChild<UILabel>(input.gameObject, "Label");
-                }
-
-                var search = ui.PushMenu<SearchGuildsPanel>(true);
+                var search = h.Controller.UIManager.PushMenu<SearchGuildsPanel>(true);
                 search.OnOpen();
                 search.AllowCreateGuild = true;
                 h.RunUntil(() => search.GetComponentsInChildren<GuildListItem>().Any());
@@ -277,13 +248,9 @@ namespace Tests.Jobs
             {
                 GuildRecord guild = null;
                 InTown(h, r => guild = NewGuild(h.Server.Store, "Knights", r));
-                // The scene's chat window, with the scroll view's panel and scroll bar and the input's label.
+                // The scene's chat window.
                 GameObject go = Placeholders.NewObject("ChatMessageWindow");
                 var chat = (ChatMessageWindow)Placeholders.Add(go, typeof(ChatMessageWindow));
-                var scrollView = Get<UIScrollView>(chat, "scrollView");
-                scrollView.gameObject.AddComponent<UIPanel>();
-                scrollView.verticalScrollBar = Placeholders.NewObject("ScrollBar", go).AddComponent<UIProgressBar>();
-                Get<UIInput>(chat, "chatInput").label = Placeholders.NewObject("Label", go).AddComponent<UILabel>();
                 go.transform.parent = h.Controller.UIManager.transform;
                 go.SetActive(true);
                 h.Run(5);
@@ -324,9 +291,9 @@ namespace Tests.Jobs
 
         /// <summary>
         /// Logs in (the tutorial dungeon), lets prepare change the user's record on the server, then leaves the dungeon
-        /// for the town (whose world-entering reply carries the user).
+        /// for the town, where the new avatar has started.
         /// </summary>
-        private static UserRecord InTown(GameHarness h, Action<UserRecord> prepare = null)
+        internal static UserRecord InTown(GameHarness h, Action<UserRecord> prepare = null)
         {
             h.EnterWorld();
             UserRecord record = h.Server.Store.ByKey["secret:" + h.Game.ClientSecret];
@@ -338,11 +305,11 @@ namespace Tests.Jobs
             bool entered = false;
             h.Game.ServerEvents.WorldEntered += first => entered = true;
             Operations.ExitDungeon();
-            h.RunUntil(() => entered && h.Game.WorldData.Type == WorldType.Town);
+            h.RunUntil(() => entered && h.Game.WorldData.Type == WorldType.Town && h.Controller.PlayerComponent.PlayerState != null);
             return record;
         }
 
-        private static GuildRecord NewGuild(Store store, string name, UserRecord member)
+        internal static GuildRecord NewGuild(Store store, string name, UserRecord member)
         {
             var guild = new GuildRecord { Info = new SerializableGuild { Id = name + "-id", Name = name, Description = name, Privacy = Photon.MmoDemo.Common.Guild.Privacy.Public } };
             guild.Members[member.User.UserID] = Photon.MmoDemo.Common.Guild.MemberStatus.Admin;
@@ -371,13 +338,13 @@ namespace Tests.Jobs
             GoogleIABManager.SimulatePurchaseSucceeded(new GooglePurchase { productId = "premium_small", purchaseToken = token, originalJson = "{\"orderId\":\"" + token + "\"}", signature = "signed" });
         }
 
-        private static void ClickBoxButton(string button)
+        internal static void ClickBoxButton(string button)
         {
             UICamera.Click(Get<UIButton>(MessageBox.current, button).gameObject);
         }
 
         /// <summary>What a drag of the item onto the object sends: OnDragStart, then OnDragEnd over the object.</summary>
-        private static void Drag(Component item, GameObject onto)
+        internal static void Drag(Component item, GameObject onto)
         {
             UICamera.currentTouchID = -1;
             UICamera.currentTouch = UICamera.GetTouch(-1);
@@ -387,34 +354,18 @@ namespace Tests.Jobs
         }
 
         /// <summary>The prefab NGUIManager makes the panel from on its first push.</summary>
-        private static GameObject PanelPrefab<T>(NGUIManager ui)
+        internal static GameObject PanelPrefab<T>(NGUIManager ui)
         {
             object entry = Get<IDictionary>(ui, "MenuPrefabs")[typeof(T)];
             return Get<GameObject>(entry, "Prefab");
         }
 
-        /// <summary>A child of a prefab holding the script, with the given fields set and its other references filled.</summary>
-        private static T AddChild<T>(GameObject prefab, string name, params object[] fieldsAndValues) where T : Component
-        {
-            GameObject go = Placeholders.NewObject(name);
-            var component = go.AddComponent<T>();
-            for (int i = 0; i + 1 < fieldsAndValues.Length; i += 2)
-            {
-                Set(component, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
-            }
-
-            Placeholders.Fill(component);
-            go.transform.parent = prefab.transform;
-            PlayerLoop.MakePrefab(go);
-            return component;
-        }
-
-        private static T Get<T>(object target, string field)
+        internal static T Get<T>(object target, string field)
         {
             return (T)Field(target.GetType(), field).GetValue(target);
         }
 
-        private static void Set(object target, string field, object value)
+        internal static void Set(object target, string field, object value)
         {
             Field(target.GetType(), field).SetValue(target, value);
         }

@@ -122,8 +122,7 @@ namespace Tests.Jobs
                 Assert.Equal(second.HeroInstanceId, record.User.Decks[0].GetInstanceIdForSlot(DeckSlot.Supporter1));
                 Assert.Equal(record.User.Heroes[0].HeroInstanceId, record.User.Decks[0].GetInstanceIdForSlot(DeckSlot.Leader));
                 Assert.False(h.TopPanel is HeroDeckTeamPanel);
-                // Placeholder gaps: the previewer's material and the combat text's label are scene content.
-                h.AssertNoExceptions("HeroPreviewer.Awake", "UICombatText.SpawnText");
+                h.AssertNoExceptions();
             }
         }
 
