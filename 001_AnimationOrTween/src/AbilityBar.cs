@@ -15,6 +15,18 @@ public class AbilityBar : MonoBehaviour
     private Dictionary<AbilitySlot, NGAbilityButton> abilityButtonLookup;
     private Dictionary<AbilitySlot, int> activeAbilitiesCache;
 
+    private void Start()
+    {
+        // Nothing else builds the lookup or adds the watcher that OnDestroy removes. The A to D names are the
+        // same slots, so each value is mapped once.
+        abilityButtonLookup = new Dictionary<AbilitySlot, NGAbilityButton>();
+        foreach (AbilitySlot slot in Enum.GetValues(typeof(AbilitySlot)).Cast<AbilitySlot>().Distinct())
+        {
+            MapButtonToSlot(slot);
+        }
+        GameController.Instance.AddAvatarSetEventWatcher(OnAvatarSet);
+    }
+
     private void OnDestroy()
     {
         GameController.Instance.RemoveAvatarSetEventWatcher(OnAvatarSet);
