@@ -272,14 +272,6 @@ public sealed class NGUIManager
     }
 
     /// <summary>
-    /// Pushes a panel that takes the UI input, i.e. an exclusive push (the default when null).
-    /// </summary>
-    public T PushMenu<T>(bool? uiInput) where T : NGPanel
-    {
-        return PushMenu<T>(uiInput ?? true);
-    }
-
-    /// <summary>
     /// Pushes a panel onto the menu stack. An exclusive push hides the panel below it (or the HUD),
     /// while a non-exclusive push stacks on top of it with a Z offset and a depth fix. Listeners
     /// are told only once the panel is visible.

@@ -1559,7 +1559,7 @@ public class Player : ItemModelResponder
         // panel.
         if (!(menu is DeathPanel)) // don't push a second death panel
         {
-            DeathPanel death = game.UIManager.PushMenu<DeathPanel>(uiInput: true);
+            DeathPanel death = game.UIManager.PushMenu<DeathPanel>(exclusive: true);
             death.BeginCountDown();
         }
     }

@@ -92,15 +92,7 @@ public class UIGrid : UIWidgetContainer
         }
         mReposition = false;
         Transform myTrans = transform;
-        List<Transform> list = new List<Transform>();
-        for (int i = 0; i < myTrans.childCount; ++i)
-        {
-            Transform t = myTrans.GetChild(i);
-            if (t && (!hideInactive || NGUITools.GetActive(t.gameObject)))
-            {
-                list.Add(t);
-            }
-        }
+        List<Transform> list = ChildrenToPlace(myTrans, hideInactive);
         if (sorted)
         {
             Sort(list);

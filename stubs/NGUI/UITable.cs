@@ -78,15 +78,7 @@ public class UITable : UIWidgetContainer
         }
         mReposition = false;
         Transform myTrans = transform;
-        List<Transform> list = new List<Transform>();
-        for (int i = 0; i < myTrans.childCount; ++i)
-        {
-            Transform t = myTrans.GetChild(i);
-            if (t && (!hideInactive || NGUITools.GetActive(t.gameObject)))
-            {
-                list.Add(t);
-            }
-        }
+        List<Transform> list = ChildrenToPlace(myTrans, hideInactive);
         if (sorted)
         {
             list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));

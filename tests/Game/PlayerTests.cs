@@ -83,7 +83,7 @@ namespace Tests.Jobs
                 // animation, which placeholder models lack, so it is pushed as Player.ShowDeathPanel does.
                 Operations.DebugKillPlayer();
                 h.RunUntil(() => !h.Controller.PlayerComponent.PlayerInput.enabled);
-                var death = h.Controller.UIManager.PushMenu<DeathPanel>(uiInput: true);
+                var death = h.Controller.UIManager.PushMenu<DeathPanel>(exclusive: true);
                 death.BeginCountDown();
                 h.Run(2);
                 death.OnQuitButtonPressed();
