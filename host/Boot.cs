@@ -195,6 +195,14 @@ namespace Host
             {
                 var prefab = (GameObject)entry.Value.GetType().GetField("Prefab").GetValue(entry.Value);
                 Placeholders.Add(prefab, (Type)entry.Key);
+                if ((Type)entry.Key == typeof(DungeonCompletionPanel))
+                {
+                    // The completion panel's button that shares the dungeon's video (VideoButton hides it where the
+                    // recorder is unsupported).
+                    GameObject video = Placeholders.NewObject("VideoButton", prefab);
+                    video.AddComponent<UIButton>().onClick.Add(new EventDelegate((MonoBehaviour)Placeholders.Add(video, typeof(VideoButton)), "ShareVideo"));
+                }
+
                 PlayerLoop.MakePrefab(prefab);
             }
         }

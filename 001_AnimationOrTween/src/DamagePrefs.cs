@@ -6,5 +6,5 @@ public static class DamagePrefs
     /// <summary>
     /// 1 (the default) shows damage numbers; the key OptionsPanel's toggle writes.
     /// </summary>
-    public const string DamageNumbersEnabled = "damageNumbers";
+    public const string DamageNumbersEnabled = ClientConstants.DamageNumbersPrefsKey;
 }

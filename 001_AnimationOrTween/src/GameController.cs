@@ -63,7 +63,8 @@ public sealed class GameController : MonoBehaviour
     private bool canRegisterUserNotification;
     private bool userNotificationRegistered;
     private bool recording;
-    private string recordingMetadata = string.Empty;
+    private DateTime nextDailyBonus;
+    private DateTime eventEndDate;
 
     public static GameController Instance { get; private set; }
 
@@ -281,6 +282,10 @@ public sealed class GameController : MonoBehaviour
         serverEvents.ServerVersionReceived += version => this.ServerVersion = version;
         serverEvents.CurrentEventDataReceived += this.OnCurrentEventData;
         serverEvents.DifficultyBlockCompleted += difficulty => this.DifficultyBlockCompletedInThisWorld = difficulty;
+        serverEvents.WorldLoaded += args => this.nextDailyBonus = DateTime.UtcNow.AddTicks(args.nextDailyLoginBonus);
+        serverEvents.EventBeginning += (eventId, endDate) => this.eventEndDate = endDate;
+        serverEvents.CurrentEventTowerDataReceived += (totals, goals, endDate) => this.eventEndDate = endDate;
+        this.gameObject.AddComponent<LocalNotificationController>().ScheduleNotificationsEvent += this.ScheduleNotifications;
 
         // The guild chat window shows the cache: lines asked for and lines said are kept there first.
         serverEvents.GuildChatMessagesReceived += (messages, serverTime) => Array.ForEach(messages, json => GuildMessageCache.Instance.AddMessage(GuildMessage.Create(json)));
@@ -294,6 +299,7 @@ public sealed class GameController : MonoBehaviour
 
     private void Start()
     {
+        Analytics.StartSession();
         if (!this.Offline)
         {
             this.UIManager.PushMenu<ConnectionPanel>();
@@ -316,6 +322,43 @@ public sealed class GameController : MonoBehaviour
     private void OnApplicationPause(bool paused)
     {
         this.applicationPaused = paused;
+        if (paused)
+        {
+            Analytics.StopSession();
+        }
+        else
+        {
+            Analytics.StartSession();
+        }
+    }
+
+    /// <summary>
+    /// LocalNotificationController asks for the notifications as the application pauses or quits:
+    /// each summon finishing, the next daily bonus and the end of the event, as Options allows.
+    /// </summary>
+    private void ScheduleNotifications()
+    {
+        var notifications = this.GetComponent<LocalNotificationController>();
+        if (this.UserInformation != null && PlayerPrefs.GetInt(ClientConstants.FreeSummonNotificationPrefsKey, ClientConstants.FreeSummonNotificationsDefault) == 1)
+        {
+            for (int i = 0; i < this.UserInformation.CrystalSummons.Count; i++)
+            {
+                if (this.UserInformation.CrystalSummons[i].ItemId != 0)
+                {
+                    notifications.AddNotification("summon" + i, this.UserInformation.CrystalSummons[i].CompletionTimeStamp, PriroRex.String("UI_SUMMON_HEROES"), PriroRex.String("UI_HERO_READY"));
+                }
+            }
+        }
+
+        if (PlayerPrefs.GetInt(ClientConstants.DailyBonusNotificationPrefsKey, ClientConstants.DailyBonusNotificationsDefault) == 1)
+        {
+            notifications.AddNotification("dailyBonus", this.nextDailyBonus, PriroRex.String("UI_NOTIFICATION_DAILYBONUS_TITLE"), PriroRex.String("UI_NOTIFICATION_DAILYBONUS"));
+        }
+
+        if (PlayerPrefs.GetInt(ClientConstants.EventNotificationsPrefsKey, ClientConstants.EventNotificationsPrefsDefault) == 1)
+        {
+            notifications.AddNotification("event", this.eventEndDate, PriroRex.String("UI_NOTIFICATION_EVENT_TITLE"), PriroRex.String("UI_NOTIFICATION_EVENT"));
+        }
     }
 
     #region Connection
@@ -567,6 +610,10 @@ public sealed class GameController : MonoBehaviour
         this.ShowQuestScreenDuringLoading = true;
         this.recording = IsInDungeon && Everyplay.IsRecordingSupported() &&
                          PlayerPrefs.GetInt(ClientConstants.EveryplayRecordVideoPrefsKey, ClientConstants.EveryplayRecordVideoDefault) == 1;
+        if (this.recording)
+        {
+            Everyplay.StartRecording();
+        }
 
         Operations.GetCurrentEventData();
         this.PremiumCurrencyHelper.GetCurrentBalance();
@@ -587,13 +634,14 @@ public sealed class GameController : MonoBehaviour
         if (this.recording)
         {
             this.recording = false;
-            Debug.Log("Video recording stopped: " + this.recordingMetadata);
+            Everyplay.StopRecording();
         }
     }
 
     public void SetRecordingMetadata(EventDifficulty difficulty, int stageId)
     {
-        this.recordingMetadata = "difficulty " + difficulty + ", stage " + stageId;
+        Everyplay.SetMetadata("difficulty", difficulty.ToString());
+        Everyplay.SetMetadata("stage", stageId);
     }
 
     #endregion

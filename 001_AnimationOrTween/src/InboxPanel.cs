@@ -192,9 +192,7 @@ public class InboxPanel : NGPanel
     {
         if (row != null)
         {
-            // Detached first so the layout in the same frame no longer sees it.
-            row.transform.parent = null;
-            Destroy(row.gameObject);
+            Util.DestroyandDetach(row.gameObject);
         }
     }
 

@@ -624,7 +624,7 @@ public static class Util
     /// </summary>
     public static string FindNameInDeviceName()
     {
-        string deviceName = SystemInfo.deviceModel;
+        string deviceName = SystemInfo.deviceName;
         int end = deviceName.IndexOf("'s ", StringComparison.Ordinal);
         return end > 0 ? deviceName.Substring(0, end) : string.Empty;
     }

@@ -282,6 +282,7 @@ namespace Tests.Jobs
                 options.gameObject.SendMessage("OnCloseButtonPressed");
 
                 Assert.False(h.TopPanel is OptionsPanel);
+                Assert.Contains("Log: Analytics event SettingsOpened", h.Log);
                 Assert.Equal(0, PlayerPrefs.GetInt("soundToggle", 1));
                 Assert.Equal(0f, AudioController.Instance.SFXVolume);
                 Assert.Contains("i\tsoundToggle\t0", File.ReadAllLines(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")));

@@ -19,11 +19,15 @@ namespace Tests.Jobs
             using (var h = new GameHarness(setUp: s => s.Store.GetOrCreate("secret:other", s.Data).User.UserName = "Taken"))
             {
                 h.EnterWorld();
+                SystemInfo.deviceName = "Anna's phone";
                 var panel = h.Controller.UIManager.PushMenu<SelectNamePanel>();
                 h.Run(2);
+                SystemInfo.deviceName = System.Environment.MachineName;
                 var input = LoginTests.Field<UIInput>(panel, "nameInput");
                 var submit = LoginTests.Field<UIButton>(panel, "submitButton");
                 var error = LoginTests.Field<UILabel>(panel, "errorLabel");
+                // In the (tutorial) dungeon the name offered is the owner's, from the device's name.
+                Assert.Equal("Anna", input.value);
 
                 Type(panel, input, "");
                 Assert.False(submit.isEnabled);

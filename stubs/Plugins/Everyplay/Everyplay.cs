@@ -23,4 +23,18 @@ public static class Everyplay
     public static void ShowSharingModal()
     {
     }
+
+    /// <summary>Recording is unsupported: nothing is recorded.</summary>
+    public static void StartRecording()
+    {
+    }
+
+    public static void StopRecording()
+    {
+    }
+
+    /// <summary>Data attached to the recording; there is none to attach it to.</summary>
+    public static void SetMetadata(string key, object value)
+    {
+    }
 }

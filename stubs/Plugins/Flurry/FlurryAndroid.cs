@@ -1,6 +1,8 @@
 // Stand-in for the Prime31 Flurry analytics plugin (analytics is not rebuilt): every call is accepted
-// and nothing is sent.
+// and nothing is sent; each event logged is written to the log.
 using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
 
 public static class FlurryAndroid
 {
@@ -18,6 +20,7 @@ public static class FlurryAndroid
 
     public static void logEvent(string eventName, Dictionary<string, string> parameters, bool isTimed)
     {
+        Debug.Log("Analytics event " + eventName + string.Concat(parameters.Select(p => " " + p.Key + "=" + p.Value)));
     }
 
     public static void endTimedEvent(string eventName)

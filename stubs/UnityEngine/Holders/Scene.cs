@@ -43,6 +43,9 @@ namespace UnityEngine
             get { return "Headless"; }
         }
 
+        /// <summary>The name the owner gave the device: here the machine's name.</summary>
+        public static string deviceName { get; set; } = Environment.MachineName;
+
         public static bool supportsImageEffects
         {
             get { return false; }

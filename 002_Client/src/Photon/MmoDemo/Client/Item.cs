@@ -229,8 +229,7 @@ namespace Photon.MmoDemo.Client
         }
 
         /// <summary>
-        /// Called when an interest area subscribes the item again with the properties it already
-        /// holds; nothing needs fetching, so an item adds no work of its own here.
+        /// Subscribed again at the revision held: the caller shows it again; the item needs nothing more.
         /// </summary>
         public virtual void OnResubscribed()
         {
