@@ -178,6 +178,14 @@ namespace Host
             camera.AddComponent<UICamera>();
             var manager = root.AddComponent<NGUIManager>();
             SetField(manager, "cameraObject", camera);
+
+            // The achievement popup's prefab: its main panel is on its own object, where NGUIManager reads it.
+            GameObject popup = Placeholders.NewObject("AchievementPopupPrefab");
+            var box = popup.AddComponent<PopupDialogueBox>();
+            SetField(box, "mainPanel", popup.AddComponent<UIPanel>());
+            Placeholders.Fill(box);
+            PlayerLoop.MakePrefab(popup);
+            manager.AchievementPopupPrefab = box;
             Placeholders.Fill(manager);
             return root;
         }

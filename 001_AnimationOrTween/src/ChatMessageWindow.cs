@@ -304,6 +304,13 @@ public class ChatMessageWindow : MonoBehaviour
             this.scrollView.enabled = true;
             this.scrollView.UpdatePosition();
         }
+        // The line said is in the cache already (GameController adds it first).
+        this.PopulateFromMessageCache();
+        if (this.CurrentState == WindowState.Minimized)
+        {
+            this.scrollView.UpdatePosition();
+            this.scrollView.enabled = false;
+        }
 	}
 
     private void HandleGuildChatMessagesReceived(string[] messages, DateTime serverTime)

@@ -9,7 +9,7 @@ namespace GameServerStandIn
 {
     /// <summary>
     /// What the stand-in knows of the game's definitions: new-player values, the stats the client
-    /// asks for, heroes, crystals, packs, purchases and the current event. Built-in values by default;
+    /// asks for, heroes, levels, crystals, packs, purchases, achievements and the current event. Built-in values by default;
     /// Load replaces each table found as a DefinitionFile XML in a folder.
     /// </summary>
     public sealed class GameData
@@ -44,8 +44,12 @@ namespace GameServerStandIn
                 new PremiumPackDefinition { Id = 1, Name = "DullFireCrystal", PremiumCurrencyCost = 10, SoftCurrencyCost = 500, Items = { new PremiumItem { ItemId = 2, Quantity = 1 } } },
                 new PremiumPackDefinition { Id = 2, Name = "ShinyWaterCrystal", PremiumCurrencyCost = 30, SoftCurrencyCost = 2000, Items = { new PremiumItem { ItemId = 3, Quantity = 1 } } },
                 new PremiumPackDefinition { Id = 3, Name = "HeroSlots", PremiumCurrencyCost = 20 },
-                new PremiumPackDefinition { Id = 4, Name = "RevivePlayer", PremiumCurrencyCost = 5 }
+                new PremiumPackDefinition { Id = 4, Name = "RevivePlayer", PremiumCurrencyCost = 5 },
+                new PremiumPackDefinition { Id = 1373457800, Name = "SummonSlot2", PremiumCurrencyCost = 50 },
+                new PremiumPackDefinition { Id = 877436470, Name = "SummonSlot3", PremiumCurrencyCost = 100 }
             };
+            SummonSlotPackIds = new[] { 0, 1373457800, 877436470 };
+            Levels = Enumerable.Range(1, 50).Select(i => new LevelDefinition { Id = i, Level = i, Name = "Level" + i, ExperienceSpan = 100 }).ToList();
             Iaps = new List<IAPDefinition> { new IAPDefinition { Id = 1, Name = "PremiumSmall", AppSpecificCurrencyAmount = 100 } };
             HeroSlotPackId = 3;
             HeroSlotsPerPack = 5;
@@ -68,6 +72,16 @@ namespace GameServerStandIn
             Event.RewardBundles.Add(tier);
             Event.RewardBundles.Add(top);
             Event.EventInfoBundles.Add(new EventInfoBundle { iconId = 1, heroId = 3, textLocKey = "EVENT_INFO" });
+
+            // Each achievement counts the operation its Name names.
+            Achievements = new List<AchievementDefinition>
+            {
+                Achievement(1, "ChatEmote", AchievementType.Daily, 0, Stage("ACHIEVEMENT_EMOTE", 1, 2, 1, 5)),
+                Achievement(2, "LevelUpHero", AchievementType.Repeat, 0, Stage("ACHIEVEMENT_TRAIN", 1, 2, 1, 10), Stage("ACHIEVEMENT_TRAIN", 3, 3, 1, 20)),
+                Achievement(3, "SellHeroes", AchievementType.Pool, 0, Stage("ACHIEVEMENT_SELL", 1, 2, 2, 10)),
+                Achievement(4, "EvolveHero", AchievementType.Pool, 0, Stage("ACHIEVEMENT_EVOLVE", 1, 3, 1, 20)),
+                Achievement(5, "EnterGameEvent", AchievementType.Event, Event.Id, Stage("ACHIEVEMENT_EVENT", 1, 2, 1, 10), Stage("ACHIEVEMENT_EVENT", 3, 3, 1, 30))
+            };
         }
 
         public ServerRpgStats Rpg { get; set; }
@@ -82,6 +96,14 @@ namespace GameServerStandIn
         public List<PremiumPackDefinition> Packs { get; set; }
 
         public List<IAPDefinition> Iaps { get; set; }
+
+        // Levels in order; a level's experience starts where the one before it ends.
+        public List<LevelDefinition> Levels { get; set; }
+
+        public List<AchievementDefinition> Achievements { get; set; }
+
+        // The pack whose premium cost unlocks each summoning slot, by slot index (slot 0 is open from the start).
+        public int[] SummonSlotPackIds { get; set; }
 
         public EventDefinition Event { get; set; }
 
@@ -124,15 +146,52 @@ namespace GameServerStandIn
             return Packs.FirstOrDefault(x => x.Id == id);
         }
 
+        public AchievementDefinition Achievement(int id)
+        {
+            return Achievements.FirstOrDefault(x => x.Id == id);
+        }
+
+        // The experience still needed to finish the level the experience is in (negative past the last level).
+        public int LeftoverExperience(int experience)
+        {
+            int start = 0;
+            for (int i = 0; i < Levels.Count; i++)
+            {
+                if (experience < start + Levels[i].ExperienceSpan || i == Levels.Count - 1)
+                {
+                    return Levels[i].ExperienceSpan - (experience - start);
+                }
+
+                start += Levels[i].ExperienceSpan;
+            }
+
+            return 0;
+        }
+
+        private static AchievementDefinition Achievement(int id, string name, AchievementType type, int eventId, params AchievementStage[] stages)
+        {
+            return new AchievementDefinition { Id = id, Name = name, Type = type, EventId = eventId, IconId = 1, Stages = stages.ToList() };
+        }
+
+        private static AchievementStage Stage(string description, int goal, int rewardItemId, int rewardQuantity, int bypassCost)
+        {
+            var stage = new AchievementStage { StageDescription = description, GoalAmount = goal, StageBypassCostInRubies = bypassCost };
+            stage.StageItemRewards.Add(new AchievementRewardItem { ItemId = rewardItemId, Quantity = rewardQuantity });
+            return stage;
+        }
+
         // Replaces each table that the folder holds as DefinitionFile XML under its table name:
-        // ServerRpgStats.xml, Heroes.xml, InventoryItems.xml, PremiumPacks.xml, IAPDefinitions.xml, Events.xml.
+        // ServerRpgStats.xml, Heroes.xml, Levels.xml, InventoryItems.xml, PremiumPacks.xml, IAPDefinitions.xml,
+        // Achievements.xml, Events.xml.
         public void Load(string folder)
         {
             Rpg = Table<ServerRpgStats>(folder, "ServerRpgStats").FirstOrDefault() ?? Rpg;
             Heroes = Table(folder, "Heroes", Heroes);
+            Levels = Table(folder, "Levels", Levels);
             Items = Table(folder, "InventoryItems", Items);
             Packs = Table(folder, "PremiumPacks", Packs);
             Iaps = Table(folder, "IAPDefinitions", Iaps);
+            Achievements = Table(folder, "Achievements", Achievements);
             Event = Table<EventDefinition>(folder, "Events", typeof(EventTierRewardBundle), typeof(EventLeaderboardRewardBundle)).FirstOrDefault() ?? Event;
         }
 

@@ -112,29 +112,36 @@ namespace GameServerStandIn
             return null;
         }
 
-        // Kicks or promotes the member named by user id, when the caller is an admin of their guild.
+        // Kicks or promotes the member named by user id, when the caller is an admin of their guild; the
+        // guild's members online (the kicked one too) hear of it as a guild line, which the guild panel refreshes on.
         private static OperationResponse ManageMember(Session s, Dictionary<byte, object> p, bool promote)
         {
             var guild = s.Store.GuildOf(s.Record);
             UserRecord member;
             string id = Str(p, Key.PlayerId);
             if (guild == null || id == null || guild.Members[s.Record.User.UserID] != Guild.MemberStatus.Admin || !guild.Members.ContainsKey(id) || !s.Store.ById.TryGetValue(id, out member)) return Fail(ReturnCode.ErrorRequestNoAccess);
+            if (!promote && member == s.Record) return Fail(ReturnCode.ErrorRequestNoAccess);
+            var told = s.Server.Online.Values.Where(x => guild.Members.ContainsKey(x.Record.User.UserID)).ToList();
             if (promote)
             {
                 guild.Members[id] = Guild.MemberStatus.Admin;
-                return Ok();
             }
-
-            if (member == s.Record) return Fail(ReturnCode.ErrorRequestNoAccess);
-            guild.Members.Remove(id);
-            member.GuildId = null;
-            Session online;
-            if (s.Server.Online.TryGetValue(id, out online))
+            else
             {
-                AvatarChanged(online, true);
+                guild.Members.Remove(id);
+                member.GuildId = null;
+                Session online;
+                if (s.Server.Online.TryGetValue(id, out online))
+                {
+                    AvatarChanged(online, true);
+                }
             }
 
-            return Ok();
+            // The guild line names the member under 43, where GuildMessage reads the name it formats.
+            var line = P(Key.TargetPlayerName, s.Record.User.UserName, Key.Message, string.Empty, Key.RedisMessageType, (byte)(promote ? RedisMessageType.Promote : RedisMessageType.Kick),
+                Key.CreatedTimeTestData, new Dictionary<byte, object> { { 43, member.User.UserName } }, Key.ChatId, Guid.NewGuid().ToString(), Key.ChatLocalType, Timestamp(DateTime.UtcNow));
+            told.Where(x => x != s).ToList().ForEach(x => x.Event(EventCode.ChatMessage, line));
+            return told.Contains(s) ? After(s, EventCode.ChatMessage, line) : Ok();
         }
 
         // Lets the named player into the caller's guild even when it is private.
@@ -300,6 +307,7 @@ namespace GameServerStandIn
         }
 
         // Delivers the message to the user its userId names (else to the sender), who hears InboxMessageReceived.
+        // What a client sends carries no payload: items and heroes come only from the game.
         private static OperationResponse SendInboxMessage(Session s, Dictionary<byte, object> p)
         {
             var serialized = Get<Dictionary<object, object>>(p, Key.Message);
@@ -314,6 +322,7 @@ namespace GameServerStandIn
             message.id = string.IsNullOrEmpty(message.id) ? Guid.NewGuid().ToString() : message.id;
             message.userId = recipient.User.UserID;
             message.senderUserId = s.Record.User.UserID;
+            message.payload.Clear();
             recipient.Inbox.Add(message);
             Session online;
             if (recipient == s.Record)

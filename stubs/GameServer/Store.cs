@@ -8,7 +8,7 @@ namespace GameServerStandIn
 {
     /// <summary>
     /// What the stand-in remembers of one user: the account the client sees (SerializableUser), and
-    /// beside it the premium balance, inventory, inbox, purchases, social ids and guild.
+    /// beside it the premium balance, inventory, inbox, purchases, social ids, guild and achievements.
     /// </summary>
     public sealed class UserRecord
     {
@@ -17,6 +17,9 @@ namespace GameServerStandIn
         public readonly Dictionary<int, int> Inventory = new Dictionary<int, int>();
         public readonly List<SerializableInboxMessage> Inbox = new List<SerializableInboxMessage>();
         public readonly List<int> RedeemedIaps = new List<int>();
+        // The achievements held (one daily, two repeat or pool, the current event's) and the day the daily was handed out.
+        public readonly List<SerializableAchievementData> Achievements = new List<SerializableAchievementData>();
+        public DateTime DailyAchievementDay;
         public readonly HashSet<string> GuildInvites = new HashSet<string>();
         public string GuildId;
         public string FacebookId;
@@ -74,13 +77,15 @@ namespace GameServerStandIn
     }
 
     /// <summary>
-    /// Users by login key and by id, and guilds by id.
+    /// Users by login key and by id, guilds by id, and the purchases credited.
     /// </summary>
     public sealed class Store
     {
         public readonly Dictionary<string, UserRecord> ByKey = new Dictionary<string, UserRecord>();
         public readonly Dictionary<string, UserRecord> ById = new Dictionary<string, UserRecord>();
         public readonly Dictionary<string, GuildRecord> Guilds = new Dictionary<string, GuildRecord>();
+        // Purchase transactions already credited: each is credited once.
+        public readonly HashSet<string> RedeemedTransactions = new HashSet<string>();
 
         /// <summary>
         /// The user for the login key, made on first sight with what the definitions give a new player:

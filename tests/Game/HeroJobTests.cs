@@ -66,6 +66,9 @@ namespace Tests.Jobs
                 tab.OnEvolveButtonPressed(); // as the prefab wires the button
                 ClickBoxButton("buttonOne");
                 h.RunUntil(() => h.TopPanel is GachaPullVisualizerHUD && h.Controller.UserInformation.GetHeroByInstanceId(copies[1].HeroInstanceId) == null);
+                // The reveal shows the hero as evolved.
+                h.RunUntil(() => Get<UILabel>(h.TopPanel, "HeroName").text != string.Empty);
+                Assert.True(Get<UISprite>(h.TopPanel, "evolutionSprite").enabled);
 
                 Assert.Equal(1, record.User.GetHeroByInstanceId(copies[0].HeroInstanceId).HeroEvolution);
                 Assert.Null(record.User.GetHeroByInstanceId(copies[1].HeroInstanceId));
@@ -99,6 +102,7 @@ namespace Tests.Jobs
                 h.RunUntil(() => h.MessageText != null && h.Controller.UserInformation.MaxHeroListSize > size);
 
                 Assert.Equal(PriroRex.String("UI_HERO_SLOT_PURCHASE_SUCCESS"), MessageBox.current.Title);
+                Assert.Equal(PriroRex.String("UI_HERO_SLOT_PURCHASE_SUCCESS_DESC", PriroRex.Number(size + h.Server.Data.HeroSlotsPerPack)), h.MessageText);
                 Assert.Equal(size + h.Server.Data.HeroSlotsPerPack, record.User.MaxHeroListSize);
                 Assert.Equal(record.User.MaxHeroListSize, h.Controller.UserInformation.MaxHeroListSize);
                 Assert.Equal(0, record.Premium);

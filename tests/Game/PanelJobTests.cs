@@ -45,6 +45,9 @@ namespace Tests.Jobs
 
                 slot.OnSummonHeroButtonPressed();
                 h.RunUntil(() => h.TopPanel is GachaPullVisualizerHUD);
+                // The reveal names the hero summoned.
+                HeroDefinition summoned = HeroDefinitionController.Instance.FindById(record.User.Heroes.Last().HeroDefinitionId);
+                h.RunUntil(() => Get<UILabel>(h.TopPanel, "HeroName").text == Util.GetLocalizedName(summoned));
 
                 Assert.Equal(heroes + 1, record.User.Heroes.Count);
                 Assert.Equal(record.User.Heroes.Last().HeroInstanceId, h.Controller.UserInformation.Heroes.Last().HeroInstanceId);
@@ -69,7 +72,8 @@ namespace Tests.Jobs
                 panel.PurchaseCrystalWithPremiumCurrency();
                 h.RunUntil(() => h.MessageText != null);
 
-                Assert.Equal(PriroRex.String("UI_SERVICES_DOWN_PURCHASE"), h.MessageText);
+                Assert.Equal(PriroRex.String("UI_NOTENOUGHMONEY"), MessageBox.current.Title);
+                Assert.Equal(PriroRex.String("UI_NOTENOUGHMONEYTOBUYPROMPT"), h.MessageText);
                 Assert.Same(panel, h.TopPanel);
                 Assert.Equal(0, record.Premium);
                 Assert.Equal(heroes, record.User.Heroes.Count);
@@ -88,9 +92,12 @@ namespace Tests.Jobs
                 UserRecord record = InTown(h);
                 long premium = record.Premium;
                 var bank = h.Controller.UIManager.PushMenu<BankPanel>(true);
-                h.Run(5);
+                // The bank lists the packs on offer.
+                h.RunUntil(() => bank.GetComponentsInChildren<CurrencyPackPanel>().Any());
+                var pack = bank.GetComponentsInChildren<CurrencyPackPanel>().Single();
+                Assert.Equal(PriroRex.String(IAPDefinitionController.Instance.FindById(1).DisplayName), Get<UILabel>(pack, "titleLabel").text);
 
-                bank.PurchaseCurrencyPack(IAPDefinitionController.Instance.FindById(1));
+                pack.OnPurchaseButtonClicked();
                 h.RunUntil(() => h.MessageText != null);
 
                 Assert.Equal(PriroRex.String("UI_IAP_FAILED_MESSAGE"), h.MessageText);
@@ -103,30 +110,80 @@ namespace Tests.Jobs
             }
         }
 
+        /// <summary>
+        /// A paid purchase stays with the store until the game consumes it once the server has credited it; each time
+        /// the bank asks the store afresh, the game has the server verify the purchases still there. One the server
+        /// refused is credited, once, when it is verified after the server accepts receipts.
+        /// </summary>
         [Fact]
-        public void BankPurchasePaidByTheTestIsCreditedOnlyOnceTheServerAcceptsReceipts()
+        public void BankPurchaseTheServerRefusedIsCreditedOnceWhenVerifiedAfterItAcceptsReceipts()
         {
             ForgetBilling();
             using (var h = new GameHarness())
             {
                 UserRecord record = InTown(h);
                 long premium = record.Premium;
-                h.Controller.UIManager.PushMenu<BankPanel>(true);
-                h.Run(5);
+                bool refused = false;
+                IAPManager.Instance.OnPurchaseProductFailure += () => refused = true;
 
                 Pay("token-1");
-                h.RunUntil(() => h.MessageText != null);
-                Assert.Equal(PriroRex.String("UI_IAP_FAILED_MESSAGE"), h.MessageText);
+                h.RunUntil(() => refused);
                 Assert.Equal(premium, record.Premium);
-                ClickBoxButton("buttonOne");
+                Assert.Empty(record.RedeemedIaps);
 
                 h.Server.AcceptsPurchaseReceipts = true;
-                h.Controller.UIManager.PushMenu<BankPanel>(true);
-                Pay("token-2");
+                var bank = h.Controller.UIManager.PushMenu<BankPanel>(true);
                 h.RunUntil(() => h.TopPanel is ItemsPurchasedPopup);
 
                 Assert.Equal(premium + 100, record.Premium);
                 Assert.Equal(new[] { 1 }, record.RedeemedIaps);
+                Assert.Single(bank.GetComponentsInChildren<CurrencyPackPanel>());
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void RushingASummonAndUnlockingASlotChargeThePricesShown()
+        {
+            using (var h = new GameHarness())
+            {
+                UserRecord record = InTown(h);
+                NGUIManager ui = h.Controller.UIManager;
+                // The prefab's page size of crystal tiles, and its three summoning slots.
+                var prefab = PanelPrefab<SummonHeroesPanel>(ui).GetComponent<SummonHeroesPanel>();
+                Set(prefab, "maxGridItemsPerPage", 8);
+                Set(prefab, "summonSlots", Enumerable.Range(0, GameConstants.MaxSummonSlots).Select(i =>
+                {
+                    var summonSlot = (SummonSlot)Placeholders.Add(Placeholders.NewObject("SummonSlot" + i, prefab.gameObject), typeof(SummonSlot));
+                    Set(summonSlot, "summonSlotIndex", i);
+                    return summonSlot;
+                }).ToList());
+                var panel = ui.PushMenu<SummonHeroesPanel>(true);
+                List<SummonSlot> slots = Get<List<SummonSlot>>(panel, "summonSlots");
+                long premium = record.Premium;
+
+                int unlockCost = int.Parse(Get<UILabel>(slots[1], "unlockCost").text);
+                Assert.True(unlockCost > 0);
+                slots[1].OnUnlockButtonPressed();
+                h.RunUntil(() => h.Controller.UserInformation.SummonSlotsUnlocked == 2);
+                Assert.Equal(premium - unlockCost, record.Premium);
+                premium = record.Premium;
+
+                // A dull crystal (an hour's summon) in the first slot, finished now for the cost the speed-up dialog shows.
+                var crystal = panel.GetComponentsInChildren<SummonHeroesGridItem>().First(x => x.ItemDef.Id == 2);
+                Drag(crystal.GetComponentInChildren<DragDropCrystal>(), slots[0].CrystalSlot.gameObject);
+                ClickBoxButton("buttonOne");
+                h.RunUntil(() => slots[0].CurrentCrystalId == 2 && !slots[0].IsComplete);
+                int heroes = record.User.Heroes.Count;
+                panel.OnSpeedupButtonPressed(0);
+                h.RunUntil(() => !Get<bool>(panel, "speedUpDialogTransitioning"));
+                int rushCost = int.Parse(Get<UILabel>(panel, "finishNowCostLabel").text);
+                Assert.True(rushCost > 0);
+                panel.OnFinishNowButtonPressed();
+                h.RunUntil(() => h.TopPanel is GachaPullVisualizerHUD);
+
+                Assert.Equal(premium - rushCost, record.Premium);
+                Assert.Equal(heroes + 1, record.User.Heroes.Count);
                 h.AssertNoExceptions();
             }
         }

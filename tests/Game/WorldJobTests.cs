@@ -29,7 +29,7 @@ namespace Tests.Jobs
                 Assert.True(GameController.IsInDungeon);
 
                 h.Controller.PlayerComponent.OnActionButtonPressed();
-                // The stand-in acknowledges the attack; the client has no case for the reply and logs it.
+                // The stand-in has no combat and refuses the attack; the client has no case for the reply and logs it.
                 h.RunUntil(() => h.Log.Any(l => l.Contains("(" + OperationCode.BasicAttack + ")")));
                 h.AssertNoExceptions();
             }
@@ -55,19 +55,37 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void TheGameMenusAchievementsShowTheServersEmptyDailyAsDone()
+        public void AnEmoteCompletesTheDailyQuestWhoseRewardIsClaimedInTown()
         {
             using (var h = new GameHarness())
             {
-                h.EnterWorld();
-                h.RunUntil(() => h.Controller.AchievementController.ClientAchievements != null);
-                h.Controller.UIManager.HUD.OnHomeButtonClicked();
-                Assert.IsType<GameMenuPanel>(h.TopPanel).gameObject.SendMessage("OnAchievementsButtonPressed");
+                UserRecord record = InTown(h);
+                AchievementController achievements = h.Controller.AchievementController;
+                h.RunUntil(() => achievements.ClientAchievements != null);
+                ClientAchievementData daily = achievements.ClientAchievements.Single(x => x.achType == AchievementType.Daily);
+                Assert.False(daily.complete);
+                int held = record.Inventory[daily.stageRewardItemId];
+
+                EmoteWindow(h).GetComponentsInChildren<EmoteButton>().Single(x => x.emoteDef.Name == "Cheer").OnClicked();
+                h.RunUntil(() => achievements.ClientAchievements.Single(x => x.achType == AchievementType.Daily).complete);
+                // The town's quests are opened from the event's help.
+                h.Controller.UIManager.PushMenu<EventInfoHelpPanel>(true).OnQuestssClicked();
 
                 var panel = Assert.IsType<AchievementsPanel>(h.TopPanel);
-                var daily = Get<AchievementPanelSlot>(panel, "dailySlot");
-                Assert.True(Get<GameObject>(daily, "completedCover").activeSelf);
-                Assert.False(Get<UIButton>(daily, "claimRewardButton").gameObject.activeSelf);
+                var slot = Get<AchievementPanelSlot>(panel, "dailySlot");
+                Assert.Equal(PriroRex.String(daily.stageDescription, "1", "1"), Get<UILabel>(slot, "title").text);
+                Assert.True(Get<UIButton>(slot, "claimRewardButton").gameObject.activeSelf);
+                Assert.All(new[] { "repeatSlot1", "repeatSlot2", "eventSlot" }, name => Assert.NotEqual(0, Get<AchievementPanelSlot>(panel, name).AchievementId));
+                panel.OnClaimDaily(); // as the prefab wires the button
+                h.RunUntil(() => h.TopPanel is ItemsPurchasedPopup && Get<GameObject>(slot, "completedCover").activeSelf);
+                Assert.Equal(held + daily.stageRewardItemQuantity, record.Inventory[daily.stageRewardItemId]);
+
+                // The stage claimed is held no more: claiming it again is refused.
+                ReturnCode refusal = ReturnCode.Ok;
+                h.Game.ServerEvents.ClaimAchievementRewardFailure += code => refusal = code;
+                Operations.ClaimAchievementReward(daily.achievementId, daily.stageIndex);
+                h.RunUntil(() => refusal != ReturnCode.Ok);
+                Assert.Equal(held + daily.stageRewardItemQuantity, record.Inventory[daily.stageRewardItemId]);
                 h.AssertNoExceptions();
             }
         }
@@ -229,16 +247,7 @@ namespace Tests.Jobs
                         }
                     };
                     h.RunUntil(other.InWorld);
-                    // The HUD's emote window, its buttons made from a prefab holding a label.
-                    GameObject go = Placeholders.NewObject("EmoteWindow");
-                    var window = go.AddComponent<EmoteWindow>();
-                    Set(window, "emoteButtonPrefab", Placeholders.Prefab("EmoteButton", typeof(EmoteButton), typeof(UILabel)));
-                    Placeholders.Fill(window);
-                    go.transform.parent = h.Controller.UIManager.transform;
-                    go.SetActive(true);
-                    h.Run(2);
-
-                    window.GetComponentsInChildren<EmoteButton>().Single(x => x.emoteDef.Name == "Cheer").OnClicked();
+                    EmoteWindow(h).GetComponentsInChildren<EmoteButton>().Single(x => x.emoteDef.Name == "Cheer").OnClicked();
                     h.RunUntil(() => other.InWorld() && emote != 0);
 
                     Assert.Equal(1, emote);
@@ -282,6 +291,19 @@ namespace Tests.Jobs
             panel.OnOpen(name, null, "HUD");
             h.RunUntil(() => panel.GetComponentsInChildren<GuildMemberListItem>().Length == members);
             return panel;
+        }
+
+        /// <summary>The HUD's emote window, its buttons made from a prefab holding a label.</summary>
+        private static EmoteWindow EmoteWindow(GameHarness h)
+        {
+            GameObject go = Placeholders.NewObject("EmoteWindow");
+            var window = go.AddComponent<EmoteWindow>();
+            Set(window, "emoteButtonPrefab", Placeholders.Prefab("EmoteButton", typeof(EmoteButton), typeof(UILabel)));
+            Placeholders.Fill(window);
+            go.transform.parent = h.Controller.UIManager.transform;
+            go.SetActive(true);
+            h.Run(2);
+            return window;
         }
 
         /// <summary>A child of a prefab holding the script, its references filled.</summary>

@@ -35,10 +35,13 @@ public static class GoogleIAB
     {
     }
 
-    /// <summary>Answers the owned, unconsumed purchases and no product listings.</summary>
+    /// <summary>
+    /// Answers the owned, unconsumed purchases and a listing of each product asked for (with no store price:
+    /// there is no store to price it).
+    /// </summary>
     public static void queryInventory(string[] skus)
     {
-        GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(owned), new List<GoogleSkuInfo>());
+        GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(owned), new List<GoogleSkuInfo>(Array.ConvertAll(skus ?? new string[0], sku => new GoogleSkuInfo { productId = sku, price = string.Empty })));
     }
 
     /// <summary>Not paid: raises purchaseFailedEvent.</summary>

@@ -1489,8 +1489,8 @@ namespace Photon.MmoDemo.Client.GameStateStrategies
             
             foreach (var kvp in rawGachaPulls)
             {
-                // Keys are the pull indexes. A repeated key makes Add throw and skips
-                // OnGachaPulls, but the user update above has already been applied.
+                // Keys are the summoned heroes' definition ids. A repeated key makes Add throw and
+                // skips OnGachaPulls, but the user update above has already been applied.
                 gachaPulls.Add((int)kvp.Key, new CondensedGachaPullResult((Dictionary<object, object>)kvp.Value));
             }
             
