@@ -319,6 +319,7 @@ namespace Tests.Jobs
 
                 Assert.Single(guild.Chat);
                 Assert.Contains("hello guild", guild.Chat[0]);
+                Assert.DoesNotContain(h.Log, l => l.Contains("operation 135 "));
                 h.AssertNoExceptions();
             }
         }

@@ -205,6 +205,42 @@ namespace Tests.Jobs
         }
 
         [Fact]
+        public void AnAdminPromotesThenKicksAMemberAndTheRosterRefreshesEachTime()
+        {
+            using (var h = new GameHarness())
+            {
+                GuildRecord guild = null;
+                UserRecord knight = null;
+                InTown(h, r =>
+                {
+                    r.User.UserName = "Me";
+                    guild = NewGuild(h.Server.Store, "Knights", r);
+                    knight = h.Server.Store.GetOrCreate("knight", h.Server.Data);
+                    knight.User.UserName = "Knight";
+                    knight.GuildId = guild.Info.Id;
+                    guild.Members[knight.User.UserID] = Photon.MmoDemo.Common.Guild.MemberStatus.Member;
+                });
+                var panel = OpenGuild(h, "Knights", 2);
+                int refreshed = 0;
+                h.Game.ServerEvents.GuildReceived += (received, members, outstanding) => refreshed++;
+                Func<GuildMemberListItem> row = () => panel.GetComponentsInChildren<GuildMemberListItem>().Single(x => x.guildMember.Name == "Knight");
+
+                row().OnPromoteButtonClicked();
+                ClickBoxButton("buttonOne");
+                h.RunUntil(() => refreshed == 1);
+                Assert.Equal(Photon.MmoDemo.Common.Guild.MemberStatus.Admin, guild.Members[knight.User.UserID]);
+                Assert.Equal(Photon.MmoDemo.Common.Guild.MemberStatus.Admin, row().guildMember.Status);
+
+                row().OnKickButtonClicked();
+                ClickBoxButton("buttonOne");
+                h.RunUntil(() => refreshed == 2 && panel.GetComponentsInChildren<GuildMemberListItem>().Length == 1);
+                Assert.Null(knight.GuildId);
+                Assert.Null(h.MessageText);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
         public void TheOnlyAdminCannotLeaveAGuildWithMembers()
         {
             using (var h = new GameHarness())
@@ -252,6 +288,34 @@ namespace Tests.Jobs
 
                     Assert.Equal(1, emote);
                     Assert.Equal(h.Game.Avatar.Id, source.Id);
+                    h.AssertNoExceptions();
+                }
+            }
+        }
+
+        [Fact]
+        public void AGuildMatesChatLineShowsInTheWindowWithoutTheNextSend()
+        {
+            using (var h = new GameHarness())
+            {
+                GuildRecord guild = null;
+                InTown(h, r => guild = NewGuild(h.Server.Store, "Knights", r));
+                using (var other = new OtherPlayer(h, "Rival"))
+                {
+                    UserRecord rival = h.Server.Store.FindByName("Rival");
+                    rival.GuildId = guild.Info.Id;
+                    guild.Members[rival.User.UserID] = Photon.MmoDemo.Common.Guild.MemberStatus.Member;
+                    h.RunUntil(other.InWorld);
+                    // The scene's chat window.
+                    GameObject go = Placeholders.NewObject("ChatMessageWindow");
+                    var chat = (ChatMessageWindow)Placeholders.Add(go, typeof(ChatMessageWindow));
+                    go.transform.parent = h.Controller.UIManager.transform;
+                    go.SetActive(true);
+                    h.Run(5);
+
+                    other.Say("hello from a mate");
+                    var table = Get<UITable>(chat, "scrollTable");
+                    h.RunUntil(() => other.InWorld() && table.GetComponentsInChildren<UILabel>().Any(x => x.text.EndsWith(" hello from a mate", StringComparison.Ordinal)));
                     h.AssertNoExceptions();
                 }
             }
@@ -367,6 +431,11 @@ namespace Tests.Jobs
             {
                 this.Send(this.game.Update);
                 return this.game.State == GameState.WorldEntered;
+            }
+
+            public void Say(string text)
+            {
+                this.Send(() => Operations.SendChatMessage(text));
             }
 
             public void Dispose()
