@@ -52,6 +52,7 @@ namespace GameServerStandIn
             Levels = Enumerable.Range(1, 50).Select(i => new LevelDefinition { Id = i, Level = i, Name = "Level" + i, ExperienceSpan = 100 }).ToList();
             Iaps = new List<IAPDefinition> { new IAPDefinition { Id = 1, Name = "PremiumSmall", AppSpecificCurrencyAmount = 100 } };
             HeroSlotPackId = 3;
+            RevivePackId = 4;
             HeroSlotsPerPack = 5;
             ExperiencePerLevelUp = 100;
 
@@ -111,6 +112,9 @@ namespace GameServerStandIn
         public int HeroSlotPackId { get; set; }
 
         public int HeroSlotsPerPack { get; set; }
+
+        // The pack that buys a revive in a dungeon (ReEnterWorldInstance then uses it).
+        public int RevivePackId { get; set; }
 
         // Experience a LevelUpHero adds.
         public int ExperiencePerLevelUp { get; set; }

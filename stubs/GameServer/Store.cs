@@ -25,6 +25,8 @@ namespace GameServerStandIn
         public string FacebookId;
         public string GameCenterId;
         public bool TutorialDungeonDone;
+        // Revives bought (the revive pack) and not yet used to enter the dungeon again.
+        public int RevivesBought;
         public DateTime LastLogin;
 
         public SerializableDeck SelectedDeck

@@ -204,11 +204,13 @@ namespace Tests.Jobs
                 var item = panel.GetComponentsInChildren<HeroDropItem>().Single(x => x.HeroInstanceId == spare.HeroInstanceId);
                 Drag(item, Get<HeroDragDropContainer[]>(tab, "slots")[0].gameObject);
                 Assert.True(Get<UIButton>(tab, "sellButton").isEnabled);
+                string shown = Get<UILabel>(tab, "earningsLabel").text;
                 tab.OnSellHeroes();
                 h.RunUntil(() => h.TopPanel is ItemsPurchasedPopup && h.Controller.UserInformation.GetHeroByInstanceId(spare.HeroInstanceId) == null);
 
                 Assert.Null(record.User.GetHeroByInstanceId(spare.HeroInstanceId));
-                Assert.True(record.User.SoftCurrencyAmount > soft);
+                // Paid what the tab showed.
+                Assert.Equal(PriroRex.String("UI_SELLHEROFOR", PriroRex.Number(record.User.SoftCurrencyAmount - soft)), shown);
                 Assert.Equal(record.User.SoftCurrencyAmount, h.Controller.UserInformation.SoftCurrencyAmount);
                 h.AssertNoExceptions();
             }
