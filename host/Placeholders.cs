@@ -29,7 +29,7 @@ namespace Host
         /// <summary>The references of NGUI's own that the game relies on its prefabs setting.</summary>
         private static readonly HashSet<string> NguiReferences = new HashSet<string>
         {
-            "UIInput.label", "UISprite.mAtlas", "UIScrollView.verticalScrollBar", "UIProgressBar.mBG"
+            "UIInput.label", "UISprite.spriteAtlas", "UIScrollView.verticalScrollBar", "UIProgressBar.background"
         };
 
         /// <summary>The game's concrete scripts by lower-case name.</summary>

@@ -1,166 +1,101 @@
-// Replaces NGUI: EventDelegate, a serializable callback (a target and method name, or a C# callback) kept in lists that NGUI widgets execute.
+// Replaces NGUI: EventDelegate, one entry of the callback lists that widgets and tweens run: a C# callback, or a method named on a script (bound by name, as the game's menu buttons are).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
-/// <summary>
-/// One entry of an event list: either a plain callback, or a method named on a target
-/// MonoBehaviour (as set in the inspector), called by reflection with no arguments.
-/// </summary>
 [Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
 
-    [SerializeField] MonoBehaviour mTarget;
-    [SerializeField] string mMethodName;
+    /// <summary>The script and the name of its method, for an entry bound by name (kept when the object is copied).</summary>
+    [SerializeField] MonoBehaviour script;
+    [SerializeField] string handler;
 
-    /// <summary>
-    /// Removed from its list after it runs once.
-    /// </summary>
-    public bool oneShot = false;
+    Callback callback;
 
-    Callback mCachedCallback;
-
-    public EventDelegate() { }
-
-    public EventDelegate(Callback call)
+    EventDelegate(Callback callback)
     {
-        mCachedCallback = call;
+        this.callback = callback;
     }
 
-    public EventDelegate(MonoBehaviour target, string methodName)
+    public EventDelegate(MonoBehaviour script, string handler)
     {
-        mTarget = target;
-        mMethodName = methodName;
+        this.script = script;
+        this.handler = handler;
     }
 
-    public MonoBehaviour target { get { return mTarget; } }
-
-    public string methodName { get { return mMethodName; } }
-
-    public bool isValid
+    /// <summary>Calls the callback, or the script's method of that name (taking no arguments).</summary>
+    void Run()
     {
-        get { return mCachedCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName)); }
-    }
-
-    /// <summary>
-    /// Runs the callback, or the target's named method. Returns false if there was nothing to run.
-    /// </summary>
-    public bool Execute()
-    {
-        if (mCachedCallback != null)
+        if (this.callback != null)
         {
-            mCachedCallback();
-            return true;
+            this.callback();
+            return;
         }
-        if (mTarget == null || string.IsNullOrEmpty(mMethodName))
+        if (this.script == null || string.IsNullOrEmpty(this.handler))
         {
-            return false;
+            return;
         }
-        MethodInfo method = null;
-        for (Type t = mTarget.GetType(); t != null && method == null; t = t.BaseType)
+        for (Type type = this.script.GetType(); type != null; type = type.BaseType)
         {
-            method = t.GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            MethodInfo method = type.GetMethod(this.handler, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            if (method != null)
+            {
+                method.Invoke(this.script, null);
+                return;
+            }
         }
-        if (method == null)
-        {
-            Debug.LogError("Could not find method '" + mMethodName + "' on " + mTarget.GetType());
-            return false;
-        }
-        method.Invoke(mTarget, null);
-        return true;
+        Debug.LogError("No method '" + this.handler + "' on " + this.script.GetType());
     }
 
-    bool Matches(Callback call)
-    {
-        return mCachedCallback != null && mCachedCallback.Equals(call);
-    }
-
-    /// <summary>
-    /// Executes every entry of the list in order, dropping the one-shot entries that ran.
-    /// </summary>
+    /// <summary>Runs the entries the list holds when it is called, in order.</summary>
     public static void Execute(List<EventDelegate> list)
     {
         if (list == null)
         {
             return;
         }
-        for (int i = 0; i < list.Count; )
+        foreach (EventDelegate entry in list.ToArray())
         {
-            EventDelegate del = list[i];
-            if (del == null)
+            if (entry != null)
             {
-                ++i;
-                continue;
+                entry.Run();
             }
-            del.Execute();
-            if (i < list.Count && list[i] == del && del.oneShot)
-            {
-                list.RemoveAt(i);
-                continue;
-            }
-            ++i;
         }
     }
 
-    /// <summary>
-    /// Replaces the list's contents with this callback.
-    /// </summary>
-    public static EventDelegate Set(List<EventDelegate> list, Callback callback)
+    /// <summary>Makes the callback the list's only entry.</summary>
+    public static void Set(List<EventDelegate> list, Callback callback)
     {
-        if (list == null)
+        if (list != null)
         {
-            return null;
+            list.Clear();
+            list.Add(new EventDelegate(callback));
         }
-        EventDelegate del = new EventDelegate(callback);
-        list.Clear();
-        list.Add(del);
-        return del;
     }
 
-    /// <summary>
-    /// Appends the callback unless the list already holds it.
-    /// </summary>
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback)
+    /// <summary>Adds the callback unless the list holds it already.</summary>
+    public static void Add(List<EventDelegate> list, Callback callback)
     {
-        return Add(list, callback, false);
+        if (list != null && list.FindIndex(e => e != null && e.Holds(callback)) < 0)
+        {
+            list.Add(new EventDelegate(callback));
+        }
     }
 
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
+    /// <summary>Takes the callback out of the list.</summary>
+    public static void Remove(List<EventDelegate> list, Callback callback)
     {
-        if (list == null)
+        if (list != null)
         {
-            return null;
+            list.RemoveAll(e => e != null && e.Holds(callback));
         }
-        foreach (EventDelegate existing in list)
-        {
-            if (existing != null && existing.Matches(callback))
-            {
-                return existing;
-            }
-        }
-        EventDelegate del = new EventDelegate(callback);
-        del.oneShot = oneShot;
-        list.Add(del);
-        return del;
     }
 
-    public static bool Remove(List<EventDelegate> list, Callback callback)
+    bool Holds(Callback other)
     {
-        if (list == null)
-        {
-            return false;
-        }
-        for (int i = 0; i < list.Count; ++i)
-        {
-            if (list[i] != null && list[i].Matches(callback))
-            {
-                list.RemoveAt(i);
-                return true;
-            }
-        }
-        return false;
+        return this.callback != null && this.callback.Equals(other);
     }
 }

@@ -6,56 +6,47 @@ public class TweenAlpha : UITweener
     public float from = 1f;
     public float to = 1f;
 
-    UIRect mRect;
-
-    UIRect rect
+    /// <summary>The alpha of the faded widget or panel (1 if there is none).</summary>
+    public float value
     {
         get
         {
-            if (mRect == null)
-            {
-                mRect = GetComponent<UIRect>();
-                if (mRect == null)
-                {
-                    mRect = GetComponentInChildren<UIRect>();
-                }
-            }
-            return mRect;
+            UIRect faded = this.Faded();
+            return faded != null ? faded.alpha : 1f;
         }
-    }
-
-    public float value
-    {
-        get { return rect != null ? rect.alpha : 1f; }
         set
         {
-            if (rect != null)
+            UIRect faded = this.Faded();
+            if (faded != null)
             {
-                rect.alpha = value;
+                faded.alpha = value;
             }
         }
     }
 
-    protected override void OnUpdate(float factor, bool isFinished)
+    /// <summary>The widget or panel on this object, else the first one below it.</summary>
+    UIRect Faded()
     {
-        value = Mathf.Lerp(from, to, factor);
+        UIRect own = this.GetComponent<UIRect>();
+        return own != null ? own : this.GetComponentInChildren<UIRect>();
+    }
+
+    protected override void Apply(float share)
+    {
+        this.value = Mathf.Lerp(this.from, this.to, share);
     }
 
     public override void SetStartToCurrentValue()
     {
-        from = value;
+        this.from = this.value;
     }
 
+    /// <summary>Fades the object from its current alpha to the given one over the duration.</summary>
     public static TweenAlpha Begin(GameObject go, float duration, float alpha)
     {
-        TweenAlpha comp = Begin<TweenAlpha>(go, duration);
-        comp.from = comp.value;
-        comp.to = alpha;
-        if (duration <= 0f)
-        {
-            comp.Sample(1f, true);
-            comp.enabled = false;
-        }
-        return comp;
+        TweenAlpha tween = Restart<TweenAlpha>(go, duration);
+        tween.SetStartToCurrentValue();
+        tween.to = alpha;
+        return tween;
     }
 }

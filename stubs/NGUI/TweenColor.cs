@@ -34,9 +34,9 @@ public class TweenColor : UITweener
         }
     }
 
-    protected override void OnUpdate(float factor, bool isFinished)
+    protected override void Apply(float share)
     {
-        value = Color.Lerp(from, to, factor);
+        value = Color.Lerp(from, to, share);
     }
 
     public override void SetStartToCurrentValue()
@@ -46,14 +46,9 @@ public class TweenColor : UITweener
 
     public static TweenColor Begin(GameObject go, float duration, Color color)
     {
-        TweenColor comp = Begin<TweenColor>(go, duration);
-        comp.from = comp.value;
-        comp.to = color;
-        if (duration <= 0f)
-        {
-            comp.Sample(1f, true);
-            comp.enabled = false;
-        }
-        return comp;
+        TweenColor tween = Restart<TweenColor>(go, duration);
+        tween.SetStartToCurrentValue();
+        tween.to = color;
+        return tween;
     }
 }

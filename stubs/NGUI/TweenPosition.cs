@@ -12,9 +12,9 @@ public class TweenPosition : UITweener
         set { transform.localPosition = value; }
     }
 
-    protected override void OnUpdate(float factor, bool isFinished)
+    protected override void Apply(float share)
     {
-        value = from * (1f - factor) + to * factor;
+        value = from * (1f - share) + to * share;
     }
 
     public override void SetStartToCurrentValue()
@@ -24,14 +24,9 @@ public class TweenPosition : UITweener
 
     public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
     {
-        TweenPosition comp = Begin<TweenPosition>(go, duration);
-        comp.from = comp.value;
-        comp.to = pos;
-        if (duration <= 0f)
-        {
-            comp.Sample(1f, true);
-            comp.enabled = false;
-        }
-        return comp;
+        TweenPosition tween = Restart<TweenPosition>(go, duration);
+        tween.SetStartToCurrentValue();
+        tween.to = pos;
+        return tween;
     }
 }

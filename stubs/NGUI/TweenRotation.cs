@@ -12,9 +12,9 @@ public class TweenRotation : UITweener
         set { transform.localRotation = value; }
     }
 
-    protected override void OnUpdate(float factor, bool isFinished)
+    protected override void Apply(float share)
     {
-        value = Quaternion.Euler(new Vector3(Mathf.Lerp(from.x, to.x, factor), Mathf.Lerp(from.y, to.y, factor), Mathf.Lerp(from.z, to.z, factor)));
+        value = Quaternion.Euler(new Vector3(Mathf.Lerp(from.x, to.x, share), Mathf.Lerp(from.y, to.y, share), Mathf.Lerp(from.z, to.z, share)));
     }
 
     public override void SetStartToCurrentValue()
@@ -24,14 +24,9 @@ public class TweenRotation : UITweener
 
     public static TweenRotation Begin(GameObject go, float duration, Quaternion rot)
     {
-        TweenRotation comp = Begin<TweenRotation>(go, duration);
-        comp.from = comp.value.eulerAngles;
-        comp.to = rot.eulerAngles;
-        if (duration <= 0f)
-        {
-            comp.Sample(1f, true);
-            comp.enabled = false;
-        }
-        return comp;
+        TweenRotation tween = Restart<TweenRotation>(go, duration);
+        tween.SetStartToCurrentValue();
+        tween.to = rot.eulerAngles;
+        return tween;
     }
 }

@@ -12,9 +12,9 @@ public class TweenScale : UITweener
         set { transform.localScale = value; }
     }
 
-    protected override void OnUpdate(float factor, bool isFinished)
+    protected override void Apply(float share)
     {
-        value = from * (1f - factor) + to * factor;
+        value = from * (1f - share) + to * share;
     }
 
     public override void SetStartToCurrentValue()
@@ -24,14 +24,9 @@ public class TweenScale : UITweener
 
     public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
     {
-        TweenScale comp = Begin<TweenScale>(go, duration);
-        comp.from = comp.value;
-        comp.to = scale;
-        if (duration <= 0f)
-        {
-            comp.Sample(1f, true);
-            comp.enabled = false;
-        }
-        return comp;
+        TweenScale tween = Restart<TweenScale>(go, duration);
+        tween.SetStartToCurrentValue();
+        tween.to = scale;
+        return tween;
     }
 }

@@ -4,12 +4,12 @@ using UnityEngine;
 
 public class UIAtlas : MonoBehaviour
 {
-    [SerializeField] List<UISpriteData> mSprites = new List<UISpriteData>();
+    [SerializeField] List<UISpriteData> spriteTable = new List<UISpriteData>();
 
     public List<UISpriteData> spriteList
     {
-        get { return mSprites; }
-        set { mSprites = value; }
+        get { return spriteTable; }
+        set { spriteTable = value; }
     }
 
     /// <summary>The sprite of this name, or null if the atlas has none.</summary>
@@ -19,7 +19,7 @@ public class UIAtlas : MonoBehaviour
         {
             return null;
         }
-        foreach (UISpriteData s in mSprites)
+        foreach (UISpriteData s in spriteTable)
         {
             if (s != null && s.name == name)
             {

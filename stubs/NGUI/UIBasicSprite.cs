@@ -21,33 +21,33 @@ public abstract class UIBasicSprite : UIWidget
         Radial360,
     }
 
-    [SerializeField] protected Type mType = Type.Simple;
-    [SerializeField] protected FillDirection mFillDirection = FillDirection.Radial360;
-    [SerializeField] protected float mFillAmount = 1f;
-    [SerializeField] protected bool mInvert = false;
+    [SerializeField] protected Type spriteType = Type.Simple;
+    [SerializeField] protected FillDirection fillWay = FillDirection.Radial360;
+    [SerializeField] protected float filledShare = 1f;
+    [SerializeField] protected bool inverted = false;
 
     public Type type
     {
-        get { return mType; }
-        set { if (mType != value) { mType = value; MarkAsChanged(); } }
+        get { return spriteType; }
+        set { if (spriteType != value) { spriteType = value; MarkAsChanged(); } }
     }
 
     public FillDirection fillDirection
     {
-        get { return mFillDirection; }
-        set { if (mFillDirection != value) { mFillDirection = value; MarkAsChanged(); } }
+        get { return fillWay; }
+        set { if (fillWay != value) { fillWay = value; MarkAsChanged(); } }
     }
 
     /// <summary>How much of a filled sprite shows, 0 to 1.</summary>
     public float fillAmount
     {
-        get { return mFillAmount; }
+        get { return filledShare; }
         set
         {
             float v = Mathf.Clamp01(value);
-            if (mFillAmount != v)
+            if (filledShare != v)
             {
-                mFillAmount = v;
+                filledShare = v;
                 MarkAsChanged();
             }
         }
@@ -56,7 +56,7 @@ public abstract class UIBasicSprite : UIWidget
     /// <summary>Whether a filled sprite fills the other way.</summary>
     public bool invert
     {
-        get { return mInvert; }
-        set { if (mInvert != value) { mInvert = value; MarkAsChanged(); } }
+        get { return inverted; }
+        set { if (inverted != value) { inverted = value; MarkAsChanged(); } }
     }
 }

@@ -21,12 +21,12 @@ public class UIButton : UIWidgetContainer
     public string pressedSprite;
     public List<EventDelegate> onClick = new List<EventDelegate>();
 
-    [SerializeField] string mNormalSprite;
-    [SerializeField] string mDisabledSprite;
+    [SerializeField] string spriteWhenNormal;
+    [SerializeField] string spriteWhenDisabled;
 
-    State mState = State.Normal;
-    UISprite mSprite;
-    bool mInit;
+    State currentState = State.Normal;
+    UISprite sprite;
+    bool initialised;
 
     /// <summary>
     /// Whether the button reacts: enabled, and its collider (if it has one) enabled. Headless
@@ -61,45 +61,45 @@ public class UIButton : UIWidgetContainer
 
     public State state
     {
-        get { return mState; }
+        get { return currentState; }
     }
 
     public string normalSprite
     {
-        get { Init(); return mNormalSprite; }
+        get { Init(); return spriteWhenNormal; }
         set
         {
             Init();
-            mNormalSprite = value;
-            SetState(mState);
+            spriteWhenNormal = value;
+            SetState(currentState);
         }
     }
 
     public string disabledSprite
     {
-        get { return mDisabledSprite; }
+        get { return spriteWhenDisabled; }
         set
         {
-            mDisabledSprite = value;
-            SetState(mState);
+            spriteWhenDisabled = value;
+            SetState(currentState);
         }
     }
 
     void Init()
     {
-        if (mInit)
+        if (initialised)
         {
             return;
         }
-        mInit = true;
+        initialised = true;
         if (tweenTarget == null)
         {
             tweenTarget = gameObject;
         }
-        mSprite = tweenTarget.GetComponent<UISprite>();
-        if (string.IsNullOrEmpty(mNormalSprite) && mSprite != null)
+        sprite = tweenTarget.GetComponent<UISprite>();
+        if (string.IsNullOrEmpty(spriteWhenNormal) && sprite != null)
         {
-            mNormalSprite = mSprite.spriteName;
+            spriteWhenNormal = sprite.spriteName;
         }
     }
 
@@ -107,13 +107,13 @@ public class UIButton : UIWidgetContainer
     public void SetState(State s)
     {
         Init();
-        mState = s;
-        if (mSprite == null)
+        currentState = s;
+        if (sprite == null)
         {
             return;
         }
-        string name = s == State.Hover ? hoverSprite : s == State.Pressed ? pressedSprite : s == State.Disabled ? mDisabledSprite : null;
-        mSprite.spriteName = string.IsNullOrEmpty(name) ? mNormalSprite : name;
+        string name = s == State.Hover ? hoverSprite : s == State.Pressed ? pressedSprite : s == State.Disabled ? spriteWhenDisabled : null;
+        sprite.spriteName = string.IsNullOrEmpty(name) ? spriteWhenNormal : name;
     }
 
     protected virtual void Start()

@@ -27,20 +27,20 @@ public class UICamera : MonoBehaviour
 
     public bool allowMultiTouch = true;
 
-    static GameObject mSelected;
-    static readonly Dictionary<int, MouseOrTouch> mTouches = new Dictionary<int, MouseOrTouch>();
+    static GameObject selected;
+    static readonly Dictionary<int, MouseOrTouch> touches = new Dictionary<int, MouseOrTouch>();
 
-    Camera mCam;
+    Camera ownCamera;
 
     public Camera cachedCamera
     {
         get
         {
-            if (mCam == null)
+            if (ownCamera == null)
             {
-                mCam = GetComponent<Camera>();
+                ownCamera = GetComponent<Camera>();
             }
-            return mCam;
+            return ownCamera;
         }
     }
 
@@ -66,20 +66,20 @@ public class UICamera : MonoBehaviour
     /// </summary>
     public static GameObject selectedObject
     {
-        get { return mSelected; }
+        get { return selected; }
         set
         {
-            if (mSelected == value)
+            if (selected == value)
             {
                 return;
             }
-            GameObject old = mSelected;
-            mSelected = value;
+            GameObject old = selected;
+            selected = value;
             if (old != null)
             {
                 Notify(old, "OnSelect", false);
             }
-            if (value != null && mSelected == value)
+            if (value != null && selected == value)
             {
                 Notify(value, "OnSelect", true);
             }
@@ -92,10 +92,10 @@ public class UICamera : MonoBehaviour
     public static MouseOrTouch GetTouch(int id)
     {
         MouseOrTouch touch;
-        if (!mTouches.TryGetValue(id, out touch))
+        if (!touches.TryGetValue(id, out touch))
         {
             touch = new MouseOrTouch();
-            mTouches.Add(id, touch);
+            touches.Add(id, touch);
         }
         return touch;
     }

@@ -5,7 +5,7 @@ public class UIDragScrollView : MonoBehaviour
 {
     public UIScrollView scrollView;
 
-    bool mAutoFind;
+    bool findScrollView;
 
     protected virtual void Start()
     {
@@ -19,10 +19,10 @@ public class UIDragScrollView : MonoBehaviour
     public void FindScrollView()
     {
         UIScrollView sv = NGUITools.FindInParents<UIScrollView>(transform);
-        if (scrollView == null || (mAutoFind && sv != scrollView))
+        if (scrollView == null || (findScrollView && sv != scrollView))
         {
             scrollView = sv;
-            mAutoFind = true;
+            findScrollView = true;
         }
     }
 

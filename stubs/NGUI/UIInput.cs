@@ -27,25 +27,25 @@ public class UIInput : MonoBehaviour
     public List<EventDelegate> onKeyboardHide = new List<EventDelegate>();
     public List<EventDelegate> onCancel = new List<EventDelegate>();
 
-    [SerializeField] protected string mValue = "";
-    protected string mDefaultText = "";
-    bool mDoInit = true;
+    [SerializeField] protected string storedValue = "";
+    protected string hintText = "";
+    bool needsInit = true;
 
     /// <summary>Shown on the label while the value is empty and the input is not selected.</summary>
     public string defaultText
     {
-        get { return mDefaultText; }
+        get { return hintText; }
         set
         {
             Init();
-            mDefaultText = value;
+            hintText = value;
             UpdateLabel();
         }
     }
 
     public string value
     {
-        get { return mValue; }
+        get { return storedValue; }
         set
         {
             Init();
@@ -57,9 +57,9 @@ public class UIInput : MonoBehaviour
             {
                 value = value.Substring(0, characterLimit);
             }
-            if (mValue != value)
+            if (storedValue != value)
             {
-                mValue = value;
+                storedValue = value;
                 if (isSelected && mKeyboard != null)
                 {
                     mKeyboard.text = value;
@@ -98,12 +98,12 @@ public class UIInput : MonoBehaviour
     /// <summary>The label's text at start is the default text unless one was set.</summary>
     protected void Init()
     {
-        if (mDoInit && label != null)
+        if (needsInit && label != null)
         {
-            mDoInit = false;
-            if (string.IsNullOrEmpty(mDefaultText))
+            needsInit = false;
+            if (string.IsNullOrEmpty(hintText))
             {
-                mDefaultText = label.text;
+                hintText = label.text;
             }
         }
     }
@@ -119,7 +119,7 @@ public class UIInput : MonoBehaviour
         Init();
         if (label != null)
         {
-            label.text = (string.IsNullOrEmpty(mValue) && !isSelected) ? mDefaultText : mValue;
+            label.text = (string.IsNullOrEmpty(storedValue) && !isSelected) ? hintText : storedValue;
         }
     }
 
@@ -185,7 +185,7 @@ public class UIInput : MonoBehaviour
         selection = this;
         if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            mKeyboard = TouchScreenKeyboard.Open(mValue);
+            mKeyboard = TouchScreenKeyboard.Open(storedValue);
             StartCoroutine(KeyboardShowObserver());
         }
         UpdateLabel();
@@ -221,7 +221,7 @@ public class UIInput : MonoBehaviour
     {
         if (mKeyboard != null && isSelected)
         {
-            if (mKeyboard.text != mValue)
+            if (mKeyboard.text != storedValue)
             {
                 value = Validate(mKeyboard.text);
             }

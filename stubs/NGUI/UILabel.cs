@@ -11,26 +11,26 @@ public class UILabel : UIWidget
         ResizeHeight,
     }
 
-    [SerializeField] string mText = "";
-    [SerializeField] int mFontSize = 16;
-    [SerializeField] Object mTrueTypeFont;
-    [SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
-    [SerializeField] NGUIText.Alignment mAlignment = NGUIText.Alignment.Automatic;
+    [SerializeField] string textValue = "";
+    [SerializeField] int textSize = 16;
+    [SerializeField] Object ttf;
+    [SerializeField] Overflow overflowMode = Overflow.ShrinkContent;
+    [SerializeField] NGUIText.Alignment textAlignment = NGUIText.Alignment.Automatic;
 
-    string mProcessedText;
+    string shownText;
 
     public string text
     {
-        get { return mText; }
+        get { return textValue; }
         set
         {
             if (value == null)
             {
                 value = "";
             }
-            if (mText != value)
+            if (textValue != value)
             {
-                mText = value;
+                textValue = value;
                 ProcessText();
             }
         }
@@ -38,12 +38,12 @@ public class UILabel : UIWidget
 
     public int fontSize
     {
-        get { return mFontSize; }
+        get { return textSize; }
         set
         {
-            if (mFontSize != value)
+            if (textSize != value)
             {
-                mFontSize = value;
+                textSize = value;
                 ProcessText();
             }
         }
@@ -52,18 +52,18 @@ public class UILabel : UIWidget
     /// <summary>The dynamic font (a UnityEngine.Object: the engine stand-in has no Font type).</summary>
     public Object trueTypeFont
     {
-        get { return mTrueTypeFont; }
-        set { mTrueTypeFont = value; }
+        get { return ttf; }
+        set { ttf = value; }
     }
 
     public Overflow overflowMethod
     {
-        get { return mOverflow; }
+        get { return overflowMode; }
         set
         {
-            if (mOverflow != value)
+            if (overflowMode != value)
             {
-                mOverflow = value;
+                overflowMode = value;
                 ProcessText();
             }
         }
@@ -71,12 +71,12 @@ public class UILabel : UIWidget
 
     public NGUIText.Alignment alignment
     {
-        get { return mAlignment; }
+        get { return textAlignment; }
         set
         {
-            if (mAlignment != value)
+            if (textAlignment != value)
             {
-                mAlignment = value;
+                textAlignment = value;
                 MarkAsChanged();
             }
         }
@@ -87,11 +87,11 @@ public class UILabel : UIWidget
     {
         get
         {
-            if (mProcessedText == null)
+            if (shownText == null)
             {
                 ProcessText();
             }
-            return mProcessedText;
+            return shownText;
         }
     }
 
@@ -101,20 +101,20 @@ public class UILabel : UIWidget
     void ProcessText()
     {
         MarkAsChanged();
-        NGUIText.dynamicFont = mTrueTypeFont;
-        NGUIText.fontSize = mFontSize;
+        NGUIText.dynamicFont = ttf;
+        NGUIText.fontSize = textSize;
         NGUIText.fontScale = 1f;
-        NGUIText.rectWidth = mOverflow == Overflow.ResizeFreely ? 1000000 : mWidth;
+        NGUIText.rectWidth = overflowMode == Overflow.ResizeFreely ? 1000000 : sizeX;
         NGUIText.Update(false);
-        mProcessedText = NGUIText.WrapText(mText);
-        Vector2 size = NGUIText.CalculatePrintedSize(mProcessedText);
-        if (mOverflow == Overflow.ResizeFreely)
+        shownText = NGUIText.WrapText(textValue);
+        Vector2 size = NGUIText.CalculatePrintedSize(shownText);
+        if (overflowMode == Overflow.ResizeFreely)
         {
             SetDimensions(Mathf.CeilToInt(size.x), Mathf.CeilToInt(size.y));
         }
-        else if (mOverflow == Overflow.ResizeHeight)
+        else if (overflowMode == Overflow.ResizeHeight)
         {
-            SetDimensions(mWidth, Mathf.CeilToInt(size.y));
+            SetDimensions(sizeX, Mathf.CeilToInt(size.y));
         }
     }
 

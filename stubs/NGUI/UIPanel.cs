@@ -6,40 +6,40 @@ public class UIPanel : UIRect
     /// <summary>A hint that the widgets never move; kept only.</summary>
     public bool widgetsAreStatic = false;
 
-    [SerializeField] float mAlpha = 1f;
-    [SerializeField] int mDepth = 0;
+    [SerializeField] float panelAlpha = 1f;
+    [SerializeField] int drawDepth = 0;
     /// <summary>Centre x, y and size x, y; a zero size means the panel does not clip.</summary>
-    [SerializeField] Vector4 mClipRange = Vector4.zero;
-    [SerializeField] Vector2 mClipOffset = Vector2.zero;
+    [SerializeField] Vector4 clipArea = Vector4.zero;
+    [SerializeField] Vector2 clipShift = Vector2.zero;
 
     public override float alpha
     {
-        get { return mAlpha; }
-        set { mAlpha = Mathf.Clamp01(value); }
+        get { return panelAlpha; }
+        set { panelAlpha = Mathf.Clamp01(value); }
     }
 
     public int depth
     {
-        get { return mDepth; }
-        set { mDepth = value; }
+        get { return drawDepth; }
+        set { drawDepth = value; }
     }
 
     public Vector4 baseClipRegion
     {
-        get { return mClipRange; }
-        set { mClipRange = value; }
+        get { return clipArea; }
+        set { clipArea = value; }
     }
 
     /// <summary>How far the clip region has been moved from its base (by scrolling).</summary>
     public Vector2 clipOffset
     {
-        get { return mClipOffset; }
-        set { mClipOffset = value; }
+        get { return clipShift; }
+        set { clipShift = value; }
     }
 
     public bool hasClipping
     {
-        get { return mClipRange.z > 0f && mClipRange.w > 0f; }
+        get { return clipArea.z > 0f && clipArea.w > 0f; }
     }
 
     /// <summary>The visible area in the panel's space: the clip region, or the screen.</summary>
@@ -48,14 +48,14 @@ public class UIPanel : UIRect
         get
         {
             Vector2 size = GetViewSize();
-            Vector2 centre = hasClipping ? new Vector2(mClipRange.x, mClipRange.y) : Vector2.zero;
-            return new Vector4(centre.x + mClipOffset.x, centre.y + mClipOffset.y, size.x, size.y);
+            Vector2 centre = hasClipping ? new Vector2(clipArea.x, clipArea.y) : Vector2.zero;
+            return new Vector4(centre.x + clipShift.x, centre.y + clipShift.y, size.x, size.y);
         }
     }
 
     public Vector2 GetViewSize()
     {
-        return hasClipping ? new Vector2(mClipRange.z, mClipRange.w) : new Vector2(Screen.width, Screen.height);
+        return hasClipping ? new Vector2(clipArea.z, clipArea.w) : new Vector2(Screen.width, Screen.height);
     }
 
     public float width
@@ -142,6 +142,6 @@ public class UIPanel : UIRect
         Vector4 r = finalClipRegion;
         Vector4 rect = new Vector4(r.x - r.z * 0.5f, r.y - r.w * 0.5f, r.x + r.z * 0.5f, r.y + r.w * 0.5f);
         rect = AnchorRect(rect, cachedTransform);
-        mClipRange = new Vector4((rect.x + rect.z) * 0.5f - mClipOffset.x, (rect.y + rect.w) * 0.5f - mClipOffset.y, rect.z - rect.x, rect.w - rect.y);
+        clipArea = new Vector4((rect.x + rect.z) * 0.5f - clipShift.x, (rect.y + rect.w) * 0.5f - clipShift.y, rect.z - rect.x, rect.w - rect.y);
     }
 }

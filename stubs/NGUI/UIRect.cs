@@ -35,18 +35,18 @@ public abstract class UIRect : MonoBehaviour
     public AnchorPoint bottomAnchor = new AnchorPoint();
     public AnchorPoint topAnchor = new AnchorPoint(1f);
 
-    Transform mTrans;
-    GameObject mGo;
+    Transform ownTransform;
+    GameObject ownObject;
 
     public Transform cachedTransform
     {
         get
         {
-            if (mTrans == null)
+            if (ownTransform == null)
             {
-                mTrans = transform;
+                ownTransform = transform;
             }
-            return mTrans;
+            return ownTransform;
         }
     }
 
@@ -54,11 +54,11 @@ public abstract class UIRect : MonoBehaviour
     {
         get
         {
-            if (mGo == null)
+            if (ownObject == null)
             {
-                mGo = gameObject;
+                ownObject = gameObject;
             }
-            return mGo;
+            return ownObject;
         }
     }
 

@@ -8,25 +8,12 @@ public class UIScrollView : MonoBehaviour
     {
         Horizontal,
         Vertical,
-        Unrestricted,
-        Custom,
-    }
-
-    public enum DragEffect
-    {
-        None,
-        Momentum,
-        MomentumAndSpring,
     }
 
     public delegate void OnDragNotification();
 
     public Movement movement = Movement.Horizontal;
-    public DragEffect dragEffect = DragEffect.MomentumAndSpring;
-    public bool restrictWithinPanel = true;
-    /// <summary>Which corner of the contents ResetPosition shows.</summary>
-    public UIWidget.Pivot contentPivot = UIWidget.Pivot.TopLeft;
-    public UIProgressBar horizontalScrollBar;
+    /// <summary>Shows and sets how far down the contents the view is (0 at the top, 1 at the bottom).</summary>
     public UIProgressBar verticalScrollBar;
 
     /// <summary>Called when a press on the view is released.</summary>
@@ -36,51 +23,47 @@ public class UIScrollView : MonoBehaviour
     /// <summary>While set, drags don't move the contents.</summary>
     public bool disableDrag;
 
-    UIPanel mPanel;
-    Bounds mBounds;
-    bool mCalculatedBounds;
-    bool mPressed;
-    bool mIgnoreCallbacks;
+    UIPanel ownPanel;
+    Bounds contentBounds;
+    bool boundsKnown;
+    bool held;
+    /// <summary>Set while the view moves itself, so that the scroll bar it updates does not move it again.</summary>
+    bool moving;
 
     public UIPanel panel
     {
         get
         {
-            if (mPanel == null)
+            if (ownPanel == null)
             {
-                mPanel = GetComponent<UIPanel>();
+                ownPanel = GetComponent<UIPanel>();
             }
-            return mPanel;
+            return ownPanel;
         }
     }
 
     /// <summary>Bounds of the contents in the panel's space (cached until recalculated).</summary>
-    public Bounds bounds
+    Bounds bounds
     {
         get
         {
-            if (!mCalculatedBounds)
+            if (!boundsKnown)
             {
-                mCalculatedBounds = true;
-                mBounds = NGUIMath.CalculateRelativeWidgetBounds(transform, transform);
+                boundsKnown = true;
+                contentBounds = NGUIMath.CalculateRelativeWidgetBounds(transform, transform);
             }
-            return mBounds;
+            return contentBounds;
         }
     }
 
-    public bool canMoveHorizontally
+    bool vertical
     {
-        get { return movement == Movement.Horizontal || movement == Movement.Unrestricted; }
-    }
-
-    public bool canMoveVertically
-    {
-        get { return movement == Movement.Vertical || movement == Movement.Unrestricted; }
+        get { return movement == Movement.Vertical; }
     }
 
     public void RecalculateBounds()
     {
-        mCalculatedBounds = false;
+        boundsKnown = false;
     }
 
     /// <summary>Scrolls by the offset: the panel moves, its clip region stays where it was on screen.</summary>
@@ -95,75 +78,67 @@ public class UIScrollView : MonoBehaviour
     }
 
     /// <summary>
-    /// Scrolls so the view shows the point of the contents given as fractions: x from left (0) to
-    /// right (1), y from top (0) to bottom (1).
+    /// Scrolls along the view's direction to the share of the contents given: 0 shows their start (the
+    /// top, or the left edge), 1 their end.
     /// </summary>
-    public void SetDragAmount(float x, float y, bool updateScrollbars)
+    void ScrollTo(float share)
     {
         Bounds b = bounds;
         Vector4 clip = panel.finalClipRegion;
-        float hx = clip.z * 0.5f;
-        float hy = clip.w * 0.5f;
-        float cx = canMoveHorizontally ? Mathf.Lerp(b.min.x + hx, b.max.x - hx, x) : clip.x;
-        float cy = canMoveVertically ? Mathf.Lerp(b.max.y - hy, b.min.y + hy, y) : clip.y;
-        mIgnoreCallbacks = !updateScrollbars;
-        MoveRelative(new Vector3(clip.x - cx, clip.y - cy, 0f));
-        mIgnoreCallbacks = false;
+        Vector3 offset = Vector3.zero;
+        if (vertical)
+        {
+            float top = b.max.y - clip.w * 0.5f;
+            offset.y = clip.y - (top - share * (b.size.y - clip.w));
+        }
+        else
+        {
+            float left = b.min.x + clip.z * 0.5f;
+            offset.x = clip.x - (left + share * (b.size.x - clip.z));
+        }
+        MoveRelative(offset);
     }
 
-    /// <summary>Scrolls back to the contents' starting corner.</summary>
+    /// <summary>Scrolls back to the start of the contents.</summary>
     [ContextMenu("Reset Clipping Position")]
     public void ResetPosition()
     {
         if (NGUITools.GetActive(this))
         {
-            mCalculatedBounds = false;
-            Vector2 pv = NGUIMath.GetPivotOffset(contentPivot);
-            SetDragAmount(pv.x, 1f - pv.y, true);
+            boundsKnown = false;
+            ScrollTo(0f);
         }
     }
 
-    /// <summary>Scrolls to where the scroll bars say.</summary>
+    /// <summary>Scrolls to where the scroll bar says.</summary>
     public void UpdatePosition()
     {
-        if (!mIgnoreCallbacks && (horizontalScrollBar != null || verticalScrollBar != null))
+        if (!moving && verticalScrollBar != null && vertical)
         {
-            mIgnoreCallbacks = true;
-            mCalculatedBounds = false;
-            Vector2 pv = NGUIMath.GetPivotOffset(contentPivot);
-            float x = horizontalScrollBar != null ? horizontalScrollBar.value : pv.x;
-            float y = verticalScrollBar != null ? verticalScrollBar.value : 1f - pv.y;
-            SetDragAmount(x, y, false);
-            mIgnoreCallbacks = false;
-            UpdateScrollbars(true);
+            moving = true;
+            boundsKnown = false;
+            ScrollTo(verticalScrollBar.value);
+            moving = false;
         }
     }
 
-    /// <summary>Sets the scroll bars to where the view is (0 at the start, 1 at the end).</summary>
+    /// <summary>Sets the scroll bar to how far down the contents the view is.</summary>
     public void UpdateScrollbars(bool recalculateBounds)
     {
         if (recalculateBounds)
         {
-            mCalculatedBounds = false;
+            boundsKnown = false;
         }
-        if (mIgnoreCallbacks || (horizontalScrollBar == null && verticalScrollBar == null))
+        if (moving || verticalScrollBar == null)
         {
             return;
         }
-        mIgnoreCallbacks = true;
         Bounds b = bounds;
         Vector4 clip = panel.finalClipRegion;
-        if (horizontalScrollBar != null)
-        {
-            float range = b.size.x - clip.z;
-            horizontalScrollBar.value = range > 0f ? (clip.x - clip.z * 0.5f - b.min.x) / range : 0f;
-        }
-        if (verticalScrollBar != null)
-        {
-            float range = b.size.y - clip.w;
-            verticalScrollBar.value = range > 0f ? (b.max.y - (clip.y + clip.w * 0.5f)) / range : 0f;
-        }
-        mIgnoreCallbacks = false;
+        float range = b.size.y - clip.w;
+        moving = true;
+        verticalScrollBar.value = range > 0f ? (b.max.y - (clip.y + clip.w * 0.5f)) / range : 0f;
+        moving = false;
     }
 
     /// <summary>
@@ -174,11 +149,11 @@ public class UIScrollView : MonoBehaviour
     {
         Bounds b = bounds;
         Vector3 constraint = panel.CalculateConstrainOffset(b.min, b.max);
-        if (!canMoveHorizontally)
+        if (vertical)
         {
             constraint.x = 0f;
         }
-        if (!canMoveVertically)
+        else
         {
             constraint.y = 0f;
         }
@@ -186,7 +161,7 @@ public class UIScrollView : MonoBehaviour
         {
             return false;
         }
-        if (!instant && dragEffect == DragEffect.MomentumAndSpring)
+        if (!instant)
         {
             SpringPanel.Begin(panel.gameObject, transform.localPosition + constraint, 13f);
         }
@@ -202,8 +177,8 @@ public class UIScrollView : MonoBehaviour
     {
         if (pressed)
         {
-            mPressed = true;
-            mCalculatedBounds = false;
+            held = true;
+            boundsKnown = false;
             SpringPanel sp = GetComponent<SpringPanel>();
             if (sp != null)
             {
@@ -214,12 +189,12 @@ public class UIScrollView : MonoBehaviour
                 onPress();
             }
         }
-        else if (mPressed)
+        else if (held)
         {
-            mPressed = false;
-            if (restrictWithinPanel && panel.hasClipping)
+            held = false;
+            if (panel.hasClipping)
             {
-                RestrictWithinBounds(dragEffect == DragEffect.None);
+                RestrictWithinBounds(false);
             }
             if (onDragFinished != null)
             {
@@ -231,12 +206,12 @@ public class UIScrollView : MonoBehaviour
     /// <summary>Moves the contents by the current touch's delta, along the allowed axes.</summary>
     public void Drag()
     {
-        if (!mPressed || disableDrag || !enabled || UICamera.currentTouch == null)
+        if (!held || disableDrag || !enabled || UICamera.currentTouch == null)
         {
             return;
         }
         Vector2 d = UICamera.currentTouch.delta;
-        Vector3 offset = new Vector3(canMoveHorizontally ? d.x : 0f, canMoveVertically ? d.y : 0f, 0f);
+        Vector3 offset = vertical ? new Vector3(0f, d.y, 0f) : new Vector3(d.x, 0f, 0f);
         if (offset.sqrMagnitude > 0f)
         {
             MoveRelative(offset);

@@ -3,25 +3,25 @@ using UnityEngine;
 
 public class UISprite : UIBasicSprite
 {
-    [SerializeField] UIAtlas mAtlas;
-    [SerializeField] string mSpriteName;
+    [SerializeField] UIAtlas spriteAtlas;
+    [SerializeField] string shownSprite;
 
     public UIAtlas atlas
     {
-        get { return mAtlas; }
-        set { if (mAtlas != value) { mAtlas = value; MarkAsChanged(); } }
+        get { return spriteAtlas; }
+        set { if (spriteAtlas != value) { spriteAtlas = value; MarkAsChanged(); } }
     }
 
     public string spriteName
     {
-        get { return mSpriteName; }
-        set { if (mSpriteName != value) { mSpriteName = value; MarkAsChanged(); } }
+        get { return shownSprite; }
+        set { if (shownSprite != value) { shownSprite = value; MarkAsChanged(); } }
     }
 
     /// <summary>The atlas entry of the current sprite, or null.</summary>
     public UISpriteData GetAtlasSprite()
     {
-        return mAtlas != null ? mAtlas.GetSprite(mSpriteName) : null;
+        return spriteAtlas != null ? spriteAtlas.GetSprite(shownSprite) : null;
     }
 
     public override Vector4 border
@@ -38,7 +38,7 @@ public class UISprite : UIBasicSprite
     {
         base.MakePixelPerfect();
         UISpriteData sp = GetAtlasSprite();
-        if (sp != null && (mType == Type.Simple || mType == Type.Filled))
+        if (sp != null && (spriteType == Type.Simple || spriteType == Type.Filled))
         {
             SetDimensions(sp.width, sp.height);
         }

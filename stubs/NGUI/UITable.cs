@@ -22,9 +22,9 @@ public class UITable : UIWidgetContainer
     public bool keepWithinPanel = false;
     public OnReposition onReposition;
 
-    protected UIPanel mPanel;
-    protected bool mInitDone = false;
-    protected bool mReposition = false;
+    protected UIPanel ownPanel;
+    protected bool ready = false;
+    protected bool repositionPending = false;
 
     public bool repositionNow
     {
@@ -32,7 +32,7 @@ public class UITable : UIWidgetContainer
         {
             if (value)
             {
-                mReposition = true;
+                repositionPending = true;
                 enabled = true;
             }
         }
@@ -40,8 +40,8 @@ public class UITable : UIWidgetContainer
 
     protected virtual void Init()
     {
-        mInitDone = true;
-        mPanel = NGUITools.FindInParents<UIPanel>(gameObject);
+        ready = true;
+        ownPanel = NGUITools.FindInParents<UIPanel>(gameObject);
     }
 
     protected virtual void Start()
@@ -53,7 +53,7 @@ public class UITable : UIWidgetContainer
 
     protected virtual void LateUpdate()
     {
-        if (mReposition)
+        if (repositionPending)
         {
             Reposition();
         }
@@ -67,16 +67,16 @@ public class UITable : UIWidgetContainer
     [ContextMenu("Execute")]
     public virtual void Reposition()
     {
-        if (Application.isPlaying && !mInitDone && NGUITools.GetActive(this))
+        if (Application.isPlaying && !ready && NGUITools.GetActive(this))
         {
-            mReposition = true;
+            repositionPending = true;
             return;
         }
-        if (!mInitDone)
+        if (!ready)
         {
             Init();
         }
-        mReposition = false;
+        repositionPending = false;
         Transform myTrans = transform;
         List<Transform> list = ChildrenToPlace(myTrans, hideInactive);
         if (sorted)
@@ -110,9 +110,9 @@ public class UITable : UIWidgetContainer
             }
             y += rowHeight[row] + padding.y * 2f;
         }
-        if (keepWithinPanel && mPanel != null)
+        if (keepWithinPanel && ownPanel != null)
         {
-            mPanel.ConstrainTargetToBounds(myTrans, true);
+            ownPanel.ConstrainTargetToBounds(myTrans, true);
         }
         if (onReposition != null)
         {

@@ -14,16 +14,16 @@ public class UITextList : MonoBehaviour
     /// <summary>The oldest paragraphs are dropped beyond this many.</summary>
     public int paragraphHistory = 100;
 
-    protected List<Paragraph> mParagraphs = new List<Paragraph>();
+    protected List<Paragraph> paragraphs = new List<Paragraph>();
 
     public Paragraph Add(string text)
     {
         Paragraph p = new Paragraph();
         p.text = text;
-        mParagraphs.Add(p);
-        while (mParagraphs.Count > Mathf.Max(paragraphHistory, 1))
+        paragraphs.Add(p);
+        while (paragraphs.Count > Mathf.Max(paragraphHistory, 1))
         {
-            mParagraphs.RemoveAt(0);
+            paragraphs.RemoveAt(0);
         }
         UpdateVisibleText();
         return p;
@@ -31,7 +31,7 @@ public class UITextList : MonoBehaviour
 
     public void Remove(Paragraph paragraph)
     {
-        if (mParagraphs.Remove(paragraph))
+        if (paragraphs.Remove(paragraph))
         {
             UpdateVisibleText();
         }
@@ -45,7 +45,7 @@ public class UITextList : MonoBehaviour
             return;
         }
         StringBuilder sb = new StringBuilder();
-        foreach (Paragraph p in mParagraphs)
+        foreach (Paragraph p in paragraphs)
         {
             if (sb.Length > 0)
             {

@@ -3,16 +3,16 @@ using UnityEngine;
 
 public class UITexture : UIBasicSprite
 {
-    [SerializeField] Texture mTexture;
+    [SerializeField] Texture shownTexture;
 
     public override Texture mainTexture
     {
-        get { return mTexture != null ? mTexture : base.mainTexture; }
+        get { return shownTexture != null ? shownTexture : base.mainTexture; }
         set
         {
-            if (mTexture != value)
+            if (shownTexture != value)
             {
-                mTexture = value;
+                shownTexture = value;
                 MarkAsChanged();
             }
         }
@@ -23,7 +23,7 @@ public class UITexture : UIBasicSprite
     {
         base.MakePixelPerfect();
         Texture tex = mainTexture;
-        if (tex != null && mType == Type.Simple)
+        if (tex != null && spriteType == Type.Simple)
         {
             SetDimensions(tex.width, tex.height);
         }

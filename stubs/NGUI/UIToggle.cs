@@ -17,8 +17,8 @@ public class UIToggle : UIWidgetContainer
     public bool optionCanBeNone = false;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
-    bool mIsActive = true;
-    bool mStarted;
+    bool isOn = true;
+    bool started;
 
     /// <summary>NGUI's older name for startsActive.</summary>
     public bool startsChecked
@@ -33,10 +33,10 @@ public class UIToggle : UIWidgetContainer
     /// </summary>
     public bool value
     {
-        get { return mStarted ? mIsActive : startsActive; }
+        get { return started ? isOn : startsActive; }
         set
         {
-            if (!mStarted)
+            if (!started)
             {
                 startsActive = value;
             }
@@ -72,8 +72,8 @@ public class UIToggle : UIWidgetContainer
 
     void Start()
     {
-        mIsActive = !startsActive;
-        mStarted = true;
+        isOn = !startsActive;
+        started = true;
         Set(startsActive);
     }
 
@@ -87,12 +87,12 @@ public class UIToggle : UIWidgetContainer
 
     void Set(bool state)
     {
-        if (!mStarted)
+        if (!started)
         {
             startsActive = state;
             return;
         }
-        if (mIsActive == state)
+        if (isOn == state)
         {
             return;
         }
@@ -106,7 +106,7 @@ public class UIToggle : UIWidgetContainer
                 }
             }
         }
-        mIsActive = state;
+        isOn = state;
         if (activeSprite != null)
         {
             activeSprite.alpha = state ? 1f : 0f;

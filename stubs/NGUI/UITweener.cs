@@ -1,6 +1,7 @@
-// Replaces NGUI: UITweener, the base of the Tween* components: a factor that runs 0 to 1 over the duration (after a delay) with Time in Update, shaped by the method and curve, once, looping or ping-ponging, and runs onFinished at the end. Uses the AnimationOrTween enums of the game's tree.
+// Replaces NGUI: UITweener, the base of the Tween* components. A tween runs from its start value (0) to its end value
+// (1) over its duration, after its delay: once, looping, or ping-ponging between the two, shaped by its easing
+// method and curve; a tween that plays once turns itself off at the end and runs onFinished.
 using System.Collections.Generic;
-using AnimationOrTween;
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
@@ -20,188 +21,150 @@ public abstract class UITweener : MonoBehaviour
         PingPong,
     }
 
-    /// <summary>The tween whose onFinished list is running (null otherwise).</summary>
-    public static UITweener current;
-
     public Method method = Method.Linear;
     public Style style = Style.Once;
-    /// <summary>Maps the factor after the method is applied (the default is a straight line).</summary>
-    public AnimationCurve animationCurve = new AnimationCurve(new Keyframe(0f, 0f, 0f, 1f), new Keyframe(1f, 1f, 1f, 0f));
+    /// <summary>Shapes the eased progress (a straight line unless the caller sets one).</summary>
+    public AnimationCurve animationCurve = StraightLine();
     public float delay = 0f;
     public float duration = 1f;
-    public int tweenGroup = 0;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
-    bool mStarted;
-    float mStartTime;
-    float mDuration;
-    float mAmountPerDelta = 1000f;
-    float mFactor;
-
-    /// <summary>How much the factor moves per second; negative when playing in reverse.</summary>
-    public float amountPerDelta
-    {
-        get
-        {
-            if (mDuration != duration)
-            {
-                mDuration = duration;
-                mAmountPerDelta = Mathf.Abs(duration > 0f ? 1f / duration : 1000f) * Mathf.Sign(mAmountPerDelta);
-            }
-            return mAmountPerDelta;
-        }
-    }
-
-    public float tweenFactor
-    {
-        get { return mFactor; }
-        set { mFactor = Mathf.Clamp01(value); }
-    }
-
-    public Direction direction
-    {
-        get { return amountPerDelta < 0f ? Direction.Reverse : Direction.Forward; }
-    }
-
-    protected virtual void Start()
-    {
-        Update();
-    }
+    /// <summary>Where the tween is: 0 at the start value, 1 at the end value.</summary>
+    float progress;
+    /// <summary>True while playing towards the end value, false while playing back to the start.</summary>
+    bool towardsEnd = true;
+    /// <summary>False until the first frame after a (re)start, which begins the wait of the delay.</summary>
+    bool begun;
+    float delayLeft;
 
     protected virtual void Update()
     {
-        float time = Time.time;
-        if (!mStarted)
+        float seconds = Time.deltaTime;
+        if (!this.begun)
         {
-            mStarted = true;
-            mStartTime = time + delay;
+            this.begun = true;
+            this.delayLeft = this.delay;
         }
-        if (time < mStartTime)
+        if (this.delayLeft > 0f)
         {
-            return;
-        }
-        mFactor += amountPerDelta * Time.deltaTime;
-        if (style == Style.Loop)
-        {
-            if (mFactor > 1f)
+            this.delayLeft -= seconds;
+            if (this.delayLeft > 0f)
             {
-                mFactor -= Mathf.Floor(mFactor);
+                return;
+            }
+            seconds = -this.delayLeft;
+        }
+
+        // A tween of no duration goes the whole way at once.
+        float step = this.duration > 0f ? seconds / this.duration : 1f;
+        this.progress += this.towardsEnd ? step : -step;
+        if (this.style == Style.Loop)
+        {
+            this.progress -= Mathf.Floor(this.progress);
+        }
+        else if (this.style == Style.PingPong)
+        {
+            if (this.progress > 1f)
+            {
+                this.progress = 2f - this.progress;
+                this.towardsEnd = false;
+            }
+            else if (this.progress < 0f)
+            {
+                this.progress = -this.progress;
+                this.towardsEnd = true;
             }
         }
-        else if (style == Style.PingPong)
+
+        bool ended = this.style == Style.Once && (this.towardsEnd ? this.progress >= 1f : this.progress <= 0f);
+        this.progress = Mathf.Clamp01(this.progress);
+        this.Show(this.progress);
+        if (ended)
         {
-            if (mFactor > 1f)
-            {
-                mFactor = 1f - (mFactor - Mathf.Floor(mFactor));
-                mAmountPerDelta = -mAmountPerDelta;
-            }
-            else if (mFactor < 0f)
-            {
-                mFactor = -mFactor;
-                mFactor -= Mathf.Floor(mFactor);
-                mAmountPerDelta = -mAmountPerDelta;
-            }
-        }
-        if (style == Style.Once && (duration == 0f || mFactor > 1f || mFactor < 0f))
-        {
-            mFactor = Mathf.Clamp01(mFactor);
-            Sample(mFactor, true);
-            enabled = false;
-            if (current == null)
-            {
-                current = this;
-                EventDelegate.Execute(onFinished);
-                current = null;
-            }
-        }
-        else
-        {
-            Sample(mFactor, false);
+            this.enabled = false;
+            EventDelegate.Execute(this.onFinished);
         }
     }
 
     public void SetOnFinished(EventDelegate.Callback del)
     {
-        EventDelegate.Set(onFinished, del);
+        EventDelegate.Set(this.onFinished, del);
     }
 
     public void AddOnFinished(EventDelegate.Callback del)
     {
-        EventDelegate.Add(onFinished, del);
+        EventDelegate.Add(this.onFinished, del);
     }
 
-    /// <summary>Applies the value at this point of the tween (factor 0 to 1).</summary>
-    public void Sample(float factor, bool isFinished)
-    {
-        float val = Mathf.Clamp01(factor);
-        if (method == Method.EaseIn)
-        {
-            val = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - val));
-        }
-        else if (method == Method.EaseOut)
-        {
-            val = Mathf.Sin(0.5f * Mathf.PI * val);
-        }
-        else if (method == Method.EaseInOut)
-        {
-            val = val - Mathf.Sin(2f * Mathf.PI * val) / (2f * Mathf.PI);
-        }
-        OnUpdate(animationCurve != null ? animationCurve.Evaluate(val) : val, isFinished);
-    }
-
+    /// <summary>Plays on from where the tween is towards its end value.</summary>
     public void PlayForward()
     {
-        Play(true);
+        this.towardsEnd = true;
+        this.enabled = true;
     }
 
+    /// <summary>Plays on from where the tween is back towards its start value.</summary>
     public void PlayReverse()
     {
-        Play(false);
+        this.towardsEnd = false;
+        this.enabled = true;
     }
 
-    /// <summary>Plays from where the tween is, forward or in reverse.</summary>
-    public void Play(bool forward)
-    {
-        mAmountPerDelta = Mathf.Abs(amountPerDelta);
-        if (!forward)
-        {
-            mAmountPerDelta = -mAmountPerDelta;
-        }
-        enabled = true;
-        Update();
-    }
-
-    /// <summary>Goes back to the start of the current direction (and waits the delay again).</summary>
+    /// <summary>Puts the value back where the current direction starts; the delay is waited again.</summary>
     public void ResetToBeginning()
     {
-        mStarted = false;
-        mFactor = amountPerDelta < 0f ? 1f : 0f;
-        Sample(mFactor, false);
+        this.begun = false;
+        this.progress = this.towardsEnd ? 0f : 1f;
+        this.Show(this.progress);
     }
 
-    /// <summary>Makes the tween start from the object's current value.</summary>
-    public virtual void SetStartToCurrentValue() { }
+    /// <summary>Makes the object's current value the start value.</summary>
+    public abstract void SetStartToCurrentValue();
 
-    protected abstract void OnUpdate(float factor, bool isFinished);
+    /// <summary>Sets the object's value at this share of the way from the start value to the end value.</summary>
+    protected abstract void Apply(float share);
+
+    void Show(float at)
+    {
+        float eased = at;
+        switch (this.method)
+        {
+            case Method.EaseIn:
+                eased = at * at;
+                break;
+            case Method.EaseOut:
+                eased = 1f - (1f - at) * (1f - at);
+                break;
+            case Method.EaseInOut:
+                eased = at < 0.5f ? 2f * at * at : 1f - 2f * (1f - at) * (1f - at);
+                break;
+        }
+        this.Apply(this.animationCurve != null ? this.animationCurve.Evaluate(eased) : eased);
+    }
+
+    static AnimationCurve StraightLine()
+    {
+        return new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+    }
 
     /// <summary>
-    /// The object's tween of this type (added if missing), set to run once over the duration from
-    /// now.
+    /// What each Tween*.Begin starts from: the object's tween of this kind (added if it has none), set to play
+    /// once, plainly, from its start over the duration.
     /// </summary>
-    public static T Begin<T>(GameObject go, float duration) where T : UITweener
+    protected static T Restart<T>(GameObject go, float duration) where T : UITweener
     {
-        T comp = go.GetComponent<T>();
-        if (comp == null)
+        T tween = go.GetComponent<T>();
+        if (tween == null)
         {
-            comp = go.AddComponent<T>();
+            tween = go.AddComponent<T>();
         }
-        comp.mStarted = false;
-        comp.duration = duration;
-        comp.mFactor = 0f;
-        comp.mAmountPerDelta = Mathf.Abs(comp.amountPerDelta);
-        comp.style = Style.Once;
-        comp.animationCurve = new AnimationCurve(new Keyframe(0f, 0f, 0f, 1f), new Keyframe(1f, 1f, 1f, 0f));
-        comp.enabled = true;
-        return comp;
+        tween.duration = duration;
+        tween.style = Style.Once;
+        tween.animationCurve = StraightLine();
+        tween.progress = 0f;
+        tween.towardsEnd = true;
+        tween.begun = false;
+        tween.enabled = true;
+        return tween;
     }
 }

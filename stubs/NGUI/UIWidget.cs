@@ -22,36 +22,36 @@ public class UIWidget : UIRect
     /// <summary>Called when the width or height changes.</summary>
     public OnDimensionsChanged onChange;
 
-    [SerializeField] protected Color mColor = Color.white;
-    [SerializeField] protected Pivot mPivot = Pivot.Center;
-    [SerializeField] protected int mWidth = 100;
-    [SerializeField] protected int mHeight = 100;
-    [SerializeField] protected int mDepth = 0;
-    [SerializeField] protected Material mMat;
+    [SerializeField] protected Color tint = Color.white;
+    [SerializeField] protected Pivot pivotPoint = Pivot.Center;
+    [SerializeField] protected int sizeX = 100;
+    [SerializeField] protected int sizeY = 100;
+    [SerializeField] protected int drawDepth = 0;
+    [SerializeField] protected Material ownMaterial;
 
     /// <summary>Set when something visible changed since the widget was last drawn.</summary>
-    protected bool mChanged = true;
-    UIPanel mPanel;
+    protected bool changed = true;
+    UIPanel ownPanel;
 
     public Color color
     {
-        get { return mColor; }
+        get { return tint; }
         set
         {
-            if (!mColor.Equals(value))
+            if (!tint.Equals(value))
             {
-                mColor = value;
-                mChanged = true;
+                tint = value;
+                changed = true;
             }
         }
     }
 
     public override float alpha
     {
-        get { return mColor.a; }
+        get { return tint.a; }
         set
         {
-            Color c = mColor;
+            Color c = tint;
             c.a = value;
             color = c;
         }
@@ -59,27 +59,27 @@ public class UIWidget : UIRect
 
     public int width
     {
-        get { return mWidth; }
-        set { SetDimensions(value, mHeight); }
+        get { return sizeX; }
+        set { SetDimensions(value, sizeY); }
     }
 
     public int height
     {
-        get { return mHeight; }
-        set { SetDimensions(mWidth, value); }
+        get { return sizeY; }
+        set { SetDimensions(sizeX, value); }
     }
 
     public void SetDimensions(int w, int h)
     {
         w = Mathf.Max(w, 0);
         h = Mathf.Max(h, 0);
-        if (w == mWidth && h == mHeight)
+        if (w == sizeX && h == sizeY)
         {
             return;
         }
-        mWidth = w;
-        mHeight = h;
-        mChanged = true;
+        sizeX = w;
+        sizeY = h;
+        changed = true;
         if (onChange != null)
         {
             onChange();
@@ -91,36 +91,36 @@ public class UIWidget : UIRect
     /// </summary>
     public Pivot pivot
     {
-        get { return mPivot; }
+        get { return pivotPoint; }
         set
         {
-            if (mPivot == value)
+            if (pivotPoint == value)
             {
                 return;
             }
-            Vector2 before = NGUIMath.GetPivotOffset(mPivot);
+            Vector2 before = NGUIMath.GetPivotOffset(pivotPoint);
             Vector2 after = NGUIMath.GetPivotOffset(value);
-            mPivot = value;
-            Vector3 shift = new Vector3((after.x - before.x) * mWidth, (after.y - before.y) * mHeight, 0f);
+            pivotPoint = value;
+            Vector3 shift = new Vector3((after.x - before.x) * sizeX, (after.y - before.y) * sizeY, 0f);
             cachedTransform.position = cachedTransform.localToWorldMatrix.MultiplyPoint(shift);
-            mChanged = true;
+            changed = true;
         }
     }
 
     public Vector2 pivotOffset
     {
-        get { return NGUIMath.GetPivotOffset(mPivot); }
+        get { return NGUIMath.GetPivotOffset(pivotPoint); }
     }
 
     public int depth
     {
-        get { return mDepth; }
+        get { return drawDepth; }
         set
         {
-            if (mDepth != value)
+            if (drawDepth != value)
             {
-                mDepth = value;
-                mChanged = true;
+                drawDepth = value;
+                changed = true;
             }
         }
     }
@@ -130,37 +130,37 @@ public class UIWidget : UIRect
     {
         get
         {
-            if (mPanel == null)
+            if (ownPanel == null)
             {
-                mPanel = NGUITools.FindInParents<UIPanel>(cachedGameObject);
+                ownPanel = NGUITools.FindInParents<UIPanel>(cachedGameObject);
             }
-            return mPanel;
+            return ownPanel;
         }
     }
 
     public virtual Material material
     {
-        get { return mMat; }
+        get { return ownMaterial; }
         set
         {
-            if (mMat != value)
+            if (ownMaterial != value)
             {
-                mMat = value;
-                mChanged = true;
+                ownMaterial = value;
+                changed = true;
             }
         }
     }
 
     public virtual Texture mainTexture
     {
-        get { return mMat != null ? mMat.mainTexture : null; }
+        get { return ownMaterial != null ? ownMaterial.mainTexture : null; }
         set
         {
-            if (mMat != null)
+            if (ownMaterial != null)
             {
-                mMat.mainTexture = value;
+                ownMaterial.mainTexture = value;
             }
-            mChanged = true;
+            changed = true;
         }
     }
 
@@ -194,10 +194,10 @@ public class UIWidget : UIRect
         get
         {
             Vector2 p = pivotOffset;
-            float x0 = -p.x * mWidth;
-            float y0 = -p.y * mHeight;
-            float x1 = x0 + mWidth;
-            float y1 = y0 + mHeight;
+            float x0 = -p.x * sizeX;
+            float y0 = -p.y * sizeY;
+            float x1 = x0 + sizeX;
+            float y1 = y0 + sizeY;
             return new Vector3[] { new Vector3(x0, y0, 0f), new Vector3(x0, y1, 0f), new Vector3(x1, y1, 0f), new Vector3(x1, y0, 0f) };
         }
     }
@@ -244,14 +244,14 @@ public class UIWidget : UIRect
 
     public virtual void MarkAsChanged()
     {
-        mChanged = true;
+        changed = true;
     }
 
     /// <summary>Forgets the cached panel after the widget moved to another parent.</summary>
     public void ParentHasChanged()
     {
-        mPanel = null;
-        mChanged = true;
+        ownPanel = null;
+        changed = true;
     }
 
     protected override void OnAnchor()
@@ -259,9 +259,9 @@ public class UIWidget : UIRect
         Transform parent = cachedTransform.parent;
         Vector3 pos = cachedTransform.localPosition;
         Vector2 p = pivotOffset;
-        float left = pos.x - p.x * mWidth;
-        float bottom = pos.y - p.y * mHeight;
-        Vector4 r = AnchorRect(new Vector4(left, bottom, left + mWidth, bottom + mHeight), parent);
+        float left = pos.x - p.x * sizeX;
+        float bottom = pos.y - p.y * sizeY;
+        Vector4 r = AnchorRect(new Vector4(left, bottom, left + sizeX, bottom + sizeY), parent);
         cachedTransform.localPosition = new Vector3(Mathf.Lerp(r.x, r.z, p.x), Mathf.Lerp(r.y, r.w, p.y), pos.z);
         SetDimensions(Mathf.RoundToInt(r.z - r.x), Mathf.RoundToInt(r.w - r.y));
     }
