@@ -8,37 +8,26 @@ public static class NGUIText
     {
         Automatic,
         Left,
-        Center,
-        Right,
-        Justified,
     }
 
     /// <summary>The font to measure with (a UnityEngine.Object: the engine stand-in has no Font type).</summary>
     public static Object dynamicFont;
     public static int fontSize = 16;
     public static float fontScale = 1f;
-    public static int spacingX = 0;
-    public static int spacingY = 0;
-    public static int rectWidth = 1000000;
+    /// <summary>The width labels wrap their text at.</summary>
+    internal static int rectWidth = 1000000;
 
-    public static float finalSize = 16f;
-    public static float finalLineHeight = 16f;
+    static float finalSize = 16f;
 
-    public static void Update()
-    {
-        Update(true);
-    }
-
-    /// <summary>Works out the final glyph size and line height from the settings above.</summary>
+    /// <summary>Works out the glyph size from the settings above.</summary>
     public static void Update(bool request)
     {
         finalSize = fontSize * fontScale;
-        finalLineHeight = finalSize + spacingY;
     }
 
     static float GlyphWidth
     {
-        get { return finalSize * 0.5f + spacingX; }
+        get { return finalSize * 0.5f; }
     }
 
     /// <summary>Size of the text as printed (symbols take no room).</summary>
@@ -54,7 +43,7 @@ public static class NGUIText
         {
             longest = Mathf.Max(longest, StripSymbols(line).Length);
         }
-        return new Vector2(longest * GlyphWidth, lines.Length * finalLineHeight - spacingY);
+        return new Vector2(longest * GlyphWidth, lines.Length * finalSize);
     }
 
     /// <summary>Breaks the text into lines at spaces so that no line is wider than rectWidth.</summary>

@@ -32,14 +32,6 @@ public static class NGUITools
         }
     }
 
-    /// <summary>A new empty object under the parent, on the parent's layer.</summary>
-    public static GameObject AddChild(GameObject parent)
-    {
-        GameObject go = new GameObject("GameObject");
-        Attach(go, parent);
-        return go;
-    }
-
     /// <summary>A copy of the prefab under the parent, at its origin, on the parent's layer.</summary>
     public static GameObject AddChild(GameObject parent, GameObject prefab)
     {
@@ -65,25 +57,14 @@ public static class NGUITools
         go.layer = parent.layer;
     }
 
-    /// <summary>A new child object holding a widget of type T, drawn above the parent's widgets.</summary>
-    public static T AddWidget<T>(GameObject go) where T : UIWidget
-    {
-        int depth = CalculateNextDepth(go);
-        GameObject child = AddChild(go);
-        child.name = typeof(T).Name;
-        T widget = child.AddComponent<T>();
-        widget.width = 100;
-        widget.height = 100;
-        widget.depth = depth;
-        return widget;
-    }
-
-    /// <summary>A new child sprite showing the atlas's sprite (sliced if the sprite has a border).</summary>
+    /// <summary>A new child object holding a sprite that shows the atlas's sprite, drawn above the parent's widgets.</summary>
     public static UISprite AddSprite(GameObject go, UIAtlas atlas, string spriteName)
     {
-        UISpriteData sp = atlas != null ? atlas.GetSprite(spriteName) : null;
-        UISprite sprite = AddWidget<UISprite>(go);
-        sprite.type = (sp == null || !sp.hasBorder) ? UIBasicSprite.Type.Simple : UIBasicSprite.Type.Sliced;
+        int depth = CalculateNextDepth(go);
+        GameObject child = new GameObject("UISprite");
+        Attach(child, go);
+        UISprite sprite = child.AddComponent<UISprite>();
+        sprite.depth = depth;
         sprite.atlas = atlas;
         sprite.spriteName = spriteName;
         return sprite;

@@ -4,11 +4,8 @@ using UnityEngine;
 [RequireComponent(typeof(UIPanel))]
 public class SpringPanel : MonoBehaviour
 {
-    public delegate void OnFinished();
-
     public Vector3 target = Vector3.zero;
-    public float strength = 10f;
-    public OnFinished onFinished;
+    float strength = 10f;
 
     void Update()
     {
@@ -36,10 +33,6 @@ public class SpringPanel : MonoBehaviour
         {
             sv.UpdateScrollbars(false);
         }
-        if (done && onFinished != null)
-        {
-            onFinished();
-        }
     }
 
     /// <summary>Starts (or redirects) the glide of the panel's object to the position.</summary>
@@ -52,7 +45,6 @@ public class SpringPanel : MonoBehaviour
         }
         sp.target = pos;
         sp.strength = strength;
-        sp.onFinished = null;
         sp.enabled = true;
         return sp;
     }

@@ -3,19 +3,16 @@ using UnityEngine;
 
 public class SpringPosition : MonoBehaviour
 {
-    public delegate void OnFinished();
-
-    public Vector3 target = Vector3.zero;
-    public float strength = 10f;
-    public bool worldSpace = false;
     /// <summary>Refresh the scroll bars of the scroll view above while moving.</summary>
     public bool updateScrollView = false;
-    public OnFinished onFinished;
+
+    Vector3 target = Vector3.zero;
+    float strength = 10f;
 
     void Update()
     {
         Transform t = transform;
-        Vector3 pos = worldSpace ? t.position : t.localPosition;
+        Vector3 pos = t.localPosition;
         pos = Vector3.Lerp(pos, target, NGUIMath.SpringLerp(strength, Time.deltaTime));
         bool done = (pos - target).sqrMagnitude < 0.01f;
         if (done)
@@ -23,14 +20,7 @@ public class SpringPosition : MonoBehaviour
             pos = target;
             enabled = false;
         }
-        if (worldSpace)
-        {
-            t.position = pos;
-        }
-        else
-        {
-            t.localPosition = pos;
-        }
+        t.localPosition = pos;
         if (updateScrollView)
         {
             UIScrollView sv = NGUITools.FindInParents<UIScrollView>(gameObject);
@@ -38,10 +28,6 @@ public class SpringPosition : MonoBehaviour
             {
                 sv.UpdateScrollbars(true);
             }
-        }
-        if (done && onFinished != null)
-        {
-            onFinished();
         }
     }
 
@@ -55,7 +41,6 @@ public class SpringPosition : MonoBehaviour
         }
         sp.target = pos;
         sp.strength = strength;
-        sp.onFinished = null;
         sp.enabled = true;
         return sp;
     }

@@ -1,4 +1,4 @@
-// Replaces NGUI: UIAnchor, which places its object at a side of the screen or of a container widget, plus relative and pixel offsets.
+// Replaces NGUI: UIAnchor, which places its object at a side of the screen, plus relative and pixel offsets.
 using UnityEngine;
 
 public class UIAnchor : MonoBehaviour
@@ -16,56 +16,28 @@ public class UIAnchor : MonoBehaviour
         Center,
     }
 
-    public Camera uiCamera;
-    /// <summary>Anchor to this object's widget or panel instead of the screen.</summary>
-    public GameObject container;
     public Side side = Side.Center;
-    public bool runOnlyOnce = true;
-    /// <summary>Offset as a fraction of the area's size.</summary>
+    /// <summary>Offset as a fraction of the screen's size.</summary>
     public Vector2 relativeOffset = Vector2.zero;
     public Vector2 pixelOffset = Vector2.zero;
 
+    Camera uiCamera;
+
+    /// <summary>Places the object once, when it starts; ForceUpdate places it again.</summary>
     void Start()
     {
-        if (uiCamera == null)
-        {
-            uiCamera = NGUITools.FindCameraForLayer(gameObject.layer);
-        }
-        Update();
-    }
-
-    void Update()
-    {
+        uiCamera = NGUITools.FindCameraForLayer(gameObject.layer);
         ForceUpdate();
-        if (runOnlyOnce && Application.isPlaying)
-        {
-            enabled = false;
-        }
     }
 
     /// <summary>
-    /// Places the object now. Over a container, in the parent's space; over the screen, through the
-    /// camera if there is one, else with the screen centred on the parent.
+    /// Places the object now at its side of the screen: through the camera if there is one, else
+    /// with the screen centred on the parent.
     /// </summary>
     public void ForceUpdate()
     {
         Transform t = transform;
         Vector2 f = SideFactor(side);
-        UIRect rect = container != null ? container.GetComponent<UIRect>() : null;
-        if (rect != null)
-        {
-            Transform parent = t.parent;
-            Vector3 a = rect.worldCorners[0];
-            Vector3 b = rect.worldCorners[2];
-            if (parent != null)
-            {
-                a = parent.InverseTransformPoint(a);
-                b = parent.InverseTransformPoint(b);
-            }
-            Vector2 size = new Vector2(b.x - a.x, b.y - a.y);
-            t.localPosition = new Vector3(a.x + (f.x + relativeOffset.x) * size.x + pixelOffset.x, a.y + (f.y + relativeOffset.y) * size.y + pixelOffset.y, t.localPosition.z);
-            return;
-        }
         Vector2 screen = new Vector2(Screen.width, Screen.height);
         Vector2 v = new Vector2((f.x + relativeOffset.x) * screen.x + pixelOffset.x, (f.y + relativeOffset.y) * screen.y + pixelOffset.y);
         if (uiCamera != null)

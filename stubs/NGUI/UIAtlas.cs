@@ -6,12 +6,6 @@ public class UIAtlas : MonoBehaviour
 {
     [SerializeField] List<UISpriteData> spriteTable = new List<UISpriteData>();
 
-    public List<UISpriteData> spriteList
-    {
-        get { return spriteTable; }
-        set { spriteTable = value; }
-    }
-
     /// <summary>The sprite of this name, or null if the atlas has none.</summary>
     public UISpriteData GetSprite(string name)
     {

@@ -1,32 +1,18 @@
-// Replaces NGUI: UIButton. Keeps its enabled state and the sprite of each state, and runs its onClick list when UICamera sends it OnClick.
+// Replaces NGUI: UIButton. Keeps whether it is enabled, shows its normal or disabled sprite on its object's sprite, and runs its onClick list when UICamera sends it OnClick.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UIButton : UIWidgetContainer
 {
-    public enum State
-    {
-        Normal,
-        Hover,
-        Pressed,
-        Disabled,
-    }
+    /// <summary>Set while a button's onClick list runs: a click that the list itself causes is not run.</summary>
+    static bool clicking;
 
-    /// <summary>The button whose onClick list is running (null otherwise).</summary>
-    public static UIButton current;
-
-    /// <summary>The object whose sprite shows the state (this object if not set).</summary>
-    public GameObject tweenTarget;
-    public string hoverSprite;
-    public string pressedSprite;
     public List<EventDelegate> onClick = new List<EventDelegate>();
 
     [SerializeField] string spriteWhenNormal;
     [SerializeField] string spriteWhenDisabled;
 
-    State currentState = State.Normal;
-    UISprite sprite;
-    bool initialised;
+    bool normalTaken;
 
     /// <summary>
     /// Whether the button reacts: enabled, and its collider (if it has one) enabled. Headless
@@ -55,95 +41,75 @@ public class UIButton : UIWidgetContainer
             {
                 enabled = value;
             }
-            SetState(value ? State.Normal : State.Disabled);
+            ShowState();
         }
     }
 
-    public State state
-    {
-        get { return currentState; }
-    }
-
+    /// <summary>The sprite shown while enabled (at first, the one the object's sprite shows).</summary>
     public string normalSprite
     {
-        get { Init(); return spriteWhenNormal; }
+        get { TakeNormalSprite(); return spriteWhenNormal; }
         set
         {
-            Init();
+            TakeNormalSprite();
             spriteWhenNormal = value;
-            SetState(currentState);
+            ShowState();
         }
     }
 
+    /// <summary>The sprite shown while disabled (the normal one if none).</summary>
     public string disabledSprite
     {
         get { return spriteWhenDisabled; }
         set
         {
             spriteWhenDisabled = value;
-            SetState(currentState);
+            ShowState();
         }
     }
 
-    void Init()
+    void TakeNormalSprite()
     {
-        if (initialised)
+        if (normalTaken)
         {
             return;
         }
-        initialised = true;
-        if (tweenTarget == null)
-        {
-            tweenTarget = gameObject;
-        }
-        sprite = tweenTarget.GetComponent<UISprite>();
+        normalTaken = true;
+        UISprite sprite = GetComponent<UISprite>();
         if (string.IsNullOrEmpty(spriteWhenNormal) && sprite != null)
         {
             spriteWhenNormal = sprite.spriteName;
         }
     }
 
-    /// <summary>Shows the state's sprite (the normal one if the state has none).</summary>
-    public void SetState(State s)
+    void ShowState()
     {
-        Init();
-        currentState = s;
-        if (sprite == null)
+        TakeNormalSprite();
+        UISprite sprite = GetComponent<UISprite>();
+        if (sprite != null)
         {
-            return;
+            sprite.spriteName = !isEnabled && !string.IsNullOrEmpty(spriteWhenDisabled) ? spriteWhenDisabled : spriteWhenNormal;
         }
-        string name = s == State.Hover ? hoverSprite : s == State.Pressed ? pressedSprite : s == State.Disabled ? spriteWhenDisabled : null;
-        sprite.spriteName = string.IsNullOrEmpty(name) ? spriteWhenNormal : name;
     }
 
     protected virtual void Start()
     {
-        SetState(isEnabled ? State.Normal : State.Disabled);
-    }
-
-    protected virtual void OnHover(bool isOver)
-    {
-        if (isEnabled)
-        {
-            SetState(isOver ? State.Hover : State.Normal);
-        }
-    }
-
-    protected virtual void OnPress(bool isPressed)
-    {
-        if (isEnabled)
-        {
-            SetState(isPressed ? State.Pressed : State.Normal);
-        }
+        ShowState();
     }
 
     protected virtual void OnClick()
     {
-        if (current == null && isEnabled)
+        if (!clicking && isEnabled)
         {
-            current = this;
-            EventDelegate.Execute(onClick);
-            current = null;
+            clicking = true;
+            try
+            {
+                EventDelegate.Execute(onClick);
+            }
+            finally
+            {
+                clicking = false;
+            }
         }
     }
 }

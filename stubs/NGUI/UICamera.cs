@@ -12,8 +12,6 @@ public class UICamera : MonoBehaviour
     {
         public Vector2 pos;
         public Vector2 delta;
-        public GameObject current;
-        public GameObject pressed;
     }
 
     public static List<UICamera> list = new List<UICamera>();
@@ -23,7 +21,6 @@ public class UICamera : MonoBehaviour
     public static int currentTouchID = -1;
 
     public static GameObject hoveredObject;
-    public static RaycastHit lastHit;
 
     public bool allowMultiTouch = true;
 
@@ -119,15 +116,12 @@ public class UICamera : MonoBehaviour
     {
         currentTouchID = -1;
         currentTouch = GetTouch(-1);
-        currentTouch.current = go;
-        currentTouch.pressed = go;
         currentTouch.delta = Vector2.zero;
         hoveredObject = go;
         Notify(go, "OnPress", true);
         selectedObject = go;
         Notify(go, "OnPress", false);
         Notify(go, "OnClick", null);
-        currentTouch.pressed = null;
     }
 
     /// <summary>

@@ -6,7 +6,6 @@ public class UILabel : UIWidget
     public enum Overflow
     {
         ShrinkContent,
-        ClampContent,
         ResizeFreely,
         ResizeHeight,
     }
@@ -104,7 +103,7 @@ public class UILabel : UIWidget
         NGUIText.dynamicFont = ttf;
         NGUIText.fontSize = textSize;
         NGUIText.fontScale = 1f;
-        NGUIText.rectWidth = overflowMode == Overflow.ResizeFreely ? 1000000 : sizeX;
+        NGUIText.rectWidth = overflowMode == Overflow.ResizeFreely ? 1000000 : width;
         NGUIText.Update(false);
         shownText = NGUIText.WrapText(textValue);
         Vector2 size = NGUIText.CalculatePrintedSize(shownText);
@@ -114,13 +113,7 @@ public class UILabel : UIWidget
         }
         else if (overflowMode == Overflow.ResizeHeight)
         {
-            SetDimensions(sizeX, Mathf.CeilToInt(size.y));
+            SetDimensions(width, Mathf.CeilToInt(size.y));
         }
-    }
-
-    public override void MakePixelPerfect()
-    {
-        base.MakePixelPerfect();
-        ProcessText();
     }
 }

@@ -53,7 +53,7 @@ public class UIPanel : UIRect
         }
     }
 
-    public Vector2 GetViewSize()
+    Vector2 GetViewSize()
     {
         return hasClipping ? new Vector2(clipArea.z, clipArea.w) : new Vector2(Screen.width, Screen.height);
     }
@@ -68,7 +68,7 @@ public class UIPanel : UIRect
         get { return GetViewSize().y; }
     }
 
-    public Vector3[] localCorners
+    Vector3[] localCorners
     {
         get
         {

@@ -67,7 +67,7 @@ public abstract class UIRect : MonoBehaviour
     /// <summary>Corners in world space: bottom-left, top-left, top-right, bottom-right.</summary>
     public abstract Vector3[] worldCorners { get; }
 
-    public bool isAnchored
+    bool isAnchored
     {
         get { return leftAnchor.target != null || rightAnchor.target != null || bottomAnchor.target != null || topAnchor.target != null; }
     }

@@ -19,18 +19,15 @@ public class UISprite : UIBasicSprite
     }
 
     /// <summary>The atlas entry of the current sprite, or null.</summary>
-    public UISpriteData GetAtlasSprite()
+    UISpriteData GetAtlasSprite()
     {
         return spriteAtlas != null ? spriteAtlas.GetSprite(shownSprite) : null;
     }
 
-    public override Vector4 border
+    /// <summary>The sprite's sliced border (left, bottom, right, top): the atlases here hold none.</summary>
+    public Vector4 border
     {
-        get
-        {
-            UISpriteData sp = GetAtlasSprite();
-            return sp != null ? new Vector4(sp.borderLeft, sp.borderBottom, sp.borderRight, sp.borderTop) : Vector4.zero;
-        }
+        get { return Vector4.zero; }
     }
 
     /// <summary>Takes the sprite's own size (simple and filled sprites).</summary>

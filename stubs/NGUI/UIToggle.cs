@@ -4,43 +4,40 @@ using UnityEngine;
 
 public class UIToggle : UIWidgetContainer
 {
-    public static List<UIToggle> list = new List<UIToggle>();
+    static List<UIToggle> list = new List<UIToggle>();
 
     /// <summary>The toggle whose onChange list is running (null otherwise).</summary>
     public static UIToggle current;
 
     /// <summary>Toggles with the same non-zero group are exclusive.</summary>
     public int group = 0;
-    public UIWidget activeSprite;
-    public bool startsActive = false;
-    /// <summary>Whether a grouped toggle may be switched off leaving none on.</summary>
-    public bool optionCanBeNone = false;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
+    [SerializeField] bool onAtStart;
     bool isOn = true;
     bool started;
 
-    /// <summary>NGUI's older name for startsActive.</summary>
+    /// <summary>Whether the toggle is on when it starts.</summary>
     public bool startsChecked
     {
-        get { return startsActive; }
-        set { startsActive = value; }
+        get { return onAtStart; }
+        set { onAtStart = value; }
     }
 
     /// <summary>
-    /// The state. Before Start, setting it only sets the starting state; a grouped toggle can't
-    /// be switched off directly unless optionCanBeNone.
+    /// The state. Before Start, setting it only sets the starting state; a grouped toggle is switched
+    /// off by switching on another of its group.
     /// </summary>
     public bool value
     {
-        get { return started ? isOn : startsActive; }
+        get { return started ? isOn : onAtStart; }
         set
         {
             if (!started)
             {
-                startsActive = value;
+                onAtStart = value;
             }
-            else if (group == 0 || value || optionCanBeNone)
+            else if (group == 0 || value)
             {
                 Set(value);
             }
@@ -72,9 +69,9 @@ public class UIToggle : UIWidgetContainer
 
     void Start()
     {
-        isOn = !startsActive;
+        isOn = !onAtStart;
         started = true;
-        Set(startsActive);
+        Set(onAtStart);
     }
 
     void OnClick()
@@ -89,7 +86,7 @@ public class UIToggle : UIWidgetContainer
     {
         if (!started)
         {
-            startsActive = state;
+            onAtStart = state;
             return;
         }
         if (isOn == state)
@@ -107,10 +104,6 @@ public class UIToggle : UIWidgetContainer
             }
         }
         isOn = state;
-        if (activeSprite != null)
-        {
-            activeSprite.alpha = state ? 1f : 0f;
-        }
         UIToggle before = current;
         current = this;
         EventDelegate.Execute(onChange);

@@ -22,16 +22,13 @@ public class UIWidget : UIRect
     /// <summary>Called when the width or height changes.</summary>
     public OnDimensionsChanged onChange;
 
-    [SerializeField] protected Color tint = Color.white;
-    [SerializeField] protected Pivot pivotPoint = Pivot.Center;
-    [SerializeField] protected int sizeX = 100;
-    [SerializeField] protected int sizeY = 100;
-    [SerializeField] protected int drawDepth = 0;
-    [SerializeField] protected Material ownMaterial;
+    [SerializeField] Color tint = Color.white;
+    [SerializeField] Pivot pivotPoint = Pivot.Center;
+    [SerializeField] int sizeX = 100;
+    [SerializeField] int sizeY = 100;
+    [SerializeField] int drawDepth = 0;
+    [SerializeField] Material ownMaterial;
 
-    /// <summary>Set when something visible changed since the widget was last drawn.</summary>
-    protected bool changed = true;
-    UIPanel ownPanel;
 
     public Color color
     {
@@ -41,7 +38,6 @@ public class UIWidget : UIRect
             if (!tint.Equals(value))
             {
                 tint = value;
-                changed = true;
             }
         }
     }
@@ -79,7 +75,6 @@ public class UIWidget : UIRect
         }
         sizeX = w;
         sizeY = h;
-        changed = true;
         if (onChange != null)
         {
             onChange();
@@ -103,11 +98,10 @@ public class UIWidget : UIRect
             pivotPoint = value;
             Vector3 shift = new Vector3((after.x - before.x) * sizeX, (after.y - before.y) * sizeY, 0f);
             cachedTransform.position = cachedTransform.localToWorldMatrix.MultiplyPoint(shift);
-            changed = true;
         }
     }
 
-    public Vector2 pivotOffset
+    Vector2 pivotOffset
     {
         get { return NGUIMath.GetPivotOffset(pivotPoint); }
     }
@@ -120,21 +114,7 @@ public class UIWidget : UIRect
             if (drawDepth != value)
             {
                 drawDepth = value;
-                changed = true;
             }
-        }
-    }
-
-    /// <summary>The panel the widget belongs to (the nearest in its parents).</summary>
-    public UIPanel panel
-    {
-        get
-        {
-            if (ownPanel == null)
-            {
-                ownPanel = NGUITools.FindInParents<UIPanel>(cachedGameObject);
-            }
-            return ownPanel;
         }
     }
 
@@ -146,7 +126,6 @@ public class UIWidget : UIRect
             if (ownMaterial != value)
             {
                 ownMaterial = value;
-                changed = true;
             }
         }
     }
@@ -160,14 +139,7 @@ public class UIWidget : UIRect
             {
                 ownMaterial.mainTexture = value;
             }
-            changed = true;
         }
-    }
-
-    /// <summary>Sliced border (left, bottom, right, top).</summary>
-    public virtual Vector4 border
-    {
-        get { return Vector4.zero; }
     }
 
     public bool hasBoxCollider
@@ -189,7 +161,7 @@ public class UIWidget : UIRect
     }
 
     /// <summary>Corners in the widget's own space: bottom-left, top-left, top-right, bottom-right.</summary>
-    public Vector3[] localCorners
+    Vector3[] localCorners
     {
         get
         {
@@ -242,16 +214,14 @@ public class UIWidget : UIRect
         cachedTransform.localPosition = new Vector3(Mathf.Round(pos.x), Mathf.Round(pos.y), Mathf.Round(pos.z));
     }
 
+    /// <summary>Nothing is drawn here, so nothing waits to be redrawn.</summary>
     public virtual void MarkAsChanged()
     {
-        changed = true;
     }
 
-    /// <summary>Forgets the cached panel after the widget moved to another parent.</summary>
+    /// <summary>The widget moved to another parent: nothing is cached here that this would change.</summary>
     public void ParentHasChanged()
     {
-        ownPanel = null;
-        changed = true;
     }
 
     protected override void OnAnchor()
