@@ -46,7 +46,7 @@ public static class NGUIMath
         return CalculateRelativeWidgetBounds(relativeTo, content, false);
     }
 
-    public static Bounds CalculateRelativeWidgetBounds(Transform relativeTo, Transform content, bool considerInactive)
+    static Bounds CalculateRelativeWidgetBounds(Transform relativeTo, Transform content, bool considerInactive)
     {
         if (relativeTo == null || content == null)
         {

@@ -3,11 +3,11 @@ using UnityEngine;
 
 public class TweenAlpha : UITweener
 {
-    public float from = 1f;
-    public float to = 1f;
+    float from = 1f;
+    float to = 1f;
 
     /// <summary>The alpha of the faded widget or panel (1 if there is none).</summary>
-    public float value
+    float value
     {
         get
         {

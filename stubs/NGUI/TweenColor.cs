@@ -3,10 +3,10 @@ using UnityEngine;
 
 public class TweenColor : UITweener
 {
-    public Color from = Color.white;
-    public Color to = Color.white;
+    Color from = Color.white;
+    Color to = Color.white;
 
-    public Color value
+    Color value
     {
         get
         {

@@ -3,10 +3,10 @@ using UnityEngine;
 
 public class TweenRotation : UITweener
 {
-    public Vector3 from;
-    public Vector3 to;
+    Vector3 from;
+    Vector3 to;
 
-    public Quaternion value
+    Quaternion value
     {
         get { return transform.localRotation; }
         set { transform.localRotation = value; }

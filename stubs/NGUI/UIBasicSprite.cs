@@ -6,7 +6,6 @@ public abstract class UIBasicSprite : UIWidget
     public enum Type
     {
         Simple,
-        Sliced,
         Filled,
     }
 

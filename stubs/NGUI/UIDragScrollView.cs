@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class UIDragScrollView : MonoBehaviour
 {
-    public UIScrollView scrollView;
+    [SerializeField] UIScrollView scrollView;
 
     bool findScrollView;
 

@@ -1,4 +1,4 @@
-// Replaces NGUI: UIGrid, which lays its children out in fixed-size cells, row by row (or column by column), at start and whenever asked.
+// Replaces NGUI: UIGrid, which lays its children out in fixed-size cells, row by row, at start and whenever asked.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -9,7 +9,6 @@ public class UIGrid : UIWidgetContainer
     public enum Arrangement
     {
         Horizontal,
-        Vertical,
     }
 
     public Arrangement arrangement = Arrangement.Horizontal;
@@ -102,9 +101,7 @@ public class UIGrid : UIWidgetContainer
         foreach (Transform t in list)
         {
             float depth = t.localPosition.z;
-            Vector3 pos = arrangement == Arrangement.Horizontal ?
-                new Vector3(cellWidth * col, -cellHeight * row, depth) :
-                new Vector3(cellWidth * row, -cellHeight * col, depth);
+            Vector3 pos = new Vector3(cellWidth * col, -cellHeight * row, depth);
             if (animateSmoothly && Application.isPlaying)
             {
                 SpringPosition.Begin(t.gameObject, pos, 15f).updateScrollView = true;

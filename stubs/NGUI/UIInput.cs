@@ -11,7 +11,7 @@ public class UIInput : MonoBehaviour
     public static UIInput current;
 
     /// <summary>The input that has the selection.</summary>
-    public static UIInput selection;
+    static UIInput selection;
 
     /// <summary>The on-screen keyboard, opened on phones when an input is selected.</summary>
     protected static TouchScreenKeyboard mKeyboard;

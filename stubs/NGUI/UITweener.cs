@@ -1,6 +1,6 @@
 // Replaces NGUI: UITweener, the base of the Tween* components. A tween runs from its start value (0) to its end value
-// (1) over its duration, after its delay: once, looping, or ping-ponging between the two, shaped by its easing
-// method and curve; a tween that plays once turns itself off at the end and runs onFinished.
+// (1) over its duration: once, looping, or ping-ponging between the two, shaped by its easing method and curve; a
+// tween that plays once turns itself off at the end and runs its finished callbacks.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,38 +25,19 @@ public abstract class UITweener : MonoBehaviour
     public Style style = Style.Once;
     /// <summary>Shapes the eased progress (a straight line unless the caller sets one).</summary>
     public AnimationCurve animationCurve = StraightLine();
-    public float delay = 0f;
     public float duration = 1f;
-    public List<EventDelegate> onFinished = new List<EventDelegate>();
+
+    List<EventDelegate> onFinished = new List<EventDelegate>();
 
     /// <summary>Where the tween is: 0 at the start value, 1 at the end value.</summary>
     float progress;
     /// <summary>True while playing towards the end value, false while playing back to the start.</summary>
     bool towardsEnd = true;
-    /// <summary>False until the first frame after a (re)start, which begins the wait of the delay.</summary>
-    bool begun;
-    float delayLeft;
 
     protected virtual void Update()
     {
-        float seconds = Time.deltaTime;
-        if (!this.begun)
-        {
-            this.begun = true;
-            this.delayLeft = this.delay;
-        }
-        if (this.delayLeft > 0f)
-        {
-            this.delayLeft -= seconds;
-            if (this.delayLeft > 0f)
-            {
-                return;
-            }
-            seconds = -this.delayLeft;
-        }
-
         // A tween of no duration goes the whole way at once.
-        float step = this.duration > 0f ? seconds / this.duration : 1f;
+        float step = this.duration > 0f ? Time.deltaTime / this.duration : 1f;
         this.progress += this.towardsEnd ? step : -step;
         if (this.style == Style.Loop)
         {
@@ -110,10 +91,9 @@ public abstract class UITweener : MonoBehaviour
         this.enabled = true;
     }
 
-    /// <summary>Puts the value back where the current direction starts; the delay is waited again.</summary>
+    /// <summary>Puts the value back where the current direction starts.</summary>
     public void ResetToBeginning()
     {
-        this.begun = false;
         this.progress = this.towardsEnd ? 0f : 1f;
         this.Show(this.progress);
     }
@@ -163,7 +143,6 @@ public abstract class UITweener : MonoBehaviour
         tween.animationCurve = StraightLine();
         tween.progress = 0f;
         tween.towardsEnd = true;
-        tween.begun = false;
         tween.enabled = true;
         return tween;
     }
