@@ -28,7 +28,7 @@ namespace UnityEngine
             {
                 foreach (Camera camera in allCameras)
                 {
-                    if (camera.CompareTag("MainCamera"))
+                    if (camera.gameObject.tag == "MainCamera")
                     {
                         return camera;
                     }
@@ -89,7 +89,7 @@ namespace UnityEngine
             return new Vector3(Ratio(position.x - x0, this.pixelWidth), Ratio(position.y - y0, this.pixelHeight), position.z);
         }
 
-        public Vector3 ViewportToScreenPoint(Vector3 position)
+        Vector3 ViewportToScreenPoint(Vector3 position)
         {
             float x0 = this.rect.x * (this.pixelWidth / this.rect.width);
             float y0 = this.rect.y * (this.pixelHeight / this.rect.height);
@@ -105,7 +105,7 @@ namespace UnityEngine
         }
 
         /// <summary>World point to viewport (0..1); z is the distance in front of the camera.</summary>
-        public Vector3 WorldToViewportPoint(Vector3 position)
+        Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 local = Quaternion.Inverse(this.transform.rotation) * (position - this.transform.position);
             float halfHeight = this.orthographic ? this.orthographicSize : local.z * Mathf.Sin(this.fieldOfView * 0.5f * Mathf.Deg2Rad) / Mathf.Cos(this.fieldOfView * 0.5f * Mathf.Deg2Rad);

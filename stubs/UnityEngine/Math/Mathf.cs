@@ -64,21 +64,8 @@ namespace UnityEngine
             return Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
         }
 
-        public static float SmoothStep(float from, float to, float t)
-        {
-            t = Clamp01(t);
-            t = -2f * t * t * t + 3f * t * t;
-            return to * t + from * (1f - t);
-        }
-
         /// <summary>Loops t so that it is never larger than length and never smaller than 0.</summary>
         public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
-
-        public static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Abs(t - length);
-        }
 
         /// <summary>True when the two floats are equal within a small relative tolerance.</summary>
         public static bool Approximately(float a, float b)

@@ -51,17 +51,6 @@ namespace UnityEngine
             get { return GetComponent<ParticleSystem>(); }
         }
 
-        public string tag
-        {
-            get { return owner.tag; }
-            set { owner.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return owner.CompareTag(tag);
-        }
-
         public Component GetComponent(Type type)
         {
             return owner.GetComponent(type);
@@ -72,34 +61,14 @@ namespace UnityEngine
             return owner.GetComponent<T>();
         }
 
-        public Component GetComponent(string type)
-        {
-            return owner.GetComponent(type);
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return owner.GetComponents(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return owner.GetComponents<T>();
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            return owner.GetComponentInChildren(type);
-        }
-
         public T GetComponentInChildren<T>()
         {
             return owner.GetComponentInChildren<T>();
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return owner.GetComponentsInChildren(type, includeInactive);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -112,35 +81,6 @@ namespace UnityEngine
             return owner.GetComponentsInChildren<T>(includeInactive);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            return owner.GetComponentInParent<T>();
-        }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            owner.SendMessage(methodName, value, options);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            owner.SendMessage(methodName, null, options);
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            owner.SendMessageUpwards(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            owner.BroadcastMessage(methodName, parameter, options);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            owner.BroadcastMessage(methodName, null, options);
-        }
     }
 
     public class Behaviour : Component
@@ -183,19 +123,9 @@ namespace UnityEngine
     {
         internal bool awoken, onEnableSent, started;
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
-
         public void Invoke(string methodName, float time)
         {
             PlayerLoop.AddInvoke(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            PlayerLoop.AddInvoke(this, methodName, time, repeatRate);
         }
 
         public void CancelInvoke()
@@ -206,16 +136,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             PlayerLoop.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return PlayerLoop.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return PlayerLoop.IsInvoking(this, methodName);
         }
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -244,16 +164,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName)
         {
             Coroutine.Stop(this, c => c.methodName == methodName);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Coroutine.Stop(this, c => c.Runs(routine));
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            Coroutine.Stop(this, c => c == routine);
         }
 
         public void StopAllCoroutines()

@@ -92,11 +92,6 @@ namespace UnityEngine
             return c;
         }
 
-        internal bool Runs(IEnumerator r)
-        {
-            return routine == r;
-        }
-
         void Step()
         {
             try

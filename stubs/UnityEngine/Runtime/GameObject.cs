@@ -56,24 +56,9 @@ namespace UnityEngine
             get { return GetComponent<Collider>(); }
         }
 
-        public Animation animation
-        {
-            get { return GetComponent<Animation>(); }
-        }
-
-        public AudioSource audio
-        {
-            get { return GetComponent<AudioSource>(); }
-        }
-
         public Camera camera
         {
             get { return GetComponent<Camera>(); }
-        }
-
-        public ParticleSystem particleSystem
-        {
-            get { return GetComponent<ParticleSystem>(); }
         }
 
         public int layer { get; set; }
@@ -82,11 +67,6 @@ namespace UnityEngine
         {
             get { return tagName; }
             set { tagName = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return tagName == tag;
         }
 
         public bool activeSelf
@@ -174,18 +154,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return (T)(object)GetComponent(typeof(T));
-        }
-
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-            {
-                if (!c.destroyed && (c.GetType().Name == type || c.GetType().FullName == type))
-                {
-                    return c;
-                }
-            }
-            return null;
         }
 
         public Component[] GetComponents(Type type)
@@ -290,83 +258,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, SendMessageOptions options)
         {
             SendMessage(methodName, null, options);
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            List<GameObject> targets = new List<GameObject>();
-            for (Transform t = transformComponent; (object)t != null; t = t.parent)
-            {
-                targets.Add(t.gameObject);
-            }
-            Messages.Send(targets, methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            List<GameObject> targets = new List<GameObject>();
-            foreach (Transform t in transformComponent.GetComponentsInChildren<Transform>())
-            {
-                targets.Add(t.gameObject);
-            }
-            Messages.Send(targets, methodName, parameter, options);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            BroadcastMessage(methodName, null, options);
-        }
-
-        /// <summary>Finds an active object by name, or by path "a/b/c" from a root.</summary>
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in PlayerLoop.gameObjects.ToArray())
-            {
-                if (!go.activeInHierarchy)
-                {
-                    continue;
-                }
-                if (name.IndexOf('/') < 0)
-                {
-                    if (go.name == name)
-                    {
-                        return go;
-                    }
-                }
-                else if ((object)go.transform.parent == null)
-                {
-                    string path = name.StartsWith("/") ? name.Substring(1) : name;
-                    int slash = path.IndexOf('/');
-                    if (slash > 0 && go.name == path.Substring(0, slash))
-                    {
-                        Transform found = go.transform.Find(path.Substring(slash + 1));
-                        if ((object)found != null && found.gameObject.activeInHierarchy)
-                        {
-                            return found.gameObject;
-                        }
-                    }
-                }
-            }
-            return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in PlayerLoop.gameObjects)
-            {
-                if (go.activeInHierarchy && go.tagName == tag)
-                {
-                    list.Add(go);
-                }
-            }
-            return list.ToArray();
         }
     }
 }

@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Threading;
 
 namespace UnityEngine
 {
@@ -66,40 +65,12 @@ namespace UnityEngine
             RunDestroys();
             Coroutine.Run(Coroutine.Phase.EndOfFrame);
             RunDestroys();
-            Input.EndFrame();
             if (Application.quitRequested && !quitSent)
             {
                 quitSent = true;
                 SendToAll("OnApplicationQuit");
                 PlayerPrefs.Save();
             }
-        }
-
-        public static void RunFrames(int count)
-        {
-            for (int i = 0; i < count && !quitSent; i++)
-            {
-                RunFrame();
-            }
-        }
-
-        /// <summary>Runs frames until the condition holds, Application.Quit was called, or maxFrames ran.
-        /// sleepMs waits real time after each frame (for network replies). Returns the condition's value.</summary>
-        public static bool RunUntil(Func<bool> condition, int maxFrames = 100000, int sleepMs = 0)
-        {
-            for (int i = 0; i < maxFrames && !quitSent; i++)
-            {
-                if (condition != null && condition())
-                {
-                    return true;
-                }
-                RunFrame();
-                if (sleepMs > 0)
-                {
-                    Thread.Sleep(sleepMs);
-                }
-            }
-            return condition != null && condition();
         }
 
         /// <summary>Sends a message (e.g. "OnApplicationPause", true) to every script on an active object, as Unity
@@ -116,7 +87,7 @@ namespace UnityEngine
         }
 
         /// <summary>Forgets the whole world without sending messages: objects, prefabs, registered resources, invokes,
-        /// coroutines, Time, Input, quit state and the loaded level. Settings (FrameStep, LogToConsole, Levels,
+        /// coroutines, Time, quit state and the loaded level. Settings (FrameStep, LogToConsole, Levels,
         /// LevelLoading, Resources.Folder, Application values and log handlers, PlayerPrefs) are kept.</summary>
         public static void Reset()
         {
@@ -140,7 +111,6 @@ namespace UnityEngine
             Coroutine.running.Clear();
             Resources.registered.Clear();
             Time.Reset();
-            Input.Reset();
             Application.ResetState();
             quitSent = false;
         }
@@ -416,11 +386,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour target, string method)
         {
             invokes.RemoveAll(e => e.target == target && (method == null || e.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invokes.Exists(e => e.target == target && (method == null || e.method == method));
         }
 
         static void RunInvokes()
