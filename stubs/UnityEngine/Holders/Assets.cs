@@ -16,7 +16,7 @@ namespace UnityEngine
         }
 
         /// <summary>Puts an asset (named by its name) into the bundle.</summary>
-        public void Add(Object asset)
+        internal void Add(Object asset)
         {
             this.assets.Add(asset);
         }

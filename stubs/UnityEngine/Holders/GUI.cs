@@ -17,8 +17,6 @@ namespace UnityEngine
 
     public class GUIStyle
     {
-        public int fontSize { get; set; }
-
         /// <summary>A rough size: no fonts are measured here (8 by 16 pixels a character, one line per newline).</summary>
         public Vector2 CalcSize(GUIContent content)
         {

@@ -7,13 +7,7 @@ namespace UnityEngine
     public struct BoneWeight
     {
         public int boneIndex0;
-        public int boneIndex1;
-        public int boneIndex2;
-        public int boneIndex3;
         public float weight0;
-        public float weight1;
-        public float weight2;
-        public float weight3;
     }
 
     /// <summary>Mesh arrays; as in Unity, the getters and setters copy the arrays.</summary>

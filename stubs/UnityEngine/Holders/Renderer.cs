@@ -206,12 +206,6 @@ namespace UnityEngine
             this.floats[propertyName] = value;
         }
 
-        public float GetFloat(string propertyName)
-        {
-            float f;
-            return this.floats.TryGetValue(propertyName, out f) ? f : 0f;
-        }
-
         public void CopyPropertiesFromMaterial(Material mat)
         {
             foreach (KeyValuePair<string, Color> p in mat.colors)

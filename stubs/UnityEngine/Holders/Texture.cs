@@ -8,27 +8,19 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        ARGB4444 = 2,
         RGB24 = 3,
-        RGBA32 = 4,
         ARGB32 = 5,
     }
 
     public enum RenderTextureFormat
     {
         ARGB32 = 0,
-        Depth = 1,
-        ARGBHalf = 2,
-        RGB565 = 4,
         ARGB4444 = 5,
     }
 
     public enum RenderTextureReadWrite
     {
         Default = 0,
-        Linear = 1,
-        sRGB = 2,
     }
 
     public class Texture : Object

@@ -127,7 +127,6 @@ namespace UnityEngine
         }
 
         public Vector3 normal { get { return this.m_Normal; } }
-        public float distance { get { return this.m_Distance; } }
 
         public float GetDistanceToPoint(Vector3 point)
         {
@@ -153,8 +152,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
         public Collider collider { get; set; }
     }
 

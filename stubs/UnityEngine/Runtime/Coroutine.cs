@@ -29,9 +29,6 @@ namespace UnityEngine
 
     public enum ThreadPriority
     {
-        Low = 0,
-        BelowNormal = 1,
-        Normal = 2,
         High = 4
     }
 
@@ -43,11 +40,6 @@ namespace UnityEngine
         public bool isDone
         {
             get { return done; }
-        }
-
-        public float progress
-        {
-            get { return done ? 1f : 0f; }
         }
 
         public ThreadPriority priority { get; set; }

@@ -50,11 +50,6 @@ namespace UnityEngine
             Application.Emit(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace ?? "");
         }
 
-        public static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
-        }
-
         static string Text(object message)
         {
             return message == null ? "Null" : message.ToString();

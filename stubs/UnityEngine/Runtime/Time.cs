@@ -3,18 +3,12 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static float timeValue, unscaledTimeValue, delta, unscaledDelta;
+        internal static float timeValue, delta;
         internal static int frames;
-        static float scale = 1f;
 
         public static float deltaTime
         {
             get { return delta; }
-        }
-
-        public static float unscaledDeltaTime
-        {
-            get { return unscaledDelta; }
         }
 
         public static float time
@@ -22,15 +16,10 @@ namespace UnityEngine
             get { return timeValue; }
         }
 
-        public static float unscaledTime
-        {
-            get { return unscaledTimeValue; }
-        }
-
-        /// <summary>Simulated: advances by the unscaled frame step, so runs are repeatable.</summary>
+        /// <summary>Simulated: advances by the frame step, so runs are repeatable.</summary>
         public static float realtimeSinceStartup
         {
-            get { return unscaledTimeValue; }
+            get { return timeValue; }
         }
 
         public static int frameCount
@@ -38,26 +27,17 @@ namespace UnityEngine
             get { return frames; }
         }
 
-        public static float timeScale
-        {
-            get { return scale; }
-            set { scale = value; }
-        }
-
         internal static void Advance(float step)
         {
             frames++;
-            unscaledDelta = step;
-            unscaledTimeValue += step;
-            delta = step * scale;
-            timeValue += delta;
+            delta = step;
+            timeValue += step;
         }
 
         internal static void Reset()
         {
-            timeValue = unscaledTimeValue = delta = unscaledDelta = 0f;
+            timeValue = delta = 0f;
             frames = 0;
-            scale = 1f;
         }
     }
 }

@@ -82,11 +82,6 @@ namespace UnityEngine
             get { return rotation * Vector3.right; }
         }
 
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-        }
-
         public Matrix4x4 localToWorldMatrix
         {
             get
@@ -146,11 +141,6 @@ namespace UnityEngine
         {
             get { return parentT; }
             set { SetParent(value, true); }
-        }
-
-        public void SetParent(Transform newParent)
-        {
-            SetParent(newParent, true);
         }
 
         public void SetParent(Transform newParent, bool worldPositionStays)
