@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>A bundle of named assets; the first one added is the main asset.</summary>
+    /// <summary>A bundle of named assets (the first is the main asset); nothing is downloaded here, so it holds none.</summary>
     public class AssetBundle : Object
     {
         private readonly List<Object> assets = new List<Object>();
@@ -13,12 +13,6 @@ namespace UnityEngine
         public Object mainAsset
         {
             get { return this.assets.Count > 0 ? this.assets[0] : null; }
-        }
-
-        /// <summary>Puts an asset (named by its name) into the bundle.</summary>
-        internal void Add(Object asset)
-        {
-            this.assets.Add(asset);
         }
 
         public bool Contains(string name)
