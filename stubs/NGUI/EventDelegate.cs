@@ -29,25 +29,25 @@ public class EventDelegate
     /// <summary>Calls the callback, or the script's method of that name (taking no arguments).</summary>
     void Run()
     {
-        if (this.callback != null)
+        if (callback != null)
         {
-            this.callback();
+            callback();
             return;
         }
-        if (this.script == null || string.IsNullOrEmpty(this.handler))
+        if (script == null || string.IsNullOrEmpty(handler))
         {
             return;
         }
-        for (Type type = this.script.GetType(); type != null; type = type.BaseType)
+        for (Type type = script.GetType(); type != null; type = type.BaseType)
         {
-            MethodInfo method = type.GetMethod(this.handler, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            MethodInfo method = type.GetMethod(handler, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
             if (method != null)
             {
-                method.Invoke(this.script, null);
+                method.Invoke(script, null);
                 return;
             }
         }
-        Debug.LogError("No method '" + this.handler + "' on " + this.script.GetType());
+        Debug.LogError("No method '" + handler + "' on " + script.GetType());
     }
 
     /// <summary>Runs the entries the list holds when it is called, in order.</summary>
@@ -96,6 +96,6 @@ public class EventDelegate
 
     bool Holds(Callback other)
     {
-        return this.callback != null && this.callback.Equals(other);
+        return callback != null && callback.Equals(other);
     }
 }

@@ -11,12 +11,12 @@ public class TweenAlpha : UITweener
     {
         get
         {
-            UIRect faded = this.Faded();
+            UIRect faded = Faded();
             return faded != null ? faded.alpha : 1f;
         }
         set
         {
-            UIRect faded = this.Faded();
+            UIRect faded = Faded();
             if (faded != null)
             {
                 faded.alpha = value;
@@ -27,18 +27,18 @@ public class TweenAlpha : UITweener
     /// <summary>The widget or panel on this object, else the first one below it.</summary>
     UIRect Faded()
     {
-        UIRect own = this.GetComponent<UIRect>();
-        return own != null ? own : this.GetComponentInChildren<UIRect>();
+        UIRect own = GetComponent<UIRect>();
+        return own != null ? own : GetComponentInChildren<UIRect>();
     }
 
     protected override void Apply(float share)
     {
-        this.value = Mathf.Lerp(this.from, this.to, share);
+        value = Mathf.Lerp(from, to, share);
     }
 
     public override void SetStartToCurrentValue()
     {
-        this.from = this.value;
+        from = value;
     }
 
     /// <summary>Fades the object from its current alpha to the given one over the duration.</summary>

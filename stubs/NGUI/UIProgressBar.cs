@@ -9,18 +9,18 @@ public class UIProgressBar : UIWidgetContainer
 
     public Transform cachedTransform
     {
-        get { return this.transform; }
+        get { return transform; }
     }
 
     public UIWidget backgroundWidget
     {
-        get { return this.background; }
+        get { return background; }
     }
 
     /// <summary>How full the bar is, kept between 0 and 1.</summary>
     public float value
     {
-        get { return this.share; }
-        set { this.share = Mathf.Clamp01(value); }
+        get { return share; }
+        set { share = Mathf.Clamp01(value); }
     }
 }

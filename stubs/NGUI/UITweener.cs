@@ -37,65 +37,65 @@ public abstract class UITweener : MonoBehaviour
     protected virtual void Update()
     {
         // A tween of no duration goes the whole way at once.
-        float step = this.duration > 0f ? Time.deltaTime / this.duration : 1f;
-        this.progress += this.towardsEnd ? step : -step;
-        if (this.style == Style.Loop)
+        float step = duration > 0f ? Time.deltaTime / duration : 1f;
+        progress += towardsEnd ? step : -step;
+        if (style == Style.Loop)
         {
-            this.progress -= Mathf.Floor(this.progress);
+            progress -= Mathf.Floor(progress);
         }
-        else if (this.style == Style.PingPong)
+        else if (style == Style.PingPong)
         {
-            if (this.progress > 1f)
+            if (progress > 1f)
             {
-                this.progress = 2f - this.progress;
-                this.towardsEnd = false;
+                progress = 2f - progress;
+                towardsEnd = false;
             }
-            else if (this.progress < 0f)
+            else if (progress < 0f)
             {
-                this.progress = -this.progress;
-                this.towardsEnd = true;
+                progress = -progress;
+                towardsEnd = true;
             }
         }
 
-        bool ended = this.style == Style.Once && (this.towardsEnd ? this.progress >= 1f : this.progress <= 0f);
-        this.progress = Mathf.Clamp01(this.progress);
-        this.Show(this.progress);
+        bool ended = style == Style.Once && (towardsEnd ? progress >= 1f : progress <= 0f);
+        progress = Mathf.Clamp01(progress);
+        Show(progress);
         if (ended)
         {
-            this.enabled = false;
-            EventDelegate.Execute(this.onFinished);
+            enabled = false;
+            EventDelegate.Execute(onFinished);
         }
     }
 
     public void SetOnFinished(EventDelegate.Callback del)
     {
-        EventDelegate.Set(this.onFinished, del);
+        EventDelegate.Set(onFinished, del);
     }
 
     public void AddOnFinished(EventDelegate.Callback del)
     {
-        EventDelegate.Add(this.onFinished, del);
+        EventDelegate.Add(onFinished, del);
     }
 
     /// <summary>Plays on from where the tween is towards its end value.</summary>
     public void PlayForward()
     {
-        this.towardsEnd = true;
-        this.enabled = true;
+        towardsEnd = true;
+        enabled = true;
     }
 
     /// <summary>Plays on from where the tween is back towards its start value.</summary>
     public void PlayReverse()
     {
-        this.towardsEnd = false;
-        this.enabled = true;
+        towardsEnd = false;
+        enabled = true;
     }
 
     /// <summary>Puts the value back where the current direction starts.</summary>
     public void ResetToBeginning()
     {
-        this.progress = this.towardsEnd ? 0f : 1f;
-        this.Show(this.progress);
+        progress = towardsEnd ? 0f : 1f;
+        Show(progress);
     }
 
     /// <summary>Makes the object's current value the start value.</summary>
@@ -107,7 +107,7 @@ public abstract class UITweener : MonoBehaviour
     void Show(float at)
     {
         float eased = at;
-        switch (this.method)
+        switch (method)
         {
             case Method.EaseIn:
                 eased = at * at;
@@ -119,7 +119,7 @@ public abstract class UITweener : MonoBehaviour
                 eased = at < 0.5f ? 2f * at * at : 1f - 2f * (1f - at) * (1f - at);
                 break;
         }
-        this.Apply(this.animationCurve != null ? this.animationCurve.Evaluate(eased) : eased);
+        Apply(animationCurve != null ? animationCurve.Evaluate(eased) : eased);
     }
 
     static AnimationCurve StraightLine()
