@@ -125,7 +125,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            PlayerLoop.AddInvoke(this, methodName, time, -1f);
+            PlayerLoop.AddInvoke(this, methodName, time);
         }
 
         public void CancelInvoke()

@@ -22,16 +22,16 @@ namespace UnityEngine
         {
             public MonoBehaviour target;
             public string method;
-            public float due, repeat;
+            public float due;
         }
 
-        /// <summary>Seconds per frame (unscaled); Time.deltaTime is this times Time.timeScale.</summary>
+        /// <summary>Seconds per frame (Time.deltaTime).</summary>
         public static float FrameStep = 1f / 30f;
 
         /// <summary>Echo Debug.Log* messages to the console (on by default).</summary>
         public static bool LogToConsole = true;
 
-        /// <summary>Level names by build index, used by Application.LoadLevel(int) and loadedLevelName.</summary>
+        /// <summary>Level names by build index, used for loadedLevel and loadedLevelName.</summary>
         public static readonly List<string> Levels = new List<string>();
 
         /// <summary>Raised when a level load runs (after the old scene is unloaded, before OnLevelWasLoaded):
@@ -378,9 +378,9 @@ namespace UnityEngine
             c.destroyed = true;
         }
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float time)
         {
-            invokes.Add(new InvokeEntry { target = target, method = method, due = Time.time + time, repeat = repeat });
+            invokes.Add(new InvokeEntry { target = target, method = method, due = Time.time + time });
         }
 
         internal static void CancelInvoke(MonoBehaviour target, string method)
@@ -396,14 +396,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (e.repeat < 0f || !Object.Alive(e.target))
-                {
-                    invokes.Remove(e);
-                }
-                else
-                {
-                    e.due += e.repeat;
-                }
+                invokes.Remove(e);
                 if (Object.Alive(e.target))
                 {
                     Messages.Call(e.target, e.method, null, true);
