@@ -4,13 +4,7 @@ using UnityEngine;
 
 public class UIAtlas : MonoBehaviour
 {
-    [SerializeField] List<UISpriteData> mSprites = new List<UISpriteData>();
-
-    public List<UISpriteData> spriteList
-    {
-        get { return mSprites; }
-        set { mSprites = value; }
-    }
+    [SerializeField] List<UISpriteData> spriteTable = new List<UISpriteData>();
 
     /// <summary>The sprite of this name, or null if the atlas has none.</summary>
     public UISpriteData GetSprite(string name)
@@ -19,7 +13,7 @@ public class UIAtlas : MonoBehaviour
         {
             return null;
         }
-        foreach (UISpriteData s in mSprites)
+        foreach (UISpriteData s in spriteTable)
         {
             if (s != null && s.name == name)
             {

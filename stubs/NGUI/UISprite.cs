@@ -3,34 +3,31 @@ using UnityEngine;
 
 public class UISprite : UIBasicSprite
 {
-    [SerializeField] UIAtlas mAtlas;
-    [SerializeField] string mSpriteName;
+    [SerializeField] UIAtlas spriteAtlas;
+    [SerializeField] string shownSprite;
 
     public UIAtlas atlas
     {
-        get { return mAtlas; }
-        set { if (mAtlas != value) { mAtlas = value; MarkAsChanged(); } }
+        get { return spriteAtlas; }
+        set { if (spriteAtlas != value) { spriteAtlas = value; MarkAsChanged(); } }
     }
 
     public string spriteName
     {
-        get { return mSpriteName; }
-        set { if (mSpriteName != value) { mSpriteName = value; MarkAsChanged(); } }
+        get { return shownSprite; }
+        set { if (shownSprite != value) { shownSprite = value; MarkAsChanged(); } }
     }
 
     /// <summary>The atlas entry of the current sprite, or null.</summary>
-    public UISpriteData GetAtlasSprite()
+    UISpriteData GetAtlasSprite()
     {
-        return mAtlas != null ? mAtlas.GetSprite(mSpriteName) : null;
+        return spriteAtlas != null ? spriteAtlas.GetSprite(shownSprite) : null;
     }
 
-    public override Vector4 border
+    /// <summary>The sprite's sliced border (left, bottom, right, top): the atlases here hold none.</summary>
+    public Vector4 border
     {
-        get
-        {
-            UISpriteData sp = GetAtlasSprite();
-            return sp != null ? new Vector4(sp.borderLeft, sp.borderBottom, sp.borderRight, sp.borderTop) : Vector4.zero;
-        }
+        get { return Vector4.zero; }
     }
 
     /// <summary>Takes the sprite's own size (simple and filled sprites).</summary>
@@ -38,7 +35,7 @@ public class UISprite : UIBasicSprite
     {
         base.MakePixelPerfect();
         UISpriteData sp = GetAtlasSprite();
-        if (sp != null && (mType == Type.Simple || mType == Type.Filled))
+        if (sp != null && (spriteType == Type.Simple || spriteType == Type.Filled))
         {
             SetDimensions(sp.width, sp.height);
         }

@@ -4,43 +4,40 @@ using UnityEngine;
 
 public class UIToggle : UIWidgetContainer
 {
-    public static List<UIToggle> list = new List<UIToggle>();
+    static List<UIToggle> list = new List<UIToggle>();
 
     /// <summary>The toggle whose onChange list is running (null otherwise).</summary>
     public static UIToggle current;
 
     /// <summary>Toggles with the same non-zero group are exclusive.</summary>
     public int group = 0;
-    public UIWidget activeSprite;
-    public bool startsActive = false;
-    /// <summary>Whether a grouped toggle may be switched off leaving none on.</summary>
-    public bool optionCanBeNone = false;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
-    bool mIsActive = true;
-    bool mStarted;
+    [SerializeField] bool onAtStart;
+    bool isOn = true;
+    bool started;
 
-    /// <summary>NGUI's older name for startsActive.</summary>
+    /// <summary>Whether the toggle is on when it starts.</summary>
     public bool startsChecked
     {
-        get { return startsActive; }
-        set { startsActive = value; }
+        get { return onAtStart; }
+        set { onAtStart = value; }
     }
 
     /// <summary>
-    /// The state. Before Start, setting it only sets the starting state; a grouped toggle can't
-    /// be switched off directly unless optionCanBeNone.
+    /// The state. Before Start, setting it only sets the starting state; a grouped toggle is switched
+    /// off by switching on another of its group.
     /// </summary>
     public bool value
     {
-        get { return mStarted ? mIsActive : startsActive; }
+        get { return started ? isOn : onAtStart; }
         set
         {
-            if (!mStarted)
+            if (!started)
             {
-                startsActive = value;
+                onAtStart = value;
             }
-            else if (group == 0 || value || optionCanBeNone)
+            else if (group == 0 || value)
             {
                 Set(value);
             }
@@ -72,9 +69,9 @@ public class UIToggle : UIWidgetContainer
 
     void Start()
     {
-        mIsActive = !startsActive;
-        mStarted = true;
-        Set(startsActive);
+        isOn = !onAtStart;
+        started = true;
+        Set(onAtStart);
     }
 
     void OnClick()
@@ -87,12 +84,12 @@ public class UIToggle : UIWidgetContainer
 
     void Set(bool state)
     {
-        if (!mStarted)
+        if (!started)
         {
-            startsActive = state;
+            onAtStart = state;
             return;
         }
-        if (mIsActive == state)
+        if (isOn == state)
         {
             return;
         }
@@ -106,11 +103,7 @@ public class UIToggle : UIWidgetContainer
                 }
             }
         }
-        mIsActive = state;
-        if (activeSprite != null)
-        {
-            activeSprite.alpha = state ? 1f : 0f;
-        }
+        isOn = state;
         UIToggle before = current;
         current = this;
         EventDelegate.Execute(onChange);
