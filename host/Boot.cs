@@ -52,6 +52,10 @@ namespace Host
             SetField(gameController, "actorPrefab", Placeholders.Prefab("Actor", typeof(Actor)));
             SetField(gameController, "playerPrefab", Placeholders.Prefab("Player", typeof(Player), typeof(PlayerInput), typeof(PlayerTarget),
                 typeof(PlayerSoundController), typeof(PlayerWarningMessages), typeof(POIController), typeof(CausatumScheduler)));
+            // The client's version, which the build writes into its asset: the game assembly's.
+            var version = ScriptableObject.CreateInstance<ClientVersionDataContainer>();
+            version.clientVersion = typeof(GameController).Assembly.GetName().Version.ToString(3);
+            SetField(gameController, "clientVersionData", version);
             Placeholders.Fill(gameController);
 
             audio.SetActive(true);

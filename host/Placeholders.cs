@@ -87,7 +87,8 @@ namespace Host
         /// and what the code asks of it (a game script's references filled in turn), or, for a field named
         /// as a prefab, a blank prefab holding them (or the script the field is named after). NGUIManager's
         /// object fields are all its panel prefabs. An empty list of game scripts that the code indexes
-        /// gets one.
+        /// gets one. A field hidden from the inspector is the code's to set, not the scene's: it is left alone.
+        /// Then what the scene sets beyond references (Layout).
         /// </summary>
         public static void Fill(Component component, int depth = 0)
         {
@@ -101,7 +102,7 @@ namespace Host
                 bool script = IsScript(t);
                 foreach (FieldInfo f in t.GetFields(Declared))
                 {
-                    if (!IsSerialized(f) || !(script || NguiReferences.Contains(t.Name + "." + f.Name)))
+                    if (!IsSerialized(f) || f.IsDefined(typeof(HideInInspector), false) || !(script || NguiReferences.Contains(t.Name + "." + f.Name)))
                     {
                         continue;
                     }
@@ -134,6 +135,8 @@ namespace Host
                     }
                 }
             }
+
+            Layout.Complete(component, depth);
         }
 
         private static CodeReading Code

@@ -124,9 +124,8 @@ namespace Tests.Jobs
                 Assert.Equal("180", Get<UILabel>(card, "healthLabel").text);
                 Assert.Equal("18", Get<UILabel>(card, "attackLabel").text);
 
-                var skill = (SkillIcon)Placeholders.Add(Placeholders.NewObject("SkillIcon"), typeof(SkillIcon));
-                skill.InitializeIcon(SpellDefinitionController.Instance.FindById(hero.Spells[0]));
-                skill.OnSkillIconClicked();
+                // The card's first skill icon shows the hero's first spell.
+                Get<UITable>(card, "skillTable").GetComponentsInChildren<SkillIcon>().First().OnSkillIconClicked();
                 var popup = Assert.IsType<SkillInfoPopup>(h.TopPanel);
 
                 Assert.Equal("Stone Arrow", Get<UILabel>(popup, "nameLabel").text);

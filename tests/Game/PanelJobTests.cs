@@ -29,9 +29,6 @@ namespace Tests.Jobs
             {
                 UserRecord record = InTown(h);
                 NGUIManager ui = h.Controller.UIManager;
-                // The prefab's page size of crystal tiles.
-                Set(PanelPrefab<SummonHeroesPanel>(ui).GetComponent<SummonHeroesPanel>(), "maxGridItemsPerPage", 8);
-
                 var panel = ui.PushMenu<SummonHeroesPanel>(true);
                 int heroes = record.User.Heroes.Count;
                 SummonSlot slot = Get<List<SummonSlot>>(panel, "summonSlots")[0];
@@ -132,25 +129,29 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void SellingAHeroRemovesItAndPaysSoftCurrency()
+        public void SellingTwoHeroesAtOnceRemovesThemAndPaysSoftCurrency()
         {
             using (var h = new GameHarness())
             {
-                var spare = new SerializableHero { HeroDefinitionId = 2 };
-                UserRecord record = InTown(h, r => r.User.Heroes.Add(spare));
+                SerializableHero[] spares = { new SerializableHero { HeroDefinitionId = 2 }, new SerializableHero { HeroDefinitionId = 1 } };
+                UserRecord record = InTown(h, r => r.User.Heroes.AddRange(spares));
                 NGUIManager ui = h.Controller.UIManager;
                 int soft = record.User.SoftCurrencyAmount;
 
                 var panel = ui.PushMenu<HeroDeckTeamPanel>(true);
                 panel.OnChangeStateToSell();
                 var tab = panel.GetComponentInChildren<SellHeroesTab>();
-                var item = panel.GetComponentsInChildren<HeroDropItem>().Single(x => x.HeroInstanceId == spare.HeroInstanceId);
-                Drag(item, Get<HeroDragDropContainer[]>(tab, "slots")[0].gameObject);
+                var slots = Get<HeroDragDropContainer[]>(tab, "slots");
+                for (int i = 0; i < spares.Length; i++)
+                {
+                    Drag(panel.GetComponentsInChildren<HeroDropItem>().Single(x => x.HeroInstanceId == spares[i].HeroInstanceId), slots[i].gameObject);
+                }
+
                 Assert.True(Get<UIButton>(tab, "sellButton").isEnabled);
                 tab.OnSellHeroes();
-                h.RunUntil(() => h.TopPanel is ItemsPurchasedPopup && h.Controller.UserInformation.GetHeroByInstanceId(spare.HeroInstanceId) == null);
+                h.RunUntil(() => h.TopPanel is ItemsPurchasedPopup && spares.All(x => h.Controller.UserInformation.GetHeroByInstanceId(x.HeroInstanceId) == null));
 
-                Assert.Null(record.User.GetHeroByInstanceId(spare.HeroInstanceId));
+                Assert.All(spares, x => Assert.Null(record.User.GetHeroByInstanceId(x.HeroInstanceId)));
                 Assert.True(record.User.SoftCurrencyAmount > soft);
                 Assert.Equal(record.User.SoftCurrencyAmount, h.Controller.UserInformation.SoftCurrencyAmount);
                 h.AssertNoExceptions();
@@ -248,13 +249,8 @@ namespace Tests.Jobs
             {
                 GuildRecord guild = null;
                 InTown(h, r => guild = NewGuild(h.Server.Store, "Knights", r));
-                // The scene's chat window.
-                GameObject go = Placeholders.NewObject("ChatMessageWindow");
-                var chat = (ChatMessageWindow)Placeholders.Add(go, typeof(ChatMessageWindow));
-                go.transform.parent = h.Controller.UIManager.transform;
-                go.SetActive(true);
-                h.Run(5);
-
+                // The town's HUD holds the chat window.
+                var chat = h.Controller.UIManager.HUD.GetComponentInChildren<ChatMessageWindow>();
                 Get<UIInput>(chat, "chatInput").value = "hello guild";
                 chat.OnInputSubmit();
                 var table = Get<UITable>(chat, "scrollTable");

@@ -110,8 +110,6 @@ namespace Tests.Jobs
                 var panel = h.Controller.UIManager.PushMenu<HeroDeckTeamPanel>(true);
                 h.Run(2);
                 var loadout = LoginTests.Field<LoadoutTab>(panel, "loadoutTab");
-                // The slots' ids, set in the prefab (placeholders leave them all Leader).
-                typeof(HeroDragDropContainer).GetField("slotId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(loadout.slot1Container, DeckSlot.Supporter1);
                 var card = panel.heroDropItemList.Select(x => x.GetComponent<HeroDropItem>()).Single(x => x.HeroInstanceId == second.HeroInstanceId);
                 Drag(card.gameObject, loadout.slot1Container.gameObject);
                 Assert.Same(card, loadout.slot1Container.ContainedItem);

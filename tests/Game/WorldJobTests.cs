@@ -81,17 +81,13 @@ namespace Tests.Jobs
                 NGUIManager ui = h.Controller.UIManager;
                 Set(PanelPrefab<EventPrizesPanel>(ui).GetComponent<EventPrizesPanel>(), "rewardsGroupPrefab", Placeholders.Prefab("RewardsGroup", typeof(EventPrizesGroup)));
                 Set(PanelPrefab<EventSpecificInfoPanel>(ui).GetComponent<EventSpecificInfoPanel>(), "eventInfoDataPrefab", Placeholders.Prefab("InfoRow", typeof(EventSpecificInfoData)));
-                // The help panel's time-left display; its text key is not in the served language file, so the key is formatted.
-                var timeLeft = AddChild<EventTimeLeftDisplay>(PanelPrefab<EventInfoHelpPanel>(ui), "TimeLeft");
-                timeLeft.TimeLeftLocTag = "{0}d {1}h";
-
                 var info = ui.PushMenu<EventSpecificInfoPanel>(true);
                 h.RunUntil(() => info.GetComponentsInChildren<EventSpecificInfoData>().Any());
                 Assert.Equal(PriroRex.String(h.Server.Data.Event.EventInfoBundles[0].textLocKey), Get<UILabel>(info.GetComponentInChildren<EventSpecificInfoData>(), "summary").text);
                 info.OnHelpButtonClicked();
                 var help = Assert.IsType<EventInfoHelpPanel>(h.TopPanel);
                 var label = Get<UILabel>(help.GetComponentInChildren<EventTimeLeftDisplay>(), "TimeLabel");
-                h.RunUntil(() => label.text == "06d 23h");
+                h.RunUntil(() => label.text.StartsWith("06d 23h", StringComparison.Ordinal));
 
                 help.OnPrizesClicked();
                 var panel = Assert.IsType<EventPrizesPanel>(h.TopPanel);
@@ -113,27 +109,6 @@ namespace Tests.Jobs
             {
                 InTown(h);
                 NGUIManager ui = h.Controller.UIManager;
-                // The map prefab's layout: the stage panel, the difficulty buttons and a point per node of each difficulty.
-                var prefab = PanelPrefab<MapPanel>(ui).GetComponent<MapPanel>();
-                Set(prefab, "mapNodeSelectPanelPrefab", Placeholders.Prefab("NodePanel", typeof(MapNodeSelectedPanel)));
-                var buttons = Get<List<MapDifficultyData>>(prefab, "difficultyButtons");
-                var roots = Get<List<MapNodePlacementRoot>>(prefab, "mapNodePlacementRoots");
-                foreach (EventDifficulty difficulty in Enum.GetValues(typeof(EventDifficulty)))
-                {
-                    buttons.Add(new MapDifficultyData { difficulty = difficulty, button = AddChild<UIButton>(prefab.gameObject, "Button"), highlightSprite = AddChild<UISprite>(prefab.gameObject, "Highlight") });
-                    GameObject root = Placeholders.NewObject("Points", prefab.gameObject);
-                    for (int i = 0; i < h.Server.Data.Event.BlockDefinitions.Where(x => x.BlockDifficulty == difficulty).Sum(x => x.NumRequiredTimesToRun); i++)
-                    {
-                        Placeholders.NewObject("pt_" + i, root);
-                    }
-
-                    roots.Add(new MapNodePlacementRoot { difficulty = difficulty, root = root.transform });
-                }
-
-                // NGUI's parts of the prefabs: the scroll view's panel, the node button's sprite.
-                AddIfMissing<UIPanel>(Get<UIScrollView>(prefab, "scrollView").gameObject);
-                AddIfMissing<UISprite>(Get<UIButton>(Get<GameObject>(prefab, "mapNodePrefab").GetComponent<MapNode>(), "button").gameObject);
-
                 bool entered = false;
                 h.Game.ServerEvents.WorldEntered += first => entered = true;
                 ui.HUD.OnEventButtonClicked();
@@ -229,15 +204,8 @@ namespace Tests.Jobs
                         }
                     };
                     h.RunUntil(other.InWorld);
-                    // The HUD's emote window, its buttons made from a prefab holding a label.
-                    GameObject go = Placeholders.NewObject("EmoteWindow");
-                    var window = go.AddComponent<EmoteWindow>();
-                    Set(window, "emoteButtonPrefab", Placeholders.Prefab("EmoteButton", typeof(EmoteButton), typeof(UILabel)));
-                    Placeholders.Fill(window);
-                    go.transform.parent = h.Controller.UIManager.transform;
-                    go.SetActive(true);
-                    h.Run(2);
-
+                    // The HUD's emote tray holds the emote window.
+                    var window = h.Controller.UIManager.HUD.GetComponentInChildren<EmoteWindow>();
                     window.GetComponentsInChildren<EmoteButton>().Single(x => x.emoteDef.Name == "Cheer").OnClicked();
                     h.RunUntil(() => other.InWorld() && emote != 0);
 

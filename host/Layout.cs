@@ -1,0 +1,204 @@
+// The start: what the scenes and prefabs hold beyond blank references (see Placeholders): the values set in the
+// editor, the parts a tray, table or group holds, and the entries of lists of plain serializable classes. Each in its
+// plainest working form; each is made once, however often its component is filled.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Photon.MmoDemo.Common;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Layout
+    {
+        /// <summary>The node points the map of each difficulty holds (more than a stage's runs need).</summary>
+        private const int MapPointsPerDifficulty = 20;
+
+        /// <summary>The crystal tiles on one page of the summon panel.</summary>
+        private const int CrystalTilesPerPage = 8;
+
+        /// <summary>The slots of the sell tab: heroes sold at once.</summary>
+        private const int SellSlots = 5;
+
+        /// <summary>The language key of the event's time left (days, hours, minutes, seconds).</summary>
+        private const string EventTimeLeftKey = "UI_EVENT_TIME_LEFT";
+
+        private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        private static readonly Dictionary<Type, Action<Component, int>> Layouts = new Dictionary<Type, Action<Component, int>>
+        {
+            { typeof(HUD), (c, depth) => Hud((HUD)c, depth) },
+            { typeof(EmoteWindow), (c, depth) => EmoteButtonLabel((EmoteWindow)c) },
+            { typeof(MapPanel), (c, depth) => Map((MapPanel)c) },
+            { typeof(MapNode), (c, depth) => Needs<UISprite>(Get<UIButton>(c, "button")) },
+            { typeof(SummonHeroesPanel), (c, depth) => Summon((SummonHeroesPanel)c, depth) },
+            { typeof(LoadoutTab), (c, depth) => Loadout((LoadoutTab)c) },
+            { typeof(SellHeroesTab), (c, depth) => Sell((SellHeroesTab)c, depth) },
+            { typeof(HeroCardPanel), (c, depth) => SkillTables(c, depth) },
+            { typeof(EventInfoHelpPanel), (c, depth) => EventTimeLeft((EventInfoHelpPanel)c, depth) }
+        };
+
+        /// <summary>Completes a component whose references Placeholders has just filled.</summary>
+        public static void Complete(Component component, int depth)
+        {
+            Action<Component, int> layout;
+            if (Layouts.TryGetValue(component.GetType(), out layout))
+            {
+                layout(component, depth);
+            }
+        }
+
+        /// <summary>
+        /// The emote tray holds the emote window; the town's group holds the guild chat window (hidden in
+        /// dungeons with its group).
+        /// </summary>
+        private static void Hud(HUD hud, int depth)
+        {
+            GameObject tray = Get<GameObject>(Get<ButtonTray>(hud, "emoteTray"), "trayContainer");
+            Child<EmoteWindow>(tray, depth);
+            Child<ChatMessageWindow>(Get<GameObject>(hud, "homeGroup"), depth);
+        }
+
+        /// <summary>An emote button shows its emote's name on a label.</summary>
+        private static void EmoteButtonLabel(EmoteWindow window)
+        {
+            var prefab = Get<GameObject>(window, "emoteButtonPrefab");
+            if (prefab != null && prefab.GetComponentsInChildren<UILabel>(true).Length == 0)
+            {
+                prefab.AddComponent<UILabel>();
+            }
+        }
+
+        /// <summary>
+        /// A button and a row of node points for each difficulty, in the order Easy, Medium, Hard; the map
+        /// scrolls in a panel of its own.
+        /// </summary>
+        private static void Map(MapPanel map)
+        {
+            Needs<UIPanel>(Get<UIScrollView>(map, "scrollView"));
+            var buttons = Get<List<MapDifficultyData>>(map, "difficultyButtons");
+            var roots = Get<List<MapNodePlacementRoot>>(map, "mapNodePlacementRoots");
+            if (buttons.Count > 0)
+            {
+                return;
+            }
+
+            foreach (EventDifficulty difficulty in Enum.GetValues(typeof(EventDifficulty)))
+            {
+                GameObject button = Placeholders.NewObject(difficulty + "Button", map.gameObject);
+                var highlight = Placeholders.NewObject("Highlight", button).AddComponent<UISprite>();
+                buttons.Add(new MapDifficultyData { difficulty = difficulty, button = button.AddComponent<UIButton>(), highlightSprite = highlight });
+
+                GameObject root = Placeholders.NewObject(difficulty + "Points", map.gameObject);
+                for (int i = 0; i < MapPointsPerDifficulty; i++)
+                {
+                    Placeholders.NewObject("pt_" + i, root);
+                }
+
+                roots.Add(new MapNodePlacementRoot { difficulty = difficulty, root = root.transform });
+            }
+        }
+
+        /// <summary>A page of crystal tiles, and a summon slot for each the user has.</summary>
+        private static void Summon(SummonHeroesPanel panel, int depth)
+        {
+            Set(panel, "maxGridItemsPerPage", CrystalTilesPerPage);
+            var slots = Get<List<SummonSlot>>(panel, "summonSlots") ?? new List<SummonSlot>();
+            Set(panel, "summonSlots", slots);
+            while (slots.Count < GameConstants.MaxSummonSlots)
+            {
+                slots.Add(New<SummonSlot>(panel.gameObject, "summonSlots" + slots.Count, depth));
+            }
+
+            for (int i = 0; i < slots.Count; i++)
+            {
+                Set(slots[i], "summonSlotIndex", i);
+            }
+        }
+
+        /// <summary>Each deck container stands for its slot of the deck.</summary>
+        private static void Loadout(LoadoutTab tab)
+        {
+            Set(tab.LeaderContainer, "slotId", DeckSlot.Leader);
+            Set(tab.slot1Container, "slotId", DeckSlot.Supporter1);
+            Set(tab.slot2Container, "slotId", DeckSlot.Supporter2);
+            Set(tab.slot3Container, "slotId", DeckSlot.Supporter3);
+        }
+
+        private static void Sell(SellHeroesTab tab, int depth)
+        {
+            var slots = (Get<HeroDragDropContainer[]>(tab, "slots") ?? new HeroDragDropContainer[0]).ToList();
+            while (slots.Count < SellSlots)
+            {
+                slots.Add(New<HeroDragDropContainer>(tab.gameObject, "slots" + slots.Count, depth));
+            }
+
+            Set(tab, "slots", slots.ToArray());
+        }
+
+        /// <summary>The active and the passive skill table hold a skill icon for each ability slot.</summary>
+        private static void SkillTables(Component panel, int depth)
+        {
+            int abilities = Enum.GetValues(typeof(AbilitySlot)).Cast<AbilitySlot>().Count(x => x < AbilitySlot.AbilityHome);
+            foreach (string name in new[] { "skillTable", "passiveSkillTable" })
+            {
+                Transform table = Get<UITable>(panel, name).transform;
+                while (table.childCount < abilities)
+                {
+                    New<SkillIcon>(table.gameObject, "Skill" + table.childCount, depth);
+                }
+            }
+        }
+
+        private static void EventTimeLeft(EventInfoHelpPanel panel, int depth)
+        {
+            Child<EventTimeLeftDisplay>(panel.gameObject, depth).TimeLeftLocTag = EventTimeLeftKey;
+        }
+
+        /// <summary>The script under the object, else a new child holding it.</summary>
+        private static T Child<T>(GameObject parent, int depth) where T : Component
+        {
+            return parent.GetComponentsInChildren<T>(true).FirstOrDefault() ?? New<T>(parent, typeof(T).Name, depth);
+        }
+
+        /// <summary>A new child of the object holding the script, its references filled.</summary>
+        private static T New<T>(GameObject parent, string name, int depth) where T : Component
+        {
+            return (T)Placeholders.Add(Placeholders.NewObject(name, parent), typeof(T), depth + 1);
+        }
+
+        /// <summary>The component on the object of the given one (a button's sprite, a scroll view's panel).</summary>
+        private static void Needs<T>(Component component) where T : Component
+        {
+            if (component != null && component.GetComponent<T>() == null)
+            {
+                component.gameObject.AddComponent<T>();
+            }
+        }
+
+        private static T Get<T>(object target, string name)
+        {
+            return (T)Field(target.GetType(), name).GetValue(target);
+        }
+
+        private static void Set(object target, string name, object value)
+        {
+            Field(target.GetType(), name).SetValue(target, value);
+        }
+
+        private static FieldInfo Field(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                FieldInfo f = type.GetField(name, Fields | BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    return f;
+                }
+            }
+
+            throw new MissingFieldException(type + "." + name);
+        }
+    }
+}
