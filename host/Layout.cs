@@ -36,7 +36,9 @@ namespace Host
             { typeof(LoadoutTab), (c, depth) => Loadout((LoadoutTab)c) },
             { typeof(SellHeroesTab), (c, depth) => Sell((SellHeroesTab)c, depth) },
             { typeof(HeroCardPanel), (c, depth) => SkillTables(c, depth) },
-            { typeof(EventInfoHelpPanel), (c, depth) => EventTimeLeft((EventInfoHelpPanel)c, depth) }
+            { typeof(EventInfoHelpPanel), (c, depth) => EventTimeLeft((EventInfoHelpPanel)c, depth) },
+            // A day of the log-in bonus shows as not yet received until the panel marks it.
+            { typeof(LogInBonusItem), (c, depth) => Get<GameObject>(c, "onBackground").SetActive(false) }
         };
 
         /// <summary>Completes a component whose references Placeholders has just filled.</summary>

@@ -64,6 +64,7 @@ public sealed class GameController : MonoBehaviour
     private bool userNotificationRegistered;
     private bool recording;
     private string recordingMetadata = string.Empty;
+    private LogInBonusData logInBonus;
 
     public static GameController Instance { get; private set; }
 
@@ -281,6 +282,8 @@ public sealed class GameController : MonoBehaviour
         serverEvents.ServerVersionReceived += version => this.ServerVersion = version;
         serverEvents.CurrentEventDataReceived += this.OnCurrentEventData;
         serverEvents.DifficultyBlockCompleted += difficulty => this.DifficultyBlockCompletedInThisWorld = difficulty;
+        // The day's log-in bonus comes with the world loaded; it shows once the world is entered.
+        serverEvents.WorldLoaded += args => this.logInBonus = args.loginBonusData;
 
         // The guild chat window shows the cache: lines asked for and lines said are kept there first.
         serverEvents.GuildChatMessagesReceived += (messages, serverTime) => Array.ForEach(messages, json => GuildMessageCache.Instance.AddMessage(GuildMessage.Create(json)));
@@ -557,7 +560,8 @@ public sealed class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// The avatar is in the world: loading ends, and the event and balance are asked for.
+    /// The avatar is in the world: loading ends, the event and balance are asked for, and the day's
+    /// log-in bonus shows.
     /// </summary>
     public void OnWorldEntered(bool startingWorld)
     {
@@ -570,6 +574,11 @@ public sealed class GameController : MonoBehaviour
 
         Operations.GetCurrentEventData();
         this.PremiumCurrencyHelper.GetCurrentBalance();
+        if (this.logInBonus != null)
+        {
+            this.UIManager.PushMenu<LogInBonusPanel>(true).InitializePanel(this.logInBonus);
+            this.logInBonus = null;
+        }
     }
 
     private void OnCurrentEventData(CurrentEventDataArgs args)

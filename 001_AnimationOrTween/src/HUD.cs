@@ -6,7 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// The in-game HUD, built by NGUIManager once world data arrives. In Home mode (town) it shows the
-/// lobby buttons that open the heroes, inbox, summon and map panels; in Dungeon mode the in-game
+/// lobby buttons that open the heroes, inbox, summon, map, guild, friends and event info panels; in Dungeon mode the in-game
 /// group (joystick, ability bar). It also hosts the message lists, the buff bar, combat text and
 /// point-of-interest parents and the remote player popup.
 /// </summary>
@@ -38,6 +38,9 @@ public class HUD : NGPanel
     public GameObject CombatTextParent;
     public GameObject PoiParent;
     public RemotePlayerInteractionPanel remotePlayerMenu;
+    public GameObject guildButton;
+    public GameObject friendsButton;
+    public GameObject eventInfoButton;
 
     [SerializeField] private GameObject homeButton;
     [SerializeField] private GameObject homeGroup;
@@ -65,6 +68,9 @@ public class HUD : NGPanel
         Listen(summonHeroesButton, OnSummonHeroesButtonClicked);
         Listen(playButton, OnEventButtonClicked);
         Listen(homeButton, OnHomeButtonClicked);
+        Listen(guildButton, OnGuildButtonClicked);
+        Listen(friendsButton, OnFriendsButtonClicked);
+        Listen(eventInfoButton, OnEventInfoButtonClicked);
     }
 
     private static void Listen(GameObject button, Action handler)
@@ -244,6 +250,44 @@ public class HUD : NGPanel
     public void OnSummonHeroesButtonClicked()
     {
         OpenMenu<SummonHeroesPanel>();
+    }
+
+    /// <summary>Opens the player's guild; a player with none finds a guild or creates one.</summary>
+    public void OnGuildButtonClicked()
+    {
+        MyItem avatar = GameController.Instance.CurrentAvatar;
+        if (avatar.GuildName.HasBeenSet && !string.IsNullOrEmpty(avatar.GuildName.Value))
+        {
+            GuildPanel guild = OpenMenu<GuildPanel>();
+            if (guild != null)
+            {
+                guild.OnOpen(avatar.GuildName.Value, null, "HUD");
+            }
+            return;
+        }
+
+        SearchGuildsPanel search = OpenMenu<SearchGuildsPanel>();
+        if (search != null)
+        {
+            search.OnOpen();
+            search.AllowCreateGuild = true;
+        }
+    }
+
+    /// <summary>Opens the player's friends (from Facebook and Game Center).</summary>
+    public void OnFriendsButtonClicked()
+    {
+        SocialFriendsPanel panel = OpenMenu<SocialFriendsPanel>();
+        if (panel != null)
+        {
+            panel.OnOpen();
+        }
+    }
+
+    /// <summary>Opens the running event's information (its help leads to the time left and the prizes).</summary>
+    public void OnEventInfoButtonClicked()
+    {
+        OpenMenu<EventSpecificInfoPanel>();
     }
 
     public void OnAttack()

@@ -90,6 +90,8 @@ public class LogInBonusPanel : NGPanel
 
     public void OnContinueButtonClicked()
     {
+        // The message boxes held back while the bonus showed come now.
+        MessageBox.StackPaused = false;
         ClosePanel();
     }
 }

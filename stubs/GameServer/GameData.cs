@@ -36,7 +36,7 @@ namespace GameServerStandIn
             Items = new List<InventoryItemDefinition>
             {
                 new InventoryItemDefinition { Id = 1, Name = "TutorialCrystal", Type = InventoryItemType.TemporaryInventoryItem, Quality = CrystalSummonQuality.Tutorial },
-                new InventoryItemDefinition { Id = 2, Name = "DullFireCrystal", Type = InventoryItemType.TemporaryInventoryItem, Quality = CrystalSummonQuality.Dull },
+                new InventoryItemDefinition { Id = 2, Name = "DullFireCrystal", DisplayName = "ITEM_DULL_FIRE_CRYSTAL", Type = InventoryItemType.TemporaryInventoryItem, Quality = CrystalSummonQuality.Dull },
                 new InventoryItemDefinition { Id = 3, Name = "ShinyWaterCrystal", Type = InventoryItemType.TemporaryInventoryItem, Quality = CrystalSummonQuality.Shiny, AffinityType = Affinity.Water }
             };
             Packs = new List<PremiumPackDefinition>

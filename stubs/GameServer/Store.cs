@@ -23,6 +23,9 @@ namespace GameServerStandIn
         public string GameCenterId;
         public bool TutorialDungeonDone;
         public DateTime LastLogin;
+        // The days with a log-in bonus, and the last of them.
+        public int LogInBonusDays;
+        public DateTime LastLogInBonus;
 
         public SerializableDeck SelectedDeck
         {

@@ -159,6 +159,56 @@ namespace Tests.Jobs
         }
 
         [Fact]
+        public void TheDaysLogInBonusShowsOnEnteringTheTownAndContinueClosesIt()
+        {
+            using (var h = new GameHarness())
+            {
+                h.EnterWorld();
+                UserRecord record = h.Server.Store.ByKey["secret:" + h.Game.ClientSecret];
+                int held = record.Inventory[2];
+                Operations.ExitDungeon();
+                h.RunUntil(() => h.TopPanel is LogInBonusPanel && h.Controller.InventoryController.GetNumItems(2) == held + 1);
+
+                var panel = (LogInBonusPanel)h.TopPanel;
+                Assert.Equal(held + 1, record.Inventory[2]);
+                Assert.Equal(PriroRex.String("UI_DayValue", PriroRex.Number(1)), Get<UILabel>(panel, "dailyCountLabel").text);
+                Assert.Equal(PriroRex.String("UI_You_Got", PriroRex.String("UI_Name_Quantity", "Dull Fire Crystal", PriroRex.Number(1))), Get<UILabel>(panel, "receivedLabel").text);
+                var days = Get<UIGrid>(panel, "dailyBonusList").GetComponentsInChildren<LogInBonusItem>(true);
+                Assert.Equal(7, days.Length);
+                Assert.Single(days, x => Get<GameObject>(x, "onBackground").activeSelf);
+                Assert.True(MessageBox.StackPaused);
+
+                panel.OnContinueButtonClicked();
+                Assert.False(h.TopPanel is LogInBonusPanel);
+                Assert.False(MessageBox.StackPaused);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void TheFriendsPanelAsksASignedOutPlayerToSignInAndARefusedSignInLeavesItSo()
+        {
+            using (var h = new GameHarness())
+            {
+                InTown(h);
+                h.Controller.UIManager.HUD.OnFriendsButtonClicked();
+                var panel = Assert.IsType<SocialFriendsPanel>(h.TopPanel);
+                var signIn = Get<GameObject>(panel, "facebookLoggedOutGroup");
+                Assert.True(signIn.activeSelf);
+                Assert.Equal(string.Empty, Get<UILabel>(panel, "subHeader").text);
+
+                panel.LogIntoFacebookClicked();
+                h.Run(30);
+
+                Assert.True(signIn.activeSelf);
+                Assert.Same(panel, h.TopPanel);
+                Assert.Null(h.MessageText);
+                Assert.Null(h.Server.Store.ByKey["secret:" + h.Game.ClientSecret].FacebookId);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
         public void InboxListsAServerMessageAndCollectingGrantsItsItem()
         {
             using (var h = new GameHarness())
@@ -209,14 +259,15 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void GuildsAreFoundAndAUsedNameIsRefusedBeforeANewGuildOpens()
+        public void WithNoGuildTheGuildButtonFindsGuildsAndAUsedNameIsRefusedBeforeANewGuildOpens()
         {
             using (var h = new GameHarness())
             {
                 UserRecord record = InTown(h, r => NewGuild(h.Server.Store, "Knights", h.Server.Store.GetOrCreate("knight", h.Server.Data)));
-                var search = h.Controller.UIManager.PushMenu<SearchGuildsPanel>(true);
-                search.OnOpen();
-                search.AllowCreateGuild = true;
+                // With no guild, the HUD's guild button opens the search.
+                h.Controller.UIManager.HUD.OnGuildButtonClicked();
+                var search = Assert.IsType<SearchGuildsPanel>(h.TopPanel);
+                Assert.True(search.AllowCreateGuild);
                 h.RunUntil(() => search.GetComponentsInChildren<GuildListItem>().Any());
                 Assert.Equal("Knights", search.GetComponentsInChildren<GuildListItem>().Single().GuildData.Name);
 
@@ -287,7 +338,7 @@ namespace Tests.Jobs
 
         /// <summary>
         /// Logs in (the tutorial dungeon), lets prepare change the user's record on the server, then leaves the dungeon
-        /// for the town, where the new avatar has started.
+        /// for the town, where the new avatar has started and the day's log-in bonus is closed.
         /// </summary>
         internal static UserRecord InTown(GameHarness h, Action<UserRecord> prepare = null)
         {
@@ -301,7 +352,9 @@ namespace Tests.Jobs
             bool entered = false;
             h.Game.ServerEvents.WorldEntered += first => entered = true;
             Operations.ExitDungeon();
-            h.RunUntil(() => entered && h.Game.WorldData.Type == WorldType.Town && h.Controller.PlayerComponent.PlayerState != null);
+            h.RunUntil(() => entered && h.Game.WorldData.Type == WorldType.Town && h.Controller.PlayerComponent.PlayerState != null && h.TopPanel is LogInBonusPanel);
+            // The day's log-in bonus shows on entering the town; the player goes on.
+            ((LogInBonusPanel)h.TopPanel).OnContinueButtonClicked();
             return record;
         }
 

@@ -55,14 +55,18 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void TheGameMenusAchievementsShowTheServersEmptyDailyAsDone()
+        public void TheGameMenuShowsBothVersionsAndItsAchievementsShowTheServersEmptyDailyAsDone()
         {
             using (var h = new GameHarness())
             {
                 h.EnterWorld();
                 h.RunUntil(() => h.Controller.AchievementController.ClientAchievements != null);
                 h.Controller.UIManager.HUD.OnHomeButtonClicked();
-                Assert.IsType<GameMenuPanel>(h.TopPanel).gameObject.SendMessage("OnAchievementsButtonPressed");
+                var menu = Assert.IsType<GameMenuPanel>(h.TopPanel);
+                h.Run(2);
+                // The menu shows the client's version and the server's.
+                Assert.EndsWith(" v" + typeof(GameController).Assembly.GetName().Version.ToString(3) + " / 1.0-stand-in", Get<UILabel>(menu, "labelVersion").text);
+                menu.gameObject.SendMessage("OnAchievementsButtonPressed");
 
                 var panel = Assert.IsType<AchievementsPanel>(h.TopPanel);
                 var daily = Get<AchievementPanelSlot>(panel, "dailySlot");
@@ -73,15 +77,14 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void EventInfoLeadsToThePrizesOfTheEventsRewardTiersAndTheTimeLeftShows()
+        public void TheHudsEventInfoLeadsToThePrizesOfTheEventsRewardTiersAndTheTimeLeftShows()
         {
             using (var h = new GameHarness())
             {
                 InTown(h);
                 NGUIManager ui = h.Controller.UIManager;
-                Set(PanelPrefab<EventPrizesPanel>(ui).GetComponent<EventPrizesPanel>(), "rewardsGroupPrefab", Placeholders.Prefab("RewardsGroup", typeof(EventPrizesGroup)));
-                Set(PanelPrefab<EventSpecificInfoPanel>(ui).GetComponent<EventSpecificInfoPanel>(), "eventInfoDataPrefab", Placeholders.Prefab("InfoRow", typeof(EventSpecificInfoData)));
-                var info = ui.PushMenu<EventSpecificInfoPanel>(true);
+                ui.HUD.OnEventInfoButtonClicked();
+                var info = Assert.IsType<EventSpecificInfoPanel>(h.TopPanel);
                 h.RunUntil(() => info.GetComponentsInChildren<EventSpecificInfoData>().Any());
                 Assert.Equal(PriroRex.String(h.Server.Data.Event.EventInfoBundles[0].textLocKey), Get<UILabel>(info.GetComponentInChildren<EventSpecificInfoData>(), "summary").text);
                 info.OnHelpButtonClicked();
