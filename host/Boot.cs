@@ -1,6 +1,6 @@
 // The start: does what Unity does when it opens the game. It builds the boot scene's objects (GameController,
 // AudioController, the UI root with NGUIManager and its UICamera), builds each level's objects as the level loads
-// (a UI root everywhere; nav mesh, camera and tutorial manager in worlds; the gacha stage), and runs frames through
+// (a UI root everywhere; nav mesh, camera and a tutorial manager in worlds; the gacha stage), and runs frames through
 // the engine stand-in's PlayerLoop. Scenes and art are not written: what they hold is a blank placeholder.
 using System;
 using System.Collections;
@@ -102,6 +102,13 @@ namespace Host
                     Placeholders.Add(tutorial, typeof(TutorialDungeonManager_V2));
                     tutorial.SetActive(true);
                 }
+                else
+                {
+                    // The screen tutorials, which GameController runs in the town.
+                    GameObject tutorials = Placeholders.NewObject("TutorialManager");
+                    Placeholders.Add(tutorials, typeof(TutorialManager));
+                    tutorials.SetActive(true);
+                }
             }
 
             Activate(uiRoot);
@@ -171,12 +178,14 @@ namespace Host
             }
         }
 
-        /// <summary>The UI root (UIRoot, UIPanel, NGUIManager) with its camera (Camera, UICamera), not yet active.</summary>
+        /// <summary>The UI root (UIRoot, UIPanel, UIDragDropRoot, NGUIManager) with its camera (Camera, UICamera), not yet active.</summary>
         private static GameObject CreateUIRoot()
         {
             GameObject root = Placeholders.NewObject("UI Root");
             root.AddComponent<UIRoot>();
             root.AddComponent<UIPanel>();
+            // Where dragged items (crystals, heroes) go while they are dragged.
+            root.AddComponent<UIDragDropRoot>();
             GameObject camera = Placeholders.NewObject("Camera", root);
             camera.AddComponent<Camera>();
             camera.AddComponent<UICamera>();

@@ -33,10 +33,13 @@ namespace Host
             { typeof(MapPanel), (c, depth) => Map((MapPanel)c) },
             { typeof(MapNode), (c, depth) => Needs<UISprite>(Get<UIButton>(c, "button")) },
             { typeof(SummonHeroesPanel), (c, depth) => Summon((SummonHeroesPanel)c, depth) },
+            // A crystal tile is a sprite of its own.
+            { typeof(SummonHeroesGridItem), (c, depth) => Needs<UISprite>(c) },
             { typeof(LoadoutTab), (c, depth) => Loadout((LoadoutTab)c) },
             { typeof(SellHeroesTab), (c, depth) => Sell((SellHeroesTab)c, depth) },
             { typeof(HeroCardPanel), (c, depth) => SkillTables(c, depth) },
             { typeof(EventInfoHelpPanel), (c, depth) => EventTimeLeft((EventInfoHelpPanel)c, depth) },
+            { typeof(TutorialManager), (c, depth) => Tutorials((TutorialManager)c, depth) },
             // A day of the log-in bonus shows as not yet received until the panel marks it.
             { typeof(LogInBonusItem), (c, depth) => Get<GameObject>(c, "onBackground").SetActive(false) }
         };
@@ -158,6 +161,28 @@ namespace Host
             Child<EventTimeLeftDisplay>(panel.gameObject, depth).TimeLeftLocTag = EventTimeLeftKey;
         }
 
+        /// <summary>
+        /// The screen tutorials in the order the player meets them. Each runs on into the next until one
+        /// leaves the town (entering a dungeon) or ends the sequence; the rest run on a later entry.
+        /// </summary>
+        private static void Tutorials(TutorialManager manager, int depth)
+        {
+            var list = Get<List<Tutorial>>(manager, "OrderedTutorialList") ?? new List<Tutorial>();
+            Set(manager, "OrderedTutorialList", list);
+            if (list.Count > 0)
+            {
+                return;
+            }
+
+            Type[] order = { typeof(FreeSummonTutorial), typeof(DeckTutorialBasic), typeof(EnterDungeonTutorial), typeof(TrainHeroTutorial), typeof(TutorialEnd), typeof(InboxTutorial) };
+            foreach (Type type in order)
+            {
+                var tutorial = (Tutorial)Placeholders.Add(Placeholders.NewObject(type.Name, manager.gameObject), type, depth + 1);
+                tutorial.continuesToNext = type != typeof(EnterDungeonTutorial) && type != typeof(TutorialEnd) && type != typeof(InboxTutorial);
+                list.Add(tutorial);
+            }
+        }
+
         /// <summary>The script under the object, else a new child holding it.</summary>
         private static T Child<T>(GameObject parent, int depth) where T : Component
         {
@@ -170,7 +195,7 @@ namespace Host
             return (T)Placeholders.Add(Placeholders.NewObject(name, parent), typeof(T), depth + 1);
         }
 
-        /// <summary>The component on the object of the given one (a button's sprite, a scroll view's panel).</summary>
+        /// <summary>The component on the object of the given one (a button's or tile's sprite, a scroll view's panel).</summary>
         private static void Needs<T>(Component component) where T : Component
         {
             if (component != null && component.GetComponent<T>() == null)

@@ -560,8 +560,8 @@ public sealed class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// The avatar is in the world: loading ends, the event and balance are asked for, and the day's
-    /// log-in bonus shows.
+    /// The avatar is in the world: loading ends, the event and balance are asked for, the day's
+    /// log-in bonus shows, and in the town the screen tutorials run.
     /// </summary>
     public void OnWorldEntered(bool startingWorld)
     {
@@ -578,6 +578,28 @@ public sealed class GameController : MonoBehaviour
         {
             this.UIManager.PushMenu<LogInBonusPanel>(true).InitializePanel(this.logInBonus);
             this.logInBonus = null;
+        }
+
+        if (this.Game.WorldData.Type == WorldType.Town && TutorialManager.Instance != null)
+        {
+            this.RunTutorials();
+        }
+    }
+
+    /// <summary>
+    /// Runs the town's screen tutorials the player has not done, once no menu is open (the log-in
+    /// bonus first); one already running goes on.
+    /// </summary>
+    private void RunTutorials()
+    {
+        this.UIManager.MenuStackIsEmpty -= this.RunTutorials;
+        if (this.UIManager.MenuActive)
+        {
+            this.UIManager.MenuStackIsEmpty += this.RunTutorials;
+        }
+        else if (TutorialManager.Instance != null && TutorialManager.Instance.Current == null)
+        {
+            TutorialManager.Instance.TryRunTutorial(null);
         }
     }
 

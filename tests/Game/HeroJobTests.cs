@@ -112,6 +112,8 @@ namespace Tests.Jobs
             using (var h = new GameHarness())
             {
                 h.EnterWorld();
+                // The running event (its hero bonus shows) is asked for once the world is entered.
+                h.RunUntil(() => h.Controller.CurrentEventId != 0);
                 HeroDefinition hero = HeroDefinitionController.Instance.FindById(3);
                 var icon = (IconHero)Placeholders.Add(Placeholders.NewObject("IconHero"), typeof(IconHero));
                 Set(icon, "allowCardPreviewer", true); // as the prefab sets it

@@ -166,6 +166,7 @@ namespace Tests.Jobs
                 h.EnterWorld();
                 UserRecord record = h.Server.Store.ByKey["secret:" + h.Game.ClientSecret];
                 int held = record.Inventory[2];
+                ScreenTutorialsDone();
                 Operations.ExitDungeon();
                 h.RunUntil(() => h.TopPanel is LogInBonusPanel && h.Controller.InventoryController.GetNumItems(2) == held + 1);
 
@@ -181,6 +182,32 @@ namespace Tests.Jobs
                 panel.OnContinueButtonClicked();
                 Assert.False(h.TopPanel is LogInBonusPanel);
                 Assert.False(MessageBox.StackPaused);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void ANewPlayersFirstScreenTutorialLeadsToTheSummonPanelOnceTheLogInBonusCloses()
+        {
+            using (var h = new GameHarness())
+            {
+                h.EnterWorld();
+                Operations.ExitDungeon();
+                h.RunUntil(() => h.TopPanel is LogInBonusPanel);
+                ((LogInBonusPanel)h.TopPanel).OnContinueButtonClicked();
+
+                var popup = Assert.IsType<TutorialFullscreenPopup>(h.TopPanel);
+                Assert.Equal(PriroRex.String("FREESUMMONTUTORIAL_OPENSTORE"), popup.Text);
+                Assert.IsType<FreeSummonTutorial>(TutorialManager.Instance.Current);
+                HUD hud = h.Controller.UIManager.HUD;
+                Assert.False(hud.heroesButton.GetComponent<UIButton>().isEnabled);
+                Assert.True(hud.summonHeroesButton.GetComponent<UIButton>().isEnabled);
+
+                UICamera.Click(Get<UIButton>(popup, "closeButton").gameObject);
+                h.Run(2);
+                hud.OnSummonHeroesButtonClicked();
+                h.RunUntil(() => h.TopPanel is TutorialFullscreenPopup);
+                Assert.Equal(PriroRex.String("FREESUMMONTUTORIAL_USECRYSTAL"), ((TutorialFullscreenPopup)h.TopPanel).Text);
                 h.AssertNoExceptions();
             }
         }
@@ -338,7 +365,7 @@ namespace Tests.Jobs
 
         /// <summary>
         /// Logs in (the tutorial dungeon), lets prepare change the user's record on the server, then leaves the dungeon
-        /// for the town, where the new avatar has started and the day's log-in bonus is closed.
+        /// for the town (the screen tutorials done), where the new avatar has started and the day's log-in bonus is closed.
         /// </summary>
         internal static UserRecord InTown(GameHarness h, Action<UserRecord> prepare = null)
         {
@@ -351,11 +378,21 @@ namespace Tests.Jobs
 
             bool entered = false;
             h.Game.ServerEvents.WorldEntered += first => entered = true;
+            ScreenTutorialsDone();
             Operations.ExitDungeon();
             h.RunUntil(() => entered && h.Game.WorldData.Type == WorldType.Town && h.Controller.PlayerComponent.PlayerState != null && h.TopPanel is LogInBonusPanel);
             // The day's log-in bonus shows on entering the town; the player goes on.
             ((LogInBonusPanel)h.TopPanel).OnContinueButtonClicked();
             return record;
+        }
+
+        /// <summary>A player who has done the screen tutorials on this device, which TutorialManager reports to the server.</summary>
+        internal static void ScreenTutorialsDone()
+        {
+            foreach (Type tutorial in typeof(Tutorial).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Tutorial))))
+            {
+                PlayerPrefs.SetInt(tutorial.Name + "Completed", 1);
+            }
         }
 
         internal static GuildRecord NewGuild(Store store, string name, UserRecord member)
