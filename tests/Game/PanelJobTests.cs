@@ -46,6 +46,8 @@ namespace Tests.Jobs
                 Assert.Equal(heroes + 1, record.User.Heroes.Count);
                 Assert.Equal(record.User.Heroes.Last().HeroInstanceId, h.Controller.UserInformation.Heroes.Last().HeroInstanceId);
                 Assert.Equal(0, record.User.CrystalSummons[0].ItemId);
+                // A slot for each of the user's summons.
+                Assert.DoesNotContain(h.Log, l => l.Contains("does NOT match up"));
                 h.AssertNoExceptions();
             }
         }

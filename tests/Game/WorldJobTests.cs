@@ -15,7 +15,6 @@ namespace Tests.Jobs
 {
     /// <summary>
     /// Jobs 7, 9, 10, 14, 25, 28, 31 and 37, driven in the world through the game's own handlers as the player drives them.
-    /// Where a prefab's layout can't be guessed by the placeholders (row prefabs, lists of parts), the test gives it first.
     /// </summary>
     [Collection("Game server port 5055")]
     public class WorldJobTests
@@ -248,30 +247,10 @@ namespace Tests.Jobs
         private static GuildPanel OpenGuild(GameHarness h, string name, int members)
         {
             NGUIManager ui = h.Controller.UIManager;
-            Set(PanelPrefab<GuildPanel>(ui).GetComponent<GuildPanel>(), "listItemPrefab", Placeholders.Prefab("MemberItem", typeof(GuildMemberListItem), typeof(UIToggle)));
             var panel = ui.PushMenu<GuildPanel>(true);
             panel.OnOpen(name, null, "HUD");
             h.RunUntil(() => panel.GetComponentsInChildren<GuildMemberListItem>().Length == members);
             return panel;
-        }
-
-        /// <summary>A child of a prefab holding the script, its references filled.</summary>
-        private static T AddChild<T>(GameObject prefab, string name) where T : Component
-        {
-            GameObject go = Placeholders.NewObject(name);
-            var component = go.AddComponent<T>();
-            Placeholders.Fill(component);
-            go.transform.parent = prefab.transform;
-            PlayerLoop.MakePrefab(go);
-            return component;
-        }
-
-        private static void AddIfMissing<T>(GameObject go) where T : Component
-        {
-            if (go.GetComponent<T>() == null)
-            {
-                go.AddComponent<T>();
-            }
         }
 
         /// <summary>
