@@ -203,7 +203,7 @@ public class HUD : NGPanel
     /// <summary>Enables or disables the HUD's buttons and the emote tray (not the ability bar).</summary>
     public void SetHudButtonsActive(bool active)
     {
-        foreach (GameObject button in new[] { heroesButton, inboxButton, summonHeroesButton, playButton, homeButton })
+        foreach (GameObject button in new[] { heroesButton, inboxButton, summonHeroesButton, playButton, homeButton, guildButton, friendsButton, eventInfoButton })
         {
             UIButton uiButton = button.GetComponent<UIButton>();
             if (uiButton != null)
