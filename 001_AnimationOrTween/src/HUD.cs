@@ -6,9 +6,9 @@ using UnityEngine;
 
 /// <summary>
 /// The in-game HUD, built by NGUIManager once world data arrives. In Home mode (town) it shows the
-/// lobby buttons that open the heroes, inbox, summon, map, guild, friends and event info panels; in Dungeon mode the in-game
-/// group (joystick, ability bar). It also hosts the message lists, the buff bar, combat text and
-/// point-of-interest parents and the remote player popup.
+/// lobby buttons that open the heroes, inbox, summon, map, guild, friends and event info panels; in
+/// Dungeon mode the in-game group (joystick, ability bar). It also hosts the message lists, the buff
+/// bar, combat text and point-of-interest parents and the remote player popup.
 /// </summary>
 public class HUD : NGPanel
 {
