@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests.Jobs
 {
     /// <summary>
-    /// Jobs 15, 17, 18, 22, 26, 29, 30, 32 and 35, driven in the town through the panels as the player drives them. Where a
+    /// Jobs 5, 15, 17, 18, 22, 26, 27, 29, 30, 32, 33 and 35, driven in the town through the panels as the player drives them. Where a
     /// prefab sets a value or wires an event that the placeholders can't guess, the test gives it first.
     /// </summary>
     [Collection("Game server port 5055")]
