@@ -65,6 +65,7 @@ public sealed class GameController : MonoBehaviour
     private bool recording;
     private DateTime nextDailyBonus;
     private DateTime eventEndDate;
+    private LogInBonusData logInBonus;
 
     public static GameController Instance { get; private set; }
 
@@ -286,6 +287,8 @@ public sealed class GameController : MonoBehaviour
         serverEvents.EventBeginning += (eventId, endDate) => this.eventEndDate = endDate;
         serverEvents.CurrentEventTowerDataReceived += (totals, goals, endDate) => this.eventEndDate = endDate;
         this.gameObject.AddComponent<LocalNotificationController>().ScheduleNotificationsEvent += this.ScheduleNotifications;
+        // The day's log-in bonus comes with the world loaded; it shows once the world is entered.
+        serverEvents.WorldLoaded += args => this.logInBonus = args.loginBonusData;
 
         // The guild chat window shows the cache: lines asked for and lines said are kept there first.
         serverEvents.GuildChatMessagesReceived += (messages, serverTime) => Array.ForEach(messages, json => GuildMessageCache.Instance.AddMessage(GuildMessage.Create(json)));
@@ -600,7 +603,8 @@ public sealed class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// The avatar is in the world: loading ends, and the event and balance are asked for.
+    /// The avatar is in the world: loading ends, the event and balance are asked for, the day's
+    /// log-in bonus shows, and in the town the screen tutorials run.
     /// </summary>
     public void OnWorldEntered(bool startingWorld)
     {
@@ -617,6 +621,33 @@ public sealed class GameController : MonoBehaviour
 
         Operations.GetCurrentEventData();
         this.PremiumCurrencyHelper.GetCurrentBalance();
+        if (this.logInBonus != null)
+        {
+            this.UIManager.PushMenu<LogInBonusPanel>(true).InitializePanel(this.logInBonus);
+            this.logInBonus = null;
+        }
+
+        if (this.Game.WorldData.Type == WorldType.Town && TutorialManager.Instance != null)
+        {
+            this.RunTutorials();
+        }
+    }
+
+    /// <summary>
+    /// Runs the town's screen tutorials the player has not done, once no menu is open (the log-in
+    /// bonus first); one already running goes on.
+    /// </summary>
+    private void RunTutorials()
+    {
+        this.UIManager.MenuStackIsEmpty -= this.RunTutorials;
+        if (this.UIManager.MenuActive)
+        {
+            this.UIManager.MenuStackIsEmpty += this.RunTutorials;
+        }
+        else if (TutorialManager.Instance != null && TutorialManager.Instance.Current == null)
+        {
+            TutorialManager.Instance.TryRunTutorial(null);
+        }
     }
 
     private void OnCurrentEventData(CurrentEventDataArgs args)

@@ -28,6 +28,9 @@ namespace GameServerStandIn
         // Revives bought (the revive pack) and not yet used to enter the dungeon again.
         public int RevivesBought;
         public DateTime LastLogin;
+        // The days with a log-in bonus, and the last of them.
+        public int LogInBonusDays;
+        public DateTime LastLogInBonus;
 
         public SerializableDeck SelectedDeck
         {

@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests.Jobs
 {
     /// <summary>
-    /// Jobs 15, 17, 18, 22, 26, 29, 30, 32 and 35, driven in the town through the panels as the player drives them. Where a
+    /// Jobs 5, 15, 17, 18, 22, 26, 27, 29, 30, 32, 33 and 35, driven in the town through the panels as the player drives them. Where a
     /// prefab sets a value or wires an event that the placeholders can't guess, the test gives it first.
     /// </summary>
     [Collection("Game server port 5055")]
@@ -29,9 +29,6 @@ namespace Tests.Jobs
             {
                 UserRecord record = InTown(h);
                 NGUIManager ui = h.Controller.UIManager;
-                // The prefab's page size of crystal tiles.
-                Set(PanelPrefab<SummonHeroesPanel>(ui).GetComponent<SummonHeroesPanel>(), "maxGridItemsPerPage", 8);
-
                 var panel = ui.PushMenu<SummonHeroesPanel>(true);
                 int heroes = record.User.Heroes.Count;
                 SummonSlot slot = Get<List<SummonSlot>>(panel, "summonSlots")[0];
@@ -52,6 +49,8 @@ namespace Tests.Jobs
                 Assert.Equal(heroes + 1, record.User.Heroes.Count);
                 Assert.Equal(record.User.Heroes.Last().HeroInstanceId, h.Controller.UserInformation.Heroes.Last().HeroInstanceId);
                 Assert.Equal(0, record.User.CrystalSummons[0].ItemId);
+                // A slot for each of the user's summons.
+                Assert.DoesNotContain(h.Log, l => l.Contains("does NOT match up"));
                 h.AssertNoExceptions();
             }
         }
@@ -189,29 +188,110 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void SellingAHeroRemovesItAndPaysSoftCurrency()
+        public void SellingTwoHeroesAtOnceRemovesThemAndPaysSoftCurrency()
         {
             using (var h = new GameHarness())
             {
-                var spare = new SerializableHero { HeroDefinitionId = 2 };
-                UserRecord record = InTown(h, r => r.User.Heroes.Add(spare));
+                SerializableHero[] spares = { new SerializableHero { HeroDefinitionId = 2 }, new SerializableHero { HeroDefinitionId = 1 } };
+                UserRecord record = InTown(h, r => r.User.Heroes.AddRange(spares));
                 NGUIManager ui = h.Controller.UIManager;
                 int soft = record.User.SoftCurrencyAmount;
 
                 var panel = ui.PushMenu<HeroDeckTeamPanel>(true);
                 panel.OnChangeStateToSell();
                 var tab = panel.GetComponentInChildren<SellHeroesTab>();
-                var item = panel.GetComponentsInChildren<HeroDropItem>().Single(x => x.HeroInstanceId == spare.HeroInstanceId);
-                Drag(item, Get<HeroDragDropContainer[]>(tab, "slots")[0].gameObject);
+                var slots = Get<HeroDragDropContainer[]>(tab, "slots");
+                for (int i = 0; i < spares.Length; i++)
+                {
+                    Drag(panel.GetComponentsInChildren<HeroDropItem>().Single(x => x.HeroInstanceId == spares[i].HeroInstanceId), slots[i].gameObject);
+                }
+
                 Assert.True(Get<UIButton>(tab, "sellButton").isEnabled);
                 string shown = Get<UILabel>(tab, "earningsLabel").text;
                 tab.OnSellHeroes();
-                h.RunUntil(() => h.TopPanel is ItemsPurchasedPopup && h.Controller.UserInformation.GetHeroByInstanceId(spare.HeroInstanceId) == null);
+                h.RunUntil(() => h.TopPanel is ItemsPurchasedPopup && spares.All(x => h.Controller.UserInformation.GetHeroByInstanceId(x.HeroInstanceId) == null));
 
-                Assert.Null(record.User.GetHeroByInstanceId(spare.HeroInstanceId));
+                Assert.All(spares, x => Assert.Null(record.User.GetHeroByInstanceId(x.HeroInstanceId)));
                 // Paid what the tab showed.
                 Assert.Equal(PriroRex.String("UI_SELLHEROFOR", PriroRex.Number(record.User.SoftCurrencyAmount - soft)), shown);
                 Assert.Equal(record.User.SoftCurrencyAmount, h.Controller.UserInformation.SoftCurrencyAmount);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void TheDaysLogInBonusShowsOnEnteringTheTownAndContinueClosesIt()
+        {
+            using (var h = new GameHarness())
+            {
+                h.EnterWorld();
+                UserRecord record = h.Server.Store.ByKey["secret:" + h.Game.ClientSecret];
+                int held = record.Inventory[2];
+                ScreenTutorialsDone();
+                Operations.ExitDungeon();
+                h.RunUntil(() => h.TopPanel is LogInBonusPanel && h.Controller.InventoryController.GetNumItems(2) == held + 1);
+
+                var panel = (LogInBonusPanel)h.TopPanel;
+                Assert.Equal(held + 1, record.Inventory[2]);
+                Assert.Equal(PriroRex.String("UI_DayValue", PriroRex.Number(1)), Get<UILabel>(panel, "dailyCountLabel").text);
+                Assert.Equal(PriroRex.String("UI_You_Got", PriroRex.String("UI_Name_Quantity", "Dull Fire Crystal", PriroRex.Number(1))), Get<UILabel>(panel, "receivedLabel").text);
+                var days = Get<UIGrid>(panel, "dailyBonusList").GetComponentsInChildren<LogInBonusItem>(true);
+                Assert.Equal(7, days.Length);
+                Assert.Single(days, x => Get<GameObject>(x, "onBackground").activeSelf);
+                Assert.True(MessageBox.StackPaused);
+
+                panel.OnContinueButtonClicked();
+                Assert.False(h.TopPanel is LogInBonusPanel);
+                Assert.False(MessageBox.StackPaused);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void ANewPlayersFirstScreenTutorialLeadsToTheSummonPanelOnceTheLogInBonusCloses()
+        {
+            using (var h = new GameHarness())
+            {
+                h.EnterWorld();
+                Operations.ExitDungeon();
+                h.RunUntil(() => h.TopPanel is LogInBonusPanel);
+                ((LogInBonusPanel)h.TopPanel).OnContinueButtonClicked();
+
+                var popup = Assert.IsType<TutorialFullscreenPopup>(h.TopPanel);
+                Assert.Equal(PriroRex.String("FREESUMMONTUTORIAL_OPENSTORE"), popup.Text);
+                Assert.IsType<FreeSummonTutorial>(TutorialManager.Instance.Current);
+                HUD hud = h.Controller.UIManager.HUD;
+                Assert.False(hud.heroesButton.GetComponent<UIButton>().isEnabled);
+                Assert.True(hud.summonHeroesButton.GetComponent<UIButton>().isEnabled);
+
+                UICamera.Click(Get<UIButton>(popup, "closeButton").gameObject);
+                h.Run(2);
+                hud.OnSummonHeroesButtonClicked();
+                h.RunUntil(() => h.TopPanel is TutorialFullscreenPopup);
+                Assert.Equal(PriroRex.String("FREESUMMONTUTORIAL_USECRYSTAL"), ((TutorialFullscreenPopup)h.TopPanel).Text);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void TheFriendsPanelAsksASignedOutPlayerToSignInAndARefusedSignInLeavesItSo()
+        {
+            using (var h = new GameHarness())
+            {
+                InTown(h);
+                h.Controller.UIManager.HUD.OnFriendsButtonClicked();
+                var panel = Assert.IsType<SocialFriendsPanel>(h.TopPanel);
+                var signIn = Get<GameObject>(panel, "facebookLoggedOutGroup");
+                Assert.True(signIn.activeSelf);
+                Assert.Equal(string.Empty, Get<UILabel>(panel, "subHeader").text);
+
+                panel.LogIntoFacebookClicked();
+                h.Run(30);
+
+                Assert.True(signIn.activeSelf);
+                Assert.Same(panel, h.TopPanel);
+                Assert.Null(h.MessageText);
+                Assert.Null(h.Server.Store.ByKey["secret:" + h.Game.ClientSecret].FacebookId);
                 h.AssertNoExceptions();
             }
         }
@@ -267,14 +347,15 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void GuildsAreFoundAndAUsedNameIsRefusedBeforeANewGuildOpens()
+        public void WithNoGuildTheGuildButtonFindsGuildsAndAUsedNameIsRefusedBeforeANewGuildOpens()
         {
             using (var h = new GameHarness())
             {
                 UserRecord record = InTown(h, r => NewGuild(h.Server.Store, "Knights", h.Server.Store.GetOrCreate("knight", h.Server.Data)));
-                var search = h.Controller.UIManager.PushMenu<SearchGuildsPanel>(true);
-                search.OnOpen();
-                search.AllowCreateGuild = true;
+                // With no guild, the HUD's guild button opens the search.
+                h.Controller.UIManager.HUD.OnGuildButtonClicked();
+                var search = Assert.IsType<SearchGuildsPanel>(h.TopPanel);
+                Assert.True(search.AllowCreateGuild);
                 h.RunUntil(() => search.GetComponentsInChildren<GuildListItem>().Any());
                 Assert.Equal("Knights", search.GetComponentsInChildren<GuildListItem>().Single().GuildData.Name);
 
@@ -307,13 +388,8 @@ namespace Tests.Jobs
             {
                 GuildRecord guild = null;
                 InTown(h, r => guild = NewGuild(h.Server.Store, "Knights", r));
-                // The scene's chat window.
-                GameObject go = Placeholders.NewObject("ChatMessageWindow");
-                var chat = (ChatMessageWindow)Placeholders.Add(go, typeof(ChatMessageWindow));
-                go.transform.parent = h.Controller.UIManager.transform;
-                go.SetActive(true);
-                h.Run(5);
-
+                // The town's HUD holds the chat window.
+                var chat = h.Controller.UIManager.HUD.GetComponentInChildren<ChatMessageWindow>();
                 Get<UIInput>(chat, "chatInput").value = "hello guild";
                 chat.OnInputSubmit();
                 var table = Get<UITable>(chat, "scrollTable");
@@ -352,7 +428,7 @@ namespace Tests.Jobs
 
         /// <summary>
         /// Logs in (the tutorial dungeon), lets prepare change the user's record on the server, then leaves the dungeon
-        /// for the town, where the new avatar has started.
+        /// for the town (the screen tutorials done), where the new avatar has started and the day's log-in bonus is closed.
         /// </summary>
         internal static UserRecord InTown(GameHarness h, Action<UserRecord> prepare = null)
         {
@@ -365,9 +441,21 @@ namespace Tests.Jobs
 
             bool entered = false;
             h.Game.ServerEvents.WorldEntered += first => entered = true;
+            ScreenTutorialsDone();
             Operations.ExitDungeon();
-            h.RunUntil(() => entered && h.Game.WorldData.Type == WorldType.Town && h.Controller.PlayerComponent.PlayerState != null);
+            h.RunUntil(() => entered && h.Game.WorldData.Type == WorldType.Town && h.Controller.PlayerComponent.PlayerState != null && h.TopPanel is LogInBonusPanel);
+            // The day's log-in bonus shows on entering the town; the player goes on.
+            ((LogInBonusPanel)h.TopPanel).OnContinueButtonClicked();
             return record;
+        }
+
+        /// <summary>A player who has done the screen tutorials on this device, which TutorialManager reports to the server.</summary>
+        internal static void ScreenTutorialsDone()
+        {
+            foreach (Type tutorial in typeof(Tutorial).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Tutorial))))
+            {
+                PlayerPrefs.SetInt(tutorial.Name + "Completed", 1);
+            }
         }
 
         internal static GuildRecord NewGuild(Store store, string name, UserRecord member)

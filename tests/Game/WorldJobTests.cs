@@ -15,7 +15,6 @@ namespace Tests.Jobs
 {
     /// <summary>
     /// Jobs 7, 9, 10, 14, 25, 28, 31 and 37, driven in the world through the game's own handlers as the player drives them.
-    /// Where a prefab's layout can't be guessed by the placeholders (row prefabs, lists of parts), the test gives it first.
     /// </summary>
     [Collection("Game server port 5055")]
     public class WorldJobTests
@@ -50,6 +49,21 @@ namespace Tests.Jobs
                 Assert.Equal(h.Server.Data.DungeonScene, h.Levels.Last());
                 Assert.Equal(22, h.Game.WorldData.BlockId);
                 Assert.Equal(EventDifficulty.Medium, h.Game.WorldData.EventDifficulty);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void TheGameMenuShowsBothVersions()
+        {
+            using (var h = new GameHarness())
+            {
+                h.EnterWorld();
+                h.Controller.UIManager.HUD.OnHomeButtonClicked();
+                var menu = Assert.IsType<GameMenuPanel>(h.TopPanel);
+                h.Run(2);
+                // The menu shows the client's version and the server's.
+                Assert.EndsWith(" v" + typeof(GameController).Assembly.GetName().Version.ToString(3) + " / 1.0-stand-in", Get<UILabel>(menu, "labelVersion").text);
                 h.AssertNoExceptions();
             }
         }
@@ -91,25 +105,20 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void EventInfoLeadsToThePrizesOfTheEventsRewardTiersAndTheTimeLeftShows()
+        public void TheHudsEventInfoLeadsToThePrizesOfTheEventsRewardTiersAndTheTimeLeftShows()
         {
             using (var h = new GameHarness())
             {
                 InTown(h);
                 NGUIManager ui = h.Controller.UIManager;
-                Set(PanelPrefab<EventPrizesPanel>(ui).GetComponent<EventPrizesPanel>(), "rewardsGroupPrefab", Placeholders.Prefab("RewardsGroup", typeof(EventPrizesGroup)));
-                Set(PanelPrefab<EventSpecificInfoPanel>(ui).GetComponent<EventSpecificInfoPanel>(), "eventInfoDataPrefab", Placeholders.Prefab("InfoRow", typeof(EventSpecificInfoData)));
-                // The help panel's time-left display; its text key is not in the served language file, so the key is formatted.
-                var timeLeft = AddChild<EventTimeLeftDisplay>(PanelPrefab<EventInfoHelpPanel>(ui), "TimeLeft");
-                timeLeft.TimeLeftLocTag = "{0}d {1}h";
-
-                var info = ui.PushMenu<EventSpecificInfoPanel>(true);
+                ui.HUD.OnEventInfoButtonClicked();
+                var info = Assert.IsType<EventSpecificInfoPanel>(h.TopPanel);
                 h.RunUntil(() => info.GetComponentsInChildren<EventSpecificInfoData>().Any());
                 Assert.Equal(PriroRex.String(h.Server.Data.Event.EventInfoBundles[0].textLocKey), Get<UILabel>(info.GetComponentInChildren<EventSpecificInfoData>(), "summary").text);
                 info.OnHelpButtonClicked();
                 var help = Assert.IsType<EventInfoHelpPanel>(h.TopPanel);
                 var label = Get<UILabel>(help.GetComponentInChildren<EventTimeLeftDisplay>(), "TimeLabel");
-                h.RunUntil(() => label.text == "06d 23h");
+                h.RunUntil(() => label.text.StartsWith("06d 23h", StringComparison.Ordinal));
 
                 help.OnPrizesClicked();
                 var panel = Assert.IsType<EventPrizesPanel>(h.TopPanel);
@@ -131,27 +140,6 @@ namespace Tests.Jobs
             {
                 InTown(h);
                 NGUIManager ui = h.Controller.UIManager;
-                // The map prefab's layout: the stage panel, the difficulty buttons and a point per node of each difficulty.
-                var prefab = PanelPrefab<MapPanel>(ui).GetComponent<MapPanel>();
-                Set(prefab, "mapNodeSelectPanelPrefab", Placeholders.Prefab("NodePanel", typeof(MapNodeSelectedPanel)));
-                var buttons = Get<List<MapDifficultyData>>(prefab, "difficultyButtons");
-                var roots = Get<List<MapNodePlacementRoot>>(prefab, "mapNodePlacementRoots");
-                foreach (EventDifficulty difficulty in Enum.GetValues(typeof(EventDifficulty)))
-                {
-                    buttons.Add(new MapDifficultyData { difficulty = difficulty, button = AddChild<UIButton>(prefab.gameObject, "Button"), highlightSprite = AddChild<UISprite>(prefab.gameObject, "Highlight") });
-                    GameObject root = Placeholders.NewObject("Points", prefab.gameObject);
-                    for (int i = 0; i < h.Server.Data.Event.BlockDefinitions.Where(x => x.BlockDifficulty == difficulty).Sum(x => x.NumRequiredTimesToRun); i++)
-                    {
-                        Placeholders.NewObject("pt_" + i, root);
-                    }
-
-                    roots.Add(new MapNodePlacementRoot { difficulty = difficulty, root = root.transform });
-                }
-
-                // NGUI's parts of the prefabs: the scroll view's panel, the node button's sprite.
-                AddIfMissing<UIPanel>(Get<UIScrollView>(prefab, "scrollView").gameObject);
-                AddIfMissing<UISprite>(Get<UIButton>(Get<GameObject>(prefab, "mapNodePrefab").GetComponent<MapNode>(), "button").gameObject);
-
                 bool entered = false;
                 h.Game.ServerEvents.WorldEntered += first => entered = true;
                 ui.HUD.OnEventButtonClicked();
@@ -350,43 +338,18 @@ namespace Tests.Jobs
         private static GuildPanel OpenGuild(GameHarness h, string name, int members)
         {
             NGUIManager ui = h.Controller.UIManager;
-            Set(PanelPrefab<GuildPanel>(ui).GetComponent<GuildPanel>(), "listItemPrefab", Placeholders.Prefab("MemberItem", typeof(GuildMemberListItem), typeof(UIToggle)));
             var panel = ui.PushMenu<GuildPanel>(true);
             panel.OnOpen(name, null, "HUD");
             h.RunUntil(() => panel.GetComponentsInChildren<GuildMemberListItem>().Length == members);
             return panel;
         }
 
-        /// <summary>The HUD's emote window, its buttons made from a prefab holding a label.</summary>
+        /// <summary>The emote window in the HUD's emote tray, once it has made its buttons.</summary>
         private static EmoteWindow EmoteWindow(GameHarness h)
         {
-            GameObject go = Placeholders.NewObject("EmoteWindow");
-            var window = go.AddComponent<EmoteWindow>();
-            Set(window, "emoteButtonPrefab", Placeholders.Prefab("EmoteButton", typeof(EmoteButton), typeof(UILabel)));
-            Placeholders.Fill(window);
-            go.transform.parent = h.Controller.UIManager.transform;
-            go.SetActive(true);
-            h.Run(2);
+            var window = h.Controller.UIManager.HUD.GetComponentInChildren<EmoteWindow>();
+            h.RunUntil(() => window.GetComponentsInChildren<EmoteButton>().Any());
             return window;
-        }
-
-        /// <summary>A child of a prefab holding the script, its references filled.</summary>
-        private static T AddChild<T>(GameObject prefab, string name) where T : Component
-        {
-            GameObject go = Placeholders.NewObject(name);
-            var component = go.AddComponent<T>();
-            Placeholders.Fill(component);
-            go.transform.parent = prefab.transform;
-            PlayerLoop.MakePrefab(go);
-            return component;
-        }
-
-        private static void AddIfMissing<T>(GameObject go) where T : Component
-        {
-            if (go.GetComponent<T>() == null)
-            {
-                go.AddComponent<T>();
-            }
         }
 
         /// <summary>

@@ -1,11 +1,12 @@
-// Stand-in for the Unity engine (UnityEngine): Input (no device: nothing is pressed), Touch, KeyCode,
-// Screen and the on-screen keyboard.
+// Stand-in for the Unity engine (UnityEngine): Input (no device: nothing is pressed; touches are those a test
+// adds for one frame), Touch, KeyCode, Screen and the on-screen keyboard.
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum TouchPhase
     {
-        Began = 0, Ended = 3, Canceled = 4
+        Began = 0, Moved = 1, Ended = 3, Canceled = 4
     }
 
     public struct Touch
@@ -26,10 +27,12 @@ namespace UnityEngine
         JoystickButton11 = 341, JoystickButton12, JoystickButton13, JoystickButton14, JoystickButton15
     }
 
-    /// <summary>No keyboard, mouse, controller or touch screen is attached here: nothing is ever pressed, no axis
-    /// moves and there are no touches.</summary>
+    /// <summary>No keyboard, mouse or controller is attached here: nothing is ever pressed and no axis moves. The
+    /// touches are those a test adds; they last until the end of the frame.</summary>
     public static class Input
     {
+        public static readonly List<Touch> Touches = new List<Touch>();
+
         public static Vector3 mousePosition
         {
             get { return Vector3.zero; }
@@ -73,12 +76,12 @@ namespace UnityEngine
 
         public static int touchCount
         {
-            get { return 0; }
+            get { return Touches.Count; }
         }
 
         public static Touch GetTouch(int index)
         {
-            throw new System.ArgumentOutOfRangeException("index", "There are no touches.");
+            return Touches[index];
         }
 
         public static string[] GetJoystickNames()

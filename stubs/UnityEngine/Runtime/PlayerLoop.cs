@@ -65,6 +65,7 @@ namespace UnityEngine
             RunDestroys();
             Coroutine.Run(Coroutine.Phase.EndOfFrame);
             RunDestroys();
+            Input.Touches.Clear();
             if (Application.quitRequested && !quitSent)
             {
                 quitSent = true;
@@ -87,7 +88,7 @@ namespace UnityEngine
         }
 
         /// <summary>Forgets the whole world without sending messages: objects, prefabs, registered resources, invokes,
-        /// coroutines, Time, quit state and the loaded level. Settings (FrameStep, LogToConsole, Levels,
+        /// coroutines, Time, touches, quit state and the loaded level. Settings (FrameStep, LogToConsole, Levels,
         /// LevelLoading, Resources.Folder, Application values and log handlers, PlayerPrefs) are kept.</summary>
         public static void Reset()
         {
@@ -111,6 +112,7 @@ namespace UnityEngine
             Coroutine.running.Clear();
             Resources.registered.Clear();
             Time.Reset();
+            Input.Touches.Clear();
             Application.ResetState();
             quitSent = false;
         }
