@@ -16,7 +16,15 @@ namespace GameServerStandIn
     {
         public GameData()
         {
-            Rpg = new ServerRpgStats { Id = 1, Name = "Default", StartingSoftCurrency = 1000, StartingPremiumCurrency = 100, StartingHeroListSize = 20, WalkSpeed = 2f, RunSpeed = 5f };
+            Rpg = new ServerRpgStats
+            {
+                Id = 1, Name = "Default", StartingSoftCurrency = 1000, StartingPremiumCurrency = 100, StartingHeroListSize = 20, WalkSpeed = 2f, RunSpeed = 5f,
+                StartingDungeonDeckPower = 100, HealthToDamageMultiplierEnemy = 0.25f, EnemyDamageMultiplierMin = 0.8f, EnemyDamageMultiplierMax = 1.2f,
+                EnemyAttackDelaySecondsMin = 1.5f, EnemyAttackDelaySecondsMax = 2.5f, AggroRange = 8f, DeckAffinityDamageReductionRatio = 0.5f
+            };
+            Rpg.NPCHealthBonusPerPlayer.AddRange(new[] { 1f, 1.5f, 2f, 2.5f });
+            Rpg.NPCDamageBonusPerPlayer.AddRange(new[] { 1f, 1.2f, 1.4f, 1.6f });
+            Rpg.NPCAttackDelayBonusPerPlayer.AddRange(new[] { 1f, 0.9f, 0.8f, 0.7f });
             Rpg.NewPlayerInventoryItemIds.AddRange(new[] { 1, 2 });
             Rpg.NewPlayerInventoryItemQuantities.AddRange(new[] { 1, 2 });
             Stats = new StaticRPGStats { HealthToDamageMultiplierPlayer = 0.1f, HealthGrowthPerLevel = 0.1f, MaxHeroListSize = 100, NormalSpeedupSeconds = 1800, ShinySpeedupSeconds = 900, DullSpeedupSeconds = 3600, SellValuePerLeftoverExperience = 0.1f };
@@ -29,9 +37,15 @@ namespace GameServerStandIn
 
             Heroes = new List<HeroDefinition>
             {
-                new HeroDefinition { Id = 1, Name = "Hero1", AffinityType = Affinity.Fire, Rarity = HeroRarity.Common },
-                new HeroDefinition { Id = 2, Name = "Hero2", AffinityType = Affinity.Water, Rarity = HeroRarity.Uncommon },
-                new HeroDefinition { Id = 3, Name = "Hero3", AffinityType = Affinity.Earth, Rarity = HeroRarity.Rare }
+                new HeroDefinition { Id = 1, Name = "Hero1", AffinityType = Affinity.Fire, Rarity = HeroRarity.Common, Spells = { 2 } },
+                new HeroDefinition { Id = 2, Name = "Hero2", AffinityType = Affinity.Water, Rarity = HeroRarity.Uncommon, Spells = { 3 } },
+                new HeroDefinition { Id = 3, Name = "Hero3", AffinityType = Affinity.Earth, Rarity = HeroRarity.Rare, Spells = { 4 } }
+            };
+            Spells = new List<SpellDefinition>
+            {
+                new SpellDefinition { Id = 2, Name = "FireStrike", Cooldown = 8000, Range = 3, Effects = { new DirectDamageDef { DamageMultiplier = 2f } } },
+                new SpellDefinition { Id = 3, Name = "HealingWave", Type = SpellType.AreaOfEffectUntargeted, Selector = TargetSelector.SelectFriendly, Cooldown = 12000, Radius = 6, Effects = { new DirectHealingDef() } },
+                new SpellDefinition { Id = 4, Name = "StoneArrow", Cooldown = 10000, Range = 10, Effects = { new DirectDamageDef { DamageMultiplier = 1.5f } } }
             };
             Items = new List<InventoryItemDefinition>
             {
@@ -48,6 +62,7 @@ namespace GameServerStandIn
             };
             Iaps = new List<IAPDefinition> { new IAPDefinition { Id = 1, Name = "PremiumSmall", AppSpecificCurrencyAmount = 100 } };
             HeroSlotPackId = 3;
+            RevivePackId = 4;
             HeroSlotsPerPack = 5;
             ExperiencePerLevelUp = 100;
 
@@ -57,7 +72,7 @@ namespace GameServerStandIn
                 for (int i = 1; i <= 3; i++)
                 {
                     int id = 10 * ((int)difficulty + 1) + i;
-                    Event.BlockDefinitions.Add(new EventBlockDefinition { BlockId = id, Name = "Stage" + id, DisplayName = "Stage" + id, BlockDifficulty = difficulty, ExpectedDeckPower = 1000 * ((int)difficulty + i), WorldIdList = { 100 + id } });
+                    Event.BlockDefinitions.Add(new EventBlockDefinition { BlockId = id, Name = "Stage" + id, DisplayName = "Stage" + id, BlockDifficulty = difficulty, ExpectedDeckPower = 100 * ((int)difficulty + i), WorldIdList = { 100 + id } });
                 }
             }
 
@@ -76,6 +91,9 @@ namespace GameServerStandIn
 
         public List<HeroDefinition> Heroes { get; set; }
 
+        // The heroes' spells: what InvokeSpell casts.
+        public List<SpellDefinition> Spells { get; set; }
+
         // Summoning crystals among them are what BeginCrystalSummon and the packs hand out.
         public List<InventoryItemDefinition> Items { get; set; }
 
@@ -89,6 +107,9 @@ namespace GameServerStandIn
         public int HeroSlotPackId { get; set; }
 
         public int HeroSlotsPerPack { get; set; }
+
+        // The pack DeathPanel buys before ReEnterWorldInstance revives the avatar.
+        public int RevivePackId { get; set; }
 
         // Experience a LevelUpHero adds.
         public int ExperiencePerLevelUp { get; set; }
@@ -124,12 +145,19 @@ namespace GameServerStandIn
             return Packs.FirstOrDefault(x => x.Id == id);
         }
 
+        public SpellDefinition Spell(int id)
+        {
+            return Spells.FirstOrDefault(x => x.Id == id);
+        }
+
         // Replaces each table that the folder holds as DefinitionFile XML under its table name:
-        // ServerRpgStats.xml, Heroes.xml, InventoryItems.xml, PremiumPacks.xml, IAPDefinitions.xml, Events.xml.
+        // ServerRpgStats.xml, Heroes.xml, Spells.xml, InventoryItems.xml, PremiumPacks.xml, IAPDefinitions.xml, Events.xml.
         public void Load(string folder)
         {
             Rpg = Table<ServerRpgStats>(folder, "ServerRpgStats").FirstOrDefault() ?? Rpg;
             Heroes = Table(folder, "Heroes", Heroes);
+            var spells = Table<SpellDefinition>(folder, "Spells", typeof(WeaponDamageDef), typeof(DirectDamageDef), typeof(DirectHealingDef), typeof(StunDef));
+            Spells = spells.Length > 0 ? spells.ToList() : Spells;
             Items = Table(folder, "InventoryItems", Items);
             Packs = Table(folder, "PremiumPacks", Packs);
             Iaps = Table(folder, "IAPDefinitions", Iaps);

@@ -27,6 +27,7 @@ namespace GameServerStandIn
         private readonly List<TcpListener> listeners = new List<TcpListener>();
         private readonly List<Session> sessions = new List<Session>();
         private int nextAvatarId = 1000;
+        private Timer ticker;
 
         public Server(GameData data = null)
         {
@@ -62,6 +63,7 @@ namespace GameServerStandIn
         {
             MasterPort = Listen(masterPort, true);
             GamePort = Listen(gamePort, false);
+            ticker = new Timer(x => Tick(), null, TickMilliseconds, TickMilliseconds);
             Log("Game server stand-in: master on 127.0.0.1:" + MasterPort + ", game server on 127.0.0.1:" + GamePort);
         }
 
@@ -75,15 +77,40 @@ namespace GameServerStandIn
             {
                 listeners.ForEach(x => x.Stop());
                 listeners.Clear();
+                if (ticker != null)
+                {
+                    ticker.Dispose();
+                    ticker = null;
+                }
+
                 open = new List<Session>(sessions);
             }
 
             open.ForEach(x => x.Close());
         }
 
+        // How often the worlds' enemies move and hit back.
+        internal const int TickMilliseconds = 100;
+
         internal int NewAvatarId()
         {
             return ++nextAvatarId;
+        }
+
+        // Runs the worlds' enemies under the store's lock, like a request.
+        private void Tick()
+        {
+            lock (Sync)
+            {
+                try
+                {
+                    Handlers.Tick(this);
+                }
+                catch (Exception e)
+                {
+                    Log("World tick failed: " + e);
+                }
+            }
         }
 
         private int Listen(int port, bool master)
@@ -192,6 +219,20 @@ namespace GameServerStandIn
 
         public int Revision = 1;
 
+        // The avatar in its world: its health, the item it targets, the throwable it carries (a model id,
+        // 0 for none) and when each of its spells is ready again.
+        public int Health;
+
+        public int MaxHealth;
+
+        public bool Dead;
+
+        public Npc Target;
+
+        public int CarriedModel;
+
+        public readonly Dictionary<int, DateTime> Cooldowns = new Dictionary<int, DateTime>();
+
         // Set by a handler to close the connection once its reply is sent.
         public bool DisconnectAfterReply;
 
@@ -243,6 +284,13 @@ namespace GameServerStandIn
         public void After(EventCode code, Dictionary<byte, object> parameters)
         {
             later.Add(Protocol.EncodeEvent(new EventData { Code = (byte)code, Parameters = parameters }));
+        }
+
+        // Sends, after the response to the request being handled, a response to another operation that the
+        // client did not ask for (as InterestAreaAttached).
+        public void AfterResponse(OperationCode code, Dictionary<byte, object> parameters)
+        {
+            later.Add(Protocol.EncodeResponse(new OperationResponse { OperationCode = (byte)code, Parameters = parameters }));
         }
 
         private void Send(byte[] message)

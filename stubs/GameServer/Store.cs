@@ -22,6 +22,8 @@ namespace GameServerStandIn
         public string FacebookId;
         public string GameCenterId;
         public bool TutorialDungeonDone;
+        // Revive packs bought and not yet used (ReEnterWorldInstance takes one).
+        public int RevivesBought;
         public DateTime LastLogin;
 
         public SerializableDeck SelectedDeck
@@ -66,11 +68,80 @@ namespace GameServerStandIn
         public Affinity Affinity;
         public int DeckPower;
         internal readonly List<Session> Members = new List<Session>();
+        // What the server placed in it (on the first entry), its goals and points of interest.
+        public readonly List<Npc> Npcs = new List<Npc>();
+        public readonly List<WorldGoal> Goals = new List<WorldGoal>();
+        public readonly List<Poi> Pois = new List<Poi>();
+        public bool Populated;
+        public bool Completed;
 
         public bool IsTutorial
         {
             get { return Type == WorldType.Dungeon && BlockId == 0; }
         }
+    }
+
+    /// <summary>
+    /// What an item placed by the server is: an enemy, the tutorial's spire (both fought), a chest, a
+    /// throwable to pick up, or a townsperson to talk to.
+    /// </summary>
+    public enum NpcKind
+    {
+        Enemy,
+        Spire,
+        Chest,
+        Throwable,
+        Townsperson
+    }
+
+    /// <summary>
+    /// An item the server places in a world, with its health and, for enemies, the stats ServerRpgStats
+    /// gives them and the avatar they hit back.
+    /// </summary>
+    public sealed class Npc
+    {
+        public int Id;
+        public ItemType Type;
+        public NpcKind Kind;
+        public string Name;
+        public int ModelId;
+        public float[] Position;
+        public int Health;
+        public int MaxHealth;
+        public bool Aggressive;
+        public bool Interactable = true;
+        public int Revision = 1;
+        public NpcDefinition Stats;
+        // The goal its death counts toward and the point of interest it removes (0 for none).
+        public int GoalId;
+        public int PoiId;
+        internal Session Aggro;
+        internal DateTime NextAttack;
+
+        public bool Fought
+        {
+            get { return Kind == NpcKind.Enemy || Kind == NpcKind.Spire; }
+        }
+    }
+
+    /// <summary>
+    /// One goal of a world: Current of Target done.
+    /// </summary>
+    public sealed class WorldGoal
+    {
+        public int Id;
+        public string Name;
+        public int Current;
+        public int Target;
+    }
+
+    /// <summary>
+    /// A point of interest shown on the player's compass.
+    /// </summary>
+    public sealed class Poi
+    {
+        public int Id;
+        public float[] Position;
     }
 
     /// <summary>
