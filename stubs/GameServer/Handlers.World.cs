@@ -19,6 +19,9 @@ namespace GameServerStandIn
         private const int PartySize = 4;
         private const int KillEnemiesGoal = 1;
         private const int DestroySpireGoal = 2;
+        // What the tutorial's chest holds (an inventory item id and count).
+        private const int ChestItem = 2;
+        private const int ChestItemCount = 1;
         private const int DialogueId = 1;
         private const string DialogueKey = "NPC_TOWNSPERSON_DIALOGUE";
         // Model ids of what the server places (the client loads each by id).
@@ -559,7 +562,7 @@ namespace GameServerStandIn
                     npc.Interactable = false;
                     NpcChanged(s, s.World, npc, new Dictionary<object, object> { { (byte)ItemProperties.Interactable, false } });
                     RemovePoi(s, s.World, npc.PoiId);
-                    Grant(s, s, 2, 1);
+                    Grant(s, s, ChestItem, ChestItemCount);
                     break;
 
                 case NpcKind.Throwable:
