@@ -14,11 +14,14 @@ namespace GameServerStandIn
         // Metres within which an enemy hits the avatar it approaches, and around a throwable's landing point.
         private const float EnemyReach = 2f;
         private const float ThrowRadius = 3f;
+        // Metres from a point of interest that count as reaching it.
+        private const float ReachRadius = 3f;
         // Hits of the player's basic attack an enemy takes (ServerRpgStats sizes its health with it).
         private const int HitsToDie = 3;
         private const int PartySize = 4;
-        private const int KillEnemiesGoal = 1;
-        private const int DestroySpireGoal = 2;
+        private const int FindEnemiesGoal = 1;
+        private const int KillEnemiesGoal = 2;
+        private const int DestroySpireGoal = 3;
         // What the tutorial's chest holds (an inventory item id and count).
         private const int ChestItem = 2;
         private const int ChestItemCount = 1;
@@ -81,7 +84,8 @@ namespace GameServerStandIn
 
         // On the first entry: the town's townsperson; in a dungeon its enemies and goals, and in the
         // tutorial also the throwable, the chest and the spire with the intro-combat, chest and spire
-        // points of interest (in the order the tutorial takes them).
+        // points of interest (in the order the tutorial takes them), and before the fight a goal of
+        // reaching the enemies (the tutorial starts its combat phase when the kill goal comes next).
         private static void Populate(Server server, World world)
         {
             if (world.Populated) return;
@@ -95,8 +99,14 @@ namespace GameServerStandIn
             var data = server.Data;
             int deckPower = world.DeckPower > 0 ? world.DeckPower : data.Rpg.StartingDungeonDeckPower;
             var enemies = world.IsTutorial ? new[] { -1.5f, 1.5f } : new[] { -2f, 0f, 2f };
+            int introCombat = 0;
+            if (world.IsTutorial)
+            {
+                introCombat = AddPoi(server, world, 0f, 10f);
+                world.Goals.Add(new WorldGoal { Id = FindEnemiesGoal, Name = "WORLDGOAL_GOAL_FIND_ENEMIES", Target = 1, Reach = world.Pois[0] });
+            }
+
             world.Goals.Add(new WorldGoal { Id = KillEnemiesGoal, Name = "WORLDGOAL_GOAL_KILL_ENEMIES", Target = enemies.Length });
-            int introCombat = world.IsTutorial ? AddPoi(server, world, 0f, 10f) : 0;
             foreach (float x in enemies)
             {
                 var enemy = Place(server, world, NpcKind.Enemy, ItemType.NonPlayerCharacter, "NPC_ENEMY", EnemyModel, x, 10f + Math.Abs(x));
@@ -111,7 +121,7 @@ namespace GameServerStandIn
             Place(server, world, NpcKind.Throwable, ItemType.NonPlayerCharacter, "NPC_THROWABLE", ThrowableModel, 1f, 15f);
             var chest = Place(server, world, NpcKind.Chest, ItemType.NonPlayerCharacter, "NPC_CHEST", ChestModel, 0f, 20f);
             chest.PoiId = AddPoi(server, world, 0f, 20f);
-            world.Goals.Add(new WorldGoal { Id = DestroySpireGoal, Name = "WORLDGOAL_GOAL_DESTROY_SPIRE", Target = 1 });
+            world.Goals.Add(new WorldGoal { Id = DestroySpireGoal, Name = "WORLDGOAL_QUOTA_COUNTER", Target = 1 });
             var spire = Place(server, world, NpcKind.Spire, ItemType.Destructible, "NPC_SPIRE", SpireModel, 0f, 30f);
             spire.MaxHealth = spire.Health = (int)Math.Round(deckPower * data.Stats.HealthToDamageMultiplierPlayer * HitsToDie);
             spire.GoalId = DestroySpireGoal;
@@ -363,12 +373,18 @@ namespace GameServerStandIn
             var goal = world.Goals.FirstOrDefault(x => x.Id == npc.GoalId);
             if (goal != null)
             {
-                goal.Current++;
-                ToAll(s, world, EventCode.WorldGoalUpdated, P(Key.WorldGoalId, goal.Id, Key.Added, goal.Current));
-                if (!world.Completed && world.Goals.All(x => x.Current >= x.Target))
-                {
-                    Completed(s, world);
-                }
+                Progress(s, world, goal, goal.Current + 1);
+            }
+        }
+
+        // The goal's new count for everyone in the world; the last goal met completes the dungeon.
+        private static void Progress(Session s, World world, WorldGoal goal, int current)
+        {
+            goal.Current = current;
+            ToAll(s, world, EventCode.WorldGoalUpdated, P(Key.WorldGoalId, goal.Id, Key.Added, goal.Current));
+            if (!world.Completed && world.Goals.All(x => x.Current >= x.Target))
+            {
+                Completed(s, world);
             }
         }
 
@@ -387,8 +403,9 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// Every enemy that was hit approaches the avatar that hit it and, once near, hits it on its attack
-        /// delay; an avatar at 0 health dies. Called by the server's ticker under the store's lock.
+        /// A goal of reaching a point is met once a living avatar is near it. Every enemy
+        /// that was hit approaches the avatar that hit it and, once near, hits it on its attack delay; an
+        /// avatar at 0 health dies. Called by the server's ticker under the store's lock.
         /// </summary>
         public static void Tick(Server server)
         {
@@ -396,6 +413,14 @@ namespace GameServerStandIn
             var worlds = server.Online.Values.Select(x => x.World).Where(x => x != null).Distinct().ToList();
             foreach (var world in worlds)
             {
+                foreach (var goal in world.Goals.Where(x => x.Reach != null && x.Current < x.Target).ToList())
+                {
+                    if (world.Members.Any(x => !x.Dead && Distance(x.Position, goal.Reach.Position) <= ReachRadius))
+                    {
+                        Progress(null, world, goal, goal.Target);
+                    }
+                }
+
                 foreach (var npc in world.Npcs.Where(x => x.Aggro != null).ToList())
                 {
                     var target = npc.Aggro;

@@ -125,7 +125,7 @@ namespace GameServerStandIn
     }
 
     /// <summary>
-    /// One goal of a world: Current of Target done.
+    /// One goal of a world: Current of Target done; a goal of reaching a point of interest is met there.
     /// </summary>
     public sealed class WorldGoal
     {
@@ -133,6 +133,7 @@ namespace GameServerStandIn
         public string Name;
         public int Current;
         public int Target;
+        public Poi Reach;
     }
 
     /// <summary>
