@@ -1,7 +1,8 @@
 // The start: does what Unity does when it opens the game. It builds the boot scene's objects (GameController,
-// AudioController, the UI root with NGUIManager and its UICamera), builds each level's objects as the level loads
-// (a UI root everywhere; nav mesh, camera and tutorial manager in worlds; the gacha stage), and runs frames through
-// the engine stand-in's PlayerLoop. Scenes and art are not written: what they hold is a blank placeholder.
+// AudioController and MusicController, the UI root with NGUIManager and its UICamera), builds each level's objects as the level loads
+// (a UI root everywhere; nav mesh, camera, and the tutorial manager and its triggers in worlds; the gacha stage), and
+// runs frames through the engine stand-in's PlayerLoop (WorldParts holds the models and the HUD's parts). Scenes and
+// art are not written: what they hold is a blank placeholder.
 using System;
 using System.Collections;
 using System.IO;
@@ -41,9 +42,14 @@ namespace Host
         public static GameController CreateScene()
         {
             RegisterPreconnectDictionaries();
+            WorldParts.RegisterModels();
 
             GameObject audio = Placeholders.NewObject("AudioController");
             Placeholders.Add(audio, typeof(AudioController));
+            // The music player, kept across levels with the audio controller.
+            GameObject music = Placeholders.NewObject("MusicController", audio);
+            music.AddComponent<AudioSource>();
+            Placeholders.Add(music, typeof(MusicController));
 
             GameObject uiRoot = CreateUIRoot();
 
@@ -95,7 +101,7 @@ namespace Host
                 if (name.IndexOf("tutorial", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     GameObject tutorial = Placeholders.NewObject("TutorialDungeonManager");
-                    Placeholders.Add(tutorial, typeof(TutorialDungeonManager_V2));
+                    WorldParts.AddTutorialTriggers((TutorialDungeonManager_V2)Placeholders.Add(tutorial, typeof(TutorialDungeonManager_V2)));
                     tutorial.SetActive(true);
                 }
             }
@@ -167,18 +173,22 @@ namespace Host
             }
         }
 
-        /// <summary>The UI root (UIRoot, UIPanel, NGUIManager) with its camera (Camera, UICamera), not yet active.</summary>
+        /// <summary>The UI root (UIRoot, UIPanel, UIHelpers, NGUIManager) with its camera (Camera, UICamera) and its HUD's parts, not yet active.</summary>
         private static GameObject CreateUIRoot()
         {
             GameObject root = Placeholders.NewObject("UI Root");
             root.AddComponent<UIRoot>();
             root.AddComponent<UIPanel>();
+            root.AddComponent<UIHelpers>();
             GameObject camera = Placeholders.NewObject("Camera", root);
             camera.AddComponent<Camera>();
             camera.AddComponent<UICamera>();
             var manager = root.AddComponent<NGUIManager>();
             SetField(manager, "cameraObject", camera);
             Placeholders.Fill(manager);
+            var hud = (GameObject)typeof(NGUIManager).GetField("HUDPanelPrefab", Private).GetValue(manager);
+            WorldParts.FillHud(hud.GetComponent<HUD>());
+            PlayerLoop.MakePrefab(hud);
             return root;
         }
 

@@ -39,7 +39,8 @@ namespace Host
             }
         }
 
-        private static string FindContent()
+        /// <summary>host/Content, found beside or above the running program.</summary>
+        internal static string FindContent()
         {
             for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
             {

@@ -281,6 +281,8 @@ public sealed class GameController : MonoBehaviour
         serverEvents.ServerVersionReceived += version => this.ServerVersion = version;
         serverEvents.CurrentEventDataReceived += this.OnCurrentEventData;
         serverEvents.DifficultyBlockCompleted += difficulty => this.DifficultyBlockCompletedInThisWorld = difficulty;
+        // A finished dungeon shows its summary; the panel takes the player on (naming, rewards, the town).
+        serverEvents.WorldGoalsCompleted += data => this.UIManager.PushMenu<DungeonCompletionPanel>(true).SetDungeonEndData(data);
 
         // The guild chat window shows the cache: lines asked for and lines said are kept there first.
         serverEvents.GuildChatMessagesReceived += (messages, serverTime) => Array.ForEach(messages, json => GuildMessageCache.Instance.AddMessage(GuildMessage.Create(json)));
@@ -557,7 +559,8 @@ public sealed class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// The avatar is in the world: loading ends, and the event and balance are asked for.
+    /// The avatar is in the world: loading ends, and the event and balance are asked for (and, in a
+    /// dungeon, the party).
     /// </summary>
     public void OnWorldEntered(bool startingWorld)
     {
@@ -570,6 +573,10 @@ public sealed class GameController : MonoBehaviour
 
         Operations.GetCurrentEventData();
         this.PremiumCurrencyHelper.GetCurrentBalance();
+        if (IsInDungeon)
+        {
+            Operations.GetParty();
+        }
     }
 
     private void OnCurrentEventData(CurrentEventDataArgs args)
@@ -707,6 +714,9 @@ public sealed class GameController : MonoBehaviour
         {
             this.BindPlayerInput(input);
         }
+
+        // The ability bar shows the avatar's active abilities once the server has sent them.
+        Operations.GetActiveAbilities();
     }
 
     #endregion

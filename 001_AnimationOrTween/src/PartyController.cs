@@ -90,8 +90,8 @@ public sealed class PartyController
 	/// <param name="partyMemberData"></param>
 	private void RemovePartyMember( Dictionary<object, object> partyMemberData )
 	{
-		// Key 0 is read as the member id; the cast throws if it is missing or not an int.
-		int id = (int)partyMemberData[0];
+		// The member id (byte key 0) must be there as an int, else the lookup or the cast throws.
+		int id = (int)partyMemberData[(byte)PartyDataKey.MemberId];
 
 		PartyMember partyMember = null;
 
@@ -119,7 +119,7 @@ public sealed class PartyController
 	/// <param name="partyMemberData"></param>
 	private void UpdatePartyMember( Dictionary<object, object> partyMemberData )
 	{
-		int id = (int)partyMemberData[0];
+		int id = (int)partyMemberData[(byte)PartyDataKey.MemberId];
 
 		foreach( var member in partyMembers )
 		{

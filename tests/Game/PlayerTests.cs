@@ -79,14 +79,11 @@ namespace Tests.Jobs
                 bool entered = false;
                 h.Game.ServerEvents.WorldEntered += first => entered = true;
 
-                // Killed (the debug kill stands in for a monster): input stops. The death panel follows the death
-                // animation, which placeholder models lack, so it is pushed as Player.ShowDeathPanel does.
+                // Killed (the debug kill stands in for a monster): input stops, and the death panel follows the death animation.
                 Operations.DebugKillPlayer();
-                h.RunUntil(() => !h.Controller.PlayerComponent.PlayerInput.enabled);
-                var death = h.Controller.UIManager.PushMenu<DeathPanel>(exclusive: true);
-                death.BeginCountDown();
-                h.Run(2);
-                death.OnQuitButtonPressed();
+                h.RunUntil(() => h.TopPanel is DeathPanel);
+                Assert.False(h.Controller.PlayerComponent.PlayerInput.enabled);
+                ((DeathPanel)h.TopPanel).OnQuitButtonPressed();
                 h.RunUntil(() => entered);
 
                 Assert.Equal(h.Server.Data.TownScene, h.Levels.Last());

@@ -14,29 +14,14 @@ using static Tests.Jobs.PanelJobTests;
 namespace Tests.Jobs
 {
     /// <summary>
-    /// Jobs 7, 9, 10, 14, 25, 28, 31 and 37, driven in the world through the game's own handlers as the player drives them.
+    /// Jobs 9, 10, 13, 14, 25, 28, 31 and 37, driven in the world through the game's own handlers as the player drives them.
     /// Where a prefab's layout can't be guessed by the placeholders (row prefabs, lists of parts), the test gives it first.
     /// </summary>
     [Collection("Game server port 5055")]
     public class WorldJobTests
     {
         [Fact]
-        public void TheActionButtonInADungeonSendsABasicAttack()
-        {
-            using (var h = new GameHarness())
-            {
-                h.EnterWorld();
-                Assert.True(GameController.IsInDungeon);
-
-                h.Controller.PlayerComponent.OnActionButtonPressed();
-                // The stand-in acknowledges the attack; the client has no case for the reply and logs it.
-                h.RunUntil(() => h.Log.Any(l => l.Contains("(" + OperationCode.BasicAttack + ")")));
-                h.AssertNoExceptions();
-            }
-        }
-
-        [Fact]
-        public void TheDebugConsoleEntersAnEventBlock()
+        public void TheDebugConsoleEntersAnEventBlockAndSetsTheViewDistance()
         {
             using (var h = new GameHarness())
             {
@@ -50,6 +35,12 @@ namespace Tests.Jobs
                 Assert.Equal(h.Server.Data.DungeonScene, h.Levels.Last());
                 Assert.Equal(22, h.Game.WorldData.BlockId);
                 Assert.Equal(EventDifficulty.Medium, h.Game.WorldData.EventDifficulty);
+
+                // The view distance of the interest area the server attached (camera 0).
+                Assert.True(DebugConsole.Instance.RunCommand("setViewDistance 30"));
+                InterestArea camera;
+                Assert.True(h.Game.TryGetCamera(0, out camera));
+                Assert.Equal(30f, camera.ViewDistanceEnter);
                 h.AssertNoExceptions();
             }
         }
@@ -249,6 +240,26 @@ namespace Tests.Jobs
         }
 
         [Fact]
+        public void ASecondPlayerInTheStageShowsInThePartyPanel()
+        {
+            using (var h = new GameHarness())
+            {
+                DungeonJobTests.InStage(h);
+                using (var other = new OtherPlayer(h, "Rival"))
+                {
+                    h.RunUntil(other.InWorld);
+                    other.EnterEvent(h.Game.WorldData.EventDifficulty, h.Game.WorldData.BlockId);
+                    var party = h.Controller.UIManager.HUD.GetComponentInChildren<PartyPanel>();
+                    h.RunUntil(() => { other.InWorld(); return party.GetComponentsInChildren<PartyPanelItem>().Length > 0; });
+
+                    PartyPanelItem member = party.GetComponentsInChildren<PartyPanelItem>().Single();
+                    Assert.Equal("Rival", Get<UILabel>(member, "NameLabel").text);
+                    h.AssertNoExceptions();
+                }
+            }
+        }
+
+        [Fact]
         public void ClickingAnotherPlayerShowsTheirStatsAndHero()
         {
             using (var h = new GameHarness())
@@ -339,6 +350,12 @@ namespace Tests.Jobs
                     this.game.Initialize();
                     this.game.ConnectToInstance("127.0.0.1:" + Server.DefaultMasterPort);
                 });
+            }
+
+            /// <summary>Enters the event's stage, as the map's play button does.</summary>
+            public void EnterEvent(EventDifficulty difficulty, int block)
+            {
+                this.Send(() => Operations.EnterEvent(difficulty, block, 0));
             }
 
             public bool InWorld()

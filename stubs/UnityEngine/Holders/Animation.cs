@@ -48,10 +48,11 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>One clip's playback state in an Animation.</summary>
+    /// <summary>One clip's playback state in an Animation; a copy of the Animation (Instantiate) gets copies.</summary>
+    [Serializable]
     public sealed class AnimationState
     {
-        private readonly List<Transform> mixing = new List<Transform>();
+        private List<Transform> mixing = new List<Transform>();
 
         internal AnimationState(AnimationClip clip, string name)
         {
@@ -88,7 +89,8 @@ namespace UnityEngine
 
     public class Animation : Behaviour, IEnumerable
     {
-        private readonly List<AnimationState> states = new List<AnimationState>();
+        // Not readonly: Instantiate copies the states, as Unity's copy of an Animation keeps its clips.
+        private List<AnimationState> states = new List<AnimationState>();
         private AnimationClip defaultClip;
 
         /// <summary>The default clip (added as a state when set).</summary>

@@ -81,6 +81,13 @@ namespace UnityEngine
             this.m_Extents = (hi - lo) * 0.5f;
         }
 
+        /// <summary>True when the two boxes overlap (touching counts).</summary>
+        public bool Intersects(Bounds bounds)
+        {
+            Vector3 a = this.min, b = this.max, c = bounds.min, d = bounds.max;
+            return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
+        }
+
         public override string ToString()
         {
             return "Center: " + this.m_Center + ", Extents: " + this.m_Extents;

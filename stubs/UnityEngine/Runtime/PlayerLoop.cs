@@ -45,7 +45,7 @@ namespace UnityEngine
             get { return quitSent; }
         }
 
-        /// <summary>Runs one frame: level load, Time, WaitForFixedUpdate, Start, Update, Invoke, coroutines,
+        /// <summary>Runs one frame: level load, Time, trigger messages, WaitForFixedUpdate, Start, Update, Invoke, coroutines,
         /// LateUpdate, destroys, WaitForEndOfFrame, destroys, quit.</summary>
         public static void RunFrame()
         {
@@ -55,6 +55,7 @@ namespace UnityEngine
             }
             LoadPendingLevels();
             Time.Advance(FrameStep);
+            Physics.CheckTriggers();
             Coroutine.Run(Coroutine.Phase.Fixed);
             for (int pass = 0; pass < 10 && RunStarts(); pass++)
             {

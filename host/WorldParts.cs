@@ -1,0 +1,110 @@
+// The start: the parts of the worlds that the scenes and prefabs would hold and the code relies on: the tutorial
+// level's triggers, the HUD's ability buttons and party panel, and the models the content names (blank placeholder
+// models, as missing art is).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Photon.MmoDemo.Common;
+using UnityEngine;
+
+namespace Host
+{
+    public static class WorldParts
+    {
+        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+        /// <summary>
+        /// The tutorial level's triggers on the player's path (the level's layout, which the server's tutorial dungeon
+        /// shares: the player starts at the origin and goes along +z past the enemies, the throwable, the chest and
+        /// the spire), each a box across the path, each calling its phase of the tutorial manager when the player enters it.
+        /// </summary>
+        private static readonly Tuple<float, string>[] TutorialTriggers =
+        {
+            Tuple.Create(5f, "TriggerPhaseNextGoal"),
+            Tuple.Create(13.2f, "TriggerPhaseThrowableIntro"),
+            Tuple.Create(18f, "TriggerPhaseChestIntro"),
+            Tuple.Create(25f, "TriggerPhaseFinalStretch")
+        };
+
+        /// <summary>Slots a party shows in the HUD's party panel.</summary>
+        private const int PartySlots = 4;
+
+        /// <summary>
+        /// The app's precached models ("Precached/&lt;asset name&gt;", which AssetLoader loads before any bundle): one
+        /// blank placeholder model for each asset the content's bundle definitions list, holding what the code takes
+        /// from a model (its animation with blank clips, sounds, effects and collider).
+        /// </summary>
+        public static void RegisterModels()
+        {
+            GameObject model = Placeholders.Prefab("Model", typeof(HumanoidCharacterAnimation), typeof(CharacterSoundController),
+                typeof(CharacterEffectController), typeof(AnimationEventReceiver), typeof(AppearanceModifier), typeof(SkinnedMeshRenderer), typeof(BoxCollider));
+            // Its clips are blank, one under each name the animation script plays.
+            var character = model.GetComponent<HumanoidCharacterAnimation>();
+            Animation animation = character.animationComponent;
+            for (Type t = character.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly).Where(f => f.FieldType == typeof(string) && f.Name.EndsWith("AnimName", StringComparison.Ordinal)))
+                {
+                    f.SetValue(character, f.Name);
+                    animation.AddClip(new AnimationClip(), f.Name);
+                }
+            }
+
+            // A blank head and hair to put on, and a skin colour.
+            var appearance = model.GetComponent<AppearanceModifier>();
+            typeof(AppearanceModifier).GetField("heads", Private).SetValue(appearance, new[] { Placeholders.Prefab("Head", typeof(MeshRenderer)) });
+            typeof(AppearanceModifier).GetField("hairs", Private).SetValue(appearance, new[] { Placeholders.Prefab("Hair", typeof(MeshRenderer)) });
+            typeof(AppearanceModifier).GetField("skinColors", Private).SetValue(appearance, new[] { Color.white });
+
+            string file = Path.Combine(ContentServer.FindContent(), "Definitions", "BundleDefinitions.xml");
+            foreach (XElement name in XDocument.Load(file).Descendants("BundledAsset").Elements("AssetName"))
+            {
+                Resources.Register("Precached/" + name.Value, model);
+            }
+        }
+
+        /// <summary>The tutorial level's triggers, wired to the level's tutorial manager.</summary>
+        public static void AddTutorialTriggers(TutorialDungeonManager_V2 manager)
+        {
+            foreach (Tuple<float, string> trigger in TutorialTriggers)
+            {
+                GameObject go = Placeholders.NewObject("TutorialTrigger " + trigger.Item2);
+                go.transform.position = new Vector3(0f, 0f, trigger.Item1);
+                var box = go.AddComponent<BoxCollider>();
+                box.isTrigger = true;
+                box.size = new Vector3(40f, 10f, 2f);
+                go.AddComponent<TutorialTrigger>().onTriggerEnter.Add(new EventDelegate(manager, trigger.Item2));
+                go.SetActive(true);
+            }
+        }
+
+        /// <summary>
+        /// The HUD prefab's parts: a button per ability slot in its ability bar, and the party panel in its dungeon
+        /// group (the party's members and their health), a slot per member.
+        /// </summary>
+        public static void FillHud(HUD hud)
+        {
+            // The button script is internal to the game: it is reached by its name.
+            Type buttonType = typeof(AbilityBar).Assembly.GetType("NGAbilityButton");
+            var buttons = (IList)typeof(AbilityBar).GetField("abilityButtons", Private).GetValue(hud.abilityBar);
+            foreach (AbilitySlot slot in Enum.GetValues(typeof(AbilitySlot)).Cast<AbilitySlot>().Distinct())
+            {
+                Component button = Placeholders.Add(Placeholders.NewObject("[" + ((int)slot + 1) + "] Ability Button", hud.abilityBar.gameObject), buttonType);
+                buttonType.GetField("Slot").SetValue(button, slot);
+                buttons.Add(button);
+            }
+
+            var dungeonGroup = (GameObject)typeof(HUD).GetField("dungeonGroup", Private).GetValue(hud);
+            var party = Placeholders.NewObject("Party Panel", dungeonGroup).AddComponent<PartyPanel>();
+            var items = (List<PartyPanelItem>)typeof(PartyPanel).GetField("partyPanelItems", Private).GetValue(party);
+            for (int i = 0; i < PartySlots; i++)
+            {
+                items.Add((PartyPanelItem)Placeholders.Add(Placeholders.NewObject("Member " + i, party.gameObject), typeof(PartyPanelItem)));
+            }
+        }
+    }
+}

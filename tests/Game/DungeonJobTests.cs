@@ -1,0 +1,149 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using GameServerStandIn;
+using Photon.MmoDemo.Client;
+using Photon.MmoDemo.Common;
+using UnityEngine;
+using Xunit;
+using static Tests.Jobs.PanelJobTests;
+
+namespace Tests.Jobs
+{
+    /// <summary>
+    /// Jobs 7, 8, 11, 12 and 13 in the dungeons and the town the server stand-in plays: the tutorial dungeon through to
+    /// the town, fighting, an NPC's dialogue, dying and reviving, finishing a stage, the party; driven as the player
+    /// drives them (joystick, action and ability buttons, the panels' buttons).
+    /// </summary>
+    [Collection("Game server port 5055")]
+    public class DungeonJobTests
+    {
+        [Fact]
+        public void AttacksAndASpellKillAnEnemy()
+        {
+            using (var h = new GameHarness())
+            {
+                InStage(h);
+                Walk(h, 8f);
+                Actor enemy = null;
+                h.RunUntil(() => { Fight(h); enemy = h.Controller.PlayerComponent.PlayerTarget.GetTargetActor(); return enemy != null && enemy.Item.Health.Value < enemy.Item.MaxHealth.Value; });
+
+                // The HUD's first ability button holds the hero's spell; a short press casts it on the target.
+                int cast = 0;
+                h.Game.ServerEvents.SpellCast += args => cast = args.caster.IsMine ? args.spellId : cast;
+                var button = h.Controller.UIManager.HUD.abilityBar.GetComponentsInChildren<MonoBehaviour>().Single(x => x.GetType().Name == "NGAbilityButton" && x.gameObject.name.StartsWith("[1]", StringComparison.Ordinal));
+                button.SendMessage("OnPress");
+                button.SendMessage("OnRelease");
+                h.RunUntil(() => cast != 0);
+                h.RunUntil(() => { Fight(h); return enemy.HasDied; }, 30);
+
+                Assert.Equal(h.Server.Data.Heroes[0].Spells[0], cast);
+                Assert.Equal(0, enemy.Item.Health.Value);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void TappingTheTownNpcShowsItsDialogue()
+        {
+            using (var h = new GameHarness())
+            {
+                InTown(h);
+                Actor npc = null;
+                h.RunUntil(() => (npc = Living(h, "NPC_TOWNSPERSON").FirstOrDefault()) != null);
+
+                h.Controller.PlayerComponent.PlayerState.OnActorClicked(npc);
+                h.RunUntil(() => h.TopPanel is DialogueInteractionPanel);
+
+                var dialogue = (DialogueInteractionPanel)h.TopPanel;
+                Assert.Equal(PriroRex.String("NPC_TOWNSPERSON_DIALOGUE"), Get<UILabel>(dialogue, "dialogueText").text);
+                Assert.Equal(PriroRex.String("NPC_TOWNSPERSON"), Get<UILabel>(dialogue, "title").text);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void ADeadPlayerIsRevivedOnlyOnceTheRevivePackIsPaid()
+        {
+            using (var h = new GameHarness())
+            {
+                UserRecord record = InStage(h);
+                long premium = record.Premium;
+                Operations.DebugKillPlayer();
+                h.RunUntil(() => h.TopPanel is DeathPanel);
+                Player player = h.Controller.PlayerComponent;
+                Assert.True(player.HasDied);
+
+                // Asking the server to re-enter without the pack is refused.
+                Operations.ReEnterDungeon();
+                h.Run(30);
+                Assert.True(player.HasDied);
+                Assert.IsType<DeathPanel>(h.TopPanel);
+
+                ((DeathPanel)h.TopPanel).OnRestartButtonPressed();
+                h.RunUntil(() => !player.HasDied && !(h.TopPanel is DeathPanel));
+
+                Assert.Equal(premium - h.Server.Data.Packs.Single(x => x.Name == "RevivePlayer").PremiumCurrencyCost, record.Premium);
+                Assert.True(player.PlayerInput.enabled);
+                Assert.Equal(h.Game.Avatar.MaxHealth.Value, h.Game.Avatar.Health.Value);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
+        public void FinishingAStageShowsTheCompletionPanelAndCreditsItsRewards()
+        {
+            using (var h = new GameHarness())
+            {
+                UserRecord record = InStage(h);
+                int points = record.User.EventPoints, items = record.Inventory.ContainsKey(2) ? record.Inventory[2] : 0;
+                Walk(h, 8f);
+                h.RunUntil(() => { Fight(h); return h.TopPanel is DungeonCompletionPanel; }, 90);
+
+                EventBlockDefinition block = h.Server.Data.Event.BlockDefinitions.First(x => x.BlockDifficulty == EventDifficulty.Easy);
+                Assert.Equal(points + block.ExpectedDeckPower, record.User.EventPoints);
+                Assert.Equal(items + 1, record.Inventory[2]);
+                var completion = (DungeonCompletionPanel)h.TopPanel;
+                h.RunUntil(() => { completion.OnExitButtonClicked(); return h.TopPanel is DungeonCompleteRewardsPanel; });
+                h.AssertNoExceptions();
+            }
+        }
+
+        /// <summary>From the town, enters the event's first easy stage with the debug console, as a tester would.</summary>
+        internal static UserRecord InStage(GameHarness h)
+        {
+            UserRecord record = InTown(h);
+            bool entered = false;
+            h.Game.ServerEvents.WorldEntered += first => entered = true;
+            int block = h.Server.Data.Event.BlockDefinitions.First(x => x.BlockDifficulty == EventDifficulty.Easy).BlockId;
+            Assert.True(DebugConsole.Instance.RunCommand("enterEventBlock " + (int)EventDifficulty.Easy + " " + block));
+            h.RunUntil(() => entered && h.Controller.PlayerComponent != null && h.Controller.PlayerComponent.PlayerState != null);
+            return record;
+        }
+
+        /// <summary>Walks the avatar with the joystick along the path (+z) to z.</summary>
+        private static void Walk(GameHarness h, float z)
+        {
+            var input = h.Controller.PlayerComponent.GetComponent<PlayerInput>();
+            input.OnInputJoystickMoveBegan(Vector3.forward);
+            h.RunUntil(() => { input.OnInputJoystickMoveUpdate(Vector3.forward); return h.Controller.PlayerComponent.transform.position.z >= z; });
+            input.OnInputJoystickMoveEnded();
+            h.Run(2);
+        }
+
+        /// <summary>Presses the action button (attack the target, or use a friendly one in reach) now and then.</summary>
+        private static void Fight(GameHarness h)
+        {
+            if (Time.frameCount % 10 == 0)
+            {
+                h.Controller.PlayerComponent.OnActionButtonPressed();
+            }
+        }
+
+        /// <summary>The living actors named so.</summary>
+        internal static Actor[] Living(GameHarness h, string name)
+        {
+            return UnityEngine.Object.FindObjectsOfType(typeof(Actor)).Cast<Actor>().Where(x => x.Item.Text.HasBeenSet && x.Item.Text.Value == name && !x.HasDied).ToArray();
+        }
+    }
+}
