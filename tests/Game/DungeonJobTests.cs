@@ -19,6 +19,62 @@ namespace Tests.Jobs
     public class DungeonJobTests
     {
         [Fact]
+        public void ANewPlayerPlaysTheTutorialDungeonThroughToTheTown()
+        {
+            using (var h = new GameHarness())
+            {
+                h.EnterWorld();
+                var tutorial = UnityEngine.Object.FindObjectOfType(typeof(TutorialDungeonManager_V2));
+                var popup = Get<PopupDialogueBox>(tutorial, "popupDialogueBox");
+                Func<string> phase = () => Get<object>(tutorial, "currentPhase").ToString();
+
+                // The gift: the intro's button, the drawn hero's fanfare, the popup's button, then back to the game.
+                h.RunUntil(() => { popup.OnButtonPress(); return phase() == "GachaPull"; });
+                h.RunUntil(() => phase() == "PostGachaPopup");
+                h.RunUntil(() => { popup.OnButtonPress(); return phase() != "PostGachaPopup"; });
+                Assert.IsType<GachaPullVisualizerHUD>(h.TopPanel).OnContinueButtonClicked();
+                h.RunUntil(() => phase() == "Movement");
+
+                // Along the path: the goal's trigger, then the enemies, fought with the action button.
+                Walk(h, 5.5f);
+                Assert.Equal("Goal", phase());
+                Walk(h, 8f);
+                h.RunUntil(() => { Fight(h); return Living(h, "NPC_ENEMY").Length == 0; }, 60);
+                Assert.Contains(phase(), new[] { "PostCombat", "None" });
+
+                // The throwable's and the chest's triggers; the chest is opened with the action button.
+                Walk(h, 14f);
+                Assert.Equal("Throwable", phase());
+                Walk(h, 18.5f);
+                Assert.Equal("Chest", phase());
+                h.RunUntil(() => { Fight(h); return !Get<bool>(tutorial, "canDoChestPhase"); });
+
+                // The final stretch: the spire is destroyed, and the dungeon is complete.
+                Walk(h, 25.5f);
+                Assert.Equal("DestroySpire", phase());
+                Walk(h, 27f);
+                h.RunUntil(() => { Fight(h); return h.TopPanel is DungeonCompletionPanel; }, 60);
+                Assert.Equal("Finish", phase());
+
+                // The summary's exit (a first press skips its animations), the name, then the town.
+                var completion = (DungeonCompletionPanel)h.TopPanel;
+                h.RunUntil(() => { completion.OnExitButtonClicked(); return h.TopPanel is SelectNamePanel; });
+                var name = (SelectNamePanel)h.TopPanel;
+                Get<UIInput>(name, "nameInput").value = "Newcomer";
+                name.OnInputChange();
+                bool entered = false;
+                h.Game.ServerEvents.WorldEntered += first => entered = true;
+                name.OnOkClicked();
+                h.RunUntil(() => entered);
+
+                Assert.Equal(h.Server.Data.TownScene, h.Levels.Last());
+                Assert.Equal(WorldType.Town, h.Game.WorldData.Type);
+                Assert.Equal("Newcomer", h.Controller.UserInformation.UserName);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
         public void AttacksAndASpellKillAnEnemy()
         {
             using (var h = new GameHarness())
