@@ -20,7 +20,7 @@ namespace Host
         /// <summary>
         /// The tutorial level's triggers on the player's path (the level's layout, which the server's tutorial dungeon
         /// shares: the player starts at the origin and goes along +z past the enemies, the throwable, the chest and
-        /// the spire), each a box across the path, each calling its phase of the tutorial manager when the player enters it.
+        /// the spire): boxes across the path, each calling its phase of the tutorial manager when the player enters it.
         /// </summary>
         private static readonly Tuple<float, string>[] TutorialTriggers =
         {

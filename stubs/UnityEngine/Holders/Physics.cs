@@ -77,8 +77,8 @@ namespace UnityEngine
         /// Unity's physics tells a trigger collider and a collider moving into it (OnTriggerEnter) or out of it
         /// (OnTriggerExit), both objects, with the other collider. Here that is a plain overlap of the two colliders'
         /// bounds (world boxes), checked once a frame by the player loop: a collider that moved since the last check
-        /// (one just made has not moved) enters a trigger its bounds now overlap, and leaves it when they no longer do. Nothing more: no shapes,
-        /// rigidbodies or layer matrix.
+        /// (one just made has not moved) enters a trigger its bounds now overlap, and leaves it when they no longer
+        /// do. Nothing more: no shapes, rigidbodies or layer matrix.
         /// </summary>
         internal static void CheckTriggers()
         {
