@@ -14,7 +14,8 @@ namespace GameServerStandIn
     /// Listens on 127.0.0.1 at the master port and the game port and serves each connection on its own
     /// thread with the Photon replacement's protocol. The master answers ClientFindServer with
     /// 127.0.0.1; the game server answers operations through Handlers. Requests are handled one at a
-    /// time (one lock over the store), so handlers need no locking of their own.
+    /// time (one lock over the store), as is the ticker that runs the worlds' enemies, so handlers need
+    /// no locking of their own.
     /// </summary>
     public sealed class Server
     {
