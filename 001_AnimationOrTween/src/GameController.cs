@@ -289,6 +289,8 @@ public sealed class GameController : MonoBehaviour
         this.gameObject.AddComponent<LocalNotificationController>().ScheduleNotificationsEvent += this.ScheduleNotifications;
         // The day's log-in bonus comes with the world loaded; it shows once the world is entered.
         serverEvents.WorldLoaded += args => this.logInBonus = args.loginBonusData;
+        // A finished dungeon shows its summary; the panel takes the player on (naming, rewards, the town).
+        serverEvents.WorldGoalsCompleted += data => this.UIManager.PushMenu<DungeonCompletionPanel>(true).SetDungeonEndData(data);
 
         // The guild chat window shows the cache: lines asked for and lines said are kept there first.
         serverEvents.GuildChatMessagesReceived += (messages, serverTime) => Array.ForEach(messages, json => GuildMessageCache.Instance.AddMessage(GuildMessage.Create(json)));
@@ -603,8 +605,8 @@ public sealed class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// The avatar is in the world: loading ends, the event and balance are asked for, the day's
-    /// log-in bonus shows, and in the town the screen tutorials run.
+    /// The avatar is in the world: loading ends, the event and balance are asked for (and, in a
+    /// dungeon, the party), the day's log-in bonus shows, and in the town the screen tutorials run.
     /// </summary>
     public void OnWorldEntered(bool startingWorld)
     {
@@ -621,6 +623,11 @@ public sealed class GameController : MonoBehaviour
 
         Operations.GetCurrentEventData();
         this.PremiumCurrencyHelper.GetCurrentBalance();
+        if (IsInDungeon)
+        {
+            Operations.GetParty();
+        }
+
         if (this.logInBonus != null)
         {
             this.UIManager.PushMenu<LogInBonusPanel>(true).InitializePanel(this.logInBonus);
@@ -786,6 +793,9 @@ public sealed class GameController : MonoBehaviour
         {
             this.BindPlayerInput(input);
         }
+
+        // The ability bar shows the avatar's active abilities once the server has sent them.
+        Operations.GetActiveAbilities();
     }
 
     #endregion
