@@ -55,13 +55,13 @@ namespace Host
 
             GameObject controller = Placeholders.NewObject("GameController");
             var gameController = controller.AddComponent<GameController>();
-            SetField(gameController, "actorPrefab", Placeholders.Prefab("Actor", typeof(Actor)));
-            SetField(gameController, "playerPrefab", Placeholders.Prefab("Player", typeof(Player), typeof(PlayerInput), typeof(PlayerTarget),
+            Layout.Set(gameController, "actorPrefab", Placeholders.Prefab("Actor", typeof(Actor)));
+            Layout.Set(gameController, "playerPrefab", Placeholders.Prefab("Player", typeof(Player), typeof(PlayerInput), typeof(PlayerTarget),
                 typeof(PlayerSoundController), typeof(PlayerWarningMessages), typeof(POIController), typeof(CausatumScheduler)));
             // The client's version, which the build writes into its asset: the game assembly's.
             var version = ScriptableObject.CreateInstance<ClientVersionDataContainer>();
             version.clientVersion = typeof(GameController).Assembly.GetName().Version.ToString(3);
-            SetField(gameController, "clientVersionData", version);
+            Layout.Set(gameController, "clientVersionData", version);
             Placeholders.Fill(gameController);
 
             audio.SetActive(true);
@@ -197,12 +197,12 @@ namespace Host
             camera.AddComponent<Camera>();
             camera.AddComponent<UICamera>();
             var manager = root.AddComponent<NGUIManager>();
-            SetField(manager, "cameraObject", camera);
+            Layout.Set(manager, "cameraObject", camera);
 
             // The achievement popup's prefab: its main panel is on its own object, where NGUIManager reads it.
             GameObject popup = Placeholders.NewObject("AchievementPopupPrefab");
             var box = popup.AddComponent<PopupDialogueBox>();
-            SetField(box, "mainPanel", popup.AddComponent<UIPanel>());
+            Layout.Set(box, "mainPanel", popup.AddComponent<UIPanel>());
             Placeholders.Fill(box);
             PlayerLoop.MakePrefab(popup);
             manager.AchievementPopupPrefab = box;
@@ -236,11 +236,6 @@ namespace Host
 
                 PlayerLoop.MakePrefab(prefab);
             }
-        }
-
-        private static void SetField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, Private).SetValue(target, value);
         }
     }
 }

@@ -39,6 +39,8 @@ namespace Host
             { typeof(SellHeroesTab), (c, depth) => Sell((SellHeroesTab)c, depth) },
             { typeof(HeroCardPanel), (c, depth) => SkillTables(c, depth) },
             { typeof(EventInfoHelpPanel), (c, depth) => EventTimeLeft((EventInfoHelpPanel)c, depth) },
+            // The event's hero icon opens the hero's card.
+            { typeof(EventSpecificInfoData), (c, depth) => Set(Get<IconHero>(c, "heroIcon"), "allowCardPreviewer", true) },
             { typeof(TutorialManager), (c, depth) => Tutorials((TutorialManager)c, depth) },
             // A day of the log-in bonus shows as not yet received until the panel marks it.
             { typeof(LogInBonusItem), (c, depth) => Get<GameObject>(c, "onBackground").SetActive(false) }
@@ -204,12 +206,13 @@ namespace Host
             }
         }
 
-        private static T Get<T>(object target, string name)
+        /// <summary>A field of the object, public or not, declared on its type or a base type.</summary>
+        public static T Get<T>(object target, string name)
         {
             return (T)Field(target.GetType(), name).GetValue(target);
         }
 
-        private static void Set(object target, string name, object value)
+        public static void Set(object target, string name, object value)
         {
             Field(target.GetType(), name).SetValue(target, value);
         }

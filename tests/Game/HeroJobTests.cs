@@ -115,14 +115,13 @@ namespace Tests.Jobs
         {
             using (var h = new GameHarness())
             {
-                h.EnterWorld();
+                InTown(h);
                 // The running event (its hero bonus shows) is asked for once the world is entered.
                 h.RunUntil(() => h.Controller.CurrentEventId != 0);
-                HeroDefinition hero = HeroDefinitionController.Instance.FindById(3);
-                var icon = (IconHero)Placeholders.Add(Placeholders.NewObject("IconHero"), typeof(IconHero));
-                Set(icon, "allowCardPreviewer", true); // as the prefab sets it
-                icon.InitUnowned(hero);
-                icon.OnHeroIconClicked();
+                // The event info shows the event's hero (3), whose icon opens its card.
+                h.Controller.UIManager.HUD.OnEventInfoButtonClicked();
+                h.RunUntil(() => h.TopPanel.GetComponentsInChildren<EventSpecificInfoData>().Any());
+                h.TopPanel.GetComponentInChildren<EventSpecificInfoData>().GetComponentInChildren<IconHero>().OnHeroIconClicked(); // as the prefab wires the button
                 var card = Assert.IsType<HeroCardPanel>(h.TopPanel);
 
                 Assert.Equal("Earth Archer", Get<UILabel>(card, "nameLabel").text);

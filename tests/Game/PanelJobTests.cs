@@ -14,14 +14,11 @@ using Xunit;
 namespace Tests.Jobs
 {
     /// <summary>
-    /// Jobs 5, 15, 17, 18, 22, 26, 27, 29, 30, 32, 33 and 35, driven in the town through the panels as the player drives them. Where a
-    /// prefab sets a value or wires an event that the placeholders can't guess, the test gives it first.
+    /// Jobs 5, 15, 17, 18, 22, 26, 27, 29, 30, 32, 33 and 35, driven in the town through the panels as the player drives them.
     /// </summary>
     [Collection("Game server port 5055")]
     public class PanelJobTests
     {
-        private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
         [Fact]
         public void SummonCrystalInASlotGivesTheUserANewHero()
         {
@@ -148,15 +145,6 @@ namespace Tests.Jobs
             {
                 UserRecord record = InTown(h);
                 NGUIManager ui = h.Controller.UIManager;
-                // The prefab's page size of crystal tiles, and its three summoning slots.
-                var prefab = PanelPrefab<SummonHeroesPanel>(ui).GetComponent<SummonHeroesPanel>();
-                Set(prefab, "maxGridItemsPerPage", 8);
-                Set(prefab, "summonSlots", Enumerable.Range(0, GameConstants.MaxSummonSlots).Select(i =>
-                {
-                    var summonSlot = (SummonSlot)Placeholders.Add(Placeholders.NewObject("SummonSlot" + i, prefab.gameObject), typeof(SummonSlot));
-                    Set(summonSlot, "summonSlotIndex", i);
-                    return summonSlot;
-                }).ToList());
                 var panel = ui.PushMenu<SummonHeroesPanel>(true);
                 List<SummonSlot> slots = Get<List<SummonSlot>>(panel, "summonSlots");
                 long premium = record.Premium;
@@ -502,35 +490,9 @@ namespace Tests.Jobs
             UICamera.Notify(item.gameObject, "OnDragEnd", null);
         }
 
-        /// <summary>The prefab NGUIManager makes the panel from on its first push.</summary>
-        internal static GameObject PanelPrefab<T>(NGUIManager ui)
-        {
-            object entry = Get<IDictionary>(ui, "MenuPrefabs")[typeof(T)];
-            return Get<GameObject>(entry, "Prefab");
-        }
-
         internal static T Get<T>(object target, string field)
         {
-            return (T)Field(target.GetType(), field).GetValue(target);
-        }
-
-        internal static void Set(object target, string field, object value)
-        {
-            Field(target.GetType(), field).SetValue(target, value);
-        }
-
-        private static FieldInfo Field(Type type, string name)
-        {
-            for (; type != null; type = type.BaseType)
-            {
-                FieldInfo f = type.GetField(name, AnyInstance | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    return f;
-                }
-            }
-
-            throw new MissingFieldException(name);
+            return Layout.Get<T>(target, field);
         }
     }
 }
