@@ -112,7 +112,7 @@ namespace Tests.Jobs
                 h.RunUntil(() => h.TopPanel is DialogueInteractionPanel);
 
                 var dialogue = (DialogueInteractionPanel)h.TopPanel;
-                Assert.Equal(PriroRex.String("NPC_TOWNSPERSON_DIALOGUE"), Get<UILabel>(dialogue, "dialogueText").text);
+                Assert.Equal("Welcome to town! The event's stages wait for you on the map.", Get<UILabel>(dialogue, "dialogueText").text);
                 Assert.Equal(PriroRex.String("NPC_TOWNSPERSON"), Get<UILabel>(dialogue, "title").text);
                 h.AssertNoExceptions();
             }
