@@ -37,9 +37,9 @@ namespace GameServerStandIn
 
             Heroes = new List<HeroDefinition>
             {
-                new HeroDefinition { Id = 1, Name = "Hero1", AffinityType = Affinity.Fire, Rarity = HeroRarity.Common, Spells = { 2 } },
-                new HeroDefinition { Id = 2, Name = "Hero2", AffinityType = Affinity.Water, Rarity = HeroRarity.Uncommon, Spells = { 3 } },
-                new HeroDefinition { Id = 3, Name = "Hero3", AffinityType = Affinity.Earth, Rarity = HeroRarity.Rare, Spells = { 4 } }
+                new HeroDefinition { Id = 1, Name = "Hero1", AffinityType = Affinity.Fire, Rarity = HeroRarity.Common, Spells = { 2 }, Appearance = new CharacterAppearance { ModelId = 11 } },
+                new HeroDefinition { Id = 2, Name = "Hero2", AffinityType = Affinity.Water, Rarity = HeroRarity.Uncommon, Spells = { 3 }, Appearance = new CharacterAppearance { ModelId = 12 } },
+                new HeroDefinition { Id = 3, Name = "Hero3", AffinityType = Affinity.Earth, Rarity = HeroRarity.Rare, Spells = { 4 }, Appearance = new CharacterAppearance { ModelId = 13 } }
             };
             Spells = new List<SpellDefinition>
             {

@@ -234,6 +234,9 @@ namespace GameServerStandIn
 
         public readonly Dictionary<int, DateTime> Cooldowns = new Dictionary<int, DateTime>();
 
+        // AchievementComplete events held while the client loads its next world.
+        public readonly List<Dictionary<byte, object>> Completions = new List<Dictionary<byte, object>>();
+
         // Set by a handler to close the connection once its reply is sent.
         public bool DisconnectAfterReply;
 

@@ -125,8 +125,12 @@ namespace Tests.Jobs
             {
                 UserRecord record = InStage(h);
                 long premium = record.Premium;
-                Operations.DebugKillPlayer();
-                h.RunUntil(() => h.TopPanel is DeathPanel);
+
+                // One blow turns an enemy on the player, who then stands and takes its hits until dying.
+                Walk(h, 8f);
+                Actor enemy = null;
+                h.RunUntil(() => { Fight(h); enemy = h.Controller.PlayerComponent.PlayerTarget.GetTargetActor(); return enemy != null && enemy.Item.Health.Value < enemy.Item.MaxHealth.Value; });
+                h.RunUntil(() => h.TopPanel is DeathPanel, 30);
                 Player player = h.Controller.PlayerComponent;
                 Assert.True(player.HasDied);
 

@@ -40,6 +40,8 @@ namespace Tests.Jobs
                 InterestArea camera;
                 Assert.True(h.Game.TryGetCamera(0, out camera));
                 Assert.Equal(30f, camera.ViewDistanceEnter);
+                h.Run(30);
+                Assert.DoesNotContain(h.Log, l => l.Contains("Unexpected reply"));
                 h.AssertNoExceptions();
             }
         }
@@ -133,6 +135,8 @@ namespace Tests.Jobs
                 NGUIManager ui = h.Controller.UIManager;
                 bool entered = false;
                 h.Game.ServerEvents.WorldEntered += first => entered = true;
+                int completed = 0;
+                h.Game.ServerEvents.AchievementComplete += (id, stage) => completed = id;
                 ui.HUD.OnEventButtonClicked();
                 var map = Assert.IsType<MapPanel>(h.TopPanel);
                 h.RunUntil(() => map.GetComponentsInChildren<MapNode>().Any());
@@ -150,6 +154,9 @@ namespace Tests.Jobs
                 Assert.Equal(h.Server.Data.DungeonScene, h.Levels.Last());
                 Assert.Equal(WorldType.Dungeon, h.Game.WorldData.Type);
                 Assert.Equal(block, h.Game.WorldData.BlockId);
+                // Entering the event's stage completes the event's quest that counts it, told once in the stage.
+                h.RunUntil(() => completed != 0);
+                Assert.Equal(h.Server.Data.Achievements.Single(x => x.Type == AchievementType.Event).Id, completed);
                 h.AssertNoExceptions();
             }
         }
