@@ -54,6 +54,19 @@ namespace Host
                 }
             }
 
+            // With each weapon, or none, it idles, runs and attacks with blank clips of its own.
+            foreach (WeaponChangeableAnimations set in character.weaponSetAnimationController.AllWeaponAnimSets())
+            {
+                set.combatIdleAnimName = "combatIdle";
+                set.runAnimName = "combatRun";
+                set.attackAnimNames.Add("attack");
+            }
+
+            foreach (string clip in new[] { "combatIdle", "combatRun", "attack" })
+            {
+                animation.AddClip(new AnimationClip(), clip);
+            }
+
             // A blank head and hair to put on, and a skin colour.
             var appearance = model.GetComponent<AppearanceModifier>();
             typeof(AppearanceModifier).GetField("heads", Private).SetValue(appearance, new[] { Placeholders.Prefab("Head", typeof(MeshRenderer)) });
