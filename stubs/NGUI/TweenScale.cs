@@ -14,7 +14,7 @@ public class TweenScale : UITweener
 
     protected override void Apply(float share)
     {
-        value = from * (1f - share) + to * share;
+        value = Vector3.Lerp(from, to, share);
     }
 
     public override void SetStartToCurrentValue()

@@ -3,10 +3,12 @@ using UnityEngine;
 
 public class UIDragDropItem : MonoBehaviour
 {
-    /// <summary>Drag a copy and leave the original in place.</summary>
+    /// <summary>Read by the game's items; nothing here drags a copy, so the item itself moves.</summary>
     public bool cloneOnDrag = false;
 
+    // The game's items (HeroDropItem, DragDropCrystal) read and set these under these names.
     protected Transform mTrans;
+    /// <summary>Where the item came from (and goes back to if dropped on no container).</summary>
     protected Transform mParent;
     protected Collider mCollider;
     protected UIRoot mRoot;
@@ -22,34 +24,17 @@ public class UIDragDropItem : MonoBehaviour
         mTrans = transform;
     }
 
+    /// <summary>Takes the collider and the scroll view forwarder that a drag switches off while it lasts.</summary>
     protected virtual void Start()
     {
-        mTrans = transform;
         mCollider = collider;
         mDragScrollView = GetComponent<UIDragScrollView>();
     }
 
+    /// <summary>A drag begins, unless another touch is dragging the item already.</summary>
     protected virtual void OnDragStart()
     {
-        if (!enabled || mTouchID != int.MinValue)
-        {
-            return;
-        }
-        if (mTrans == null)
-        {
-            Start();
-        }
-        if (cloneOnDrag)
-        {
-            GameObject clone = NGUITools.AddChild(mTrans.parent.gameObject, gameObject);
-            clone.transform.localPosition = mTrans.localPosition;
-            clone.transform.localRotation = mTrans.localRotation;
-            clone.transform.localScale = mTrans.localScale;
-            UIDragDropItem item = clone.GetComponent<UIDragDropItem>();
-            item.Start();
-            item.OnDragDropStart();
-        }
-        else
+        if (enabled && mTouchID == int.MinValue)
         {
             OnDragDropStart();
         }
@@ -57,52 +42,36 @@ public class UIDragDropItem : MonoBehaviour
 
     protected virtual void OnDrag(Vector2 delta)
     {
-        if (enabled && mTouchID == UICamera.currentTouchID)
+        if (DraggedByThisTouch())
         {
-            OnDragDropMove(new Vector3(delta.x, delta.y, 0f));
+            OnDragDropMove(delta);
         }
     }
 
     protected virtual void OnDragEnd()
     {
-        if (enabled && mTouchID == UICamera.currentTouchID)
+        if (DraggedByThisTouch())
         {
             OnDragDropRelease(UICamera.hoveredObject);
         }
     }
 
-    /// <summary>Lifts the item out of its parent onto the drag root.</summary>
+    bool DraggedByThisTouch()
+    {
+        return enabled && mTouchID == UICamera.currentTouchID;
+    }
+
+    /// <summary>Lifts the item out of its parent onto the drag root; the grid or table it left closes up.</summary>
     protected virtual void OnDragDropStart()
     {
-        if (mDragScrollView != null)
-        {
-            mDragScrollView.enabled = false;
-        }
-        if (mCollider != null)
-        {
-            mCollider.enabled = false;
-        }
         mTouchID = UICamera.currentTouchID;
         mParent = mTrans.parent;
-        mRoot = NGUITools.FindInParents<UIRoot>(mParent);
-        mGrid = NGUITools.FindInParents<UIGrid>(mParent);
-        mTable = NGUITools.FindInParents<UITable>(mParent);
+        ShowDragging(true);
         if (UIDragDropRoot.root != null)
         {
             mTrans.parent = UIDragDropRoot.root;
         }
-        Vector3 pos = mTrans.localPosition;
-        pos.z = 0f;
-        mTrans.localPosition = pos;
-        NGUITools.MarkParentAsChanged(gameObject);
-        if (mTable != null)
-        {
-            mTable.repositionNow = true;
-        }
-        if (mGrid != null)
-        {
-            mGrid.repositionNow = true;
-        }
+        LayOutAgain(mParent);
     }
 
     protected virtual void OnDragDropMove(Vector3 delta)
@@ -110,49 +79,45 @@ public class UIDragDropItem : MonoBehaviour
         mTrans.localPosition += delta;
     }
 
-    /// <summary>
-    /// Drops the item into the container under it, or back where it came from; a clone is
-    /// destroyed.
-    /// </summary>
+    /// <summary>Puts the item into the container under the touch, or back where it came from.</summary>
     protected virtual void OnDragDropRelease(GameObject surface)
     {
-        if (cloneOnDrag)
-        {
-            NGUITools.Destroy(gameObject);
-            return;
-        }
         mTouchID = int.MinValue;
-        if (mCollider != null)
-        {
-            mCollider.enabled = true;
-        }
         UIDragDropContainer container = surface != null ? NGUITools.FindInParents<UIDragDropContainer>(surface) : null;
         if (container != null)
         {
-            mTrans.parent = container.reparentTarget != null ? container.reparentTarget : container.transform;
-            Vector3 pos = mTrans.localPosition;
-            pos.z = 0f;
-            mTrans.localPosition = pos;
+            mParent = container.reparentTarget != null ? container.reparentTarget : container.transform;
         }
-        else
+        mTrans.parent = mParent;
+        ShowDragging(false);
+        LayOutAgain(mParent);
+    }
+
+    /// <summary>While dragged, the item takes no touches itself and does not scroll its view.</summary>
+    void ShowDragging(bool dragging)
+    {
+        if (mCollider != null)
         {
-            mTrans.parent = mParent;
+            mCollider.enabled = !dragging;
         }
-        mParent = mTrans.parent;
-        mGrid = NGUITools.FindInParents<UIGrid>(mParent);
-        mTable = NGUITools.FindInParents<UITable>(mParent);
         if (mDragScrollView != null)
         {
-            mDragScrollView.enabled = true;
+            mDragScrollView.enabled = !dragging;
         }
-        NGUITools.MarkParentAsChanged(gameObject);
-        if (mTable != null)
-        {
-            mTable.repositionNow = true;
-        }
+    }
+
+    /// <summary>The grid or table holding the place lays its children out again.</summary>
+    void LayOutAgain(Transform place)
+    {
+        mGrid = NGUITools.FindInParents<UIGrid>(place);
+        mTable = NGUITools.FindInParents<UITable>(place);
         if (mGrid != null)
         {
             mGrid.repositionNow = true;
+        }
+        if (mTable != null)
+        {
+            mTable.repositionNow = true;
         }
     }
 }

@@ -25,6 +25,7 @@ public class UIGrid : UIWidgetContainer
     /// <summary>Called after each reposition.</summary>
     public OnReposition onReposition;
 
+    // The game's UIGridPlus reads and sets these under these names.
     protected bool mReposition = false;
     protected UIPanel mPanel;
     protected bool mInitDone = false;
@@ -48,26 +49,21 @@ public class UIGrid : UIWidgetContainer
         mPanel = NGUITools.FindInParents<UIPanel>(gameObject);
     }
 
+    /// <summary>Lays the children out once the grid starts; after that, only when asked.</summary>
     protected virtual void Start()
     {
-        if (!mInitDone)
-        {
-            Init();
-        }
-        bool smooth = animateSmoothly;
-        animateSmoothly = false;
         Reposition();
-        animateSmoothly = smooth;
         enabled = false;
     }
 
+    /// <summary>Runs only after repositionNow woke the grid: one layout, then asleep again.</summary>
     protected virtual void Update()
     {
+        enabled = false;
         if (mReposition)
         {
             Reposition();
         }
-        enabled = false;
     }
 
     /// <summary>Orders the children by name.</summary>
@@ -80,45 +76,33 @@ public class UIGrid : UIWidgetContainer
     [ContextMenu("Execute")]
     public virtual void Reposition()
     {
-        if (Application.isPlaying && !mInitDone && NGUITools.GetActive(this))
-        {
-            mReposition = true;
-            return;
-        }
         if (!mInitDone)
         {
             Init();
         }
         mReposition = false;
-        Transform myTrans = transform;
-        List<Transform> list = ChildrenToPlace(myTrans, hideInactive);
+        List<Transform> children = ChildrenToPlace(transform, hideInactive);
         if (sorted)
         {
-            Sort(list);
+            Sort(children);
         }
-        int col = 0;
-        int row = 0;
-        foreach (Transform t in list)
+        int perLine = maxPerLine > 0 ? maxPerLine : int.MaxValue;
+        for (int i = 0; i < children.Count; ++i)
         {
-            float depth = t.localPosition.z;
-            Vector3 pos = new Vector3(cellWidth * col, -cellHeight * row, depth);
-            if (animateSmoothly && Application.isPlaying)
+            Transform child = children[i];
+            Vector3 cell = new Vector3(cellWidth * (i % perLine), -cellHeight * (i / perLine), child.localPosition.z);
+            if (animateSmoothly)
             {
-                SpringPosition.Begin(t.gameObject, pos, 15f).updateScrollView = true;
+                SpringPosition.Begin(child.gameObject, cell, 15f).updateScrollView = true;
             }
             else
             {
-                t.localPosition = pos;
-            }
-            if (++col >= maxPerLine && maxPerLine > 0)
-            {
-                col = 0;
-                ++row;
+                child.localPosition = cell;
             }
         }
         if (keepWithinPanel && mPanel != null)
         {
-            mPanel.ConstrainTargetToBounds(myTrans, true);
+            mPanel.ConstrainTargetToBounds(transform, true);
         }
         if (onReposition != null)
         {

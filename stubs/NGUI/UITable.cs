@@ -3,7 +3,6 @@ using UnityEngine;
 
 public class UITable : UIWidgetContainer
 {
-    bool ready = false;
     bool repositionPending = false;
 
     public bool repositionNow
@@ -18,32 +17,27 @@ public class UITable : UIWidgetContainer
         }
     }
 
+    /// <summary>Lays the children out once the table starts; after that, only when asked.</summary>
     void Start()
     {
-        ready = true;
         Reposition();
         enabled = false;
     }
 
+    /// <summary>Runs only after repositionNow woke the table: one layout, then asleep again.</summary>
     void LateUpdate()
     {
+        enabled = false;
         if (repositionPending)
         {
             Reposition();
         }
-        enabled = false;
     }
 
     /// <summary>Lays the active children out in a column going down, each as high as its widgets.</summary>
     [ContextMenu("Execute")]
     public void Reposition()
     {
-        if (Application.isPlaying && !ready && NGUITools.GetActive(this))
-        {
-            repositionPending = true;
-            return;
-        }
-        ready = true;
         repositionPending = false;
         float y = 0f;
         foreach (Transform t in ChildrenToPlace(transform, true))

@@ -127,12 +127,6 @@ namespace UnityEngine
             this.m_Distance = -Vector3.Dot(this.m_Normal, inPoint);
         }
 
-        public Plane(Vector3 inNormal, float d)
-        {
-            this.m_Normal = inNormal.normalized;
-            this.m_Distance = d;
-        }
-
         public Vector3 normal { get { return this.m_Normal; } }
 
         public float GetDistanceToPoint(Vector3 point)

@@ -16,10 +16,6 @@ namespace UnityEngine
             data = bytes ?? new byte[0];
         }
 
-        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? ""))
-        {
-        }
-
         public string text
         {
             get { return Encoding.UTF8.GetString(data); }
