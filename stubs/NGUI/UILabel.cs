@@ -52,7 +52,6 @@ public class UILabel : UIWidget
     public Object trueTypeFont
     {
         get { return ttf; }
-        set { ttf = value; }
     }
 
     public Overflow overflowMethod

@@ -27,7 +27,6 @@ public class UIPanel : UIRect
     public Vector4 baseClipRegion
     {
         get { return clipArea; }
-        set { clipArea = value; }
     }
 
     /// <summary>How far the clip region has been moved from its base (by scrolling).</summary>

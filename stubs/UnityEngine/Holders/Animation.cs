@@ -35,7 +35,7 @@ namespace UnityEngine
         private readonly List<AnimationEvent> events = new List<AnimationEvent>();
 
         /// <summary>Length in seconds (0: no curves here).</summary>
-        public float length { get; set; }
+        public float length { get; }
 
         public void AddEvent(AnimationEvent evt)
         {
@@ -88,21 +88,12 @@ namespace UnityEngine
         private List<AnimationState> states = new List<AnimationState>();
         private AnimationClip defaultClip;
 
-        /// <summary>The default clip (added as a state when set).</summary>
+        /// <summary>The default clip.</summary>
         public AnimationClip clip
         {
             get
             {
                 return this.defaultClip;
-            }
-
-            set
-            {
-                this.defaultClip = value;
-                if (value != null && this[value.name] == null)
-                {
-                    this.AddClip(value, value.name);
-                }
             }
         }
 

@@ -7,7 +7,7 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         /// <summary>Length in seconds (0: no sound data here).</summary>
-        public float length { get; set; }
+        public float length { get; }
     }
 
     public class AudioSource : Behaviour

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        private float customAspect = -1f;
 
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
@@ -65,16 +64,15 @@ namespace UnityEngine
             get { return this.targetTexture != null ? this.targetTexture.height * this.rect.height : Screen.height * this.rect.height; }
         }
 
-        /// <summary>Width over height of the view, unless set.</summary>
+        /// <summary>Width over height of the view.</summary>
         public float aspect
         {
-            get { return this.customAspect > 0f ? this.customAspect : (this.pixelHeight > 0f ? this.pixelWidth / this.pixelHeight : 1f); }
-            set { this.customAspect = value; }
+            get { return this.pixelHeight > 0f ? this.pixelWidth / this.pixelHeight : 1f; }
         }
 
+        /// <summary>Nothing to reset: the aspect always follows the view's size.</summary>
         public void ResetAspect()
         {
-            this.customAspect = -1f;
         }
 
         /// <summary>Nothing is drawn.</summary>

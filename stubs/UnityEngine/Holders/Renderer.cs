@@ -17,7 +17,6 @@ namespace UnityEngine
         public Material sharedMaterial
         {
             get { return this.shared.Length > 0 ? this.shared[0] : null; }
-            set { this.SetFirst(value); }
         }
 
         public Material[] sharedMaterials
@@ -91,7 +90,7 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh { get; set; }
-        public Transform[] bones { get; set; } = new Transform[0];
+        public Transform[] bones { get; } = new Transform[0];
     }
 
     public class TrailRenderer : Renderer

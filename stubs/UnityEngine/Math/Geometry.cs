@@ -54,19 +54,16 @@ namespace UnityEngine
         public Vector3 center
         {
             get { return this.m_Center; }
-            set { this.m_Center = value; }
         }
 
         public Vector3 extents
         {
             get { return this.m_Extents; }
-            set { this.m_Extents = value; }
         }
 
         public Vector3 size
         {
             get { return this.m_Extents * 2f; }
-            set { this.m_Extents = value * 0.5f; }
         }
 
         public Vector3 min { get { return this.m_Center - this.m_Extents; } }
@@ -152,8 +149,8 @@ namespace UnityEngine
     /// <summary>Result of a physics raycast (the stand-in's raycasts hit nothing, so these stay empty).</summary>
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
-        public Collider collider { get; set; }
+        public Vector3 point { get; }
+        public Collider collider { get; }
     }
 
     /// <summary>Layer names: Unity's built-in ones; other names are unknown (-1).</summary>

@@ -44,10 +44,10 @@ namespace UnityEngine
         internal static readonly List<LevelLoad> pendingLoads = new List<LevelLoad>();
         internal static bool quitRequested;
 
-        /// <summary>Default Android; settable by the start/tests.</summary>
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+        /// <summary>The game runs as on an Android phone.</summary>
+        public static RuntimePlatform platform { get; } = RuntimePlatform.Android;
 
-        public static bool isEditor { get; set; }
+        public static bool isEditor { get; }
 
         public static bool isPlaying
         {
@@ -69,11 +69,11 @@ namespace UnityEngine
             }
         }
 
-        public static string temporaryCachePath { get; set; } = Path.Combine(defaultRoot, "cache");
+        public static string temporaryCachePath { get; } = Path.Combine(defaultRoot, "cache");
 
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static NetworkReachability internetReachability { get; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        public static SystemLanguage systemLanguage { get; } = SystemLanguage.English;
 
         /// <summary>URLs passed to OpenURL, in order (nothing is opened).</summary>
         public static readonly List<string> OpenedUrls = new List<string>();

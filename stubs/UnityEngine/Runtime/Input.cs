@@ -14,7 +14,7 @@ namespace UnityEngine
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
+        public int tapCount { get; }
     }
 
     public enum KeyCode
@@ -90,11 +90,11 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A phone-sized screen; values settable.</summary>
+    /// <summary>A phone-sized screen.</summary>
     public static class Screen
     {
-        public static int width { get; set; } = 1280;
-        public static int height { get; set; } = 720;
+        public static int width { get; } = 1280;
+        public static int height { get; } = 720;
     }
 
     /// <summary>The on-screen keyboard: Open returns a keyboard whose state tests may set.</summary>
@@ -102,8 +102,8 @@ namespace UnityEngine
     {
         public string text { get; set; }
         public bool active { get; set; }
-        public bool done { get; set; }
-        public bool wasCanceled { get; set; }
+        public bool done { get; }
+        public bool wasCanceled { get; }
 
         public static TouchScreenKeyboard Open(string text)
         {
