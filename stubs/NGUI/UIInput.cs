@@ -27,8 +27,8 @@ public class UIInput : MonoBehaviour
     public List<EventDelegate> onKeyboardHide = new List<EventDelegate>();
     public List<EventDelegate> onCancel = new List<EventDelegate>();
 
-    [SerializeField] protected string storedValue = "";
-    protected string hintText = "";
+    [SerializeField] string storedValue = "";
+    string hintText = "";
     bool needsInit = true;
 
     /// <summary>Shown on the label while the value is empty and the input is not selected.</summary>
@@ -96,7 +96,7 @@ public class UIInput : MonoBehaviour
     }
 
     /// <summary>The label's text at start is the default text unless one was set.</summary>
-    protected void Init()
+    void Init()
     {
         if (needsInit && label != null)
         {
@@ -134,7 +134,7 @@ public class UIInput : MonoBehaviour
         }
     }
 
-    protected void ExecuteOnChange()
+    void ExecuteOnChange()
     {
         if (current == null)
         {
@@ -145,7 +145,7 @@ public class UIInput : MonoBehaviour
     }
 
     /// <summary>The text with the characters onValidate refuses removed, cut to the limit.</summary>
-    protected string Validate(string text)
+    string Validate(string text)
     {
         if (onValidate == null)
         {

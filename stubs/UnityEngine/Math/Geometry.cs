@@ -42,40 +42,40 @@ namespace UnityEngine
     [Serializable]
     public struct Bounds
     {
-        private Vector3 m_Center;
-        private Vector3 m_Extents;
+        private Vector3 mid;
+        private Vector3 halfSize;
 
         public Bounds(Vector3 center, Vector3 size)
         {
-            this.m_Center = center;
-            this.m_Extents = size * 0.5f;
+            this.mid = center;
+            this.halfSize = size * 0.5f;
         }
 
         public Vector3 center
         {
-            get { return this.m_Center; }
+            get { return this.mid; }
         }
 
         public Vector3 extents
         {
-            get { return this.m_Extents; }
+            get { return this.halfSize; }
         }
 
         public Vector3 size
         {
-            get { return this.m_Extents * 2f; }
+            get { return this.halfSize * 2f; }
         }
 
-        public Vector3 min { get { return this.m_Center - this.m_Extents; } }
-        public Vector3 max { get { return this.m_Center + this.m_Extents; } }
+        public Vector3 min { get { return this.mid - this.halfSize; } }
+        public Vector3 max { get { return this.mid + this.halfSize; } }
 
         /// <summary>Grows the box to include the point.</summary>
         public void Encapsulate(Vector3 point)
         {
             Vector3 lo = Vector3.Min(this.min, point);
             Vector3 hi = Vector3.Max(this.max, point);
-            this.m_Center = (lo + hi) * 0.5f;
-            this.m_Extents = (hi - lo) * 0.5f;
+            this.mid = (lo + hi) * 0.5f;
+            this.halfSize = (hi - lo) * 0.5f;
         }
 
         /// <summary>True when the two boxes overlap (touching counts).</summary>
@@ -87,61 +87,61 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return "Center: " + this.m_Center + ", Extents: " + this.m_Extents;
+            return "Center: " + this.mid + ", Extents: " + this.halfSize;
         }
     }
 
     /// <summary>A half-line from origin along a unit direction.</summary>
     public struct Ray
     {
-        private Vector3 m_Origin;
-        private Vector3 m_Direction;
+        private Vector3 start;
+        private Vector3 heading;
 
         public Ray(Vector3 origin, Vector3 direction)
         {
-            this.m_Origin = origin;
-            this.m_Direction = direction.normalized;
+            this.start = origin;
+            this.heading = direction.normalized;
         }
 
-        public Vector3 origin { get { return this.m_Origin; } }
-        public Vector3 direction { get { return this.m_Direction; } }
+        public Vector3 origin { get { return this.start; } }
+        public Vector3 direction { get { return this.heading; } }
 
         public Vector3 GetPoint(float distance)
         {
-            return this.m_Origin + this.m_Direction * distance;
+            return this.start + this.heading * distance;
         }
     }
 
     /// <summary>A plane: points p with Dot(normal, p) + distance == 0.</summary>
     public struct Plane
     {
-        private Vector3 m_Normal;
-        private float m_Distance;
+        private Vector3 facing;
+        private float offset;
 
         public Plane(Vector3 inNormal, Vector3 inPoint)
         {
-            this.m_Normal = inNormal.normalized;
-            this.m_Distance = -Vector3.Dot(this.m_Normal, inPoint);
+            this.facing = inNormal.normalized;
+            this.offset = -Vector3.Dot(this.facing, inPoint);
         }
 
-        public Vector3 normal { get { return this.m_Normal; } }
+        public Vector3 normal { get { return this.facing; } }
 
         public float GetDistanceToPoint(Vector3 point)
         {
-            return Vector3.Dot(this.m_Normal, point) + this.m_Distance;
+            return Vector3.Dot(this.facing, point) + this.offset;
         }
 
         /// <summary>Distance along the ray to the plane; false when parallel or behind (enter is then 0 or negative).</summary>
         public bool Raycast(Ray ray, out float enter)
         {
-            float vdot = Vector3.Dot(ray.direction, this.m_Normal);
-            float ndot = -Vector3.Dot(ray.origin, this.m_Normal) - this.m_Distance;
-            if (Mathf.Approximately(vdot, 0f))
+            // How fast the ray closes on the plane per unit travelled, and how far it has to close.
+            float closing = Vector3.Dot(ray.direction, this.facing);
+            if (Mathf.Approximately(closing, 0f))
             {
                 enter = 0f;
                 return false;
             }
-            enter = ndot / vdot;
+            enter = -this.GetDistanceToPoint(ray.origin) / closing;
             return enter > 0f;
         }
     }
