@@ -14,7 +14,7 @@ public class TweenRotation : UITweener
 
     protected override void Apply(float share)
     {
-        value = Quaternion.Euler(new Vector3(Mathf.Lerp(from.x, to.x, share), Mathf.Lerp(from.y, to.y, share), Mathf.Lerp(from.z, to.z, share)));
+        value = Quaternion.Euler(Vector3.Lerp(from, to, share));
     }
 
     public override void SetStartToCurrentValue()

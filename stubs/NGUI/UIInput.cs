@@ -75,16 +75,13 @@ public class UIInput : MonoBehaviour
         get { return selection == this; }
         set
         {
-            if (!value)
-            {
-                if (isSelected)
-                {
-                    UICamera.selectedObject = null;
-                }
-            }
-            else
+            if (value)
             {
                 UICamera.selectedObject = gameObject;
+            }
+            else if (isSelected)
+            {
+                UICamera.selectedObject = null;
             }
         }
     }

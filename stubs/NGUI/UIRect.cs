@@ -22,11 +22,12 @@ public abstract class UIRect : MonoBehaviour
             this.relative = relative;
         }
 
-        public void Set(Transform target, float relative, float absolute)
+        /// <summary>Puts the side on the target's side given by relative, with no pixel offset.</summary>
+        internal void Follow(Transform target, float relative)
         {
             this.target = target;
             this.relative = relative;
-            this.absolute = Mathf.FloorToInt(absolute + 0.5f);
+            this.absolute = 0;
         }
     }
 
@@ -78,10 +79,10 @@ public abstract class UIRect : MonoBehaviour
     public void SetAnchor(GameObject go)
     {
         Transform t = go != null ? go.transform : null;
-        leftAnchor.Set(t, 0f, 0f);
-        rightAnchor.Set(t, 1f, 0f);
-        bottomAnchor.Set(t, 0f, 0f);
-        topAnchor.Set(t, 1f, 0f);
+        leftAnchor.Follow(t, 0f);
+        rightAnchor.Follow(t, 1f);
+        bottomAnchor.Follow(t, 0f);
+        topAnchor.Follow(t, 1f);
         UpdateAnchors();
     }
 

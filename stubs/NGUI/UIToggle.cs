@@ -67,11 +67,11 @@ public class UIToggle : UIWidgetContainer
         list.Remove(this);
     }
 
+    /// <summary>The toggle takes its starting state and runs onChange for it, as for any change.</summary>
     void Start()
     {
-        isOn = !onAtStart;
         started = true;
-        Set(onAtStart);
+        Apply(onAtStart);
     }
 
     void OnClick()
@@ -89,10 +89,15 @@ public class UIToggle : UIWidgetContainer
             onAtStart = state;
             return;
         }
-        if (isOn == state)
+        if (isOn != state)
         {
-            return;
+            Apply(state);
         }
+    }
+
+    /// <summary>Takes the state (switching the rest of the group off) and runs onChange with current set to this toggle.</summary>
+    void Apply(bool state)
+    {
         if (group != 0 && state)
         {
             foreach (UIToggle other in list.ToArray())
