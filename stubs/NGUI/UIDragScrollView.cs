@@ -3,27 +3,17 @@ using UnityEngine;
 
 public class UIDragScrollView : MonoBehaviour
 {
-    [SerializeField] UIScrollView scrollView;
-
-    bool findScrollView;
+    UIScrollView scrollView;
 
     protected virtual void Start()
     {
-        if (scrollView == null)
-        {
-            FindScrollView();
-        }
+        FindScrollView();
     }
 
-    /// <summary>Takes the scroll view in the parents (again, after the object moved), unless one was set.</summary>
+    /// <summary>Takes the scroll view above the object (again after the object moved to another parent).</summary>
     public void FindScrollView()
     {
-        UIScrollView sv = NGUITools.FindInParents<UIScrollView>(transform);
-        if (scrollView == null || (findScrollView && sv != scrollView))
-        {
-            scrollView = sv;
-            findScrollView = true;
-        }
+        scrollView = NGUITools.FindInParents<UIScrollView>(transform);
     }
 
     void OnPress(bool pressed)
