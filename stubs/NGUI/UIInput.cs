@@ -27,8 +27,8 @@ public class UIInput : MonoBehaviour
     public List<EventDelegate> onKeyboardHide = new List<EventDelegate>();
     public List<EventDelegate> onCancel = new List<EventDelegate>();
 
-    [SerializeField] protected string storedValue = "";
-    protected string hintText = "";
+    [SerializeField] string storedValue = "";
+    string hintText = "";
     bool needsInit = true;
 
     /// <summary>Shown on the label while the value is empty and the input is not selected.</summary>
@@ -75,16 +75,13 @@ public class UIInput : MonoBehaviour
         get { return selection == this; }
         set
         {
-            if (!value)
-            {
-                if (isSelected)
-                {
-                    UICamera.selectedObject = null;
-                }
-            }
-            else
+            if (value)
             {
                 UICamera.selectedObject = gameObject;
+            }
+            else if (isSelected)
+            {
+                UICamera.selectedObject = null;
             }
         }
     }
@@ -96,7 +93,7 @@ public class UIInput : MonoBehaviour
     }
 
     /// <summary>The label's text at start is the default text unless one was set.</summary>
-    protected void Init()
+    void Init()
     {
         if (needsInit && label != null)
         {
@@ -134,7 +131,7 @@ public class UIInput : MonoBehaviour
         }
     }
 
-    protected void ExecuteOnChange()
+    void ExecuteOnChange()
     {
         if (current == null)
         {
@@ -145,7 +142,7 @@ public class UIInput : MonoBehaviour
     }
 
     /// <summary>The text with the characters onValidate refuses removed, cut to the limit.</summary>
-    protected string Validate(string text)
+    string Validate(string text)
     {
         if (onValidate == null)
         {
