@@ -90,7 +90,7 @@ namespace UnityEngine
 
         /// <summary>Forgets the whole world without sending messages: objects, prefabs, registered resources, invokes,
         /// coroutines, Time, touches, quit state and the loaded level. Settings (FrameStep, LogToConsole, Levels,
-        /// LevelLoading, Resources.Folder, Application values and log handlers, PlayerPrefs) are kept.</summary>
+        /// LevelLoading, Application values and log handlers, PlayerPrefs) are kept.</summary>
         public static void Reset()
         {
             foreach (GameObject go in gameObjects)

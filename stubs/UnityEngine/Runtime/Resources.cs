@@ -1,8 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): Resources.Load from objects the start registered under a
-// resource path, else from files in Resources.Folder (as TextAsset), else null; and TextAsset.
+// resource path, else null; and TextAsset.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text;
 
 namespace UnityEngine
@@ -36,9 +35,6 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
 
-        /// <summary>Folder searched by Load for "path.*" files (null: none). Set by the start.</summary>
-        public static string Folder { get; set; }
-
         /// <summary>Registers an asset under a resource path (no extension, e.g. "Music/theme"); a GameObject
         /// becomes a prefab (PlayerLoop.MakePrefab). Cleared by PlayerLoop.Reset.</summary>
         public static void Register(string path, Object asset)
@@ -63,23 +59,7 @@ namespace UnityEngine
             {
                 return systemTypeInstance.IsInstanceOfType(found) ? found : null;
             }
-            if (Folder == null || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
-            {
-                return null;
-            }
-            string full = Path.Combine(Folder, path);
-            string dir = Path.GetDirectoryName(full);
-            if (!Directory.Exists(dir))
-            {
-                return null;
-            }
-            foreach (string file in Directory.GetFiles(dir, Path.GetFileName(full) + ".*"))
-            {
-                if (Path.GetFileNameWithoutExtension(file) == Path.GetFileName(full))
-                {
-                    return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(full) };
-                }
-            }
+
             return null;
         }
 
