@@ -34,9 +34,10 @@ namespace Host
         private const int PartySlots = 4;
 
         /// <summary>
-        /// The app's precached models ("Precached/&lt;asset name&gt;", which AssetLoader loads before any bundle): one
-        /// blank placeholder model for each asset the content's bundle definitions list, holding what the code takes
-        /// from a model (its animation with blank clips, sounds, effects and collider).
+        /// The app's precached assets ("Precached/&lt;asset name&gt;", which AssetLoader loads before any bundle): one
+        /// blank placeholder model for each model the content's bundle definitions list, holding what the code takes
+        /// from a model (its animation with blank clips, sounds, effects and collider), and a blank texture for each
+        /// texture.
         /// </summary>
         public static void RegisterModels()
         {
@@ -73,10 +74,15 @@ namespace Host
             typeof(AppearanceModifier).GetField("hairs", Private).SetValue(appearance, new[] { Placeholders.Prefab("Hair", typeof(MeshRenderer)) });
             typeof(AppearanceModifier).GetField("skinColors", Private).SetValue(appearance, new[] { Color.white });
 
+            // The textures (the event map, the heroes' portraits under their ids) are blank.
             string file = Path.Combine(ContentServer.FindContent(), "Definitions", "BundleDefinitions.xml");
-            foreach (XElement name in XDocument.Load(file).Descendants("BundledAsset").Elements("AssetName"))
+            foreach (XElement bundle in XDocument.Load(file).Descendants("BundleDefinition"))
             {
-                Resources.Register("Precached/" + name.Value, model);
+                bool textures = (string)bundle.Element("Name") == "Textures";
+                foreach (XElement name in bundle.Descendants("BundledAsset").Elements("AssetName"))
+                {
+                    Resources.Register("Precached/" + name.Value, textures ? (UnityEngine.Object)new Texture2D(1, 1) : model);
+                }
             }
         }
 
