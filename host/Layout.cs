@@ -26,6 +26,16 @@ namespace Host
 
         private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
+        /// <summary>Each toggle of the options and the handler its change calls.</summary>
+        private static readonly string[,] OptionToggles =
+        {
+            { "soundToggle", "OnSoundToggled" }, { "musicToggle", "OnMusicToggled" }, { "damageNumbersToggle", "OnDamageNumbersToggled" },
+            { "eventNotificationsToggle", "OnEventNotificationsToggled" }, { "dailyBonusNotificationToggle", "OnDailyBonusNotificationsToggled" },
+            { "freeSummonNotificationToggle", "OnFreeSummonNotificationsToggled" }, { "displayShadowsToggle", "OnDisplayShadows" },
+            { "fixedJoystickToggle", "OnDynamicJoystickToggled" }, { "displayJoystickToggle", "OnDynamicJoystickVisualsToggled" },
+            { "recordVideoToggle", "OnRecordVideoToggled" }, { "faceCamToggle", "OnFaceCamToggled" }
+        };
+
         private static readonly Dictionary<Type, Action<Component, int>> Layouts = new Dictionary<Type, Action<Component, int>>
         {
             { typeof(HUD), (c, depth) => Hud((HUD)c, depth) },
@@ -39,6 +49,7 @@ namespace Host
             { typeof(SellHeroesTab), (c, depth) => Sell((SellHeroesTab)c, depth) },
             { typeof(HeroCardPanel), (c, depth) => SkillTables(c, depth) },
             { typeof(EventInfoHelpPanel), (c, depth) => EventTimeLeft((EventInfoHelpPanel)c, depth) },
+            { typeof(OptionsPanel), (c, depth) => Options((OptionsPanel)c) },
             // The event's hero icon opens the hero's card.
             { typeof(EventSpecificInfoData), (c, depth) => Set(Get<IconHero>(c, "heroIcon"), "allowCardPreviewer", true) },
             { typeof(TutorialManager), (c, depth) => Tutorials((TutorialManager)c, depth) },
@@ -161,6 +172,19 @@ namespace Host
         private static void EventTimeLeft(EventInfoHelpPanel panel, int depth)
         {
             Child<EventTimeLeftDisplay>(panel.gameObject, depth).TimeLeftLocTag = EventTimeLeftKey;
+        }
+
+        /// <summary>A change of each option's toggle calls its handler.</summary>
+        private static void Options(OptionsPanel panel)
+        {
+            for (int i = 0; i < OptionToggles.GetLength(0); i++)
+            {
+                var toggle = Get<UIToggle>(panel, OptionToggles[i, 0]);
+                if (toggle.onChange.Count == 0)
+                {
+                    toggle.onChange.Add(new EventDelegate(panel, OptionToggles[i, 1]));
+                }
+            }
         }
 
         /// <summary>

@@ -119,7 +119,7 @@ namespace Tests.Jobs
                 // The running event (its hero bonus shows) is asked for once the world is entered.
                 h.RunUntil(() => h.Controller.CurrentEventId != 0);
                 // The event info shows the event's hero (3), whose icon opens its card.
-                h.Controller.UIManager.HUD.OnEventInfoButtonClicked();
+                UICamera.Click(h.Controller.UIManager.HUD.eventInfoButton);
                 h.RunUntil(() => h.TopPanel.GetComponentsInChildren<EventSpecificInfoData>().Any());
                 h.TopPanel.GetComponentInChildren<EventSpecificInfoData>().GetComponentInChildren<IconHero>().OnHeroIconClicked(); // as the prefab wires the button
                 var card = Assert.IsType<HeroCardPanel>(h.TopPanel);

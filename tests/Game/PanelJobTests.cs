@@ -24,11 +24,31 @@ namespace Tests.Jobs
         {
             using (var h = new GameHarness())
             {
-                UserRecord record = InTown(h);
+                // The other two slots unlocked, each summoning a crystal for an hour.
+                UserRecord record = InTown(h, r =>
+                {
+                    r.User.SummonSlotsUnlocked = 3;
+                    r.User.CrystalSummons[1] = new SerializableCrystalSummon { ItemId = 2, CompletionTimeStamp = DateTime.UtcNow.AddHours(1) };
+                    r.User.CrystalSummons[2] = new SerializableCrystalSummon { ItemId = 3, CompletionTimeStamp = DateTime.UtcNow.AddHours(1) };
+                });
                 NGUIManager ui = h.Controller.UIManager;
                 var panel = ui.PushMenu<SummonHeroesPanel>(true);
                 int heroes = record.User.Heroes.Count;
-                SummonSlot slot = Get<List<SummonSlot>>(panel, "summonSlots")[0];
+                List<SummonSlot> slots = Get<List<SummonSlot>>(panel, "summonSlots");
+                SummonSlot slot = slots[0];
+                // The tiles show the user's crystals (a page of them); each slot shows the crystal it summons.
+                int crystals = record.Inventory.Where(x => InventoryItemDefinitionController.Instance.FindById(x.Key).Type == InventoryItemType.SummmoningCrystal).Sum(x => x.Value);
+                Assert.Equal(Math.Min(crystals, 8), panel.GetComponentsInChildren<SummonHeroesGridItem>().Length);
+                h.RunUntil(() => Get<UILabel>(slots[1], "waitTimer").text != string.Empty && Get<UILabel>(slots[2], "waitTimer").text != string.Empty);
+                for (int i = 1; i < 3; i++)
+                {
+                    Assert.Equal(record.User.CrystalSummons[i].ItemId, slots[i].CurrentCrystalId);
+                    var sprite = Get<UISprite>(slots[i].CrystalSlot, "CrystalSprite");
+                    Assert.Equal(Util.GetSpriteNameForItemDef(InventoryItemDefinitionController.Instance.FindById(slots[i].CurrentCrystalId)), sprite.spriteName);
+                    Assert.True(sprite.gameObject.activeSelf);
+                    Assert.StartsWith("59" + PriroRex.String("UI_MINUTES_COUNTER_SHORT"), Get<UILabel>(slots[i], "waitTimer").text);
+                }
+
                 // The tutorial crystal (item 1) summons at once.
                 var crystal = panel.GetComponentsInChildren<SummonHeroesGridItem>().Single(x => x.ItemDef.Id == 1);
                 Drag(crystal.GetComponentInChildren<DragDropCrystal>(), slot.CrystalSlot.gameObject);
@@ -267,7 +287,7 @@ namespace Tests.Jobs
             using (var h = new GameHarness())
             {
                 InTown(h);
-                h.Controller.UIManager.HUD.OnFriendsButtonClicked();
+                UICamera.Click(h.Controller.UIManager.HUD.friendsButton);
                 var panel = Assert.IsType<SocialFriendsPanel>(h.TopPanel);
                 var signIn = Get<GameObject>(panel, "facebookLoggedOutGroup");
                 Assert.True(signIn.activeSelf);
@@ -341,7 +361,7 @@ namespace Tests.Jobs
             {
                 UserRecord record = InTown(h, r => NewGuild(h.Server.Store, "Knights", h.Server.Store.GetOrCreate("knight", h.Server.Data)));
                 // With no guild, the HUD's guild button opens the search.
-                h.Controller.UIManager.HUD.OnGuildButtonClicked();
+                UICamera.Click(h.Controller.UIManager.HUD.guildButton);
                 var search = Assert.IsType<SearchGuildsPanel>(h.TopPanel);
                 Assert.True(search.AllowCreateGuild);
                 h.RunUntil(() => search.GetComponentsInChildren<GuildListItem>().Any());
@@ -399,7 +419,6 @@ namespace Tests.Jobs
                 var options = h.Controller.UIManager.PushMenu<OptionsPanel>(true);
                 h.Run(2);
                 var sound = Get<UIToggle>(options, "soundToggle");
-                EventDelegate.Add(sound.onChange, options.OnSoundToggled); // as the prefab wires it
                 Assert.True(sound.value);
 
                 UICamera.Click(sound.gameObject);

@@ -102,7 +102,7 @@ namespace Tests.Jobs
             {
                 InTown(h);
                 NGUIManager ui = h.Controller.UIManager;
-                ui.HUD.OnEventInfoButtonClicked();
+                UICamera.Click(ui.HUD.eventInfoButton);
                 var info = Assert.IsType<EventSpecificInfoPanel>(h.TopPanel);
                 h.RunUntil(() => info.GetComponentsInChildren<EventSpecificInfoData>().Any());
                 Assert.Equal(PriroRex.String(h.Server.Data.Event.EventInfoBundles[0].textLocKey), Get<UILabel>(info.GetComponentInChildren<EventSpecificInfoData>(), "summary").text);
@@ -133,7 +133,7 @@ namespace Tests.Jobs
                 NGUIManager ui = h.Controller.UIManager;
                 bool entered = false;
                 h.Game.ServerEvents.WorldEntered += first => entered = true;
-                ui.HUD.OnEventButtonClicked();
+                UICamera.Click(ui.HUD.playButton);
                 var map = Assert.IsType<MapPanel>(h.TopPanel);
                 h.RunUntil(() => map.GetComponentsInChildren<MapNode>().Any());
                 // The map opens on the easy stages, the first one open.
