@@ -66,13 +66,18 @@ namespace Host
 
         /// <summary>
         /// Adds a script to an object under construction (or a prefab) and fills its references. A
-        /// panel (NGPanel) is drawn by a UIPanel on its object, as NGUI panels are.
+        /// panel (NGPanel) is drawn by a UIPanel on its object, as NGUI panels are, and a button by a sprite.
         /// </summary>
         public static Component Add(GameObject go, Type script, int depth = 0)
         {
             if (typeof(NGPanel).IsAssignableFrom(script) && go.GetComponent<UIPanel>() == null)
             {
                 go.AddComponent<UIPanel>();
+            }
+
+            if (script == typeof(UIButton) && go.GetComponent<UISprite>() == null)
+            {
+                go.AddComponent<UISprite>();
             }
 
             Component c = go.GetComponent(script) ?? go.AddComponent(script);

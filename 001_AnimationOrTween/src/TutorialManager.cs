@@ -69,6 +69,8 @@ public class TutorialManager : MonoBehaviour
         {
             Current = null;
             GameController.Instance.UIManager.DisableAndroidBackButton = false;
+            // The message boxes held back while the tutorials ran come now.
+            MessageBox.StackPaused = false;
             if (tutorialCompletedCallback != null)
             {
                 tutorialCompletedCallback();

@@ -282,6 +282,44 @@ namespace Tests.Jobs
         }
 
         [Fact]
+        public void TheEnterDungeonTutorialLeadsThroughTheMapIntoAStageAndReleasesTheMessageBoxes()
+        {
+            using (var h = new GameHarness())
+            {
+                h.EnterWorld();
+                // A player who has done the screen tutorials before this one.
+                ScreenTutorialsDone();
+                PlayerPrefs.DeleteKey(typeof(EnterDungeonTutorial).Name + "Completed");
+                bool entered = false;
+                h.Game.ServerEvents.WorldEntered += first => entered = true;
+                Operations.ExitDungeon();
+                h.RunUntil(() => h.TopPanel is LogInBonusPanel);
+                ((LogInBonusPanel)h.TopPanel).OnContinueButtonClicked();
+
+                var popup = Assert.IsType<TutorialFullscreenPopup>(h.TopPanel);
+                Assert.Equal(PriroRex.String("DUNGEONTUTORIAL_HITPLAY"), popup.Text);
+                Assert.True(MessageBox.StackPaused);
+                UICamera.Click(Get<UIButton>(popup, "closeButton").gameObject);
+                h.Run(2);
+                entered = false;
+                UICamera.Click(h.Controller.UIManager.HUD.playButton);
+                var map = Assert.IsType<MapPanel>(h.TopPanel);
+                // The tutorial's arrow points at the first stage once the map is laid out.
+                h.RunUntil(() => map.Tutorial.stageButton != null && map.Tutorial.stageButton.GetComponentInChildren<TutorialArrow>() != null);
+                map.GetComponentsInChildren<MapNode>().Single(x => x.iconButton == map.Tutorial.stageButton).OnNodeClicked();
+                var stage = map.GetComponentsInChildren<MapNodeSelectedPanel>(true).Single();
+                h.RunUntil(() => stage.Visible && stage.gameObject.activeInHierarchy);
+                stage.PlayButtonClicked();
+                h.RunUntil(() => entered);
+
+                Assert.Equal(WorldType.Dungeon, h.Game.WorldData.Type);
+                Assert.Null(TutorialManager.Instance.Current);
+                Assert.False(MessageBox.StackPaused);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
         public void TheFriendsPanelAsksASignedOutPlayerToSignInAndARefusedSignInLeavesItSo()
         {
             using (var h = new GameHarness())
