@@ -41,7 +41,6 @@ namespace Host
             { typeof(HUD), (c, depth) => Hud((HUD)c, depth) },
             { typeof(EmoteWindow), (c, depth) => EmoteButtonLabel((EmoteWindow)c) },
             { typeof(MapPanel), (c, depth) => Map((MapPanel)c) },
-            { typeof(MapNode), (c, depth) => Needs<UISprite>(Get<UIButton>(c, "button")) },
             { typeof(SummonHeroesPanel), (c, depth) => Summon((SummonHeroesPanel)c, depth) },
             // A crystal tile is a sprite of its own.
             { typeof(SummonHeroesGridItem), (c, depth) => Needs<UISprite>(c) },
@@ -221,7 +220,7 @@ namespace Host
             return (T)Placeholders.Add(Placeholders.NewObject(name, parent), typeof(T), depth + 1);
         }
 
-        /// <summary>The component on the object of the given one (a button's or tile's sprite, a scroll view's panel).</summary>
+        /// <summary>The component on the object of the given one (a tile's sprite, a scroll view's panel).</summary>
         private static void Needs<T>(Component component) where T : Component
         {
             if (component != null && component.GetComponent<T>() == null)
