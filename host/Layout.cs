@@ -26,12 +26,21 @@ namespace Host
 
         private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
+        /// <summary>Each toggle of the options and the handler its change calls.</summary>
+        private static readonly string[,] OptionToggles =
+        {
+            { "soundToggle", "OnSoundToggled" }, { "musicToggle", "OnMusicToggled" }, { "damageNumbersToggle", "OnDamageNumbersToggled" },
+            { "eventNotificationsToggle", "OnEventNotificationsToggled" }, { "dailyBonusNotificationToggle", "OnDailyBonusNotificationsToggled" },
+            { "freeSummonNotificationToggle", "OnFreeSummonNotificationsToggled" }, { "displayShadowsToggle", "OnDisplayShadows" },
+            { "fixedJoystickToggle", "OnDynamicJoystickToggled" }, { "displayJoystickToggle", "OnDynamicJoystickVisualsToggled" },
+            { "recordVideoToggle", "OnRecordVideoToggled" }, { "faceCamToggle", "OnFaceCamToggled" }
+        };
+
         private static readonly Dictionary<Type, Action<Component, int>> Layouts = new Dictionary<Type, Action<Component, int>>
         {
             { typeof(HUD), (c, depth) => Hud((HUD)c, depth) },
             { typeof(EmoteWindow), (c, depth) => EmoteButtonLabel((EmoteWindow)c) },
             { typeof(MapPanel), (c, depth) => Map((MapPanel)c) },
-            { typeof(MapNode), (c, depth) => Needs<UISprite>(Get<UIButton>(c, "button")) },
             { typeof(SummonHeroesPanel), (c, depth) => Summon((SummonHeroesPanel)c, depth) },
             // A crystal tile is a sprite of its own.
             { typeof(SummonHeroesGridItem), (c, depth) => Needs<UISprite>(c) },
@@ -39,6 +48,7 @@ namespace Host
             { typeof(SellHeroesTab), (c, depth) => Sell((SellHeroesTab)c, depth) },
             { typeof(HeroCardPanel), (c, depth) => SkillTables(c, depth) },
             { typeof(EventInfoHelpPanel), (c, depth) => EventTimeLeft((EventInfoHelpPanel)c, depth) },
+            { typeof(OptionsPanel), (c, depth) => Options((OptionsPanel)c) },
             // The event's hero icon opens the hero's card.
             { typeof(EventSpecificInfoData), (c, depth) => Set(Get<IconHero>(c, "heroIcon"), "allowCardPreviewer", true) },
             { typeof(TutorialManager), (c, depth) => Tutorials((TutorialManager)c, depth) },
@@ -163,6 +173,19 @@ namespace Host
             Child<EventTimeLeftDisplay>(panel.gameObject, depth).TimeLeftLocTag = EventTimeLeftKey;
         }
 
+        /// <summary>A change of each option's toggle calls its handler.</summary>
+        private static void Options(OptionsPanel panel)
+        {
+            for (int i = 0; i < OptionToggles.GetLength(0); i++)
+            {
+                var toggle = Get<UIToggle>(panel, OptionToggles[i, 0]);
+                if (toggle.onChange.Count == 0)
+                {
+                    toggle.onChange.Add(new EventDelegate(panel, OptionToggles[i, 1]));
+                }
+            }
+        }
+
         /// <summary>
         /// The screen tutorials in the order the player meets them. Each runs on into the next until one
         /// leaves the town (entering a dungeon) or ends the sequence; the rest run on a later entry.
@@ -197,7 +220,7 @@ namespace Host
             return (T)Placeholders.Add(Placeholders.NewObject(name, parent), typeof(T), depth + 1);
         }
 
-        /// <summary>The component on the object of the given one (a button's or tile's sprite, a scroll view's panel).</summary>
+        /// <summary>The component on the object of the given one (a tile's sprite, a scroll view's panel).</summary>
         private static void Needs<T>(Component component) where T : Component
         {
             if (component != null && component.GetComponent<T>() == null)

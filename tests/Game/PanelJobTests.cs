@@ -24,11 +24,31 @@ namespace Tests.Jobs
         {
             using (var h = new GameHarness())
             {
-                UserRecord record = InTown(h);
+                // The other two slots unlocked, each summoning a crystal for an hour.
+                UserRecord record = InTown(h, r =>
+                {
+                    r.User.SummonSlotsUnlocked = 3;
+                    r.User.CrystalSummons[1] = new SerializableCrystalSummon { ItemId = 2, CompletionTimeStamp = DateTime.UtcNow.AddHours(1) };
+                    r.User.CrystalSummons[2] = new SerializableCrystalSummon { ItemId = 3, CompletionTimeStamp = DateTime.UtcNow.AddHours(1) };
+                });
                 NGUIManager ui = h.Controller.UIManager;
                 var panel = ui.PushMenu<SummonHeroesPanel>(true);
                 int heroes = record.User.Heroes.Count;
-                SummonSlot slot = Get<List<SummonSlot>>(panel, "summonSlots")[0];
+                List<SummonSlot> slots = Get<List<SummonSlot>>(panel, "summonSlots");
+                SummonSlot slot = slots[0];
+                // The tiles show the user's crystals (a page of them); each slot shows the crystal it summons.
+                int crystals = record.Inventory.Where(x => InventoryItemDefinitionController.Instance.FindById(x.Key).Type == InventoryItemType.SummmoningCrystal).Sum(x => x.Value);
+                Assert.Equal(Math.Min(crystals, 8), panel.GetComponentsInChildren<SummonHeroesGridItem>().Length);
+                h.RunUntil(() => Get<UILabel>(slots[1], "waitTimer").text != string.Empty && Get<UILabel>(slots[2], "waitTimer").text != string.Empty);
+                for (int i = 1; i < 3; i++)
+                {
+                    Assert.Equal(record.User.CrystalSummons[i].ItemId, slots[i].CurrentCrystalId);
+                    var sprite = Get<UISprite>(slots[i].CrystalSlot, "CrystalSprite");
+                    Assert.Equal(Util.GetSpriteNameForItemDef(InventoryItemDefinitionController.Instance.FindById(slots[i].CurrentCrystalId)), sprite.spriteName);
+                    Assert.True(sprite.gameObject.activeSelf);
+                    Assert.StartsWith("59" + PriroRex.String("UI_MINUTES_COUNTER_SHORT"), Get<UILabel>(slots[i], "waitTimer").text);
+                }
+
                 // The tutorial crystal (item 1) summons at once.
                 var crystal = panel.GetComponentsInChildren<SummonHeroesGridItem>().Single(x => x.ItemDef.Id == 1);
                 Drag(crystal.GetComponentInChildren<DragDropCrystal>(), slot.CrystalSlot.gameObject);
@@ -262,12 +282,50 @@ namespace Tests.Jobs
         }
 
         [Fact]
+        public void TheEnterDungeonTutorialLeadsThroughTheMapIntoAStageAndReleasesTheMessageBoxes()
+        {
+            using (var h = new GameHarness())
+            {
+                h.EnterWorld();
+                // A player who has done the screen tutorials before this one.
+                ScreenTutorialsDone();
+                PlayerPrefs.DeleteKey(typeof(EnterDungeonTutorial).Name + "Completed");
+                bool entered = false;
+                h.Game.ServerEvents.WorldEntered += first => entered = true;
+                Operations.ExitDungeon();
+                h.RunUntil(() => h.TopPanel is LogInBonusPanel);
+                ((LogInBonusPanel)h.TopPanel).OnContinueButtonClicked();
+
+                var popup = Assert.IsType<TutorialFullscreenPopup>(h.TopPanel);
+                Assert.Equal(PriroRex.String("DUNGEONTUTORIAL_HITPLAY"), popup.Text);
+                Assert.True(MessageBox.StackPaused);
+                UICamera.Click(Get<UIButton>(popup, "closeButton").gameObject);
+                h.Run(2);
+                entered = false;
+                UICamera.Click(h.Controller.UIManager.HUD.playButton);
+                var map = Assert.IsType<MapPanel>(h.TopPanel);
+                // The tutorial's arrow points at the first stage once the map is laid out.
+                h.RunUntil(() => map.Tutorial.stageButton != null && map.Tutorial.stageButton.GetComponentInChildren<TutorialArrow>() != null);
+                map.GetComponentsInChildren<MapNode>().Single(x => x.iconButton == map.Tutorial.stageButton).OnNodeClicked();
+                var stage = map.GetComponentsInChildren<MapNodeSelectedPanel>(true).Single();
+                h.RunUntil(() => stage.Visible && stage.gameObject.activeInHierarchy);
+                stage.PlayButtonClicked();
+                h.RunUntil(() => entered);
+
+                Assert.Equal(WorldType.Dungeon, h.Game.WorldData.Type);
+                Assert.Null(TutorialManager.Instance.Current);
+                Assert.False(MessageBox.StackPaused);
+                h.AssertNoExceptions();
+            }
+        }
+
+        [Fact]
         public void TheFriendsPanelAsksASignedOutPlayerToSignInAndARefusedSignInLeavesItSo()
         {
             using (var h = new GameHarness())
             {
                 InTown(h);
-                h.Controller.UIManager.HUD.OnFriendsButtonClicked();
+                UICamera.Click(h.Controller.UIManager.HUD.friendsButton);
                 var panel = Assert.IsType<SocialFriendsPanel>(h.TopPanel);
                 var signIn = Get<GameObject>(panel, "facebookLoggedOutGroup");
                 Assert.True(signIn.activeSelf);
@@ -341,7 +399,7 @@ namespace Tests.Jobs
             {
                 UserRecord record = InTown(h, r => NewGuild(h.Server.Store, "Knights", h.Server.Store.GetOrCreate("knight", h.Server.Data)));
                 // With no guild, the HUD's guild button opens the search.
-                h.Controller.UIManager.HUD.OnGuildButtonClicked();
+                UICamera.Click(h.Controller.UIManager.HUD.guildButton);
                 var search = Assert.IsType<SearchGuildsPanel>(h.TopPanel);
                 Assert.True(search.AllowCreateGuild);
                 h.RunUntil(() => search.GetComponentsInChildren<GuildListItem>().Any());
@@ -399,7 +457,6 @@ namespace Tests.Jobs
                 var options = h.Controller.UIManager.PushMenu<OptionsPanel>(true);
                 h.Run(2);
                 var sound = Get<UIToggle>(options, "soundToggle");
-                EventDelegate.Add(sound.onChange, options.OnSoundToggled); // as the prefab wires it
                 Assert.True(sound.value);
 
                 UICamera.Click(sound.gameObject);
