@@ -1,6 +1,6 @@
 // The start: the parts of the worlds that the scenes and prefabs would hold and the code relies on: the tutorial
-// level's triggers, the HUD's ability buttons and party panel, and the models the content names (blank placeholder
-// models, as missing art is).
+// level's triggers, the HUD's ability buttons, party panel and the parts the tutorial finds by path, and the models
+// the content names (blank placeholder models, as missing art is).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -107,6 +107,14 @@ namespace Host
         /// </summary>
         public static void FillHud(HUD hud)
         {
+            // The tutorial's arrows find the goal panel's title, the action button and the first ability button by
+            // their paths in the HUD.
+            Transform bottomRight = At(hud.transform, "DepthOffset/Anchor Bottom Right");
+            hud.abilityBar.name = "Ability Bar";
+            hud.abilityBar.transform.parent = bottomRight;
+            At(bottomRight, "Action Button/Action Background").gameObject.AddComponent<UISprite>();
+            At(hud.transform, "DepthOffset/Anchor Top Center/Active Goal Panel/[2] Current Goal/Title").gameObject.AddComponent<UILabel>();
+
             // The button script is internal to the game: it is reached by its name.
             Type buttonType = typeof(AbilityBar).Assembly.GetType("NGAbilityButton");
             var buttons = (IList)typeof(AbilityBar).GetField("abilityButtons", Private).GetValue(hud.abilityBar);
@@ -114,6 +122,7 @@ namespace Host
             {
                 Component button = Placeholders.Add(Placeholders.NewObject("[" + ((int)slot + 1) + "] Ability Button", hud.abilityBar.gameObject), buttonType);
                 buttonType.GetField("Slot").SetValue(button, slot);
+                Placeholders.NewObject("Button (Background)", button.gameObject).AddComponent<UISprite>();
                 buttons.Add(button);
             }
 
@@ -124,6 +133,17 @@ namespace Host
             {
                 items.Add((PartyPanelItem)Placeholders.Add(Placeholders.NewObject("Member " + i, party.gameObject), typeof(PartyPanelItem)));
             }
+        }
+
+        /// <summary>The object at the path below the parent, its missing parts made blank.</summary>
+        private static Transform At(Transform parent, string path)
+        {
+            foreach (string name in path.Split('/'))
+            {
+                parent = parent.Find(name) ?? Placeholders.NewObject(name, parent.gameObject).transform;
+            }
+
+            return parent;
         }
     }
 }
