@@ -76,7 +76,7 @@ namespace GameServerStandIn
                 for (int i = 1; i <= 3; i++)
                 {
                     int id = 10 * ((int)difficulty + 1) + i;
-                    Event.BlockDefinitions.Add(new EventBlockDefinition { BlockId = id, Name = "Stage" + id, DisplayName = "Stage" + id, BlockDifficulty = difficulty, ExpectedDeckPower = 100 * ((int)difficulty + i), WorldIdList = { 100 + id } });
+                    Event.BlockDefinitions.Add(new EventBlockDefinition { BlockId = id, Name = "Stage" + id, DisplayName = "Stage" + id, BlockType = EventBlockType.Capture, BlockDifficulty = difficulty, ExpectedDeckPower = 100 * ((int)difficulty + i), WorldIdList = { 100 + id } });
                 }
             }
 
