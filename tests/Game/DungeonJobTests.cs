@@ -45,6 +45,13 @@ namespace Tests.Jobs
                 // The throwable's and the chest's triggers; the chest is opened with the action button.
                 Walk(h, 14f);
                 Assert.Equal("Throwable", phase());
+                // The rock is picked up with a tap, then thrown ahead with the action button.
+                Player player = h.Controller.PlayerComponent;
+                player.PlayerState.OnActorClicked(Living(h, "NPC_THROWABLE").Single());
+                h.RunUntil(() => player.IsCarryingItem());
+                Assert.Equal("ThrowablePickedUp", phase());
+                player.OnActionButtonPressed();
+                h.RunUntil(() => !player.IsCarryingItem());
                 Walk(h, 18.5f);
                 Assert.Equal("Chest", phase());
                 h.RunUntil(() => { Fight(h); return !Get<bool>(tutorial, "canDoChestPhase"); });
