@@ -18,8 +18,6 @@ namespace Host
         public const string DisconnectedLevel = "Disconnected";
         public const string GachaLevel = "dng_castle_gacha";
 
-        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
         /// <summary>
         /// Settings as they are on the device before the game opens: saved data under dataPath, and
         /// ConnectionPanel's server type: localhost, or Custom with the given "host:port".
@@ -145,7 +143,7 @@ namespace Host
         {
             NGUIManager ui = GameController.Instance != null ? GameController.Instance.UIManager : null;
             var panel = ui != null ? ui.PeekMenu() as ConnectionPanel : null;
-            var playButton = panel != null ? (GameObject)typeof(ConnectionPanel).GetField("PlayButton", Private).GetValue(panel) : null;
+            var playButton = panel != null ? Layout.Get<GameObject>(panel, "PlayButton") : null;
             if (playButton == null || !playButton.activeInHierarchy)
             {
                 return false;
@@ -207,9 +205,7 @@ namespace Host
             PlayerLoop.MakePrefab(popup);
             manager.AchievementPopupPrefab = box;
             Placeholders.Fill(manager);
-            var hud = (GameObject)typeof(NGUIManager).GetField("HUDPanelPrefab", Private).GetValue(manager);
-            WorldParts.FillHud(hud.GetComponent<HUD>());
-            PlayerLoop.MakePrefab(hud);
+            PlayerLoop.MakePrefab(Layout.Get<GameObject>(manager, "HUDPanelPrefab"));
             return root;
         }
 
@@ -221,10 +217,10 @@ namespace Host
         {
             uiRoot.SetActive(true);
             var manager = uiRoot.GetComponent<NGUIManager>();
-            var registry = (IDictionary)typeof(NGUIManager).GetField("MenuPrefabs", Private).GetValue(manager);
+            var registry = Layout.Get<IDictionary>(manager, "MenuPrefabs");
             foreach (DictionaryEntry entry in registry)
             {
-                var prefab = (GameObject)entry.Value.GetType().GetField("Prefab").GetValue(entry.Value);
+                var prefab = Layout.Get<GameObject>(entry.Value, "Prefab");
                 Placeholders.Add(prefab, (Type)entry.Key);
                 if ((Type)entry.Key == typeof(DungeonCompletionPanel))
                 {

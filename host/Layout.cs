@@ -68,13 +68,14 @@ namespace Host
 
         /// <summary>
         /// The emote tray holds the emote window; the town's group holds the guild chat window (hidden in
-        /// dungeons with its group).
+        /// dungeons with its group); the dungeon's parts are WorldParts'.
         /// </summary>
         private static void Hud(HUD hud, int depth)
         {
             GameObject tray = Get<GameObject>(Get<ButtonTray>(hud, "emoteTray"), "trayContainer");
             Child<EmoteWindow>(tray, depth);
             Child<ChatMessageWindow>(Get<GameObject>(hud, "homeGroup"), depth);
+            WorldParts.FillHud(hud);
         }
 
         /// <summary>An emote button shows its emote's name on a label.</summary>

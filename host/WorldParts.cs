@@ -15,8 +15,6 @@ namespace Host
 {
     public static class WorldParts
     {
-        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
         /// <summary>
         /// The tutorial level's triggers on the player's path (the level's layout, which the server's tutorial dungeon
         /// shares: the player starts at the origin and goes along +z past the enemies, the throwable, the chest and
@@ -70,9 +68,9 @@ namespace Host
 
             // A blank head and hair to put on, and a skin colour.
             var appearance = model.GetComponent<AppearanceModifier>();
-            typeof(AppearanceModifier).GetField("heads", Private).SetValue(appearance, new[] { Placeholders.Prefab("Head", typeof(MeshRenderer)) });
-            typeof(AppearanceModifier).GetField("hairs", Private).SetValue(appearance, new[] { Placeholders.Prefab("Hair", typeof(MeshRenderer)) });
-            typeof(AppearanceModifier).GetField("skinColors", Private).SetValue(appearance, new[] { Color.white });
+            Layout.Set(appearance, "heads", new[] { Placeholders.Prefab("Head", typeof(MeshRenderer)) });
+            Layout.Set(appearance, "hairs", new[] { Placeholders.Prefab("Hair", typeof(MeshRenderer)) });
+            Layout.Set(appearance, "skinColors", new[] { Color.white });
 
             // The textures (the event map, the heroes' portraits under their ids) are blank.
             string file = Path.Combine(ContentServer.FindContent(), "Definitions", "BundleDefinitions.xml");
@@ -103,10 +101,16 @@ namespace Host
 
         /// <summary>
         /// The HUD prefab's parts: a button per ability slot in its ability bar, and the party panel in its dungeon
-        /// group (the party's members and their health), a slot per member.
+        /// group (the party's members and their health), a slot per member (made once, as Layout asks).
         /// </summary>
         public static void FillHud(HUD hud)
         {
+            var buttons = Layout.Get<IList>(hud.abilityBar, "abilityButtons");
+            if (buttons.Count > 0)
+            {
+                return;
+            }
+
             // The tutorial's arrows find the goal panel's title, the action button and the first ability button by
             // their paths in the HUD.
             Transform bottomRight = At(hud.transform, "DepthOffset/Anchor Bottom Right");
@@ -117,7 +121,6 @@ namespace Host
 
             // The button script is internal to the game: it is reached by its name.
             Type buttonType = typeof(AbilityBar).Assembly.GetType("NGAbilityButton");
-            var buttons = (IList)typeof(AbilityBar).GetField("abilityButtons", Private).GetValue(hud.abilityBar);
             foreach (AbilitySlot slot in Enum.GetValues(typeof(AbilitySlot)).Cast<AbilitySlot>().Distinct())
             {
                 Component button = Placeholders.Add(Placeholders.NewObject("[" + ((int)slot + 1) + "] Ability Button", hud.abilityBar.gameObject), buttonType);
@@ -126,9 +129,9 @@ namespace Host
                 buttons.Add(button);
             }
 
-            var dungeonGroup = (GameObject)typeof(HUD).GetField("dungeonGroup", Private).GetValue(hud);
+            var dungeonGroup = Layout.Get<GameObject>(hud, "dungeonGroup");
             var party = Placeholders.NewObject("Party Panel", dungeonGroup).AddComponent<PartyPanel>();
-            var items = (List<PartyPanelItem>)typeof(PartyPanel).GetField("partyPanelItems", Private).GetValue(party);
+            var items = Layout.Get<List<PartyPanelItem>>(party, "partyPanelItems");
             for (int i = 0; i < PartySlots; i++)
             {
                 items.Add((PartyPanelItem)Placeholders.Add(Placeholders.NewObject("Member " + i, party.gameObject), typeof(PartyPanelItem)));

@@ -67,7 +67,7 @@ public class UIPanel : UIRect
         get { return GetViewSize().y; }
     }
 
-    Vector3[] localCorners
+    protected override Vector3[] localCorners
     {
         get
         {
@@ -77,20 +77,6 @@ public class UIPanel : UIRect
             float x1 = x0 + r.z;
             float y1 = y0 + r.w;
             return new Vector3[] { new Vector3(x0, y0, 0f), new Vector3(x0, y1, 0f), new Vector3(x1, y1, 0f), new Vector3(x1, y0, 0f) };
-        }
-    }
-
-    public override Vector3[] worldCorners
-    {
-        get
-        {
-            Vector3[] c = localCorners;
-            Matrix4x4 m = cachedTransform.localToWorldMatrix;
-            for (int i = 0; i < 4; ++i)
-            {
-                c[i] = m.MultiplyPoint(c[i]);
-            }
-            return c;
         }
     }
 

@@ -65,8 +65,23 @@ public abstract class UIRect : MonoBehaviour
 
     public abstract float alpha { get; set; }
 
-    /// <summary>Corners in world space: bottom-left, top-left, top-right, bottom-right.</summary>
-    public abstract Vector3[] worldCorners { get; }
+    /// <summary>Corners in the rectangle's own space: bottom-left, top-left, top-right, bottom-right.</summary>
+    protected abstract Vector3[] localCorners { get; }
+
+    /// <summary>The same corners in world space.</summary>
+    public Vector3[] worldCorners
+    {
+        get
+        {
+            Vector3[] c = localCorners;
+            Matrix4x4 m = cachedTransform.localToWorldMatrix;
+            for (int i = 0; i < 4; ++i)
+            {
+                c[i] = m.MultiplyPoint(c[i]);
+            }
+            return c;
+        }
+    }
 
     bool isAnchored
     {

@@ -161,7 +161,7 @@ public class UIWidget : UIRect
     }
 
     /// <summary>Corners in the widget's own space: bottom-left, top-left, top-right, bottom-right.</summary>
-    Vector3[] localCorners
+    protected override Vector3[] localCorners
     {
         get
         {
@@ -171,20 +171,6 @@ public class UIWidget : UIRect
             float x1 = x0 + sizeX;
             float y1 = y0 + sizeY;
             return new Vector3[] { new Vector3(x0, y0, 0f), new Vector3(x0, y1, 0f), new Vector3(x1, y1, 0f), new Vector3(x1, y0, 0f) };
-        }
-    }
-
-    public override Vector3[] worldCorners
-    {
-        get
-        {
-            Vector3[] c = localCorners;
-            Matrix4x4 m = cachedTransform.localToWorldMatrix;
-            for (int i = 0; i < 4; ++i)
-            {
-                c[i] = m.MultiplyPoint(c[i]);
-            }
-            return c;
         }
     }
 

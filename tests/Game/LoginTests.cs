@@ -1,8 +1,8 @@
 using System.Linq;
-using System.Reflection;
 using Photon.MmoDemo.Client;
 using UnityEngine;
 using Xunit;
+using static Tests.Jobs.PanelJobTests;
 
 namespace Tests.Jobs
 {
@@ -58,7 +58,7 @@ namespace Tests.Jobs
                 Assert.Equal(PriroRex.String("UI_CONNECTION_FAILED"), MessageBox.current.Title);
                 Assert.StartsWith(PriroRex.String("UI_SERVER_MAINTENANCE_MESSAGE"), h.MessageText);
 
-                UICamera.Click(Field<UIButton>(MessageBox.current, "buttonOne").gameObject);
+                UICamera.Click(Get<UIButton>(MessageBox.current, "buttonOne").gameObject);
                 h.Run(2);
 
                 Assert.Null(h.MessageText);
@@ -119,12 +119,7 @@ namespace Tests.Jobs
         private static GameObject Button(GameHarness h, string name)
         {
             var panel = h.TopPanel as ConnectionPanel;
-            return panel == null ? null : Field<GameObject>(panel, name);
-        }
-
-        internal static T Field<T>(object target, string name)
-        {
-            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+            return panel == null ? null : Get<GameObject>(panel, name);
         }
     }
 }

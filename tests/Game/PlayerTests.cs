@@ -6,6 +6,7 @@ using Photon.MmoDemo.Client;
 using Photon.MmoDemo.Common;
 using UnityEngine;
 using Xunit;
+using static Tests.Jobs.PanelJobTests;
 
 namespace Tests.Jobs
 {
@@ -23,9 +24,9 @@ namespace Tests.Jobs
                 var panel = h.Controller.UIManager.PushMenu<SelectNamePanel>();
                 h.Run(2);
                 SystemInfo.deviceName = System.Environment.MachineName;
-                var input = LoginTests.Field<UIInput>(panel, "nameInput");
-                var submit = LoginTests.Field<UIButton>(panel, "submitButton");
-                var error = LoginTests.Field<UILabel>(panel, "errorLabel");
+                var input = Get<UIInput>(panel, "nameInput");
+                var submit = Get<UIButton>(panel, "submitButton");
+                var error = Get<UILabel>(panel, "errorLabel");
                 // In the (tutorial) dungeon the name offered is the owner's, from the device's name.
                 Assert.Equal("Anna", input.value);
 
@@ -40,7 +41,7 @@ namespace Tests.Jobs
                 Assert.Equal(PriroRex.String("UI_INVALIDNAME_EXISTS"), h.MessageText);
                 Assert.StartsWith("Taken", input.value);
                 Assert.NotEqual("Taken", input.value);
-                UICamera.Click(LoginTests.Field<UIButton>(MessageBox.current, "buttonOne").gameObject);
+                UICamera.Click(Get<UIButton>(MessageBox.current, "buttonOne").gameObject);
                 Assert.True(panel.gameObject.activeSelf);
 
                 Type(panel, input, "  Hero One ");
@@ -110,7 +111,7 @@ namespace Tests.Jobs
 
                 var panel = h.Controller.UIManager.PushMenu<HeroDeckTeamPanel>(true);
                 h.Run(2);
-                var loadout = LoginTests.Field<LoadoutTab>(panel, "loadoutTab");
+                var loadout = Get<LoadoutTab>(panel, "loadoutTab");
                 var card = panel.heroDropItemList.Select(x => x.GetComponent<HeroDropItem>()).Single(x => x.HeroInstanceId == second.HeroInstanceId);
                 Drag(card.gameObject, loadout.slot1Container.gameObject);
                 Assert.Same(card, loadout.slot1Container.ContainedItem);
