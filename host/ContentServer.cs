@@ -19,6 +19,12 @@ namespace Host
         private static HttpListener listener;
         private static string root;
 
+        /// <summary>The folder Start was given, which the start reads its definitions from too.</summary>
+        public static string Folder
+        {
+            get { return root; }
+        }
+
         /// <summary>Serves folder (by default host/Content, found beside or above the running program).</summary>
         public static void Start(int port = 8080, string folder = null)
         {
@@ -40,7 +46,7 @@ namespace Host
         }
 
         /// <summary>host/Content, found beside or above the running program.</summary>
-        internal static string FindContent()
+        private static string FindContent()
         {
             for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
             {

@@ -45,6 +45,7 @@ namespace Host
             // A crystal tile is a sprite of its own.
             { typeof(SummonHeroesGridItem), (c, depth) => Needs<UISprite>(c) },
             { typeof(LoadoutTab), (c, depth) => Loadout((LoadoutTab)c) },
+            { typeof(HeroDeckTeamPanel), (c, depth) => HeroList((HeroDeckTeamPanel)c) },
             { typeof(SellHeroesTab), (c, depth) => Sell((SellHeroesTab)c, depth) },
             { typeof(HeroCardPanel), (c, depth) => SkillTables(c, depth) },
             { typeof(EventInfoHelpPanel), (c, depth) => EventTimeLeft((EventInfoHelpPanel)c, depth) },
@@ -53,7 +54,9 @@ namespace Host
             { typeof(EventSpecificInfoData), (c, depth) => Set(Get<IconHero>(c, "heroIcon"), "allowCardPreviewer", true) },
             { typeof(TutorialManager), (c, depth) => Tutorials((TutorialManager)c, depth) },
             // A day of the log-in bonus shows as not yet received until the panel marks it.
-            { typeof(LogInBonusItem), (c, depth) => Get<GameObject>(c, "onBackground").SetActive(false) }
+            { typeof(LogInBonusItem), (c, depth) => Get<GameObject>(c, "onBackground").SetActive(false) },
+            // The completion panel's counters (points and rank) show whole numbers in the language's format.
+            { typeof(LabelTicker), (c, depth) => { Set(c, "formatWithRenbedorLocalize", true); Set(c, "isInteger", true); } }
         };
 
         /// <summary>Completes a component whose references Placeholders has just filled.</summary>
@@ -118,7 +121,10 @@ namespace Host
             }
         }
 
-        /// <summary>A page of crystal tiles, and a summon slot for each the user has.</summary>
+        /// <summary>
+        /// A page of crystal tiles, and a summon slot for each the user has; a slot's unlock button shows with
+        /// the rest of what a locked slot shows.
+        /// </summary>
         private static void Summon(SummonHeroesPanel panel, int depth)
         {
             Set(panel, "maxGridItemsPerPage", CrystalTilesPerPage);
@@ -132,6 +138,7 @@ namespace Host
             for (int i = 0; i < slots.Count; i++)
             {
                 Set(slots[i], "summonSlotIndex", i);
+                Get<UIButton>(slots[i], "unlockButton").transform.parent = Get<GameObject>(slots[i], "showWhenLockedGroup").transform;
             }
         }
 
@@ -142,6 +149,16 @@ namespace Host
             Set(tab.slot1Container, "slotId", DeckSlot.Supporter1);
             Set(tab.slot2Container, "slotId", DeckSlot.Supporter2);
             Set(tab.slot3Container, "slotId", DeckSlot.Supporter3);
+        }
+
+        /// <summary>The hero list takes a card dropped on it, and each slot of the tabs hands a card it gives up back to it.</summary>
+        private static void HeroList(HeroDeckTeamPanel panel)
+        {
+            Needs<UIDragDropContainer>(panel.InventoryGrid);
+            foreach (HeroDragDropContainer slot in panel.GetComponentsInChildren<HeroDragDropContainer>(true))
+            {
+                Set(slot, "returnContainer", panel.InventoryGrid.GetComponent<UIDragDropContainer>());
+            }
         }
 
         private static void Sell(SellHeroesTab tab, int depth)

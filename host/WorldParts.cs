@@ -73,7 +73,7 @@ namespace Host
             Layout.Set(appearance, "skinColors", new[] { Color.white });
 
             // The textures (the event map, the heroes' portraits under their ids) are blank.
-            string file = Path.Combine(ContentServer.FindContent(), "Definitions", "BundleDefinitions.xml");
+            string file = Path.Combine(ContentServer.Folder, "Definitions", "BundleDefinitions.xml");
             foreach (XElement bundle in XDocument.Load(file).Descendants("BundleDefinition"))
             {
                 bool textures = (string)bundle.Element("Name") == "Textures";

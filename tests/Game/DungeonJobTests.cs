@@ -171,7 +171,15 @@ namespace Tests.Jobs
                 Assert.Equal(points + block.ExpectedDeckPower, record.User.EventPoints);
                 Assert.Equal(items + 1, record.Inventory[2]);
                 var completion = (DungeonCompletionPanel)h.TopPanel;
+                // The counters tick to the points of the run, the new total and the rank.
+                var counters = new[] { "tickerEventPointsNew", "tickerEventPointsTotal", "tickerEventRank" }.Select(x => Get<LabelTicker>(completion, x)).ToArray();
+                h.RunUntil(() => counters.All(x => !x.InProgress));
+                Assert.Equal(new[] { block.ExpectedDeckPower, record.User.EventPoints, 1 }.Select(x => PriroRex.Number(x)), counters.Select(x => x.Text));
                 h.RunUntil(() => { completion.OnExitButtonClicked(); return h.TopPanel is DungeonCompleteRewardsPanel; });
+                // The stage's video records from entering it until the panel fades out.
+                Assert.EndsWith("recording started", h.Log.Last(x => x.Contains("Everyplay: recording")));
+                ((DungeonCompleteRewardsPanel)h.TopPanel).ContinueClicked();
+                h.RunUntil(() => h.Log.Last(x => x.Contains("Everyplay: recording")).EndsWith("recording stopped"));
                 h.AssertNoExceptions();
             }
         }

@@ -36,6 +36,8 @@ namespace Tests.Jobs
                 int heroes = record.User.Heroes.Count;
                 List<SummonSlot> slots = Get<List<SummonSlot>>(panel, "summonSlots");
                 SummonSlot slot = slots[0];
+                // The visit is counted with the user's three slots unlocked.
+                Assert.Contains(h.Log, l => l.Contains("VisitSummonHeroPage") && l.Contains("UnlockedSlots=3"));
                 // The tiles show the user's crystals (a page of them); each slot shows the crystal it summons.
                 int crystals = record.Inventory.Where(x => InventoryItemDefinitionController.Instance.FindById(x.Key).Type == InventoryItemType.SummmoningCrystal).Sum(x => x.Value);
                 Assert.Equal(Math.Min(crystals, 8), panel.GetComponentsInChildren<SummonHeroesGridItem>().Length);

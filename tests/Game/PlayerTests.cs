@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
@@ -106,20 +107,32 @@ namespace Tests.Jobs
             {
                 var record = h.Server.Store.GetOrCreate("secret:" + h.Game.ClientSecret, h.Server.Data);
                 var second = new SerializableHero { HeroDefinitionId = h.Server.Data.Heroes[1].Id };
+                var third = new SerializableHero { HeroDefinitionId = h.Server.Data.Heroes[2].Id };
                 record.User.Heroes.Add(second);
+                record.User.Heroes.Add(third);
                 h.EnterWorld();
 
                 var panel = h.Controller.UIManager.PushMenu<HeroDeckTeamPanel>(true);
                 h.Run(2);
                 var loadout = Get<LoadoutTab>(panel, "loadoutTab");
-                var card = panel.heroDropItemList.Select(x => x.GetComponent<HeroDropItem>()).Single(x => x.HeroInstanceId == second.HeroInstanceId);
-                Drag(card.gameObject, loadout.slot1Container.gameObject);
-                Assert.Same(card, loadout.slot1Container.ContainedItem);
+                Func<SerializableHero, GameObject> card = hero => panel.heroDropItemList.Single(x => x.GetComponent<HeroDropItem>().HeroInstanceId == hero.HeroInstanceId);
+                Drag(card(second), loadout.slot1Container.gameObject);
+                Assert.Same(card(second).GetComponent<HeroDropItem>(), loadout.slot1Container.ContainedItem);
+
+                // A hero dropped on a taken slot sends the one there back to the list, from where it takes another slot;
+                // one dragged from its slot back onto the list leaves the deck.
+                Drag(card(third), loadout.slot1Container.gameObject);
+                Drag(card(second), loadout.slot2Container.gameObject);
+                Assert.Same(card(third).GetComponent<HeroDropItem>(), loadout.slot1Container.ContainedItem);
+                Drag(card(third), panel.InventoryGrid.gameObject);
+                Assert.Null(loadout.slot1Container.ContainedItem);
+                Assert.Same(panel.InventoryGrid.transform, card(third).transform.parent);
 
                 panel.OnBackButtonClicked();
-                h.RunUntil(() => h.Controller.UserInformation.Decks[0].GetInstanceIdForSlot(DeckSlot.Supporter1) == second.HeroInstanceId);
+                h.RunUntil(() => h.Controller.UserInformation.Decks[0].GetInstanceIdForSlot(DeckSlot.Supporter2) == second.HeroInstanceId);
 
-                Assert.Equal(second.HeroInstanceId, record.User.Decks[0].GetInstanceIdForSlot(DeckSlot.Supporter1));
+                Assert.Equal(second.HeroInstanceId, record.User.Decks[0].GetInstanceIdForSlot(DeckSlot.Supporter2));
+                Assert.True(string.IsNullOrEmpty(record.User.Decks[0].GetInstanceIdForSlot(DeckSlot.Supporter1)));
                 Assert.Equal(record.User.Heroes[0].HeroInstanceId, record.User.Decks[0].GetInstanceIdForSlot(DeckSlot.Leader));
                 Assert.False(h.TopPanel is HeroDeckTeamPanel);
                 h.AssertNoExceptions();

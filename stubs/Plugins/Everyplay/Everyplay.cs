@@ -1,16 +1,20 @@
-// Stand-in for the Everyplay video-recording SDK (video sharing is not rebuilt): not supported here.
+// Stand-in for the Everyplay video-recording SDK (video sharing is not rebuilt): recording is supported and
+// a session records nothing; each start, stop, metadata, view and sharing call is written to the log.
+using UnityEngine;
+
 public static class Everyplay
 {
     public static bool IsSupported()
     {
-        return false;
+        return true;
     }
 
     public static bool IsRecordingSupported()
     {
-        return false;
+        return true;
     }
 
+    /// <summary>There is no camera to record the player's face with.</summary>
     public static bool FaceCamIsVideoRecordingSupported()
     {
         return false;
@@ -18,23 +22,27 @@ public static class Everyplay
 
     public static void Show()
     {
+        Debug.Log("Everyplay: videos shown");
     }
 
     public static void ShowSharingModal()
     {
+        Debug.Log("Everyplay: sharing modal shown");
     }
 
-    /// <summary>Recording is unsupported: nothing is recorded.</summary>
     public static void StartRecording()
     {
+        Debug.Log("Everyplay: recording started");
     }
 
     public static void StopRecording()
     {
+        Debug.Log("Everyplay: recording stopped");
     }
 
-    /// <summary>Data attached to the recording; there is none to attach it to.</summary>
+    /// <summary>Data attached to the recording.</summary>
     public static void SetMetadata(string key, object value)
     {
+        Debug.Log("Everyplay: metadata " + key + "=" + value);
     }
 }
