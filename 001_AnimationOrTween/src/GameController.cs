@@ -605,8 +605,9 @@ public sealed class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// The avatar is in the world: loading ends, the event and balance are asked for (and, in a
-    /// dungeon, the party), the day's log-in bonus shows, and in the town the screen tutorials run.
+    /// The avatar is in the world: loading ends, the event, its end (for the event's notification)
+    /// and the balance are asked for (and, in a dungeon, the party), the day's log-in bonus shows,
+    /// and in the town the screen tutorials run.
     /// </summary>
     public void OnWorldEntered(bool startingWorld)
     {
@@ -622,6 +623,7 @@ public sealed class GameController : MonoBehaviour
         }
 
         Operations.GetCurrentEventData();
+        Operations.GetCurrentEventTowerData();
         this.PremiumCurrencyHelper.GetCurrentBalance();
         if (IsInDungeon)
         {

@@ -16,7 +16,8 @@ namespace GameServerStandIn
 
         #region Guilds
 
-        // The guild named by id or name, or the user's own when neither is given.
+        // The guild named by id or name, or the user's own when neither is given; the flag the panel reads
+        // as the user's request to join outstanding.
         private static OperationResponse GetGuild(Session s, Dictionary<byte, object> p)
         {
             string name = Str(p, Key.KnownName);
@@ -30,7 +31,7 @@ namespace GameServerStandIn
                 var user = s.Store.ById[m.Key].User;
                 return new SerializableGuildMember { Id = m.Key, Name = user.UserName, Status = m.Value, EventRank = ranking.IndexOf(s.Store.ById[m.Key]), EventPoints = user.EventPoints, IsOnline = s.Server.Online.ContainsKey(m.Key) }.Serialize();
             });
-            return Ok(Key.GuildData, guild.Info.Serialize(), Key.GuildMemberData, members.ToArray(), Key.GuildMemberIsInvited, s.Record.GuildInvites.Contains(guild.Info.Id));
+            return Ok(Key.GuildData, guild.Info.Serialize(), Key.GuildMemberData, members.ToArray(), Key.GuildMemberIsInvited, guild.Requests.Contains(s.Record.User.UserID));
         }
 
         // The best guilds, or those whose name holds the filter.
@@ -60,8 +61,8 @@ namespace GameServerStandIn
             return Ok(Key.GuildData, guild.Info.Serialize());
         }
 
-        // Joins a public guild, or a private one the user was invited to (otherwise the request counts
-        // as sent); with leaving set, the user's guild is left first.
+        // Joins a public guild, or a private one the user was invited to (otherwise the request is kept
+        // on the guild); with leaving set, the user's guild is left first.
         private static OperationResponse JoinGuild(Session s, string name, bool leaving)
         {
             var guild = s.Store.FindGuild(name, null);
@@ -71,6 +72,7 @@ namespace GameServerStandIn
             if (guild.Members.Count >= GameConstants.MaxGuildSize) return Fail(ReturnCode.ErrorRequestNoAccess);
             if (guild.Info.Privacy == Guild.Privacy.Private && !s.Record.GuildInvites.Contains(guild.Info.Id))
             {
+                guild.Requests.Add(s.Record.User.UserID);
                 return Fail(ReturnCode.GuildRequested, Key.GuildId, guild.Info.Id);
             }
 
@@ -79,6 +81,7 @@ namespace GameServerStandIn
             guild.Members[s.Record.User.UserID] = Guild.MemberStatus.Member;
             s.Record.GuildId = guild.Info.Id;
             s.Record.GuildInvites.Remove(guild.Info.Id);
+            guild.Requests.Remove(s.Record.User.UserID);
             AvatarChanged(s, true);
             return Ok(Key.GuildName, guild.Info.Name, Key.GuildId, guild.Info.Id);
         }
@@ -144,7 +147,7 @@ namespace GameServerStandIn
             return told.Contains(s) ? After(s, EventCode.ChatMessage, line) : Ok();
         }
 
-        // Lets the named player into the caller's guild even when it is private.
+        // Lets the named player into the caller's guild even when it is private (which answers their request).
         private static OperationResponse InvitePlayerToGuild(Session s, Dictionary<byte, object> p)
         {
             var guild = s.Store.GuildOf(s.Record);
@@ -153,6 +156,7 @@ namespace GameServerStandIn
             if (target == null) return Fail(ReturnCode.ErrorUserNotFound);
             if (target.GuildId != null) return Fail(ReturnCode.GuildPlayerAlreadyInGuild);
             target.GuildInvites.Add(guild.Info.Id);
+            guild.Requests.Remove(target.User.UserID);
             return Ok();
         }
 
@@ -239,6 +243,7 @@ namespace GameServerStandIn
             return Ok(Key.LeaderboardId, s.Data.Event.Id, Key.RankValue, s.Record.User.EventPoints, Key.RankIndex, ranking.IndexOf(s.Record) + 1, Key.TotalRanks, ranking.Count);
         }
 
+        // A page of ranks; the range's end is the total of ranks, as the panel reads it to page on.
         private static OperationResponse LeaderboardList(Session s, int best, int worst)
         {
             var ranking = s.Store.UserRanking();
@@ -251,16 +256,17 @@ namespace GameServerStandIn
                 items[rank] = new SerializableLeaderboardItem { UserID = user.User.UserID, UserName = user.User.UserName, GuildName = guild == null ? string.Empty : guild.Info.Name, EventPoints = user.User.EventPoints }.Serialize();
             }
 
-            return Ok(Key.LeaderboardData, items, Key.LeaderboardRangeStart, best, Key.LeaderboardRangeEnd, worst);
+            return Ok(Key.LeaderboardData, items, Key.LeaderboardRangeStart, best, Key.LeaderboardRangeEnd, ranking.Count);
         }
 
+        // A page of guilds, the range's end the total of guilds.
         private static OperationResponse GuildLeaderboardList(Session s, int best, int worst)
         {
             var ranking = s.Store.GuildRanking();
             Range(ref best, ref worst, ranking.Count);
             var page = ranking.Skip(best - 1).Take(worst - best + 1).Select(x => x.Info).ToList();
             return Ok(Key.GuildName, page.Select(x => x.Name).ToArray(), Key.GuildId, page.Select(x => x.Id).ToArray(), Key.GuildMemberCount, page.Select(x => x.MemberCount).ToArray(),
-                Key.PointsEarned, page.Select(x => x.EventPoints).ToArray(), Key.GuildLevel, page.Select(x => 1).ToArray(), Key.LeaderboardRangeStart, best, Key.LeaderboardRangeEnd, worst);
+                Key.PointsEarned, page.Select(x => x.EventPoints).ToArray(), Key.GuildLevel, page.Select(x => 1).ToArray(), Key.LeaderboardRangeStart, best, Key.LeaderboardRangeEnd, ranking.Count);
         }
 
         #endregion

@@ -531,7 +531,8 @@ namespace GameServerStandIn
         #region Completing a dungeon
 
         // Each player in the world gets the run's event points (the stage's expected deck power; none in the
-        // tutorial) on the user's record, the reward tiers they cross, and WorldGoalsComplete telling both.
+        // tutorial) and the block's run completed on the user's record, the reward tiers they cross, and
+        // WorldGoalsComplete telling both.
         private static void Completed(Session s, World world)
         {
             world.Completed = true;
@@ -542,6 +543,7 @@ namespace GameServerStandIn
                 int previous = user.EventPoints;
                 int startRank = member.Store.UserRanking().IndexOf(member.Record) + 1;
                 user.EventPoints += points;
+                member.Record.BlocksCompleted.Add(world.BlockId);
                 int endRank = member.Store.UserRanking().IndexOf(member.Record) + 1;
                 var tiers = member.Data.Event.RewardBundles.OfType<EventTierRewardBundle>().ToList();
                 var reached = tiers.Where(x => x.EventPointThreshold > previous && x.EventPointThreshold <= user.EventPoints).ToList();

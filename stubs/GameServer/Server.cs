@@ -25,6 +25,8 @@ namespace GameServerStandIn
         internal readonly object Sync = new object();
         internal readonly Dictionary<string, Session> Online = new Dictionary<string, Session>();
         internal readonly World Town;
+        // The event's one end: its duration from when the stand-in starts.
+        internal readonly DateTime EventEnd;
         private readonly List<TcpListener> listeners = new List<TcpListener>();
         private readonly List<Session> sessions = new List<Session>();
         private int nextAvatarId = 1000;
@@ -36,6 +38,7 @@ namespace GameServerStandIn
             Store = new Store();
             Log = Console.WriteLine;
             Town = new World { Scene = Data.TownScene, InstanceId = "town", Type = WorldType.Town, WorldId = 1 };
+            EventEnd = DateTime.UtcNow.AddMinutes(Data.Event.Duration);
         }
 
         public GameData Data { get; private set; }

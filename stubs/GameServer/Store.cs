@@ -20,6 +20,8 @@ namespace GameServerStandIn
         // The achievements held (one daily, two repeat or pool, the current event's) and the day the daily was handed out.
         public readonly List<SerializableAchievementData> Achievements = new List<SerializableAchievementData>();
         public DateTime DailyAchievementDay;
+        // The block of each event stage run completed, once a run.
+        public readonly List<int> BlocksCompleted = new List<int>();
         public readonly HashSet<string> GuildInvites = new HashSet<string>();
         public string GuildId;
         public string FacebookId;
@@ -50,13 +52,14 @@ namespace GameServerStandIn
     }
 
     /// <summary>
-    /// A guild: what lists show (SerializableGuild), its members with their status, and its chat lines
-    /// (JSON, as the client's guild chat reads them).
+    /// A guild: what lists show (SerializableGuild), its members with their status, the users whose request
+    /// to join is outstanding, and its chat lines (JSON, as the client's guild chat reads them).
     /// </summary>
     public sealed class GuildRecord
     {
         public SerializableGuild Info;
         public readonly Dictionary<string, Guild.MemberStatus> Members = new Dictionary<string, Guild.MemberStatus>();
+        public readonly HashSet<string> Requests = new HashSet<string>();
         public readonly List<string> Chat = new List<string>();
     }
 

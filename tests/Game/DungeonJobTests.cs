@@ -172,6 +172,17 @@ namespace Tests.Jobs
                 Assert.Equal(items + 1, record.Inventory[2]);
                 var completion = (DungeonCompletionPanel)h.TopPanel;
                 h.RunUntil(() => { completion.OnExitButtonClicked(); return h.TopPanel is DungeonCompleteRewardsPanel; });
+
+                // Back in town, the map opens the stage's next run.
+                bool entered = false;
+                h.Game.ServerEvents.WorldEntered += first => entered = true;
+                ((DungeonCompleteRewardsPanel)h.TopPanel).ContinueClicked();
+                h.RunUntil(() => entered && h.Game.WorldData.Type == WorldType.Town);
+                UICamera.Click(h.Controller.UIManager.HUD.playButton);
+                var map = Assert.IsType<MapPanel>(h.TopPanel);
+                h.RunUntil(() => map.GetComponentsInChildren<MapNode>().Any());
+                var nodes = map.GetComponentsInChildren<MapNode>();
+                Assert.Equal(new[] { ClientConstants.EventNodeState.Completed, ClientConstants.EventNodeState.Unlocked }, nodes.Take(2).Select(x => x.state));
                 h.AssertNoExceptions();
             }
         }

@@ -379,15 +379,22 @@ namespace Tests.Jobs
                     UserRecord rival = h.Server.Store.GetOrCreate("rival", h.Server.Data);
                     rival.User.UserName = "Rival";
                     rival.User.EventPoints = 50;
+                    // Twenty more players without points make a second page.
+                    Enumerable.Range(0, 20).ToList().ForEach(i => h.Server.Store.GetOrCreate("p" + i, h.Server.Data).User.UserName = "P" + i.ToString("D2"));
                 });
                 var panel = h.Controller.UIManager.PushMenu<LeaderboardPanel>(true);
-                h.RunUntil(() => panel.GetComponentsInChildren<LeaderboardPlayerListItem>().Length == 2);
+                h.RunUntil(() => panel.GetComponentsInChildren<LeaderboardPlayerListItem>().Length == 20);
 
-                var rows = panel.GetComponentsInChildren<LeaderboardPlayerListItem>().OrderBy(x => x.playerRankLabel.text).ToList();
-                Assert.Equal(new[] { "1", "2" }, rows.Select(x => x.playerRankLabel.text));
-                Assert.Equal(new[] { "Rival", "Me" }, rows.Select(x => x.playerNameLabel.text));
+                var rows = panel.GetComponentsInChildren<LeaderboardPlayerListItem>().OrderBy(x => int.Parse(x.playerRankLabel.text)).ToList();
+                Assert.Equal(new[] { "1", "2" }, rows.Take(2).Select(x => x.playerRankLabel.text));
+                Assert.Equal(new[] { "Rival", "Me" }, rows.Take(2).Select(x => x.playerNameLabel.text));
                 Assert.True(rows[1].GetComponent<UIToggle>().startsChecked);
-                Assert.Equal(PriroRex.String("UI_RANKS_NUM_THROUGH_NUM", "1", "2"), Get<UILabel>(panel, "ranksDisplayedLabel").text);
+                Assert.Equal(PriroRex.String("UI_RANKS_NUM_THROUGH_NUM", "1", "20"), Get<UILabel>(panel, "ranksDisplayedLabel").text);
+
+                Assert.True(Get<UIButton>(panel, "pageDownBtn").isEnabled);
+                panel.OnPageDownButtonClicked(); // as the prefab wires the button
+                h.RunUntil(() => panel.GetComponentsInChildren<LeaderboardPlayerListItem>().Length == 2);
+                Assert.Equal(PriroRex.String("UI_RANKS_NUM_THROUGH_NUM", "21", "22"), Get<UILabel>(panel, "ranksDisplayedLabel").text);
                 h.AssertNoExceptions();
             }
         }
@@ -467,6 +474,14 @@ namespace Tests.Jobs
                 Assert.Equal(0, PlayerPrefs.GetInt("soundToggle", 1));
                 Assert.Equal(0f, AudioController.Instance.SFXVolume);
                 Assert.Contains("i\tsoundToggle\t0", File.ReadAllLines(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")));
+
+                // The event's notification (on by default) is set for the event's end on a pause, the map never opened.
+                var notifications = h.Controller.GetComponent<LocalNotificationController>();
+                h.RunUntil(() =>
+                {
+                    notifications.OnApplicationPause(true);
+                    return Get<IList>(notifications, "notifications").Cast<object>().Any(x => Get<string>(x, "id") == "event" && Get<DateTime>(x, "timestamp") > DateTime.UtcNow.AddDays(6));
+                });
                 h.AssertNoExceptions();
             }
         }

@@ -112,6 +112,14 @@ namespace Tests.Jobs
                 var help = Assert.IsType<EventInfoHelpPanel>(h.TopPanel);
                 var label = Get<UILabel>(help.GetComponentInChildren<EventTimeLeftDisplay>(), "TimeLabel");
                 h.RunUntil(() => label.text.StartsWith("06d 23h", StringComparison.Ordinal));
+                // Asked again once the time left has ticked down, the event's one end gives less time left.
+                string first = label.text;
+                h.RunUntil(() => label.text != first);
+                bool asked = false;
+                h.Game.ServerEvents.CurrentEventTowerDataReceived += (difficulties, waves, end) => asked = true;
+                Operations.GetCurrentEventTowerData();
+                h.RunUntil(() => asked);
+                Assert.True(string.CompareOrdinal(label.text, first) < 0, label.text + " after " + first);
 
                 help.OnPrizesClicked();
                 var panel = Assert.IsType<EventPrizesPanel>(h.TopPanel);
@@ -162,12 +170,16 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public void JoiningAnOpenGuildThenLeavingItGoesBackToTheSearch()
+        public void JoiningAnOpenGuildThenLeavingItGoesBackToTheSearchAndAPrivateGuildIsJoinedByInvite()
         {
             using (var h = new GameHarness())
             {
                 GuildRecord guild = null;
-                UserRecord record = InTown(h, r => guild = NewGuild(h.Server.Store, "Knights", h.Server.Store.GetOrCreate("knight", h.Server.Data)));
+                UserRecord record = InTown(h, r =>
+                {
+                    r.User.UserName = "Me";
+                    guild = NewGuild(h.Server.Store, "Knights", h.Server.Store.GetOrCreate("knight", h.Server.Data));
+                });
                 var panel = OpenGuild(h, "Knights", 1);
                 Assert.True(Get<UIButton>(panel, "joinGuildButton").gameObject.activeSelf);
 
@@ -186,6 +198,31 @@ namespace Tests.Jobs
                 h.RunUntil(() => h.TopPanel is SearchGuildsPanel);
                 Assert.Null(record.GuildId);
                 Assert.Single(guild.Members);
+
+                // A private guild: the request shows pending when the guild is opened again, until its admin's invite.
+                using (var other = new OtherPlayer(h, "Rival"))
+                {
+                    GuildRecord dragons = NewGuild(h.Server.Store, "Dragons", h.Server.Store.FindByName("Rival"));
+                    dragons.Info.Privacy = Guild.Privacy.Private;
+                    panel = OpenGuild(h, "Dragons", 1);
+                    panel.OnJoinGuildButtonClicked();
+                    h.RunUntil(() => h.MessageText == PriroRex.String("UI_JOIN_GUILD_REQUEST_SENT"));
+                    ClickBoxButton("buttonOne");
+                    panel.OnBackButtonClicked();
+                    panel = OpenGuild(h, "Dragons", 1);
+                    Assert.Equal(PriroRex.String("UI_JOIN_GUILD_REQUEST_PENDING"), Get<UILabel>(panel, "joinLabel").text);
+
+                    h.RunUntil(other.InWorld);
+                    other.Invite("Me", dragons.Info.Id);
+                    h.RunUntil(() => other.InWorld() && record.GuildInvites.Contains(dragons.Info.Id));
+                    panel.OnBackButtonClicked();
+                    panel = OpenGuild(h, "Dragons", 1);
+                    Assert.True(Get<UIButton>(panel, "joinGuildButton").isEnabled);
+                    panel.OnJoinGuildButtonClicked();
+                    h.RunUntil(() => h.MessageText == PriroRex.String("JOINEDGUILD_DESCRIPTION_SUCCESSFUL"));
+                    Assert.Equal(dragons.Info.Id, record.GuildId);
+                }
+
                 h.AssertNoExceptions();
             }
         }
@@ -408,6 +445,12 @@ namespace Tests.Jobs
             public void EnterEvent(EventDifficulty difficulty, int block)
             {
                 this.Send(() => Operations.EnterEvent(difficulty, block, 0));
+            }
+
+            /// <summary>Invites the named player into this player's guild, as the inspection panel does.</summary>
+            public void Invite(string name, string guildId)
+            {
+                this.Send(() => Operations.InvitePlayerToGuild(name, "inspection panel", guildId, Guild.Privacy.Private));
             }
 
             public bool InWorld()

@@ -2575,7 +2575,7 @@ namespace Photon.MmoDemo.Client.GameStateStrategies
                     var rawLeaderboardItems = (Dictionary<object, object>)response.Parameters[(byte)ParameterCode.LeaderboardData];
                     var rangeStart = (int)response.Parameters[(byte)ParameterCode.LeaderboardRangeStart];
                     var rangeEnd = (int)response.Parameters[(byte)ParameterCode.LeaderboardRangeEnd];
-                    // The pair is the inclusive start and end of the ranks returned.
+                    // The pair is the first rank returned and the total of ranks.
                     var range = new int[] { rangeStart, rangeEnd };
 
                     var leaderboardItems = new Dictionary<int, SerializableLeaderboardItem>();
