@@ -176,10 +176,19 @@ namespace Tests.Jobs
                 h.RunUntil(() => counters.All(x => !x.InProgress));
                 Assert.Equal(new[] { block.ExpectedDeckPower, record.User.EventPoints, 1 }.Select(x => PriroRex.Number(x)), counters.Select(x => x.Text));
                 h.RunUntil(() => { completion.OnExitButtonClicked(); return h.TopPanel is DungeonCompleteRewardsPanel; });
-                // The stage's video records from entering it until the panel fades out.
+                // The stage's video records from entering it until the panel fades out; back in town, the map opens the
+                // stage's next run.
                 Assert.EndsWith("recording started", h.Log.Last(x => x.Contains("Everyplay: recording")));
+                bool entered = false;
+                h.Game.ServerEvents.WorldEntered += first => entered = true;
                 ((DungeonCompleteRewardsPanel)h.TopPanel).ContinueClicked();
-                h.RunUntil(() => h.Log.Last(x => x.Contains("Everyplay: recording")).EndsWith("recording stopped"));
+                h.RunUntil(() => entered && h.Game.WorldData.Type == WorldType.Town);
+                Assert.EndsWith("recording stopped", h.Log.Last(x => x.Contains("Everyplay: recording")));
+                UICamera.Click(h.Controller.UIManager.HUD.playButton);
+                var map = Assert.IsType<MapPanel>(h.TopPanel);
+                h.RunUntil(() => map.GetComponentsInChildren<MapNode>().Any());
+                var nodes = map.GetComponentsInChildren<MapNode>();
+                Assert.Equal(new[] { ClientConstants.EventNodeState.Completed, ClientConstants.EventNodeState.Unlocked }, nodes.Take(2).Select(x => x.state));
                 h.AssertNoExceptions();
             }
         }
