@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Photon.MmoDemo.Common;
+using Attribute = Photon.MmoDemo.Common.Attribute;
 
 namespace GameServerStandIn
 {
@@ -37,10 +38,13 @@ namespace GameServerStandIn
 
             Heroes = new List<HeroDefinition>
             {
-                new HeroDefinition { Id = 1, Name = "Hero1", AffinityType = Affinity.Fire, Rarity = HeroRarity.Common, Spells = { 2 }, Appearance = new CharacterAppearance { ModelId = 11 } },
-                new HeroDefinition { Id = 2, Name = "Hero2", AffinityType = Affinity.Water, Rarity = HeroRarity.Uncommon, Spells = { 3 }, Appearance = new CharacterAppearance { ModelId = 12 } },
-                new HeroDefinition { Id = 3, Name = "Hero3", AffinityType = Affinity.Earth, Rarity = HeroRarity.Rare, Spells = { 4 }, Appearance = new CharacterAppearance { ModelId = 13 } }
+                new HeroDefinition { Id = 1, Name = "Hero1", AffinityType = Affinity.Fire, Rarity = HeroRarity.Common, Attributes = HeroAttributes(100, 10, 200), Spells = { 2 }, Appearance = new CharacterAppearance { ModelId = 11 } },
+                new HeroDefinition { Id = 2, Name = "Hero2", AffinityType = Affinity.Water, Rarity = HeroRarity.Uncommon, Attributes = HeroAttributes(120, 12, 600), Spells = { 3 }, Appearance = new CharacterAppearance { ModelId = 12 } },
+                new HeroDefinition { Id = 3, Name = "Hero3", AffinityType = Affinity.Earth, Rarity = HeroRarity.Rare, Attributes = HeroAttributes(150, 15, 800), Spells = { 4 }, Appearance = new CharacterAppearance { ModelId = 13 },
+                    EventAttributes = new EventAttributeModifiers { EventId = 1, AttributeModifierSetIds = { 2 } } }
             };
+            Evolutions = Heroes.Select(x => new HeroEvolutionDefinition { Id = x.Id, Name = x.Name + "Evolved", AttributeModifierSetId = 1 }).ToList();
+            Modifiers = new List<AttributeModifierSet> { ModifierSet(1, "Evolved", 1.5f), ModifierSet(2, "EventBonus", 1.2f) };
             Spells = new List<SpellDefinition>
             {
                 new SpellDefinition { Id = 2, Name = "FireStrike", Cooldown = 8000, Range = 3, Effects = { new DirectDamageDef { DamageMultiplier = 2f } } },
@@ -104,6 +108,11 @@ namespace GameServerStandIn
         public StaticRPGStats Stats { get; set; }
 
         public List<HeroDefinition> Heroes { get; set; }
+
+        // Each hero's evolution, by the hero's Id: the attribute modifier set an evolved hero takes.
+        public List<HeroEvolutionDefinition> Evolutions { get; set; }
+
+        public List<AttributeModifierSet> Modifiers { get; set; }
 
         // The heroes' spells: what InvokeSpell casts.
         public List<SpellDefinition> Spells { get; set; }
@@ -189,6 +198,50 @@ namespace GameServerStandIn
             return 0;
         }
 
+        // The level the experience is in (the last level past the end), as the client reads it.
+        public int Level(int experience)
+        {
+            int end = 0;
+            foreach (var level in Levels)
+            {
+                end += level.ExperienceSpan;
+                if (experience < end) return level.Level;
+            }
+
+            return Levels.Count == 0 ? 1 : Levels[Levels.Count - 1].Level;
+        }
+
+        // The hero's modifier of the attribute as the client combines it: the hero's own sets, the current
+        // event's sets when the hero is the event's, then its evolution's set once evolved.
+        public float Modifier(HeroDefinition hero, int evolution, Attribute attribute)
+        {
+            var ids = hero.AttributeModifierIds.ToList();
+            if (hero.EventAttributes.EventId == Event.Id) ids.AddRange(hero.EventAttributes.AttributeModifierSetIds);
+            var evolved = evolution > 0 ? Evolutions.FirstOrDefault(x => x.Id == hero.Id) : null;
+            if (evolved != null) ids.Add(evolved.AttributeModifierSetId);
+            float modifier = AttributeHelper.GetModifierDefault(attribute);
+            foreach (var set in ids.Select(id => Modifiers.FirstOrDefault(x => x.Id == id)).Where(x => x != null))
+            {
+                modifier = AttributeHelper.CombineModifiers(attribute, modifier, set.GetModifierForAttribute(attribute));
+            }
+
+            return modifier;
+        }
+
+        // A hero's attributes as the content gives them: health, attack, attack speed and weapon reach (cm).
+        private static AttributeSerializableDictionary HeroAttributes(int hp, int attack, int reach)
+        {
+            return new AttributeSerializableDictionary { { Attribute.HP, hp }, { Attribute.Attack, attack }, { Attribute.AttackSpeedMilliseconds, 1000 }, { Attribute.WeaponRange, reach } };
+        }
+
+        private static AttributeModifierSet ModifierSet(int id, string name, float hpAndAttack)
+        {
+            var set = new AttributeModifierSet { Id = id, Name = name };
+            set.AttributeModifiers.Add(Attribute.HP, hpAndAttack);
+            set.AttributeModifiers.Add(Attribute.Attack, hpAndAttack);
+            return set;
+        }
+
         private static AchievementDefinition Achievement(int id, string name, AchievementType type, int eventId, params AchievementStage[] stages)
         {
             return new AchievementDefinition { Id = id, Name = name, Type = type, EventId = eventId, IconId = 1, Stages = stages.ToList() };
@@ -207,12 +260,14 @@ namespace GameServerStandIn
         }
 
         // Replaces each table that the folder holds as DefinitionFile XML under its table name:
-        // ServerRpgStats.xml, Heroes.xml, Levels.xml, Spells.xml, InventoryItems.xml, PremiumPacks.xml,
-        // IAPDefinitions.xml, Achievements.xml, Events.xml.
+        // ServerRpgStats.xml, Heroes.xml, HeroEvolution.xml, AttributeModifierSetDefinitions.xml, Levels.xml, Spells.xml,
+        // InventoryItems.xml, PremiumPacks.xml, IAPDefinitions.xml, Achievements.xml, Events.xml.
         public void Load(string folder)
         {
             Rpg = Table<ServerRpgStats>(folder, "ServerRpgStats").FirstOrDefault() ?? Rpg;
             Heroes = Table(folder, "Heroes", Heroes);
+            Evolutions = Table(folder, "HeroEvolution", Evolutions);
+            Modifiers = Table(folder, "AttributeModifierSetDefinitions", Modifiers);
             Levels = Table(folder, "Levels", Levels);
             var spells = Table<SpellDefinition>(folder, "Spells", typeof(WeaponDamageDef), typeof(DirectDamageDef), typeof(DirectHealingDef), typeof(StunDef));
             Spells = spells.Length > 0 ? spells.ToList() : Spells;

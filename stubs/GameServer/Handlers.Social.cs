@@ -156,7 +156,7 @@ namespace GameServerStandIn
             return Ok();
         }
 
-        // Another player's name, leader, deck and level-1 strength, and how they stand to the caller's guild.
+        // Another player's name, leader, deck and the leader's strength, and how they stand to the caller's guild.
         private static OperationResponse GetRemotePlayerStats(Session s, Dictionary<byte, object> p)
         {
             var target = s.Store.FindByName(Str(p, Key.RemotePlayerName));
@@ -164,9 +164,9 @@ namespace GameServerStandIn
             var leader = target.Leader;
             var hero = leader == null ? null : s.Data.Hero(leader.HeroDefinitionId);
             var guild = s.Store.GuildOf(s.Record);
-            int health = Health(s.Data, hero);
             return Ok(Key.Username, target.User.UserName, Key.HeroId, leader == null ? 0 : leader.HeroDefinitionId, Key.DeckIndex, target.User.SelectedDeck,
-                Key.Attack, health * s.Data.Stats.HealthToDamageMultiplierPlayer, Key.Health, (float)health, Key.Affinity, hero == null ? 0 : (int)hero.AffinityType,
+                Key.Attack, (float)HeroStat(s.Data, leader, Photon.MmoDemo.Common.Attribute.Attack), Key.Health, (float)Health(s.Data, leader),
+                Key.Affinity, hero == null ? 0 : (int)hero.AffinityType,
                 Key.AffinityMod, 0f, Key.GuildFull, guild != null && guild.Members.Count >= GameConstants.MaxGuildSize,
                 Key.InviteSent, guild != null && target.GuildInvites.Contains(guild.Info.Id), Key.AlreadyInGuild, target.GuildId != null);
         }

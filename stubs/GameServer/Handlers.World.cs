@@ -40,7 +40,7 @@ namespace GameServerStandIn
         // world's items and points of interest; in a dungeon the others there get the new party member.
         private static void EnteredWorld(Session s, World world)
         {
-            s.MaxHealth = s.Health = Health(s.Data, LeaderHero(s));
+            s.MaxHealth = s.Health = Health(s.Data, s.Record.Leader);
             s.Dead = false;
             s.Target = null;
             s.CarriedModel = 0;
@@ -254,11 +254,12 @@ namespace GameServerStandIn
             return null;
         }
 
-        // No reply: the target (an enemy or the spire still standing) takes the player's damage.
+        // No reply: the target (an enemy or the spire still standing) within the weapon's reach takes the player's damage.
         private static OperationResponse BasicAttack(Session s, Dictionary<byte, object> p)
         {
             var target = s.Target;
             if (s.Dead || s.World == null || target == null || !target.Fought || target.Health <= 0 || !s.World.Npcs.Contains(target)) return null;
+            if (Distance(target.Position, s.Position) > Reach(s)) return null;
             Others(s).ForEach(x => x.Event(EventCode.ItemAttacked, Avatar(s, Key.AnimationId, Environment.TickCount)));
             Hit(s, target, 1f, 0);
             return null;
@@ -279,7 +280,7 @@ namespace GameServerStandIn
             float healing = spell.Effects.OfType<DirectHealingDef>().Sum(x => x.ValueMultiplier);
             bool area = spell.Type == SpellType.AreaOfEffectUntargeted || spell.Type == SpellType.AreaOfEffectTargeted;
             var target = s.Target != null && s.Target.Fought && s.Target.Health > 0 && s.World.Npcs.Contains(s.Target) ? s.Target : null;
-            if (damage > 0 && !area && target == null) return Fail(ReturnCode.ErrorInvalidTargetPosition);
+            if (damage > 0 && !area && (target == null || Distance(target.Position, s.Position) > spell.Range)) return Fail(ReturnCode.ErrorInvalidTargetPosition);
             s.Cooldowns[spellId] = DateTime.UtcNow.AddMilliseconds(spell.Cooldown);
             ToAll(s, s.World, EventCode.SpellCastEvent, Avatar(s, Key.SpellId, spellId, Key.Angle, 0));
             if (damage > 0)
@@ -297,15 +298,21 @@ namespace GameServerStandIn
             return Ok();
         }
 
-        // The player's damage by Common's rules: its hero's damage base, with the hero's affinity bonus against the stage's.
+        // The player's damage: its leader's attack at the hero's level and evolution, with the hero's affinity bonus against the stage's.
         private static float PlayerDamageBase(Session s)
         {
             var hero = LeaderHero(s);
-            var rarity = hero == null ? HeroRarity.Common : hero.Rarity;
-            int baseHealth;
-            s.Data.Rpg.BasePlayerHealthPerRarity.TryGetValue(rarity, out baseHealth);
-            float bonus = hero == null || s.World == null ? 0f : s.Data.Stats.CalculateDeckAffinityBonus(hero.AffinityType, rarity, s.World.Affinity, false);
-            return s.Data.Stats.GetPlayerDamageBase(Math.Max(baseHealth, 1), 1) * (1f + bonus);
+            float bonus = hero == null || s.World == null ? 0f : s.Data.Stats.CalculateDeckAffinityBonus(hero.AffinityType, hero.Rarity, s.World.Affinity, false);
+            return HeroStat(s.Data, s.Record.Leader, Photon.MmoDemo.Common.Attribute.Attack) * (1f + bonus);
+        }
+
+        // The leader's weapon reach in metres, as the client reads it (WeaponRange in centimetres, unevolved).
+        private static float Reach(Session s)
+        {
+            var hero = LeaderHero(s);
+            int range;
+            if (hero == null || !hero.Attributes.TryGetValue(Photon.MmoDemo.Common.Attribute.WeaponRange, out range)) return 0f;
+            return AttributeHelper.ApplyAttributeModifier(range, s.Data.Modifier(hero, 0, Photon.MmoDemo.Common.Attribute.WeaponRange), Photon.MmoDemo.Common.Attribute.WeaponRange) / 100f;
         }
 
         // A hit of the player on an item it fights: ItemStatusChanged with what was lost; the item turns on

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using GameServerStandIn;
@@ -86,17 +87,31 @@ namespace Tests.Jobs
         {
             using (var h = new GameHarness())
             {
-                InStage(h);
+                // The leader trained to level 3 and evolved once: its card's attack is 18 (10 untrained).
+                InStage(h, r => { r.Leader.HeroExperience = 200; r.Leader.HeroEvolution = 1; });
+                int cast = 0;
+                var refused = new List<ReturnCode>();
+                h.Game.ServerEvents.SpellCast += args => cast = args.caster.IsMine ? args.spellId : cast;
+                h.Game.ServerEvents.UserError += (message, code) => refused.Add(code);
+                // The HUD's first ability button holds the hero's spell; a short press casts it on the target.
+                var button = h.Controller.UIManager.HUD.abilityBar.GetComponentsInChildren<MonoBehaviour>().Single(x => x.GetType().Name == "NGAbilityButton" && x.gameObject.name.StartsWith("[1]", StringComparison.Ordinal));
+                Action castSpell = () => { button.gameObject.SendMessage("OnPress"); button.gameObject.SendMessage("OnRelease"); };
+
+                // From the entrance the enemy is beyond the weapon's reach and the spell's range: no harm, the spell refused.
+                Actor far = null;
+                h.RunUntil(() => (far = h.Controller.PlayerComponent.PlayerTarget.GetTargetActor()) != null);
+                h.Controller.PlayerComponent.OnActionButtonPressed();
+                castSpell();
+                h.RunUntil(() => refused.Count > 0 || cast != 0);
+                Assert.Equal(new[] { ReturnCode.ErrorInvalidTargetPosition }, refused);
+                Assert.Equal(far.Item.MaxHealth.Value, far.Item.Health.Value);
+
                 Walk(h, 8f);
                 Actor enemy = null;
                 h.RunUntil(() => { Fight(h); enemy = h.Controller.PlayerComponent.PlayerTarget.GetTargetActor(); return enemy != null && enemy.Item.Health.Value < enemy.Item.MaxHealth.Value; });
+                Assert.Equal(18, enemy.Item.MaxHealth.Value - enemy.Item.Health.Value);
 
-                // The HUD's first ability button holds the hero's spell; a short press casts it on the target.
-                int cast = 0;
-                h.Game.ServerEvents.SpellCast += args => cast = args.caster.IsMine ? args.spellId : cast;
-                var button = h.Controller.UIManager.HUD.abilityBar.GetComponentsInChildren<MonoBehaviour>().Single(x => x.GetType().Name == "NGAbilityButton" && x.gameObject.name.StartsWith("[1]", StringComparison.Ordinal));
-                button.gameObject.SendMessage("OnPress");
-                button.gameObject.SendMessage("OnRelease");
+                castSpell();
                 h.RunUntil(() => cast != 0);
                 h.RunUntil(() => { Fight(h); return enemy.HasDied; }, 30);
 
@@ -177,9 +192,9 @@ namespace Tests.Jobs
         }
 
         /// <summary>From the town, enters the event's first easy stage with the debug console, as a tester would.</summary>
-        internal static UserRecord InStage(GameHarness h)
+        internal static UserRecord InStage(GameHarness h, Action<UserRecord> prepare = null)
         {
-            UserRecord record = InTown(h);
+            UserRecord record = InTown(h, prepare);
             bool entered = false;
             h.Game.ServerEvents.WorldEntered += first => entered = true;
             int block = h.Server.Data.Event.BlockDefinitions.First(x => x.BlockDifficulty == EventDifficulty.Easy).BlockId;
@@ -198,12 +213,22 @@ namespace Tests.Jobs
             h.Run(2);
         }
 
-        /// <summary>Presses the action button (attack the target, or use a friendly one in reach) now and then.</summary>
+        /// <summary>
+        /// Now and then taps the enemy targeted (the avatar closes to its weapon's reach) and presses the action button
+        /// (attack the target, or use a friendly one in reach).
+        /// </summary>
         private static void Fight(GameHarness h)
         {
             if (Time.frameCount % 10 == 0)
             {
-                h.Controller.PlayerComponent.OnActionButtonPressed();
+                Player player = h.Controller.PlayerComponent;
+                Actor target = player.PlayerTarget.GetTargetActor();
+                if (target != null && !target.Item.Friendly)
+                {
+                    player.PlayerState.OnActorClicked(target);
+                }
+
+                player.OnActionButtonPressed();
             }
         }
 

@@ -334,12 +334,17 @@ namespace Tests.Jobs
                     Actor rival = null;
                     h.RunUntil(() => other.InWorld() && (rival = UnityEngine.Object.FindObjectsOfType(typeof(Actor)).Cast<Actor>().FirstOrDefault(x => x.IsRemotePlayer && x.Item.Text.HasBeenSet)) != null);
                     Assert.Equal("Rival", rival.Item.Text.Value);
+                    SerializableHero leader = h.Server.Store.FindByName("Rival").Leader;
+                    leader.HeroExperience = 200;
+                    leader.HeroEvolution = 1;
 
                     h.Controller.PlayerComponent.PlayerState.OnActorClicked(rival);
                     HUD hud = h.Controller.UIManager.HUD;
                     h.RunUntil(() => other.InWorld() && hud.remotePlayerMenu.Visible);
                     Assert.Equal("Rival", Get<UILabel>(hud.remotePlayerMenu, "userName").text);
                     Assert.Equal(h.Server.Data.Heroes[0].Id, hud.RemotePlayerData.heroId);
+                    // The leader's attack and health as its hero card shows them at level 3, evolved once.
+                    Assert.Equal(new[] { 18f, 180f }, new[] { hud.RemotePlayerData.attack, hud.RemotePlayerData.health });
 
                     hud.remotePlayerMenu.OnViewStatsClicked();
                     Assert.IsType<HeroCardPanel>(h.TopPanel);
