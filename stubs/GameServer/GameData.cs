@@ -31,7 +31,6 @@ namespace GameServerStandIn
             Stats = new StaticRPGStats { HealthToDamageMultiplierPlayer = 0.1f, HealthGrowthPerLevel = 0.1f, MaxHeroListSize = 100, NormalSpeedupSeconds = 1800, ShinySpeedupSeconds = 900, DullSpeedupSeconds = 3600, SellValuePerLeftoverExperience = 0.1f };
             foreach (HeroRarity rarity in Enum.GetValues(typeof(HeroRarity)))
             {
-                Rpg.BasePlayerHealthPerRarity[rarity] = 100 * (1 + (int)rarity);
                 Stats.MaxLevelPerRarity[rarity] = 10 * (1 + (int)rarity);
                 Stats.SellValuePerRarity[rarity] = 100 << (int)rarity;
             }
