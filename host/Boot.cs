@@ -196,14 +196,6 @@ namespace Host
             camera.AddComponent<UICamera>();
             var manager = root.AddComponent<NGUIManager>();
             Layout.Set(manager, "cameraObject", camera);
-
-            // The achievement popup's prefab: its main panel is on its own object, where NGUIManager reads it.
-            GameObject popup = Placeholders.NewObject("AchievementPopupPrefab");
-            var box = popup.AddComponent<PopupDialogueBox>();
-            Layout.Set(box, "mainPanel", popup.AddComponent<UIPanel>());
-            Placeholders.Fill(box);
-            PlayerLoop.MakePrefab(popup);
-            manager.AchievementPopupPrefab = box;
             Placeholders.Fill(manager);
             PlayerLoop.MakePrefab(Layout.Get<GameObject>(manager, "HUDPanelPrefab"));
             return root;
@@ -222,14 +214,6 @@ namespace Host
             {
                 var prefab = Layout.Get<GameObject>(entry.Value, "Prefab");
                 Placeholders.Add(prefab, (Type)entry.Key);
-                if ((Type)entry.Key == typeof(DungeonCompletionPanel))
-                {
-                    // The completion panel's button that shares the dungeon's video (VideoButton hides it where the
-                    // recorder is unsupported).
-                    GameObject video = Placeholders.NewObject("VideoButton", prefab);
-                    video.AddComponent<UIButton>().onClick.Add(new EventDelegate((MonoBehaviour)Placeholders.Add(video, typeof(VideoButton)), "ShareVideo"));
-                }
-
                 PlayerLoop.MakePrefab(prefab);
             }
         }

@@ -38,6 +38,7 @@ namespace Host
 
         private static readonly Dictionary<Type, Action<Component, int>> Layouts = new Dictionary<Type, Action<Component, int>>
         {
+            { typeof(NGUIManager), (c, depth) => AchievementPopup((NGUIManager)c) },
             { typeof(HUD), (c, depth) => Hud((HUD)c, depth) },
             { typeof(EmoteWindow), (c, depth) => EmoteButtonLabel((EmoteWindow)c) },
             { typeof(MapPanel), (c, depth) => Map((MapPanel)c) },
@@ -56,7 +57,8 @@ namespace Host
             // A day of the log-in bonus shows as not yet received until the panel marks it.
             { typeof(LogInBonusItem), (c, depth) => Get<GameObject>(c, "onBackground").SetActive(false) },
             // The completion panel's counters (points and rank) show whole numbers in the language's format.
-            { typeof(LabelTicker), (c, depth) => { Set(c, "formatWithRenbedorLocalize", true); Set(c, "isInteger", true); } }
+            { typeof(LabelTicker), (c, depth) => { Set(c, "formatWithRenbedorLocalize", true); Set(c, "isInteger", true); } },
+            { typeof(DungeonCompletionPanel), (c, depth) => VideoButton(c, depth) }
         };
 
         /// <summary>Completes a component whose references Placeholders has just filled.</summary>
@@ -66,6 +68,28 @@ namespace Host
             if (Layouts.TryGetValue(component.GetType(), out layout))
             {
                 layout(component, depth);
+            }
+        }
+
+        /// <summary>The achievement popup's main panel is on the popup's own object, which the manager moves in and out.</summary>
+        private static void AchievementPopup(NGUIManager manager)
+        {
+            PopupDialogueBox popup = manager.AchievementPopupPrefab;
+            Needs<UIPanel>(popup);
+            Set(popup, "mainPanel", popup.GetComponent<UIPanel>());
+        }
+
+        /// <summary>
+        /// The completion panel's button that shares the dungeon's video (VideoButton hides it where the recorder is
+        /// unsupported).
+        /// </summary>
+        private static void VideoButton(Component panel, int depth)
+        {
+            var video = Child<VideoButton>(panel.gameObject, depth);
+            var button = (UIButton)Placeholders.Add(video.gameObject, typeof(UIButton), depth + 1);
+            if (button.onClick.Count == 0)
+            {
+                button.onClick.Add(new EventDelegate(video, "ShareVideo"));
             }
         }
 
@@ -260,16 +284,16 @@ namespace Host
 
         private static FieldInfo Field(Type type, string name)
         {
-            for (; type != null; type = type.BaseType)
+            for (Type t = type; t != null; t = t.BaseType)
             {
-                FieldInfo f = type.GetField(name, Fields | BindingFlags.DeclaredOnly);
+                FieldInfo f = t.GetField(name, Fields | BindingFlags.DeclaredOnly);
                 if (f != null)
                 {
                     return f;
                 }
             }
 
-            throw new MissingFieldException(type + "." + name);
+            throw new MissingFieldException(type.Name, name);
         }
     }
 }

@@ -124,7 +124,7 @@ namespace Host
             foreach (AbilitySlot slot in Enum.GetValues(typeof(AbilitySlot)).Cast<AbilitySlot>().Distinct())
             {
                 Component button = Placeholders.Add(Placeholders.NewObject("[" + ((int)slot + 1) + "] Ability Button", hud.abilityBar.gameObject), buttonType);
-                buttonType.GetField("Slot").SetValue(button, slot);
+                Layout.Set(button, "Slot", slot);
                 Placeholders.NewObject("Button (Background)", button.gameObject).AddComponent<UISprite>();
                 buttons.Add(button);
             }

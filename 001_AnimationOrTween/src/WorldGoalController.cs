@@ -25,8 +25,6 @@ public sealed class WorldGoalController
         game.ServerEvents.Disconnected += OnDisconnected;
         game.ServerEvents.WorldGoalInfoReceived += OnGetWorldGoals;
         game.ServerEvents.WorldGoalUpdated += OnWorldGoalUpdated;
-        // Each new avatar asks for its world's goals.
-        GameController.Instance.AddAvatarSetEventWatcher(OnAvatarSet);
     }
 
     private void OnAvatarSet(MyItem avatar)

@@ -1,4 +1,4 @@
-// Replaces NGUI: NGUIMath, the UI's geometry helpers (widget bounds, pivot offsets, spring interpolation).
+// Replaces NGUI: NGUIMath, the UI's geometry helpers (widget bounds, pivot offsets, clip constraints).
 using UnityEngine;
 
 public static class NGUIMath
@@ -88,12 +88,6 @@ public static class NGUIMath
             max = Vector3.Max(max, p);
         }
         return new Bounds((min + max) * 0.5f, max - min);
-    }
-
-    /// <summary>The fraction of the way a spring of this strength covers in deltaTime.</summary>
-    public static float SpringLerp(float strength, float deltaTime)
-    {
-        return 1f - (float)System.Math.Exp(-strength * deltaTime);
     }
 
     /// <summary>

@@ -1,51 +1,32 @@
-// Replaces NGUI: SpringPanel, which glides a scrolled panel to a target position frame by frame (keeping its clip region in place on screen).
+// Replaces NGUI: SpringPanel, which glides a scrolled panel to a target position (its clip region staying in place on screen). It gives way to a press on the panel's scroll view.
 using UnityEngine;
 
 [RequireComponent(typeof(UIPanel))]
-public class SpringPanel : MonoBehaviour
+public class SpringPanel : Spring
 {
-    public Vector3 target = Vector3.zero;
-    float strength = 10f;
-
-    void Update()
+    protected override void Update()
     {
-        UIPanel panel = GetComponent<UIPanel>();
-        Transform t = transform;
-        Vector3 before = t.localPosition;
-        Vector3 after = Vector3.Lerp(before, target, NGUIMath.SpringLerp(strength, Time.deltaTime));
-        bool done = (after - target).sqrMagnitude < 0.01f;
-        if (done)
+        UIScrollView view = GetComponent<UIScrollView>();
+        if (view != null && view.held)
         {
-            after = target;
             enabled = false;
+            return;
         }
-        t.localPosition = after;
-        Vector3 offset = after - before;
-        if (panel != null)
+        base.Update();
+    }
+
+    protected override void Move(Vector3 from, Vector3 to)
+    {
+        GetComponent<UIPanel>().Scroll(to - from);
+        UIScrollView view = GetComponent<UIScrollView>();
+        if (view != null)
         {
-            Vector2 co = panel.clipOffset;
-            co.x -= offset.x;
-            co.y -= offset.y;
-            panel.clipOffset = co;
-        }
-        UIScrollView sv = GetComponent<UIScrollView>();
-        if (sv != null)
-        {
-            sv.UpdateScrollbars(false);
+            view.UpdateScrollbars(false);
         }
     }
 
-    /// <summary>Starts (or redirects) the glide of the panel's object to the position.</summary>
     public static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
     {
-        SpringPanel sp = go.GetComponent<SpringPanel>();
-        if (sp == null)
-        {
-            sp = go.AddComponent<SpringPanel>();
-        }
-        sp.target = pos;
-        sp.strength = strength;
-        sp.enabled = true;
-        return sp;
+        return Glide<SpringPanel>(go, pos, strength);
     }
 }

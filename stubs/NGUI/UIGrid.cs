@@ -73,7 +73,6 @@ public class UIGrid : UIWidgetContainer
     }
 
     /// <summary>Puts each child in its cell: cell (col, row) is at (col * cellWidth, -row * cellHeight).</summary>
-    [ContextMenu("Execute")]
     public virtual void Reposition()
     {
         if (!mInitDone)
@@ -93,7 +92,7 @@ public class UIGrid : UIWidgetContainer
             Vector3 cell = new Vector3(cellWidth * (i % perLine), -cellHeight * (i / perLine), child.localPosition.z);
             if (animateSmoothly)
             {
-                SpringPosition.Begin(child.gameObject, cell, 15f).updateScrollView = true;
+                SpringPosition.Begin(child.gameObject, cell, Spring.DefaultStrength).updateScrollView = true;
             }
             else
             {

@@ -100,20 +100,27 @@ public class UIPanel : UIRect
     public bool ConstrainTargetToBounds(Transform target, bool immediate)
     {
         Bounds b = NGUIMath.CalculateRelativeWidgetBounds(cachedTransform, target);
-        Vector3 offset = CalculateConstrainOffset(b.min, b.max);
-        if (offset.sqrMagnitude <= 0f)
+        Vector3 inside = target.localPosition + CalculateConstrainOffset(b.min, b.max);
+        if (inside == target.localPosition)
         {
             return false;
         }
         if (immediate)
         {
-            target.localPosition += offset;
+            target.localPosition = inside;
         }
         else
         {
-            SpringPosition.Begin(target.gameObject, target.localPosition + offset, 13f);
+            SpringPosition.Begin(target.gameObject, inside, Spring.DefaultStrength);
         }
         return true;
+    }
+
+    /// <summary>Scrolls the panel's contents: the panel moves by the offset and its clip region back by as much, so it stays in place on screen.</summary>
+    internal void Scroll(Vector3 by)
+    {
+        cachedTransform.localPosition += by;
+        clipShift = new Vector2(clipShift.x - by.x, clipShift.y - by.y);
     }
 
     /// <summary>The panel the transform belongs to (the nearest in its parents).</summary>

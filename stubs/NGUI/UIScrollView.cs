@@ -26,7 +26,8 @@ public class UIScrollView : MonoBehaviour
     UIPanel ownPanel;
     Bounds contentBounds;
     bool boundsKnown;
-    bool held;
+    /// <summary>Set while the view is pressed; a glide of its panel gives way to it.</summary>
+    internal bool held;
     /// <summary>Set while the view moves itself, so that the scroll bar it updates does not move it again.</summary>
     bool moving;
 
@@ -69,11 +70,7 @@ public class UIScrollView : MonoBehaviour
     /// <summary>Scrolls by the offset: the panel moves, its clip region stays where it was on screen.</summary>
     public void MoveRelative(Vector3 relative)
     {
-        transform.localPosition += relative;
-        Vector2 co = panel.clipOffset;
-        co.x -= relative.x;
-        co.y -= relative.y;
-        panel.clipOffset = co;
+        panel.Scroll(relative);
         UpdateScrollbars(false);
     }
 
@@ -100,7 +97,6 @@ public class UIScrollView : MonoBehaviour
     }
 
     /// <summary>Scrolls back to the start of the contents.</summary>
-    [ContextMenu("Reset Clipping Position")]
     public void ResetPosition()
     {
         if (NGUITools.GetActive(this))
@@ -148,42 +144,31 @@ public class UIScrollView : MonoBehaviour
     public bool RestrictWithinBounds(bool instant)
     {
         Bounds b = bounds;
-        Vector3 constraint = panel.CalculateConstrainOffset(b.min, b.max);
-        if (vertical)
-        {
-            constraint.x = 0f;
-        }
-        else
-        {
-            constraint.y = 0f;
-        }
-        if (constraint.sqrMagnitude <= 0.1f)
+        Vector3 back = panel.CalculateConstrainOffset(b.min, b.max);
+        // Only along the view's direction.
+        back = vertical ? new Vector3(0f, back.y, 0f) : new Vector3(back.x, 0f, 0f);
+        if (back == Vector3.zero)
         {
             return false;
         }
-        if (!instant)
+        if (instant)
         {
-            SpringPanel.Begin(panel.gameObject, transform.localPosition + constraint, 13f);
+            MoveRelative(back);
         }
         else
         {
-            MoveRelative(constraint);
+            SpringPanel.Begin(gameObject, transform.localPosition + back, Spring.DefaultStrength);
         }
         return true;
     }
 
-    /// <summary>A press on the view (sent on by UIDragScrollView): press recalculates the bounds, release restricts the contents.</summary>
+    /// <summary>A press on the view (sent on by UIDragScrollView): press recalculates the bounds and holds off any glide, release restricts the contents.</summary>
     public void Press(bool pressed)
     {
         if (pressed)
         {
             held = true;
             boundsKnown = false;
-            SpringPanel sp = GetComponent<SpringPanel>();
-            if (sp != null)
-            {
-                sp.enabled = false;
-            }
             if (onPress != null)
             {
                 onPress();

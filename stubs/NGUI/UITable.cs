@@ -35,7 +35,6 @@ public class UITable : UIWidgetContainer
     }
 
     /// <summary>Lays the active children out in a column going down, each as high as its widgets.</summary>
-    [ContextMenu("Execute")]
     public void Reposition()
     {
         repositionPending = false;

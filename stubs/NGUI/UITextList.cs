@@ -1,4 +1,4 @@
-// Replaces NGUI: UITextList, a label that shows a list of paragraphs (a chat log). As in the game's copy, Add returns the paragraph and Remove takes one out. No prefab gives it a label here: it keeps the paragraphs.
+// Replaces NGUI: UITextList, a label that shows a list of paragraphs (a chat log). As in the game's copy, Add returns the paragraph and Remove takes one out. No prefab gives it a label here: it keeps the paragraphs until they are removed.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -9,9 +9,6 @@ public class UITextList : MonoBehaviour
         public string text;
     }
 
-    /// <summary>The oldest paragraphs are dropped beyond this many.</summary>
-    const int Kept = 100;
-
     List<Paragraph> paragraphs = new List<Paragraph>();
 
     public Paragraph Add(string text)
@@ -19,10 +16,6 @@ public class UITextList : MonoBehaviour
         Paragraph p = new Paragraph();
         p.text = text;
         paragraphs.Add(p);
-        while (paragraphs.Count > Kept)
-        {
-            paragraphs.RemoveAt(0);
-        }
         return p;
     }
 

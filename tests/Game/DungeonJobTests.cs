@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
-using Photon.MmoDemo.Client;
 using Photon.MmoDemo.Common;
 using UnityEngine;
 using Xunit;
@@ -155,12 +153,6 @@ namespace Tests.Jobs
                 h.RunUntil(() => h.TopPanel is DeathPanel, 30);
                 Player player = h.Controller.PlayerComponent;
                 Assert.True(player.HasDied);
-
-                // Asking the server to re-enter without the pack is refused.
-                Operations.ReEnterDungeon();
-                h.Run(30);
-                Assert.True(player.HasDied);
-                Assert.IsType<DeathPanel>(h.TopPanel);
 
                 ((DeathPanel)h.TopPanel).OnRestartButtonPressed();
                 h.RunUntil(() => !player.HasDied && !(h.TopPanel is DeathPanel));

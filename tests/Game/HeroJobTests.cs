@@ -142,11 +142,12 @@ namespace Tests.Jobs
             }
         }
 
-        /// <summary>Goes to town (prepare changes the user's record on the way) and opens the hero panel on its loadout tab.</summary>
+        /// <summary>Goes to town (prepare changes the user's record on the way) and opens the hero panel on its loadout tab by the HUD's button.</summary>
         private static HeroDeckTeamPanel OpenHeroPanel(GameHarness h, System.Action<UserRecord> prepare)
         {
             InTown(h, prepare);
-            var panel = h.Controller.UIManager.PushMenu<HeroDeckTeamPanel>(true);
+            UICamera.Click(h.Controller.UIManager.HUD.heroesButton);
+            var panel = Assert.IsType<HeroDeckTeamPanel>(h.TopPanel);
             h.Run(2);
             return panel;
         }

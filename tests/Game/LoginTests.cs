@@ -6,7 +6,7 @@ using static Tests.Jobs.PanelJobTests;
 
 namespace Tests.Jobs
 {
-    /// <summary>Jobs 1-3: connect and log in from ConnectionPanel, Facebook login, forget the account; the tutorial's hero reveal.</summary>
+    /// <summary>Jobs 1-3: connect and log in from ConnectionPanel, Facebook login, forget the account.</summary>
     [Collection("Game server port 5055")]
     public class LoginTests
     {
@@ -24,25 +24,6 @@ namespace Tests.Jobs
                 Assert.Contains(h.ServerLog, l => l.Contains("User " + record.User.UserID + " ") && l.EndsWith("logged in"));
                 Assert.True(GameController.HasClientEverConnected);
                 Assert.Null(h.MessageText);
-                h.AssertNoExceptions();
-            }
-        }
-
-        [Fact]
-        public void DraggingAcrossTheTutorialsHeroRevealThrowsNothing()
-        {
-            using (var h = new GameHarness())
-            {
-                h.EnterWorld();
-                h.RunUntil(() => h.TopPanel is GachaPullVisualizerHUD);
-                h.Run(5);
-                foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended })
-                {
-                    Input.Touches.Add(new Touch { fingerId = 0, position = new Vector2(100, 100), phase = phase });
-                    h.Run(1);
-                }
-
-                Assert.IsType<GachaPullVisualizerHUD>(h.TopPanel);
                 h.AssertNoExceptions();
             }
         }

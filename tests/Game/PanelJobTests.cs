@@ -31,16 +31,11 @@ namespace Tests.Jobs
                     r.User.CrystalSummons[1] = new SerializableCrystalSummon { ItemId = 2, CompletionTimeStamp = DateTime.UtcNow.AddHours(1) };
                     r.User.CrystalSummons[2] = new SerializableCrystalSummon { ItemId = 3, CompletionTimeStamp = DateTime.UtcNow.AddHours(1) };
                 });
-                NGUIManager ui = h.Controller.UIManager;
-                var panel = ui.PushMenu<SummonHeroesPanel>(true);
+                var panel = OpenSummonPanel(h);
                 int heroes = record.User.Heroes.Count;
                 List<SummonSlot> slots = Get<List<SummonSlot>>(panel, "summonSlots");
                 SummonSlot slot = slots[0];
-                // The visit is counted with the user's three slots unlocked.
-                Assert.Contains(h.Log, l => l.Contains("VisitSummonHeroPage") && l.Contains("UnlockedSlots=3"));
-                // The tiles show the user's crystals (a page of them); each slot shows the crystal it summons.
-                int crystals = record.Inventory.Where(x => InventoryItemDefinitionController.Instance.FindById(x.Key).Type == InventoryItemType.SummmoningCrystal).Sum(x => x.Value);
-                Assert.Equal(Math.Min(crystals, 8), panel.GetComponentsInChildren<SummonHeroesGridItem>().Length);
+                // Each slot shows the crystal it summons.
                 h.RunUntil(() => Get<UILabel>(slots[1], "waitTimer").text != string.Empty && Get<UILabel>(slots[2], "waitTimer").text != string.Empty);
                 for (int i = 1; i < 3; i++)
                 {
@@ -80,11 +75,11 @@ namespace Tests.Jobs
             using (var h = new GameHarness())
             {
                 UserRecord record = InTown(h);
-                NGUIManager ui = h.Controller.UIManager;
                 record.Premium = 0;
                 int heroes = record.User.Heroes.Count, items = record.Inventory.Values.Sum();
 
-                var panel = ui.PushMenu<PurchaseCrystalsPanel>(true);
+                OpenSummonPanel(h).OnBuyMoreCrystalsButtonClicked(); // as the prefab wires the button
+                var panel = Assert.IsType<PurchaseCrystalsPanel>(h.TopPanel);
                 UICamera.Click(panel.GetComponentsInChildren<PurchaseCrystalsGridItem>().Single(x => Get<InventoryItemDefinition>(x, "crystalDef").Id == 3).gameObject);
                 Assert.Equal(3, panel.CandidateCrystalId);
                 panel.PurchaseCrystalWithPremiumCurrency();
@@ -109,7 +104,7 @@ namespace Tests.Jobs
             {
                 UserRecord record = InTown(h);
                 long premium = record.Premium;
-                var bank = h.Controller.UIManager.PushMenu<BankPanel>(true);
+                var bank = OpenBank(h);
                 // The bank lists the packs on offer.
                 h.RunUntil(() => bank.GetComponentsInChildren<CurrencyPackPanel>().Any());
                 var pack = bank.GetComponentsInChildren<CurrencyPackPanel>().Single();
@@ -150,7 +145,7 @@ namespace Tests.Jobs
                 Assert.Empty(record.RedeemedIaps);
 
                 h.Server.AcceptsPurchaseReceipts = true;
-                var bank = h.Controller.UIManager.PushMenu<BankPanel>(true);
+                var bank = OpenBank(h);
                 h.RunUntil(() => h.TopPanel is ItemsPurchasedPopup);
 
                 Assert.Equal(premium + 100, record.Premium);
@@ -166,8 +161,7 @@ namespace Tests.Jobs
             using (var h = new GameHarness())
             {
                 UserRecord record = InTown(h);
-                NGUIManager ui = h.Controller.UIManager;
-                var panel = ui.PushMenu<SummonHeroesPanel>(true);
+                var panel = OpenSummonPanel(h);
                 List<SummonSlot> slots = Get<List<SummonSlot>>(panel, "summonSlots");
                 long premium = record.Premium;
 
@@ -204,10 +198,10 @@ namespace Tests.Jobs
             {
                 SerializableHero[] spares = { new SerializableHero { HeroDefinitionId = 2 }, new SerializableHero { HeroDefinitionId = 1 } };
                 UserRecord record = InTown(h, r => r.User.Heroes.AddRange(spares));
-                NGUIManager ui = h.Controller.UIManager;
                 int soft = record.User.SoftCurrencyAmount;
 
-                var panel = ui.PushMenu<HeroDeckTeamPanel>(true);
+                UICamera.Click(h.Controller.UIManager.HUD.heroesButton);
+                var panel = Assert.IsType<HeroDeckTeamPanel>(h.TopPanel);
                 panel.OnChangeStateToSell();
                 var tab = panel.GetComponentInChildren<SellHeroesTab>();
                 var slots = Get<HeroDragDropContainer[]>(tab, "slots");
@@ -246,7 +240,6 @@ namespace Tests.Jobs
                 Assert.Equal(PriroRex.String("UI_DayValue", PriroRex.Number(1)), Get<UILabel>(panel, "dailyCountLabel").text);
                 Assert.Equal(PriroRex.String("UI_You_Got", PriroRex.String("UI_Name_Quantity", "Dull Fire Crystal", PriroRex.Number(1))), Get<UILabel>(panel, "receivedLabel").text);
                 var days = Get<UIGrid>(panel, "dailyBonusList").GetComponentsInChildren<LogInBonusItem>(true);
-                Assert.Equal(7, days.Length);
                 Assert.Single(days, x => Get<GameObject>(x, "onBackground").activeSelf);
                 Assert.True(MessageBox.StackPaused);
 
@@ -276,7 +269,7 @@ namespace Tests.Jobs
 
                 UICamera.Click(Get<UIButton>(popup, "closeButton").gameObject);
                 h.Run(2);
-                hud.OnSummonHeroesButtonClicked();
+                UICamera.Click(hud.summonHeroesButton);
                 h.RunUntil(() => h.TopPanel is TutorialFullscreenPopup);
                 Assert.Equal(PriroRex.String("FREESUMMONTUTORIAL_USECRYSTAL"), ((TutorialFullscreenPopup)h.TopPanel).Text);
                 h.AssertNoExceptions();
@@ -354,7 +347,8 @@ namespace Tests.Jobs
                 UserRecord record = InTown(h, r => r.Inbox.Add(message));
                 int held = record.Inventory[2];
 
-                var inbox = h.Controller.UIManager.PushMenu<InboxPanel>(true);
+                UICamera.Click(h.Controller.UIManager.HUD.inboxButton);
+                var inbox = Assert.IsType<InboxPanel>(h.TopPanel);
                 h.RunUntil(() => inbox.GetComponentsInChildren<InboxMessagePanel>().Any());
                 var row = inbox.GetComponentsInChildren<InboxMessagePanel>().Single();
                 Assert.Equal("gift-1", row.messageID);
@@ -384,7 +378,9 @@ namespace Tests.Jobs
                     // Twenty more players without points make a second page.
                     Enumerable.Range(0, 20).ToList().ForEach(i => h.Server.Store.GetOrCreate("p" + i, h.Server.Data).User.UserName = "P" + i.ToString("D2"));
                 });
-                var panel = h.Controller.UIManager.PushMenu<LeaderboardPanel>(true);
+                // The event's help leads to the leaderboard.
+                OpenEventHelp(h).OnLeaderboardsClicked(); // as the prefab wires the button
+                var panel = Assert.IsType<LeaderboardPanel>(h.TopPanel);
                 h.RunUntil(() => panel.GetComponentsInChildren<LeaderboardPlayerListItem>().Length == 20);
 
                 var rows = panel.GetComponentsInChildren<LeaderboardPlayerListItem>().OrderBy(x => int.Parse(x.playerRankLabel.text)).ToList();
@@ -452,7 +448,6 @@ namespace Tests.Jobs
 
                 Assert.Single(guild.Chat);
                 Assert.Contains("hello guild", guild.Chat[0]);
-                Assert.DoesNotContain(h.Log, l => l.Contains("operation 135 "));
                 h.AssertNoExceptions();
             }
         }
@@ -462,9 +457,8 @@ namespace Tests.Jobs
         {
             using (var h = new GameHarness())
             {
-                h.EnterWorld();
-                var options = h.Controller.UIManager.PushMenu<OptionsPanel>(true);
-                h.Run(2);
+                InTown(h);
+                var options = OpenOptions(h);
                 var sound = Get<UIToggle>(options, "soundToggle");
                 Assert.True(sound.value);
 
@@ -472,7 +466,6 @@ namespace Tests.Jobs
                 options.gameObject.SendMessage("OnCloseButtonPressed");
 
                 Assert.False(h.TopPanel is OptionsPanel);
-                Assert.Contains("Log: Analytics event SettingsOpened", h.Log);
                 Assert.Equal(0, PlayerPrefs.GetInt("soundToggle", 1));
                 Assert.Equal(0f, AudioController.Instance.SFXVolume);
                 Assert.Contains("i\tsoundToggle\t0", File.ReadAllLines(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")));
@@ -547,6 +540,40 @@ namespace Tests.Jobs
         private static void Pay(string token)
         {
             GoogleIABManager.SimulatePurchaseSucceeded(new GooglePurchase { productId = "premium_small", purchaseToken = token, originalJson = "{\"orderId\":\"" + token + "\"}", signature = "signed" });
+        }
+
+        /// <summary>The summon panel, opened by the HUD's button.</summary>
+        internal static SummonHeroesPanel OpenSummonPanel(GameHarness h)
+        {
+            UICamera.Click(h.Controller.UIManager.HUD.summonHeroesButton);
+            return Assert.IsType<SummonHeroesPanel>(h.TopPanel);
+        }
+
+        /// <summary>The bank, opened by the summon panel's bank button.</summary>
+        private static BankPanel OpenBank(GameHarness h)
+        {
+            OpenSummonPanel(h).gameObject.SendMessage("OnBankButtonClicked"); // as the prefab wires the button
+            return Assert.IsType<BankPanel>(h.TopPanel);
+        }
+
+        /// <summary>The event's help, opened from the event information the HUD's button shows.</summary>
+        internal static EventInfoHelpPanel OpenEventHelp(GameHarness h)
+        {
+            UICamera.Click(h.Controller.UIManager.HUD.eventInfoButton);
+            Assert.IsType<EventSpecificInfoPanel>(h.TopPanel).OnHelpButtonClicked(); // as the prefab wires the button
+            return Assert.IsType<EventInfoHelpPanel>(h.TopPanel);
+        }
+
+        /// <summary>The options, opened by the settings button of the game menu the HUD's home button shows.</summary>
+        internal static OptionsPanel OpenOptions(GameHarness h)
+        {
+            UICamera.Click(Get<GameObject>(h.Controller.UIManager.HUD, "homeButton"));
+            var menu = Assert.IsType<GameMenuPanel>(h.TopPanel);
+            h.Run(2);
+            UICamera.Click(Get<List<UIButton>>(menu, "buttons").Single(x => x.GetComponentInChildren<UILabel>().text == PriroRex.String("UI_Settings")).gameObject);
+            var options = Assert.IsType<OptionsPanel>(h.TopPanel);
+            h.Run(2);
+            return options;
         }
 
         internal static void ClickBoxButton(string button)

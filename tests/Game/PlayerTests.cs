@@ -20,15 +20,14 @@ namespace Tests.Jobs
         {
             using (var h = new GameHarness(setUp: s => s.Store.GetOrCreate("secret:other", s.Data).User.UserName = "Taken"))
             {
-                h.EnterWorld();
-                SystemInfo.deviceName = "Anna's phone";
-                var panel = h.Controller.UIManager.PushMenu<SelectNamePanel>();
+                InTown(h, r => r.User.UserName = "Anna");
+                // The options' change-name button opens the panel on the player's name.
+                OpenOptions(h).OnChangeNameButtonPressed(); // as the prefab wires the button
+                var panel = Assert.IsType<SelectNamePanel>(h.TopPanel);
                 h.Run(2);
-                SystemInfo.deviceName = System.Environment.MachineName;
                 var input = Get<UIInput>(panel, "nameInput");
                 var submit = Get<UIButton>(panel, "submitButton");
                 var error = Get<UILabel>(panel, "errorLabel");
-                // In the (tutorial) dungeon the name offered is the owner's, from the device's name.
                 Assert.Equal("Anna", input.value);
 
                 Type(panel, input, "");
@@ -105,14 +104,12 @@ namespace Tests.Jobs
         {
             using (var h = new GameHarness())
             {
-                var record = h.Server.Store.GetOrCreate("secret:" + h.Game.ClientSecret, h.Server.Data);
                 var second = new SerializableHero { HeroDefinitionId = h.Server.Data.Heroes[1].Id };
                 var third = new SerializableHero { HeroDefinitionId = h.Server.Data.Heroes[2].Id };
-                record.User.Heroes.Add(second);
-                record.User.Heroes.Add(third);
-                h.EnterWorld();
+                UserRecord record = InTown(h, r => r.User.Heroes.AddRange(new[] { second, third }));
 
-                var panel = h.Controller.UIManager.PushMenu<HeroDeckTeamPanel>(true);
+                UICamera.Click(h.Controller.UIManager.HUD.heroesButton);
+                var panel = Assert.IsType<HeroDeckTeamPanel>(h.TopPanel);
                 h.Run(2);
                 var loadout = Get<LoadoutTab>(panel, "loadoutTab");
                 Func<SerializableHero, GameObject> card = hero => panel.heroDropItemList.Single(x => x.GetComponent<HeroDropItem>().HeroInstanceId == hero.HeroInstanceId);

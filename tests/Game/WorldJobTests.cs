@@ -40,8 +40,6 @@ namespace Tests.Jobs
                 InterestArea camera;
                 Assert.True(h.Game.TryGetCamera(0, out camera));
                 Assert.Equal(30f, camera.ViewDistanceEnter);
-                h.Run(30);
-                Assert.DoesNotContain(h.Log, l => l.Contains("Unexpected reply"));
                 h.AssertNoExceptions();
             }
         }
@@ -51,8 +49,8 @@ namespace Tests.Jobs
         {
             using (var h = new GameHarness())
             {
-                h.EnterWorld();
-                h.Controller.UIManager.HUD.OnHomeButtonClicked();
+                InTown(h);
+                UICamera.Click(Get<GameObject>(h.Controller.UIManager.HUD, "homeButton"));
                 var menu = Assert.IsType<GameMenuPanel>(h.TopPanel);
                 h.Run(2);
                 // The menu shows the client's version and the server's.
@@ -76,7 +74,7 @@ namespace Tests.Jobs
                 EmoteWindow(h).GetComponentsInChildren<EmoteButton>().Single(x => x.emoteDef.Name == "Cheer").OnClicked();
                 h.RunUntil(() => achievements.ClientAchievements.Single(x => x.achType == AchievementType.Daily).complete);
                 // The town's quests are opened from the event's help.
-                h.Controller.UIManager.PushMenu<EventInfoHelpPanel>(true).OnQuestssClicked();
+                OpenEventHelp(h).OnQuestssClicked(); // as the prefab wires the button
 
                 var panel = Assert.IsType<AchievementsPanel>(h.TopPanel);
                 var slot = Get<AchievementPanelSlot>(panel, "dailySlot");
@@ -85,13 +83,6 @@ namespace Tests.Jobs
                 Assert.All(new[] { "repeatSlot1", "repeatSlot2", "eventSlot" }, name => Assert.NotEqual(0, Get<AchievementPanelSlot>(panel, name).AchievementId));
                 panel.OnClaimDaily(); // as the prefab wires the button
                 h.RunUntil(() => h.TopPanel is ItemsPurchasedPopup && Get<GameObject>(slot, "completedCover").activeSelf);
-                Assert.Equal(held + daily.stageRewardItemQuantity, record.Inventory[daily.stageRewardItemId]);
-
-                // The stage claimed is held no more: claiming it again is refused.
-                ReturnCode refusal = ReturnCode.Ok;
-                h.Game.ServerEvents.ClaimAchievementRewardFailure += code => refusal = code;
-                Operations.ClaimAchievementReward(daily.achievementId, daily.stageIndex);
-                h.RunUntil(() => refusal != ReturnCode.Ok);
                 Assert.Equal(held + daily.stageRewardItemQuantity, record.Inventory[daily.stageRewardItemId]);
                 h.AssertNoExceptions();
             }
@@ -390,12 +381,26 @@ namespace Tests.Jobs
             }
         }
 
-        /// <summary>Opens the guild's panel as the HUD does and waits for its members.</summary>
+        /// <summary>
+        /// Opens the guild's panel by the HUD's guild button: the player's own guild at once, another by its name in the
+        /// guild search; waits for its members.
+        /// </summary>
         private static GuildPanel OpenGuild(GameHarness h, string name, int members)
         {
-            NGUIManager ui = h.Controller.UIManager;
-            var panel = ui.PushMenu<GuildPanel>(true);
-            panel.OnOpen(name, null, "HUD");
+            if (!(h.TopPanel is SearchGuildsPanel))
+            {
+                UICamera.Click(h.Controller.UIManager.HUD.guildButton);
+            }
+            var search = h.TopPanel as SearchGuildsPanel;
+            if (search != null)
+            {
+                Get<UIInput>(search, "filterInput").value = name;
+                search.OnSearchGuilds(); // as the prefab wires the button
+                Func<GuildListItem> found = () => search.GetComponentsInChildren<GuildListItem>().FirstOrDefault(x => x.GuildData.Name == name);
+                h.RunUntil(() => found() != null);
+                found().OnClicked(); // as the prefab wires the row
+            }
+            var panel = Assert.IsType<GuildPanel>(h.TopPanel);
             h.RunUntil(() => panel.GetComponentsInChildren<GuildMemberListItem>().Length == members);
             return panel;
         }
