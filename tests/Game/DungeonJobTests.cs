@@ -185,12 +185,12 @@ namespace Tests.Jobs
                 h.RunUntil(() => { completion.OnExitButtonClicked(); return h.TopPanel is DungeonCompleteRewardsPanel; });
                 // The stage's video records from entering it until the panel fades out; back in town, the map opens the
                 // stage's next run.
-                Assert.EndsWith("recording started", h.Log.Last(x => x.Contains("Everyplay: recording")));
+                Assert.True(Get<bool>(h.Controller, "recording"));
                 bool entered = false;
                 h.Game.ServerEvents.WorldEntered += first => entered = true;
                 ((DungeonCompleteRewardsPanel)h.TopPanel).ContinueClicked();
                 h.RunUntil(() => entered && h.Game.WorldData.Type == WorldType.Town);
-                Assert.EndsWith("recording stopped", h.Log.Last(x => x.Contains("Everyplay: recording")));
+                Assert.False(Get<bool>(h.Controller, "recording"));
                 UICamera.Click(h.Controller.UIManager.HUD.playButton);
                 var map = Assert.IsType<MapPanel>(h.TopPanel);
                 h.RunUntil(() => map.GetComponentsInChildren<MapNode>().Any());
