@@ -117,11 +117,14 @@ namespace Host
 
         /// <summary>
         /// A button and a row of node points for each difficulty, in the order Easy, Medium, Hard; the map
-        /// scrolls in a panel of its own.
+        /// scrolls in a panel of its own, whose spring (at rest until the map centres a node) glides it.
         /// </summary>
         private static void Map(MapPanel map)
         {
-            Needs<UIPanel>(Get<UIScrollView>(map, "scrollView"));
+            var view = Get<UIScrollView>(map, "scrollView");
+            Needs<SpringPanel>(view);
+            view.GetComponent<SpringPanel>().enabled = false;
+            Set(map, "springPanel", view.GetComponent<SpringPanel>());
             var buttons = Get<List<MapDifficultyData>>(map, "difficultyButtons");
             var roots = Get<List<MapNodePlacementRoot>>(map, "mapNodePlacementRoots");
             if (buttons.Count > 0)
