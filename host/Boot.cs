@@ -119,20 +119,18 @@ namespace Host
         }
 
         /// <summary>
-        /// Runs frames until the game quits, until stops (checked before each frame), or maxFrames;
-        /// sleepMs of real time after each frame lets network replies arrive. Returns the frames run.
+        /// Runs frames until the game quits or maxFrames, calling beforeFrame before each; a little real time after
+        /// each frame lets network replies arrive. Returns the frames run.
         /// </summary>
-        public static int Run(int maxFrames, Func<bool> stop = null, int sleepMs = 2)
+        public static int Run(int maxFrames, Action beforeFrame)
         {
             int frames = 0;
-            while (frames < maxFrames && !PlayerLoop.HasQuit && (stop == null || !stop()))
+            while (frames < maxFrames && !PlayerLoop.HasQuit)
             {
+                beforeFrame();
                 PlayerLoop.RunFrame();
                 frames++;
-                if (sleepMs > 0)
-                {
-                    Thread.Sleep(sleepMs);
-                }
+                Thread.Sleep(2);
             }
 
             return frames;

@@ -58,6 +58,7 @@ namespace Host
                     }
                 }
             }
+
             throw new DirectoryNotFoundException("No host/Content folder above " + AppContext.BaseDirectory);
         }
 
@@ -74,6 +75,7 @@ namespace Host
                 {
                     return;
                 }
+
                 Answer(context);
             }
         }
@@ -100,6 +102,7 @@ namespace Host
                 Console.Error.WriteLine("ContentServer: " + context.Request.Url + ": " + e.Message);
                 response.StatusCode = 500;
             }
+
             response.Close();
         }
 
@@ -111,6 +114,7 @@ namespace Host
             {
                 return File.ReadAllBytes(path);
             }
+
             if (path.EndsWith(".bzip2", StringComparison.Ordinal))
             {
                 string stem = path.Substring(0, path.Length - ".bzip2".Length);
@@ -122,6 +126,7 @@ namespace Host
                     }
                 }
             }
+
             return null;
         }
     }

@@ -265,7 +265,7 @@ namespace Host
             return (T)Placeholders.Add(Placeholders.NewObject(name, parent), typeof(T), depth + 1);
         }
 
-        /// <summary>The component on the object of the given one (a tile's sprite, a scroll view's panel).</summary>
+        /// <summary>The component on the object of the given one (a tile's sprite, a scroll view's spring).</summary>
         private static void Needs<T>(Component component) where T : Component
         {
             if (component != null && component.GetComponent<T>() == null)

@@ -328,8 +328,8 @@ namespace Host
 
                     // A copy: AddChild(parent, field) right after, or Instantiate(field, ...) after the loads of its other arguments.
                     int call = j;
-                    while (call < code.Count && call < i + 8 && code[j].Op.Name.StartsWith("ld", StringComparison.Ordinal)
-                           && (code[call].Callee == null || code[call].Callee.Name.StartsWith("get_", StringComparison.Ordinal)))
+                    while (call < code.Count && call < i + 8
+                           && (code[call].Callee == null ? !code[call].Op.Name.StartsWith("st", StringComparison.Ordinal) : code[call].Callee.Name.StartsWith("get_", StringComparison.Ordinal)))
                     {
                         call++;
                     }

@@ -67,7 +67,6 @@ namespace Host
                 {
                     watch.Poll();
                     pressed = pressed || Boot.PressPlay();
-                    return false;
                 });
                 watch.Poll();
 

@@ -3,17 +3,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 namespace Host
 {
     public sealed class Watch : IDisposable
     {
-        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-        private static readonly FieldInfo MenuStack = typeof(NGUIManager).GetField("menuStack", Private);
-        private static readonly FieldInfo ProgressLabel = typeof(ProgressPanel).GetField("message", Private);
-
         /// <summary>A log line is shown this many times; its repeats are counted, not shown.</summary>
         private const int ShownRepeats = 3;
 
@@ -40,7 +35,7 @@ namespace Host
         public void Poll()
         {
             NGUIManager ui = GameController.Instance != null ? GameController.Instance.UIManager : null;
-            var stack = ui != null ? (Stack<NGPanel>)MenuStack.GetValue(ui) : new Stack<NGPanel>();
+            var stack = ui != null ? Layout.Get<Stack<NGPanel>>(ui, "menuStack") : new Stack<NGPanel>();
             List<string> now = stack.Reverse().Select(p => p == null ? "(destroyed)" : p.GetType().Name).ToList();
             int same = 0;
             while (same < now.Count && same < this.panels.Count && now[same] == this.panels[same])
@@ -69,7 +64,7 @@ namespace Host
             }
 
             ProgressPanel panel = ProgressPanel.Instance;
-            UILabel label = panel != null ? (UILabel)ProgressLabel.GetValue(panel) : null;
+            UILabel label = panel != null ? Layout.Get<UILabel>(panel, "message") : null;
             string progressText = label != null ? label.text : null;
             if (progressText != this.progress)
             {

@@ -578,7 +578,7 @@ public class Actor : ItemModelResponder
 
 	#region Position Updates
 
-	public void FacePlayer()
+	public override void FacePlayer()
 	{
 		// Flattening after normalising can leave a vector shorter than one; LookRotation only
 		// needs its direction.
@@ -588,7 +588,7 @@ public class Actor : ItemModelResponder
 		ForcedRotation = Quaternion.LookRotation(turnDir);
 	}
 
-	public void EndFacePlayer()
+	public override void EndFacePlayer()
 	{
 		ForcedRotation = null;
 	}

@@ -283,12 +283,15 @@ public sealed class GameController : MonoBehaviour
         serverEvents.ServerVersionReceived += version => this.ServerVersion = version;
         serverEvents.CurrentEventDataReceived += this.OnCurrentEventData;
         serverEvents.DifficultyBlockCompleted += difficulty => this.DifficultyBlockCompletedInThisWorld = difficulty;
-        serverEvents.WorldLoaded += args => this.nextDailyBonus = DateTime.UtcNow.AddTicks(args.nextDailyLoginBonus);
         serverEvents.EventBeginning += (eventId, endDate) => this.eventEndDate = endDate;
         serverEvents.CurrentEventTowerDataReceived += (totals, goals, endDate) => this.eventEndDate = endDate;
         this.gameObject.AddComponent<LocalNotificationController>().ScheduleNotificationsEvent += this.ScheduleNotifications;
         // The day's log-in bonus comes with the world loaded; it shows once the world is entered.
-        serverEvents.WorldLoaded += args => this.logInBonus = args.loginBonusData;
+        serverEvents.WorldLoaded += args =>
+        {
+            this.nextDailyBonus = DateTime.UtcNow.AddTicks(args.nextDailyLoginBonus);
+            this.logInBonus = args.loginBonusData;
+        };
         // A finished dungeon shows its summary; the panel takes the player on (naming, rewards, the town).
         serverEvents.WorldGoalsCompleted += data => this.UIManager.PushMenu<DungeonCompletionPanel>(true).SetDungeonEndData(data);
 

@@ -85,8 +85,7 @@ public class HUD : NGPanel
         events.InvitePlayerToGuildResponse += OnInvitePlayerToGuildResponse;
         events.UserInfoReceived += OnUserInfoReceived;
 
-        bool inDungeon = GameController.Instance.Game.WorldData != null && GameController.Instance.Game.WorldData.Type == WorldType.Dungeon;
-        Init(inDungeon ? Mode.Dungeon : Mode.Home);
+        Init(GameController.IsInDungeon ? Mode.Dungeon : Mode.Home);
     }
 
     private void OnEnable()

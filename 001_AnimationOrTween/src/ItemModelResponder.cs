@@ -552,25 +552,15 @@ public abstract class ItemModelResponder : MonoBehaviour
     /// <summary>
     /// Turns an actor toward the local player; other responders keep their facing.
     /// </summary>
-    public void FacePlayer()
+    public virtual void FacePlayer()
     {
-        Actor actor = this as Actor;
-        if (actor != null)
-        {
-            actor.FacePlayer();
-        }
     }
 
     /// <summary>
     /// Lets an actor turned by FacePlayer rotate freely again.
     /// </summary>
-    public void EndFacePlayer()
+    public virtual void EndFacePlayer()
     {
-        Actor actor = this as Actor;
-        if (actor != null)
-        {
-            actor.EndFacePlayer();
-        }
     }
 
     #region CombatText Passthroughs

@@ -79,10 +79,9 @@ public class NGPanel : MonoBehaviour
         ClosePanel();
     }
 
-    /// <summary>A panel that is open when the connection drops is closed.</summary>
+    /// <summary>Overridden by a panel that hears of the connection dropping (ConnectionPanel).</summary>
     public virtual void OnDisconnected(StatusCode statusCode)
     {
-        ClosePanel();
     }
 
     /// <summary>

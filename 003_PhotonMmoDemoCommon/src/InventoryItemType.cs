@@ -2,11 +2,10 @@ namespace Photon.MmoDemo.Common
 {
     /// <summary>
     /// The kinds of inventory item. A summoning crystal is a TemporaryInventoryItem (as the definitions and
-    /// CrystalInfoHelper have it), also read as HeroCrystal, SummonCrystal and SummoningCrystal (SummmoningCrystal).
+    /// CrystalInfoHelper have it), also read as Crystal, HeroCrystal, SummonCrystal and SummoningCrystal (SummmoningCrystal).
     /// </summary>
     public enum InventoryItemType
     {
-        Crystal,
         Gold,
         PremiumMoney,
         RareSummoningCurrency,
@@ -16,6 +15,7 @@ namespace Photon.MmoDemo.Common
         CurrencySkillPoints,
         CurrencyExperiencePoints,
         TemporaryInventoryItem,
+        Crystal = TemporaryInventoryItem,
         HeroCrystal = TemporaryInventoryItem,
         SummonCrystal = TemporaryInventoryItem,
         SummoningCrystal = TemporaryInventoryItem,

@@ -7,6 +7,7 @@ using System.Text.Json;
 using ExitGames.Client.Photon;
 using Photon.MmoDemo.Common;
 using Key = Photon.MmoDemo.Common.ParameterCode;
+using Attribute = Photon.MmoDemo.Common.Attribute;
 
 namespace GameServerStandIn
 {
@@ -169,7 +170,7 @@ namespace GameServerStandIn
             var hero = leader == null ? null : s.Data.Hero(leader.HeroDefinitionId);
             var guild = s.Store.GuildOf(s.Record);
             return Ok(Key.Username, target.User.UserName, Key.HeroId, leader == null ? 0 : leader.HeroDefinitionId, Key.DeckIndex, target.User.SelectedDeck,
-                Key.Attack, (float)HeroStat(s.Data, leader, Photon.MmoDemo.Common.Attribute.Attack), Key.Health, (float)Health(s.Data, leader),
+                Key.Attack, (float)HeroStat(s.Data, leader, Attribute.Attack), Key.Health, (float)Health(s.Data, leader),
                 Key.Affinity, hero == null ? 0 : (int)hero.AffinityType,
                 Key.AffinityMod, 0f, Key.GuildFull, guild != null && guild.Members.Count >= GameConstants.MaxGuildSize,
                 Key.InviteSent, guild != null && target.GuildInvites.Contains(guild.Info.Id), Key.AlreadyInGuild, target.GuildId != null);

@@ -6,6 +6,7 @@ using ExitGames.Client.Photon;
 using Photon.MmoDemo.Common;
 using Op = Photon.MmoDemo.Common.OperationCode;
 using Key = Photon.MmoDemo.Common.ParameterCode;
+using Attribute = Photon.MmoDemo.Common.Attribute;
 
 namespace GameServerStandIn
 {
@@ -36,11 +37,10 @@ namespace GameServerStandIn
 
         #region Entering and leaving
 
-        // After WorldLoaded: the avatar at full health, the client's interest area attached to it, the
+        // After WorldLoaded (which gives the avatar full health): the client's interest area attached to it, the
         // world's items and points of interest; in a dungeon the others there get the new party member.
         private static void EnteredWorld(Session s, World world)
         {
-            s.MaxHealth = s.Health = Health(s.Data, s.Record.Leader);
             s.Dead = false;
             s.Target = null;
             s.CarriedModel = 0;
@@ -112,7 +112,7 @@ namespace GameServerStandIn
                 var enemy = Place(server, world, NpcKind.Enemy, ItemType.NonPlayerCharacter, "NPC_ENEMY", EnemyModel, x, 10f + Math.Abs(x));
                 enemy.Stats = new NpcDefinition { DeckPower = deckPower };
                 data.Rpg.SetNPCAttributes(enemy.Stats, HitsToDie, data.Stats);
-                enemy.MaxHealth = enemy.Health = (int)Math.Round(enemy.Stats.Attributes[Photon.MmoDemo.Common.Attribute.Health] * data.Rpg.GetNpcHealthBonusForPlayerCount(1));
+                enemy.MaxHealth = enemy.Health = (int)Math.Round(enemy.Stats.Attributes[Attribute.Health] * data.Rpg.GetNpcHealthBonusForPlayerCount(1));
                 enemy.GoalId = KillEnemiesGoal;
                 enemy.PoiId = introCombat;
             }
@@ -195,7 +195,7 @@ namespace GameServerStandIn
                 { (byte)ItemProperties.Aggressive, npc.Aggressive },
                 { (byte)ItemProperties.Interactable, npc.Interactable },
                 { (byte)ItemProperties.ModelId, npc.ModelId },
-                { (byte)ItemProperties.Speeds, new[] { server.Data.Rpg.WalkSpeed, server.Data.Rpg.RunSpeed } }
+                { (byte)ItemProperties.Speeds, new[] { server.Data.Rpg.RunSpeed, server.Data.Rpg.WalkSpeed } }
             };
         }
 
@@ -303,7 +303,7 @@ namespace GameServerStandIn
         {
             var hero = LeaderHero(s);
             float bonus = hero == null || s.World == null ? 0f : s.Data.Stats.CalculateDeckAffinityBonus(hero.AffinityType, hero.Rarity, s.World.Affinity, false);
-            return HeroStat(s.Data, s.Record.Leader, Photon.MmoDemo.Common.Attribute.Attack) * (1f + bonus);
+            return HeroStat(s.Data, s.Record.Leader, Attribute.Attack) * (1f + bonus);
         }
 
         // The leader's weapon reach in metres, as the client reads it (WeaponRange in centimetres, unevolved).
@@ -311,8 +311,8 @@ namespace GameServerStandIn
         {
             var hero = LeaderHero(s);
             int range;
-            if (hero == null || !hero.Attributes.TryGetValue(Photon.MmoDemo.Common.Attribute.WeaponRange, out range)) return 0f;
-            return AttributeHelper.ApplyAttributeModifier(range, s.Data.Modifier(hero, 0, Photon.MmoDemo.Common.Attribute.WeaponRange), Photon.MmoDemo.Common.Attribute.WeaponRange) / 100f;
+            if (hero == null || !hero.Attributes.TryGetValue(Attribute.WeaponRange, out range)) return 0f;
+            return AttributeHelper.ApplyAttributeModifier(range, s.Data.Modifier(hero, 0, Attribute.WeaponRange), Attribute.WeaponRange) / 100f;
         }
 
         // A hit of the player on an item it fights: ItemStatusChanged with what was lost; the item turns on
@@ -404,8 +404,8 @@ namespace GameServerStandIn
         // Milliseconds until an enemy's next hit: between its attack delays, shortened for more players.
         private static int EnemyAttackDelay(Server server, World world, Npc npc)
         {
-            int min = npc.Stats.Attributes[Photon.MmoDemo.Common.Attribute.MinAttackDelay];
-            int max = npc.Stats.Attributes[Photon.MmoDemo.Common.Attribute.MaxAttackDelay];
+            int min = npc.Stats.Attributes[Attribute.MinAttackDelay];
+            int max = npc.Stats.Attributes[Attribute.MaxAttackDelay];
             return (int)(Random.Next(min, Math.Max(min, max) + 1) * server.Data.Rpg.GetNpcAttackSpeedBonusForPlayerCount(world.Members.Count));
         }
 
@@ -463,8 +463,7 @@ namespace GameServerStandIn
                 velocity[i] = direction * server.Data.Rpg.RunSpeed;
             }
 
-            var packed = Enumerable.Range(0, 3).Select(i => Compression.PackFloatToShortInRange(MinExtent[i], MaxExtent[i], npc.Position[i])).ToArray();
-            ToAll(null, world, EventCode.ItemMoved, NpcKey(npc, Key.Position, packed, Key.YRotation, (byte)0, Key.Velocity, Compression.VelocityToShortArray(new SerializableVector3(velocity)),
+            ToAll(null, world, EventCode.ItemMoved, NpcKey(npc, Key.Position, Packed(npc.Position), Key.YRotation, (byte)0, Key.Velocity, Compression.VelocityToShortArray(new SerializableVector3(velocity)),
                 Key.ServerTimeInMilliSeconds, Environment.TickCount));
         }
 
@@ -473,8 +472,8 @@ namespace GameServerStandIn
         private static void HitBack(Server server, World world, Npc npc, Session target)
         {
             var rpg = server.Data.Rpg;
-            int min = npc.Stats.Attributes[Photon.MmoDemo.Common.Attribute.MinBaseDamage];
-            int max = npc.Stats.Attributes[Photon.MmoDemo.Common.Attribute.MaxBaseDamage];
+            int min = npc.Stats.Attributes[Attribute.MinBaseDamage];
+            int max = npc.Stats.Attributes[Attribute.MaxBaseDamage];
             var hero = LeaderHero(target);
             float reduction = hero == null ? 0f : server.Data.Stats.CalculateDeckAffinityBonus(hero.AffinityType, hero.Rarity, world.Affinity, false) * rpg.DeckAffinityDamageReductionRatio;
             int amount = Math.Max(1, (int)Math.Round(Random.Next(min, Math.Max(min, max) + 1) * rpg.GetNpcDamageBonusForPlayerCount(world.Members.Count) * (1f - reduction)));
@@ -557,7 +556,7 @@ namespace GameServerStandIn
                 foreach (var tier in reached)
                 {
                     tier.RewardItems.ForEach(x => Grant(s, member, x.ItemId, x.Quantity));
-                    tier.RewardHeroes.ForEach(x => user.Heroes.Add(new SerializableHero { HeroDefinitionId = x }));
+                    tier.RewardHeroes.ForEach(x => AddHero(member, x));
                 }
 
                 var bundles = reached.Select(x => new SerializableEventRewardBundle(x).Serialize()).ToArray();

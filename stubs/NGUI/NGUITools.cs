@@ -113,13 +113,9 @@ public static class NGUITools
         }
     }
 
-    /// <summary>Tells the widgets under the object that it moved to another parent.</summary>
+    /// <summary>The object moved to another parent: nothing is cached here that this would change.</summary>
     public static void MarkParentAsChanged(GameObject go)
     {
-        foreach (UIWidget w in go.GetComponentsInChildren<UIWidget>(true))
-        {
-            w.ParentHasChanged();
-        }
     }
 
     /// <summary>The camera of the UICamera that draws this layer (else any camera that does).</summary>

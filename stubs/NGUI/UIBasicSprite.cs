@@ -22,34 +22,26 @@ public abstract class UIBasicSprite : UIWidget
     public Type type
     {
         get { return spriteType; }
-        set { if (spriteType != value) { spriteType = value; MarkAsChanged(); } }
+        set { spriteType = value; }
     }
 
     public FillDirection fillDirection
     {
         get { return fillWay; }
-        set { if (fillWay != value) { fillWay = value; MarkAsChanged(); } }
+        set { fillWay = value; }
     }
 
     /// <summary>How much of a filled sprite shows, 0 to 1.</summary>
     public float fillAmount
     {
         get { return filledShare; }
-        set
-        {
-            float v = Mathf.Clamp01(value);
-            if (filledShare != v)
-            {
-                filledShare = v;
-                MarkAsChanged();
-            }
-        }
+        set { filledShare = Mathf.Clamp01(value); }
     }
 
     /// <summary>Whether a filled sprite fills the other way.</summary>
     public bool invert
     {
         get { return inverted; }
-        set { if (inverted != value) { inverted = value; MarkAsChanged(); } }
+        set { inverted = value; }
     }
 }

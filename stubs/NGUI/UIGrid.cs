@@ -52,6 +52,10 @@ public class UIGrid : UIWidgetContainer
     /// <summary>Lays the children out once the grid starts; after that, only when asked.</summary>
     protected virtual void Start()
     {
+        if (!mInitDone)
+        {
+            Init();
+        }
         Reposition();
         enabled = false;
     }

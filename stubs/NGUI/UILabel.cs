@@ -70,14 +70,7 @@ public class UILabel : UIWidget
     public NGUIText.Alignment alignment
     {
         get { return textAlignment; }
-        set
-        {
-            if (textAlignment != value)
-            {
-                textAlignment = value;
-                MarkAsChanged();
-            }
-        }
+        set { textAlignment = value; }
     }
 
     /// <summary>The text as printed: wrapped to the label's width (markup kept).</summary>
@@ -98,7 +91,6 @@ public class UILabel : UIWidget
     /// </summary>
     void ProcessText()
     {
-        MarkAsChanged();
         NGUIText.dynamicFont = ttf;
         NGUIText.fontSize = textSize;
         NGUIText.fontScale = 1f;

@@ -33,7 +33,6 @@ public class UIPanel : UIRect
     public Vector2 clipOffset
     {
         get { return clipShift; }
-        set { clipShift = value; }
     }
 
     public bool hasClipping

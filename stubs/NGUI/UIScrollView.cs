@@ -28,8 +28,6 @@ public class UIScrollView : MonoBehaviour
     bool boundsKnown;
     /// <summary>Set while the view is pressed; a glide of its panel gives way to it.</summary>
     internal bool held;
-    /// <summary>Set while the view moves itself, so that the scroll bar it updates does not move it again.</summary>
-    bool moving;
 
     public UIPanel panel
     {
@@ -109,12 +107,10 @@ public class UIScrollView : MonoBehaviour
     /// <summary>Scrolls to where the scroll bar says.</summary>
     public void UpdatePosition()
     {
-        if (!moving && verticalScrollBar != null && vertical)
+        if (verticalScrollBar != null && vertical)
         {
-            moving = true;
             boundsKnown = false;
             ScrollTo(verticalScrollBar.value);
-            moving = false;
         }
     }
 
@@ -125,16 +121,14 @@ public class UIScrollView : MonoBehaviour
         {
             boundsKnown = false;
         }
-        if (moving || verticalScrollBar == null)
+        if (verticalScrollBar == null)
         {
             return;
         }
         Bounds b = bounds;
         Vector4 clip = panel.finalClipRegion;
         float range = b.size.y - clip.w;
-        moving = true;
         verticalScrollBar.value = range > 0f ? (b.max.y - (clip.y + clip.w * 0.5f)) / range : 0f;
-        moving = false;
     }
 
     /// <summary>

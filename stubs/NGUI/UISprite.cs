@@ -9,13 +9,13 @@ public class UISprite : UIBasicSprite
     public UIAtlas atlas
     {
         get { return spriteAtlas; }
-        set { if (spriteAtlas != value) { spriteAtlas = value; MarkAsChanged(); } }
+        set { spriteAtlas = value; }
     }
 
     public string spriteName
     {
         get { return shownSprite; }
-        set { if (shownSprite != value) { shownSprite = value; MarkAsChanged(); } }
+        set { shownSprite = value; }
     }
 
     /// <summary>The atlas entry of the current sprite, or null.</summary>

@@ -8,14 +8,7 @@ public class UITexture : UIBasicSprite
     public override Texture mainTexture
     {
         get { return shownTexture != null ? shownTexture : base.mainTexture; }
-        set
-        {
-            if (shownTexture != value)
-            {
-                shownTexture = value;
-                MarkAsChanged();
-            }
-        }
+        set { shownTexture = value; }
     }
 
     /// <summary>Takes the texture's size.</summary>

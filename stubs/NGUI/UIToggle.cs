@@ -1,4 +1,4 @@
-// Replaces NGUI: UIToggle, a checkbox or, with a group number, one option of a radio group. Keeps its state, shows it on its active sprite and runs onChange.
+// Replaces NGUI: UIToggle, a checkbox or, with a group number, one option of a radio group. Keeps its state and runs onChange.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -29,17 +29,10 @@ public class UIWidget : UIRect
     [SerializeField] int drawDepth = 0;
     [SerializeField] Material ownMaterial;
 
-
     public Color color
     {
         get { return tint; }
-        set
-        {
-            if (!tint.Equals(value))
-            {
-                tint = value;
-            }
-        }
+        set { tint = value; }
     }
 
     public override float alpha
@@ -109,25 +102,13 @@ public class UIWidget : UIRect
     public int depth
     {
         get { return drawDepth; }
-        set
-        {
-            if (drawDepth != value)
-            {
-                drawDepth = value;
-            }
-        }
+        set { drawDepth = value; }
     }
 
     public virtual Material material
     {
         get { return ownMaterial; }
-        set
-        {
-            if (ownMaterial != value)
-            {
-                ownMaterial = value;
-            }
-        }
+        set { ownMaterial = value; }
     }
 
     public virtual Texture mainTexture
@@ -201,12 +182,7 @@ public class UIWidget : UIRect
     }
 
     /// <summary>Nothing is drawn here, so nothing waits to be redrawn.</summary>
-    public virtual void MarkAsChanged()
-    {
-    }
-
-    /// <summary>The widget moved to another parent: nothing is cached here that this would change.</summary>
-    public void ParentHasChanged()
+    public void MarkAsChanged()
     {
     }
 

@@ -163,7 +163,7 @@ namespace Tests.Jobs
             const BindingFlags Static = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
             object pending = typeof(MessageBox).GetField("pending", Static).GetValue(null);
             pending.GetType().GetMethod("Clear").Invoke(pending, null);
-            typeof(MessageBox).GetField("stackPaused", Static).SetValue(null, false);
+            MessageBox.StackPaused = false;
             typeof(MessageBox).GetProperty("current", Static).SetValue(null, null);
         }
     }

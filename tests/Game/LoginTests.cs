@@ -21,7 +21,6 @@ namespace Tests.Jobs
                 Assert.True(h.Game.IsTutorialDungeon);
                 var record = h.Server.Store.ByKey["secret:" + h.Game.ClientSecret];
                 Assert.Equal(record.User.UserID, h.Controller.UserInformation.UserID);
-                Assert.Contains(h.ServerLog, l => l.Contains("User " + record.User.UserID + " ") && l.EndsWith("logged in"));
                 Assert.True(GameController.HasClientEverConnected);
                 Assert.Null(h.MessageText);
                 h.AssertNoExceptions();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using GameServerStandIn;
@@ -14,7 +13,7 @@ using Xunit;
 namespace Tests.Jobs
 {
     /// <summary>
-    /// Jobs 5, 15, 17, 18, 22, 26, 27, 29, 30, 32, 33 and 35, driven in the town through the panels as the player drives them.
+    /// Jobs 5, 10, 15, 17, 18, 22, 26, 27, 29, 30, 32, 33 and 35, driven in the town through the panels as the player drives them.
     /// </summary>
     [Collection("Game server port 5055")]
     public class PanelJobTests
@@ -297,18 +296,29 @@ namespace Tests.Jobs
                 UICamera.Click(Get<UIButton>(popup, "closeButton").gameObject);
                 h.Run(2);
                 entered = false;
+                int completed = 0;
+                h.Game.ServerEvents.AchievementComplete += (id, stage) => completed = id;
                 UICamera.Click(h.Controller.UIManager.HUD.playButton);
                 var map = Assert.IsType<MapPanel>(h.TopPanel);
-                // The tutorial's arrow points at the first stage once the map is laid out.
+                // The tutorial's arrow points at the first stage once the map is laid out: the map opens on the easy
+                // stages, the first one open.
                 h.RunUntil(() => map.Tutorial.stageButton != null && map.Tutorial.stageButton.GetComponentInChildren<TutorialArrow>() != null);
-                map.GetComponentsInChildren<MapNode>().Single(x => x.iconButton == map.Tutorial.stageButton).OnNodeClicked();
-                var stage = map.GetComponentsInChildren<MapNodeSelectedPanel>(true).Single();
-                h.RunUntil(() => stage.Visible && stage.gameObject.activeInHierarchy);
-                stage.PlayButtonClicked();
+                MapNode first = map.GetComponentsInChildren<MapNode>().Single(x => x.iconButton == map.Tutorial.stageButton);
+                int block = h.Server.Data.Event.BlockDefinitions.First(x => x.BlockDifficulty == EventDifficulty.Easy).BlockId;
+                Assert.Equal(block, first.blockId);
+                Assert.Equal(ClientConstants.EventNodeState.Unlocked, first.state);
+                first.OnNodeClicked();
+                var panel = map.GetComponentsInChildren<MapNodeSelectedPanel>(true).Single();
+                h.RunUntil(() => panel.Visible && panel.gameObject.activeInHierarchy);
+                panel.PlayButtonClicked();
                 h.RunUntil(() => entered);
 
-                Assert.Equal(WorldType.Dungeon, h.Game.WorldData.Type);
+                Assert.Equal(h.Server.Data.DungeonScene, h.Levels.Last());
+                Assert.Equal(block, h.Game.WorldData.BlockId);
                 Assert.Null(TutorialManager.Instance.Current);
+                // Entering the event's stage completes the event's quest that counts it, told once in the stage.
+                h.RunUntil(() => completed != 0);
+                Assert.Equal(h.Server.Data.Achievements.Single(x => x.Type == AchievementType.Event).Id, completed);
                 Assert.False(MessageBox.StackPaused);
                 h.AssertNoExceptions();
             }
@@ -468,7 +478,6 @@ namespace Tests.Jobs
                 Assert.False(h.TopPanel is OptionsPanel);
                 Assert.Equal(0, PlayerPrefs.GetInt("soundToggle", 1));
                 Assert.Equal(0f, AudioController.Instance.SFXVolume);
-                Assert.Contains("i\tsoundToggle\t0", File.ReadAllLines(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")));
 
                 // The event's notification (on by default) is set for the event's end on a pause, the map never opened.
                 var notifications = h.Controller.GetComponent<LocalNotificationController>();

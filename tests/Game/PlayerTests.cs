@@ -112,15 +112,15 @@ namespace Tests.Jobs
                 var panel = Assert.IsType<HeroDeckTeamPanel>(h.TopPanel);
                 h.Run(2);
                 var loadout = Get<LoadoutTab>(panel, "loadoutTab");
-                Func<SerializableHero, GameObject> card = hero => panel.heroDropItemList.Single(x => x.GetComponent<HeroDropItem>().HeroInstanceId == hero.HeroInstanceId);
+                Func<SerializableHero, HeroDropItem> card = hero => panel.heroDropItemList.Select(x => x.GetComponent<HeroDropItem>()).Single(x => x.HeroInstanceId == hero.HeroInstanceId);
                 Drag(card(second), loadout.slot1Container.gameObject);
-                Assert.Same(card(second).GetComponent<HeroDropItem>(), loadout.slot1Container.ContainedItem);
+                Assert.Same(card(second), loadout.slot1Container.ContainedItem);
 
                 // A hero dropped on a taken slot sends the one there back to the list, from where it takes another slot;
                 // one dragged from its slot back onto the list leaves the deck.
                 Drag(card(third), loadout.slot1Container.gameObject);
                 Drag(card(second), loadout.slot2Container.gameObject);
-                Assert.Same(card(third).GetComponent<HeroDropItem>(), loadout.slot1Container.ContainedItem);
+                Assert.Same(card(third), loadout.slot1Container.ContainedItem);
                 Drag(card(third), panel.InventoryGrid.gameObject);
                 Assert.Null(loadout.slot1Container.ContainedItem);
                 Assert.Same(panel.InventoryGrid.transform, card(third).transform.parent);
@@ -136,17 +136,7 @@ namespace Tests.Jobs
             }
         }
 
-        // What NGUI sends as the player drags an object onto another.
-        private static void Drag(GameObject item, GameObject onto)
-        {
-            UICamera.currentTouchID = -1;
-            UICamera.Notify(item, "OnDragStart", null);
-            UICamera.hoveredObject = onto;
-            UICamera.Notify(item, "OnDrag", Vector2.zero);
-            UICamera.Notify(item, "OnDragEnd", null);
-        }
-
-        // Where the server has the player's avatar (its session's position).
+        /// <summary>Where the server has the player's avatar (its session's position).</summary>
         private static float[] ServerPosition(GameHarness h)
         {
             var online = (IDictionary)typeof(Server).GetField("Online", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(h.Server);
@@ -157,6 +147,7 @@ namespace Tests.Jobs
             }
         }
 
+        /// <summary>Types the text in the name's input, which tells the panel of the change.</summary>
         private static void Type(SelectNamePanel panel, UIInput input, string text)
         {
             input.value = text;

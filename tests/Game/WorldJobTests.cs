@@ -14,7 +14,7 @@ using static Tests.Jobs.PanelJobTests;
 namespace Tests.Jobs
 {
     /// <summary>
-    /// Jobs 9, 10, 13, 14, 25, 28, 31 and 37, driven in the world through the game's own handlers as the player drives them.
+    /// Jobs 9, 13, 14, 25, 28, 31 and 37, driven in the world through the game's own handlers as the player drives them.
     /// </summary>
     [Collection("Game server port 5055")]
     public class WorldJobTests
@@ -121,41 +121,6 @@ namespace Tests.Jobs
                 Assert.Equal("100", Get<UILabel>(group, "eventPointTitle").text);
                 Assert.Equal(2, group.CachedRewardBundle.RewardItems.Single().ItemId);
                 Assert.Equal(1, Get<UIGrid>(group, "itemList").transform.childCount);
-                h.AssertNoExceptions();
-            }
-        }
-
-        [Fact]
-        public void TheMapsFirstStageEntersItsDungeon()
-        {
-            using (var h = new GameHarness())
-            {
-                InTown(h);
-                NGUIManager ui = h.Controller.UIManager;
-                bool entered = false;
-                h.Game.ServerEvents.WorldEntered += first => entered = true;
-                int completed = 0;
-                h.Game.ServerEvents.AchievementComplete += (id, stage) => completed = id;
-                UICamera.Click(ui.HUD.playButton);
-                var map = Assert.IsType<MapPanel>(h.TopPanel);
-                h.RunUntil(() => map.GetComponentsInChildren<MapNode>().Any());
-                // The map opens on the easy stages, the first one open.
-                int block = h.Server.Data.Event.BlockDefinitions.First(x => x.BlockDifficulty == EventDifficulty.Easy).BlockId;
-                MapNode first = map.GetComponentsInChildren<MapNode>().Single(x => x.state == ClientConstants.EventNodeState.Unlocked);
-                Assert.Equal(block, first.blockId);
-
-                first.OnNodeClicked();
-                var stage = map.GetComponentsInChildren<MapNodeSelectedPanel>(true).Single();
-                h.RunUntil(() => stage.Visible && stage.gameObject.activeInHierarchy);
-                stage.PlayButtonClicked();
-                h.RunUntil(() => entered);
-
-                Assert.Equal(h.Server.Data.DungeonScene, h.Levels.Last());
-                Assert.Equal(WorldType.Dungeon, h.Game.WorldData.Type);
-                Assert.Equal(block, h.Game.WorldData.BlockId);
-                // Entering the event's stage completes the event's quest that counts it, told once in the stage.
-                h.RunUntil(() => completed != 0);
-                Assert.Equal(h.Server.Data.Achievements.Single(x => x.Type == AchievementType.Event).Id, completed);
                 h.AssertNoExceptions();
             }
         }

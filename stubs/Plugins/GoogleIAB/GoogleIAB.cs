@@ -41,7 +41,7 @@ public static class GoogleIAB
     /// </summary>
     public static void queryInventory(string[] skus)
     {
-        GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(owned), new List<GoogleSkuInfo>(Array.ConvertAll(skus ?? new string[0], sku => new GoogleSkuInfo { productId = sku, price = string.Empty })));
+        GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(owned), new List<GoogleSkuInfo>(Array.ConvertAll(skus, sku => new GoogleSkuInfo { productId = sku, price = string.Empty })));
     }
 
     /// <summary>Not paid: raises purchaseFailedEvent.</summary>

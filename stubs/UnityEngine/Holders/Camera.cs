@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
@@ -87,7 +86,7 @@ namespace UnityEngine
             return new Vector3(Ratio(position.x - x0, this.pixelWidth), Ratio(position.y - y0, this.pixelHeight), position.z);
         }
 
-        Vector3 ViewportToScreenPoint(Vector3 position)
+        private Vector3 ViewportToScreenPoint(Vector3 position)
         {
             float x0 = this.rect.x * (this.pixelWidth / this.rect.width);
             float y0 = this.rect.y * (this.pixelHeight / this.rect.height);
@@ -103,7 +102,7 @@ namespace UnityEngine
         }
 
         /// <summary>World point to viewport (0..1); z is the distance in front of the camera.</summary>
-        Vector3 WorldToViewportPoint(Vector3 position)
+        private Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 local = Quaternion.Inverse(this.transform.rotation) * (position - this.transform.position);
             float halfHeight = this.orthographic ? this.orthographicSize : local.z * Mathf.Sin(this.fieldOfView * 0.5f * Mathf.Deg2Rad) / Mathf.Cos(this.fieldOfView * 0.5f * Mathf.Deg2Rad);

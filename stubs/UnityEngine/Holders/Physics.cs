@@ -71,7 +71,7 @@ namespace UnityEngine
         private static readonly HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
 
         /// <summary>Where each collider's bounds were centred at the last check.</summary>
-        private static readonly Dictionary<Collider, Vector3> lastCentres = new Dictionary<Collider, Vector3>();
+        private static Dictionary<Collider, Vector3> lastCentres = new Dictionary<Collider, Vector3>();
 
         /// <summary>
         /// Unity's physics tells a trigger collider and a collider moving into it (OnTriggerEnter) or out of it
@@ -83,12 +83,12 @@ namespace UnityEngine
         internal static void CheckTriggers()
         {
             List<Collider> colliders = PlayerLoop.FindAll(typeof(Collider)).Cast<Collider>().Where(c => c.enabled).ToList();
-            var centres = colliders.ToDictionary(c => c, c => c.bounds.center);
+            Dictionary<Collider, Vector3> centres = colliders.ToDictionary(c => c, c => c.bounds.center);
             foreach (Collider trigger in colliders.Where(c => c.isTrigger))
             {
                 foreach (Collider other in colliders.Where(c => !c.isTrigger && c.gameObject != trigger.gameObject))
                 {
-                    var pair = new KeyValuePair<Collider, Collider>(trigger, other);
+                    KeyValuePair<Collider, Collider> pair = new KeyValuePair<Collider, Collider>(trigger, other);
                     bool overlaps = trigger.bounds.Intersects(other.bounds);
                     Vector3 last;
                     bool moved = lastCentres.TryGetValue(other, out last) && last != centres[other];
@@ -105,11 +105,7 @@ namespace UnityEngine
 
             // Colliders gone (destroyed, disabled or inactive) are forgotten without a message.
             touching.RemoveWhere(p => !centres.ContainsKey(p.Key) || !centres.ContainsKey(p.Value));
-            lastCentres.Clear();
-            foreach (KeyValuePair<Collider, Vector3> centre in centres)
-            {
-                lastCentres.Add(centre.Key, centre.Value);
-            }
+            lastCentres = centres;
         }
 
         private static void Tell(KeyValuePair<Collider, Collider> pair, string message)

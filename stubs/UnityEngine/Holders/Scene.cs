@@ -44,7 +44,7 @@ namespace UnityEngine
         }
 
         /// <summary>The name the owner gave the device: here the machine's name.</summary>
-        public static string deviceName { get; set; } = Environment.MachineName;
+        public static string deviceName { get; } = Environment.MachineName;
 
         public static bool supportsImageEffects
         {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Color (floats 0..1) and Color32 (bytes), with their conversions.
+// Stand-in for the Unity engine (UnityEngine): Color (floats 0..1) and Color32 (bytes).
 using System;
 using System.Globalization;
 

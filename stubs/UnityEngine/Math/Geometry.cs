@@ -112,7 +112,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A plane: points p with Dot(normal, p) + distance == 0.</summary>
+    /// <summary>A plane: points p with Dot(normal, p) + offset == 0.</summary>
     public struct Plane
     {
         private Vector3 facing;

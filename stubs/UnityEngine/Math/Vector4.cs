@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Vector4, with implicit conversions to and from Vector2/Vector3.
+// Stand-in for the Unity engine (UnityEngine): Vector4.
 using System;
 using System.Globalization;
 

@@ -80,7 +80,6 @@ namespace UnityEngine
         {
             return owner.GetComponentsInChildren<T>(includeInactive);
         }
-
     }
 
     public class Behaviour : Component

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): GameObject with components, active state, tags, layers and Find.
+// Stand-in for the Unity engine (UnityEngine): GameObject with components, active state, tags and layers.
 using System;
 using System.Collections.Generic;
 

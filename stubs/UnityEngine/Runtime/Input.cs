@@ -1,19 +1,18 @@
-// Stand-in for the Unity engine (UnityEngine): Input (no device: nothing is pressed; touches are those a test
-// adds for one frame), Touch, KeyCode, Screen and the on-screen keyboard.
-using System.Collections.Generic;
+// Stand-in for the Unity engine (UnityEngine): Input (no device: nothing is pressed or touched), Touch, KeyCode,
+// Screen and the on-screen keyboard.
 
 namespace UnityEngine
 {
     public enum TouchPhase
     {
-        Began = 0, Moved = 1, Ended = 3, Canceled = 4
+        Began = 0, Ended = 3, Canceled = 4
     }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public TouchPhase phase { get; set; }
+        public int fingerId { get; }
+        public Vector2 position { get; }
+        public TouchPhase phase { get; }
         public int tapCount { get; }
     }
 
@@ -27,12 +26,10 @@ namespace UnityEngine
         JoystickButton11 = 341, JoystickButton12, JoystickButton13, JoystickButton14, JoystickButton15
     }
 
-    /// <summary>No keyboard, mouse or controller is attached here: nothing is ever pressed and no axis moves. The
-    /// touches are those a test adds; they last until the end of the frame.</summary>
+    /// <summary>No keyboard, mouse, controller or touch screen is attached here: nothing is ever pressed or touched
+    /// and no axis moves.</summary>
     public static class Input
     {
-        public static readonly List<Touch> Touches = new List<Touch>();
-
         public static Vector3 mousePosition
         {
             get { return Vector3.zero; }
@@ -76,12 +73,12 @@ namespace UnityEngine
 
         public static int touchCount
         {
-            get { return Touches.Count; }
+            get { return 0; }
         }
 
         public static Touch GetTouch(int index)
         {
-            return Touches[index];
+            return new Touch();
         }
 
         public static string[] GetJoystickNames()
@@ -97,7 +94,7 @@ namespace UnityEngine
         public static int height { get; } = 720;
     }
 
-    /// <summary>The on-screen keyboard: Open returns a keyboard whose state tests may set.</summary>
+    /// <summary>The on-screen keyboard: Open returns one holding the text; nothing is typed on it here.</summary>
     public class TouchScreenKeyboard
     {
         public string text { get; set; }

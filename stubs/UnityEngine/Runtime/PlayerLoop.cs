@@ -66,7 +66,6 @@ namespace UnityEngine
             RunDestroys();
             Coroutine.Run(Coroutine.Phase.EndOfFrame);
             RunDestroys();
-            Input.Touches.Clear();
             if (Application.quitRequested && !quitSent)
             {
                 quitSent = true;
@@ -113,7 +112,6 @@ namespace UnityEngine
             Coroutine.running.Clear();
             Resources.registered.Clear();
             Time.Reset();
-            Input.Touches.Clear();
             Application.ResetState();
             quitSent = false;
         }
