@@ -84,6 +84,7 @@ namespace GameServerStandIn
             s.Record.GuildInvites.Remove(guild.Info.Id);
             guild.Requests.Remove(s.Record.User.UserID);
             AvatarChanged(s, true);
+            TellGuild(s, Online(s, guild), RedisMessageType.Join, s.Record.User.UserName);
             return Ok(Key.GuildName, guild.Info.Name, Key.GuildId, guild.Info.Id);
         }
 
@@ -97,7 +98,8 @@ namespace GameServerStandIn
             return Ok(Key.GuildData, guild.Info.Id);
         }
 
-        // The only admin cannot leave while others stay; the last member leaving ends the guild.
+        // The only admin cannot leave while others stay; the last member leaving ends the guild, the
+        // others online hear of it as a guild line.
         private static OperationResponse Leave(Session s, GuildRecord guild)
         {
             string userId = s.Record.User.UserID;
@@ -113,6 +115,7 @@ namespace GameServerStandIn
                 s.Store.Guilds.Remove(guild.Info.Id);
             }
 
+            TellGuild(s, Online(s, guild), RedisMessageType.Leave, s.Record.User.UserName);
             return null;
         }
 
@@ -125,7 +128,7 @@ namespace GameServerStandIn
             string id = Str(p, Key.PlayerId);
             if (guild == null || id == null || guild.Members[s.Record.User.UserID] != Guild.MemberStatus.Admin || !guild.Members.ContainsKey(id) || !s.Store.ById.TryGetValue(id, out member)) return Fail(ReturnCode.ErrorRequestNoAccess);
             if (!promote && member == s.Record) return Fail(ReturnCode.ErrorRequestNoAccess);
-            var told = s.Server.Online.Values.Where(x => guild.Members.ContainsKey(x.Record.User.UserID)).ToList();
+            var told = Online(s, guild);
             if (promote)
             {
                 guild.Members[id] = Guild.MemberStatus.Admin;
@@ -141,11 +144,23 @@ namespace GameServerStandIn
                 }
             }
 
-            // The guild line names the member under 43, where GuildMessage reads the name it formats.
-            var line = P(Key.TargetPlayerName, s.Record.User.UserName, Key.Message, string.Empty, Key.RedisMessageType, (byte)(promote ? RedisMessageType.Promote : RedisMessageType.Kick),
-                Key.CreatedTimeTestData, new Dictionary<byte, object> { { 43, member.User.UserName } }, Key.ChatId, Guid.NewGuid().ToString(), Key.ChatLocalType, Timestamp(DateTime.UtcNow));
-            told.Where(x => x != s).ToList().ForEach(x => x.Event(EventCode.ChatMessage, line));
+            var line = TellGuild(s, told, promote ? RedisMessageType.Promote : RedisMessageType.Kick, member.User.UserName);
             return told.Contains(s) ? After(s, EventCode.ChatMessage, line) : Ok();
+        }
+
+        private static List<Session> Online(Session s, GuildRecord guild)
+        {
+            return s.Server.Online.Values.Where(x => guild.Members.ContainsKey(x.Record.User.UserID)).ToList();
+        }
+
+        // Sends the told but the caller a guild line naming the member under 43, where GuildMessage reads
+        // the name it formats; returns the line.
+        private static Dictionary<byte, object> TellGuild(Session s, List<Session> told, RedisMessageType type, string member)
+        {
+            var line = P(Key.TargetPlayerName, s.Record.User.UserName, Key.Message, string.Empty, Key.RedisMessageType, (byte)type,
+                Key.CreatedTimeTestData, new Dictionary<byte, object> { { 43, member } }, Key.ChatId, Guid.NewGuid().ToString(), Key.ChatLocalType, Timestamp(DateTime.UtcNow));
+            told.Where(x => x != s).ToList().ForEach(x => x.Event(EventCode.ChatMessage, line));
+            return line;
         }
 
         // Lets the named player into the caller's guild even when it is private (which answers their request).
@@ -193,7 +208,7 @@ namespace GameServerStandIn
             if (guild != null)
             {
                 guild.Chat.Add(JsonSerializer.Serialize(new Dictionary<string, string> { { "message", text }, { "time", time }, { "sender", sender }, { "id", id } }, ChatJson));
-                recipients = s.Server.Online.Values.Where(x => guild.Members.ContainsKey(x.Record.User.UserID)).ToList();
+                recipients = Online(s, guild);
             }
             else
             {

@@ -97,7 +97,7 @@ namespace GameServerStandIn
             }
 
             var data = server.Data;
-            int deckPower = world.DeckPower > 0 ? world.DeckPower : data.Rpg.StartingDungeonDeckPower;
+            int deckPower = world.DeckPower;
             var enemies = world.IsTutorial ? new[] { -1.5f, 1.5f } : new[] { -2f, 0f, 2f };
             int introCombat = 0;
             if (world.IsTutorial)
@@ -536,8 +536,8 @@ namespace GameServerStandIn
 
         #region Completing a dungeon
 
-        // Each player in the world gets the run's event points (the stage's expected deck power; none in the
-        // tutorial) and the block's run completed on the user's record, the reward tiers they cross, and
+        // Each player in the world gets the run's event points (the deck power its enemies were made with)
+        // and the block's run completed on the user's record, the reward tiers they cross, and
         // WorldGoalsComplete telling both.
         private static void Completed(Session s, World world)
         {
@@ -545,7 +545,7 @@ namespace GameServerStandIn
             foreach (var member in world.Members.ToList())
             {
                 var user = member.Record.User;
-                int points = world.IsTutorial ? 0 : world.DeckPower;
+                int points = world.DeckPower;
                 int previous = user.EventPoints;
                 int startRank = member.Store.UserRanking().IndexOf(member.Record) + 1;
                 user.EventPoints += points;

@@ -62,9 +62,18 @@ namespace Tests.Jobs
                 h.RunUntil(() => { Fight(h); return h.TopPanel is DungeonCompletionPanel; }, 60);
                 Assert.Equal("Finish", phase());
 
-                // The summary's exit (a first press skips its animations), the name, then the town.
+                // The summary counts the run's points (the deck power its enemies were made with) and the rank; the event runs.
                 var completion = (DungeonCompletionPanel)h.TopPanel;
-                h.RunUntil(() => { completion.OnExitButtonClicked(); return h.TopPanel is SelectNamePanel; });
+                var counters = new[] { "tickerEventPointsNew", "tickerEventRank" }.Select(x => Get<LabelTicker>(completion, x)).ToArray();
+                h.RunUntil(() => counters.All(x => !x.InProgress));
+                Assert.Equal(PriroRex.Number(h.Server.Data.Rpg.StartingDungeonDeckPower), counters[0].Text);
+                Assert.NotEqual("-", counters[1].Text);
+                Assert.NotEqual(PriroRex.String("UI_EVENT_ENDED"), Get<UILabel>(Get<LabelPopper>(completion, "popperEventEnded"), "label").text);
+
+                // The summary's exit (a first press skips its animations), the first tier's rewards, the name, then the town.
+                h.RunUntil(() => { completion.OnExitButtonClicked(); return h.TopPanel is DungeonCompleteRewardsPanel; });
+                ((DungeonCompleteRewardsPanel)h.TopPanel).ContinueClicked();
+                h.RunUntil(() => h.TopPanel is SelectNamePanel);
                 var name = (SelectNamePanel)h.TopPanel;
                 Get<UIInput>(name, "nameInput").value = "Newcomer";
                 name.OnInputChange();

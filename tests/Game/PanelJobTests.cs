@@ -166,8 +166,9 @@ namespace Tests.Jobs
 
                 int unlockCost = int.Parse(Get<UILabel>(slots[1], "unlockCost").text);
                 Assert.True(unlockCost > 0);
+                // The slot opens, the wait ends and the balance shown follows the charge.
                 slots[1].OnUnlockButtonPressed();
-                h.RunUntil(() => h.Controller.UserInformation.SummonSlotsUnlocked == 2);
+                h.RunUntil(() => slots[1].IsUnlocked && !h.Controller.UIManager.WaitSpinnerIsActive && h.Controller.PremiumCurrencyHelper.CurrentBalance == record.Premium);
                 Assert.Equal(premium - unlockCost, record.Premium);
                 premium = record.Premium;
 
@@ -186,6 +187,14 @@ namespace Tests.Jobs
 
                 Assert.Equal(premium - rushCost, record.Premium);
                 Assert.Equal(heroes + 1, record.User.Heroes.Count);
+
+                // With too little premium the next slot stays locked and the player is sent to the bank.
+                h.RunUntil(() => Get<UILabel>(h.TopPanel, "HeroName").text != string.Empty);
+                ((GachaPullVisualizerHUD)h.TopPanel).OnContinueButtonClicked();
+                record.Premium = 0;
+                slots[2].OnUnlockButtonPressed();
+                h.RunUntil(() => h.TopPanel is BankPanel && !h.Controller.UIManager.WaitSpinnerIsActive);
+                Assert.Equal(2, h.Controller.UserInformation.SummonSlotsUnlocked);
                 h.AssertNoExceptions();
             }
         }

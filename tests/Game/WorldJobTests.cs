@@ -177,6 +177,14 @@ namespace Tests.Jobs
                     panel.OnJoinGuildButtonClicked();
                     h.RunUntil(() => h.MessageText == PriroRex.String("JOINEDGUILD_DESCRIPTION_SUCCESSFUL"));
                     Assert.Equal(dragons.Info.Id, record.GuildId);
+
+                    // The admin's guild chat tells of the join, then of the leave.
+                    ClickBoxButton("buttonOne");
+                    h.RunUntil(() => Get<UIButton>(panel, "leaveGuildButton").gameObject.activeSelf);
+                    panel.OnLeaveGuildButtonClicked();
+                    ClickBoxButton("buttonOne");
+                    h.RunUntil(() => other.InWorld() && other.GuildLines.Count == 2);
+                    Assert.Equal(new[] { PriroRex.String("GuildMessage_Join", "Me"), PriroRex.String("GuildMessage_Leave", "Me") }, other.GuildLines);
                 }
 
                 h.AssertNoExceptions();
@@ -386,6 +394,8 @@ namespace Tests.Jobs
         private sealed class OtherPlayer : IDisposable
         {
             public readonly Tests.Client.Recorder Listener;
+            /// <summary>The lines its guild chat would show, as the game makes them.</summary>
+            public readonly List<string> GuildLines = new List<string>();
             private readonly Photon.MmoDemo.Client.Game game;
             private readonly Photon.MmoDemo.Client.Game main;
 
@@ -401,6 +411,7 @@ namespace Tests.Jobs
                 this.game.ClientSecret = name;
                 this.game.ServerEvents.Connected += () => Operations.Authenticate(name, string.Empty, Platform.Android);
                 this.game.ServerEvents.Authenticated += (id, userName, lcn, token) => Operations.GetStartingWorld(1);
+                this.game.ServerEvents.ChatMessage += args => this.GuildLines.Add(GuildMessage.Create(args)?.Message);
                 this.Listener.OnCall = (call, args) =>
                 {
                     if (call == "LoadWorld")

@@ -319,6 +319,7 @@ namespace Photon.MmoDemo.Client.GameStateStrategies
                 case (byte)OperationCode.InitiateServiceItemPurchase:
                 case (byte)OperationCode.RedeemGameCenterGift:
                 case (byte)OperationCode.OpenServiceItemPack:
+                case (byte)OperationCode.CrystalSlotPurchased:
                     HandleOperationResponseInitiatePremiumPackPurchase(game, response);
                     break;
 
