@@ -148,13 +148,14 @@ namespace GameServerStandIn
             return told.Contains(s) ? After(s, EventCode.ChatMessage, line) : Ok();
         }
 
+        // The guild's members who are online.
         private static List<Session> Online(Session s, GuildRecord guild)
         {
             return s.Server.Online.Values.Where(x => guild.Members.ContainsKey(x.Record.User.UserID)).ToList();
         }
 
-        // Sends the told but the caller a guild line naming the member under 43, where GuildMessage reads
-        // the name it formats; returns the line.
+        // Sends the told, but the caller, a guild line naming the member under 43, where GuildMessage reads
+        // the name it formats; returns the line for the caller's own reply.
         private static Dictionary<byte, object> TellGuild(Session s, List<Session> told, RedisMessageType type, string member)
         {
             var line = P(Key.TargetPlayerName, s.Record.User.UserName, Key.Message, string.Empty, Key.RedisMessageType, (byte)type,
