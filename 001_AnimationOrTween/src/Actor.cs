@@ -359,6 +359,11 @@ public class Actor : ItemModelResponder
 		Item.MaxHealth.RemoveObserver(OnHealthChanged);
 
 		Item.Moved -= OnMoved;
+
+		if (GameController.Instance != null && GameController.Instance.Game != null)
+		{
+			GameController.Instance.Game.ServerEvents.PartyMemberRemoved -= OnPartyMemberRemoved;
+		}
 	}
 
 	private void DestroyNamePlate()
