@@ -149,7 +149,7 @@ public sealed class AssetLoader
         string fullUrl = BundleLoader.GetFullUrlForBundleName(bundleDef.Name);
         // The cache is keyed by the same full URL and version that CoLoadBundle uses, so both must
         // stay in step.
-        bool bundleCached = Caching.IsVersionCached(fullUrl, versionDef.Version);
+        bool bundleCached = Caching.IsVersionCached(fullUrl + ".unityloader", versionDef.Version);
         return !bundleCached;
     }
 
@@ -242,7 +242,7 @@ public sealed class AssetLoader
             this.AssetRequests.Add(bundleDef.Id, new List<AssetLoadRequest>{assetRequest});
 
             // Each load gets its own component so UnloadAll can stop its coroutine.
-            MonoBehaviour monoBehaviour = this.CoroutineGameObject.AddComponent<MonoBehaviour>();
+            MonoBehaviour monoBehaviour = this.CoroutineGameObject.AddComponent<CoroutineHost>();
             this.LoadingCoroutines.Add(monoBehaviour);        // track it so that we don't have lingering coroutines after unloading the scene
 
             BundleLoader bundleLoader = new BundleLoader();
@@ -338,11 +338,17 @@ public sealed class AssetLoader
         public LoadAssetDelegate LoadAssetDelegate { get; set; }
     }
 
+    private class CoroutineHost : MonoBehaviour
+    {
+    }
+
     private class AssetRequestHolder
     {
         public AssetBundleRequest Request { get; set; }
 
         public int AssetId { get; set; }
+
+        public AssetLoadRequest LoadRequest { get; set; }
     }
 
     /// <summary>
@@ -418,7 +424,7 @@ public sealed class AssetLoader
 
         do
         {
-            // On failure the queued callbacks are never called.
+            // On failure the queued callbacks are called with a null asset.
             if (!string.IsNullOrEmpty(bundleLoader.DownloadError))
             {
                 Debug.LogError("Downloading " + bundleLoader.BundleFullUrl + " has failed with: " + bundleLoader.DownloadError);
@@ -427,9 +433,15 @@ public sealed class AssetLoader
                 bundleLoader.Unload();
 
                 // and clean up our request references to the asset
+                List<AssetLoadRequest> failedRequests = this.AssetRequests[bundleDef.Id];
                 this.BundleLoaders.Remove(bundleDef.Id);
                 this.AssetRequests.Remove(bundleDef.Id);
                 this.LoadingCoroutines.Remove(monoBehaviour);
+
+                foreach (AssetLoadRequest failedRequest in failedRequests)
+                {
+                    failedRequest.LoadAssetDelegate(failedRequest.BundledAsset.Id, null);
+                }
 
                 yield break;
             }
@@ -450,6 +462,7 @@ public sealed class AssetLoader
 
         // request all of the asset requests in the bundle using AssetBundleRequests
         // loop through all of the assets requested
+        int handledCount = this.AssetRequests[bundleDef.Id].Count;
         assetRequestHolders = new List<AssetRequestHolder>(this.AssetRequests[bundleDef.Id].Count);
         
         foreach (AssetLoadRequest request in this.AssetRequests[bundleDef.Id])
@@ -509,7 +522,7 @@ public sealed class AssetLoader
             }
 
             // save a reference to the request and the asset we're loading
-            assetRequestHolders.Add(new AssetRequestHolder{Request = assetBundleRequest, AssetId = request.BundledAsset.Id});
+            assetRequestHolders.Add(new AssetRequestHolder{Request = assetBundleRequest, AssetId = request.BundledAsset.Id, LoadRequest = request});
         }
 
         // process the assets as they become available
@@ -529,9 +542,9 @@ public sealed class AssetLoader
                 this.CachedAssets[assetRequestHolder.AssetId] = loadedAsset;
             }
 
-            // Finds the first request with this id; duplicate requests for one asset get only that
-            // first callback.
-            AssetLoadRequest request = this.AssetRequests[bundleDef.Id].Find(x => x.BundledAsset.Id == assetRequestHolder.AssetId);
+            // Each holder keeps its own request, so duplicate requests for one asset each get a
+            // callback.
+            AssetLoadRequest request = assetRequestHolder.LoadRequest;
             if (request == null)
             {
                 Debug.LogWarning("couldn't find asset load request for asset id " + assetRequestHolder.AssetId);
@@ -542,6 +555,23 @@ public sealed class AssetLoader
                 request.LoadAssetDelegate(request.BundledAsset.Id, loadedAsset);
                 OnAssetLoaded(loadedAsset);
             }
+        }
+
+        // serve requests that were added while the loads above were awaited
+        List<AssetLoadRequest> allRequests = this.AssetRequests[bundleDef.Id];
+        for (int i = handledCount; i < allRequests.Count; i++)
+        {
+            AssetLoadRequest lateRequest = allRequests[i];
+            loadedAssetBundleData.requestedAssets.Add(lateRequest.BundledAsset);
+            AssetBundleRequest lateBundleRequest = bundle.LoadAsync(lateRequest.BundledAsset.AssetName, lateRequest.BundledAsset.Type);
+            yield return lateBundleRequest;
+            UnityEngine.Object lateAsset = lateBundleRequest.asset;
+            if (lateAsset != null)
+            {
+                this.CachedAssets[lateRequest.BundledAsset.Id] = lateAsset;
+            }
+            lateRequest.LoadAssetDelegate(lateRequest.BundledAsset.Id, lateAsset);
+            OnAssetLoaded(lateAsset);
         }
 
         this.BundleLoaders.Remove(bundleDef.Id);
