@@ -126,7 +126,7 @@ public class Attachable : MonoBehaviour
         }
 
         AttachPoints[] attachPoints = attachTo.GetComponentsInChildren<AttachPoints>();
-        if (attachPoints == null)
+        if (attachPoints == null || attachPoints.Length == 0)
         {
             Debug.LogWarning("No attach point components on parent obj: " + attachTo.name);
             return null;
