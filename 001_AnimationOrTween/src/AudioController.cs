@@ -134,12 +134,20 @@ public class AudioController : MonoBehaviour
 	public void SetTemporaryMusicVolume(float volume)
 	{
 		musicVolume = Mathf.Clamp01(volume);
+		if (musicSource != null)
+		{
+			musicSource.volume = musicVolume.Value;
+		}
 	}
 	
 	public void RestoreMusicVolume()
 	{
 		// reload the music volume from prefs, discarding our temporary change
 		musicVolume = PlayerPrefs.GetFloat(MusicVolumePrefsKey, 0.5f);
+		if (musicSource != null)
+		{
+			musicSource.volume = musicVolume.Value;
+		}
 	}
 	
 	public static void MuteVolume(bool mute)
