@@ -84,7 +84,10 @@ public class AudioSetDefinitionController : DefinitionController<AudioSetDefinit
                 continue;
             }
 
-            var ids = ((SerializableDictionary<AudioContext, List<int>>) set.AudioAssets)[context];
+            List<int> ids;
+            if (((SerializableDictionary<AudioContext, List<int>>) set.AudioAssets).TryGetValue(context, out ids) == false) {
+                continue;
+            }
             foreach (var id in ids) {
                 AudioClip clip;
                 if (LoadedAssets.TryGetValue(id, out clip)) {
