@@ -73,7 +73,7 @@ public sealed class BuffBar : MonoBehaviour
     /// </summary>
     public float GetAttackSpeedModifier()
     {
-        // The cache is cleared to null on every removal, so the value is rebuilt lazily on the
+        // The cache is cleared to null on every change, so the value is rebuilt lazily on the
         // next read.
         if (cachedAttackSpeedModifier != null)
         {
@@ -184,9 +184,9 @@ public sealed class BuffBar : MonoBehaviour
         {
             passives.Add(caster.Id, new List<BuffBarItem>());
         }
-        // Adding a buff does not clear cachedAttackSpeedModifier, so a value already cached leaves
-        // out the new buff until something is removed.
+        // Adding a buff clears cachedAttackSpeedModifier, so the next read folds in the new buff.
         passives[caster.Id].Add(item);
+        cachedAttackSpeedModifier = null;
         grid.Reposition();
     }
 
