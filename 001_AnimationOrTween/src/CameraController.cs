@@ -443,7 +443,10 @@ public class CameraController : MonoBehaviour
 		UpdateVelocities();
 		// The centroid is smoothed first and then clamped, so the clamp can override the
 		// smoothing.
-		currentCentroid = Vector3.SmoothDamp(currentCentroid, GetVelocityWeightedCentroid(targets), ref referenceVel, 0.3f);
+		Vector3 weightedCentroid = GetVelocityWeightedCentroid(targets);
+		if (!float.IsNaN(weightedCentroid.x) && !float.IsInfinity(weightedCentroid.x)) {
+			currentCentroid = Vector3.SmoothDamp(currentCentroid, weightedCentroid, ref referenceVel, 0.3f);
+		}
 		if (primaryTarget != null) {
 			Vector3 offset = currentCentroid - primaryTarget.transform.position;
 			if (offset.sqrMagnitude > maximumDistanceFromPrimaryTargetSquared) {
