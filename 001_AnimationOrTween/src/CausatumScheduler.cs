@@ -50,7 +50,9 @@ public class CausatumScheduler : MonoBehaviour {
 		// All player effects are cleared before the next top effect is reapplied.
 		GameController.Instance.PlayerComponent.ClearCausata();
 		effects.Remove(causatum);
-		if (wasTopOfStack)
+		// When a lower effect ends, a stun or slow on top, undone by ClearCausata, is applied again;
+		// a pull or reposition on top is not started a second time.
+		if (wasTopOfStack || (effects.Count > 0 && (effects[0].type == Causatum.Type.Stun || effects[0].type == Causatum.Type.SpeedModifier)))
 		{
 			effects[0].Apply();
 		}
