@@ -9,7 +9,7 @@ public class ColorUtil
 		// Desaturates, multiplies by a grey, then adds a grey; for example multiply 0.5 and
 		// lighten 0.1 turn a channel of 0.8 into 0.5. Alpha is also scaled and offset, so a
 		// lighten above 0 adds to it.
-		return Desaturate(color, desaturate) * GetGray(multiply, 1f) + GetGray(lighten, 1f);
+		return Desaturate(color, desaturate) * GetGray(multiply, 1f) + GetGray(lighten, lighten);
 	}
 	
 	public static Color Desaturate(Color color, float amount)
