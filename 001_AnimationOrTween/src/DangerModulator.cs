@@ -77,13 +77,9 @@ public class DangerModulator : MonoBehaviour
 
 	public void ModulateAll(UIWidget widget, float val, float dangerVal)
 	{
-		// Only widgets below the danger threshold are touched here; ModulateColor and
-		// ModulateScale reset others themselves.
-		if (val < dangerVal)
-		{
-			this.ModulateColor(widget, val, dangerVal);
-			this.ModulateScale(widget.gameObject, val, dangerVal);
-		}
+		// ModulateColor and ModulateScale choose the danger or the normal look themselves.
+		this.ModulateColor(widget, val, dangerVal);
+		this.ModulateScale(widget.gameObject, val, dangerVal);
 	}
 
 	public void ModulatePunchColor(UIWidget widget)
