@@ -211,8 +211,9 @@ public class DeckTutorialBasic : Tutorial
         else
         {
             panel.TutorialDropItem.OnDropped += HandleOnDropped;
+            // The slots are only locked while a drop can unlock them again; a skipped step leaves them open.
+            panel.SetSupportSlotsEnabled(false);
         }
-        panel.SetSupportSlotsEnabled(false);
 
         tutorialArrow = NGUITools.AddChild(UIDragDropRoot.root.gameObject, TutorialManager.Instance.TutorialArrowPrefab) as GameObject;
         tutorialArrow.SetActive(false); // wait for popup to close to turn on arrow
@@ -226,8 +227,15 @@ public class DeckTutorialBasic : Tutorial
         var panel = uiManager.GetOrCreateMenuInstance<HeroDeckTeamPanel>();
 
         EnableHeroDeckTeamPanelButtons(false);
-        panel.TutorialDropItem.OnDropped += HandleOnDropped;
-        panel.SetLeaderSlotEnabled(false);
+        if (panel.TutorialDropItem == null)
+        {
+            Debug.LogError("tutorial drop item is null -- does the player not have at least two heroes?");
+        }
+        else
+        {
+            panel.TutorialDropItem.OnDropped += HandleOnDropped;
+            panel.SetLeaderSlotEnabled(false);
+        }
 
         tutorialArrow = NGUITools.AddChild(UIDragDropRoot.root.gameObject, TutorialManager.Instance.TutorialArrowPrefab) as GameObject;
         tutorialArrow.SetActive(false); // wait for popup to close to turn on arrow
