@@ -209,6 +209,10 @@ public partial class EquipmentCustomization : MonoBehaviour
     {
         List<int> assetIdsToLoad = new List<int>();
 
+        this.ClearAttachments();
+
+        this.Prepare();
+
         this.UpdateAppearance(equippables);
 
         foreach (KeyValuePair<EquipmentSlot, Equippable> kv in equippables)
@@ -314,6 +318,8 @@ public partial class EquipmentCustomization : MonoBehaviour
         {
             this.ApplyAttachmentContext(context);
         }
+
+        this.Apply();
 
         if (this.OnSet != null)
         {
