@@ -124,11 +124,16 @@ public class EventPrizesPanel : NGPanel
     }
 
     /// <summary>
-    /// A new event invalidates the cached rewards, so they are requested again.
+    /// A new event invalidates the cached rewards, so they are requested again now or on the next showing.
     /// </summary>
     private void OnNewEventBegun(int eventId, DateTime eventEndDate)
     {
-        GetEventRewards();
+        cachedRewards = null;
+        if (Visible)
+        {
+            dataPopulated = false;
+            GetEventRewards();
+        }
     }
 
     /// <summary>
