@@ -222,7 +222,7 @@ public static class FacebookUtil
 		if (data != null && data != string.Empty)
 			data1.Add("data", data);
 		
-		FacebookAndroid.showDialog("apprequests", data1);
+		FacebookCombo.showDialog("apprequests", data1);
 	}
 	#endregion
 	
@@ -429,7 +429,7 @@ public static class FacebookUtil
 	
 	public static void PostMessageDialog()
 	{
-		FacebookAndroid.showDialog("feed", new Dictionary<string, string>());
+		FacebookCombo.showDialog("feed", new Dictionary<string, string>());
 	}
 	
 	public static void PostMessageDialog(string link, string linkName)
@@ -461,7 +461,7 @@ public static class FacebookUtil
 		if (description != null)
 			data.Add("description", description);
 		
-		FacebookAndroid.showDialog("feed", data);
+		FacebookCombo.showDialog("feed", data);
 	}
 	#endregion
 
@@ -577,6 +577,11 @@ public static class FacebookUtil
 	
 	private static void RetrieveUserInfoComplete(string str, FacebookMeResult me)
 	{
+		if (me == null)
+		{
+			facebookLoginInfoReceivedCallback = null;
+			return;
+		}
 		facebookMe = me;
 		if (facebookLoginInfoReceivedCallback != null)
 		{
