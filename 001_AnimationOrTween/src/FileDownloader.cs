@@ -9,6 +9,11 @@ using UnityEngine;
 public class FileDownloader
 {
     private GameObject tmpGo;
+
+    private class CoroutineHost : MonoBehaviour
+    {
+    }
+
     public event Action<float> OnProgressUpdate;
     public event Action<WWW> OnLoad;
     public event Action<string> OnError;
@@ -28,7 +33,7 @@ public class FileDownloader
         }
 
         tmpGo = new GameObject(assetNameWithExtension + " loader");
-        var mb = tmpGo.AddComponent<MonoBehaviour>();
+        var mb = tmpGo.AddComponent<CoroutineHost>();
         mb.StartCoroutine(DownloadFile(assetNameWithExtension, version));
     }
 
