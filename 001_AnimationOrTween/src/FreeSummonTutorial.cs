@@ -18,8 +18,9 @@ public class FreeSummonTutorial : Tutorial
 		CloseSummonHeroesPanelMessage,
 		Complete,
 		/// <summary>
-		/// Enum order is not the run order; this step is reached only from the first step or from
-		/// SummonHeroButtonPressed, and leads to GachaPull.
+		/// Enum order is not the run order; this step is reached only from the first step, from
+		/// SummonHeroButtonPressed or when the summon button can't be enabled after the speed-up
+		/// hint, and leads to GachaPull.
 		/// </summary>
 		PressSummonNowButtonMessage,
 	};
@@ -136,9 +137,6 @@ public class FreeSummonTutorial : Tutorial
 			// Tutorial arrow spawned in DoStepPressSummonWithRubiesButtonMessage
 			NGUITools.Destroy(tutorialArrow);
 			
-			// Undoes the OnPanelPushed subscription added by DoStepToGachaPull, so repeats of this
-			// path do not stack handlers.
-			uiManager.OnPanelPushed -= OnPanelPushed;
 			// The tutorial is flagged complete on the server at the summon press, before the gacha
 			// animation, so leaving mid-animation still counts as done.
 			FlagTutorialAsCompleted();
@@ -150,6 +148,9 @@ public class FreeSummonTutorial : Tutorial
 			
 		case TutorialStep.GachaPull:
 		{	
+			// Undoes the OnPanelPushed subscription added by DoStepToGachaPull, so repeats of this
+			// path do not stack handlers.
+			uiManager.OnPanelPushed -= OnPanelPushed;
 			currentStep = TutorialStep.CloseSummonHeroesPanelMessage;
 		}
 			break;
@@ -372,13 +373,16 @@ public class FreeSummonTutorial : Tutorial
 		{
 			// We gotta make sure they enable the button
 			bool enabled = summonHeroesPanel.TryEnableSummonHeroButton(true);
-			// A failed enable means the summon already happened, so the speed-up step is skipped
-			// by completing it right away.
+			// A failed enable means the summon already happened, so the speed-up step is replaced
+			// by the summon-now step.
 			if(enabled != true)
 			{
 				// They may have connected to the internet mid-way and had their summon instantly happen! Activate the Press Summon Button message.
 				Debug.LogError("TUTORIAL INCONSISTENCY ERROR: HandlePopupOnClose with step = PresSummonHeroButtonMessage but the summon hero button isn't enabled!  Did they already summon a hero?");
-				CompleteCurrentStep();
+				NGUITools.Destroy(tutorialArrow);
+				summonHeroesPanel.OnSpeedupDialogOpened -= SpeedUpDialogOpened;
+				currentStep = TutorialStep.PressSummonNowButtonMessage;
+				HandleCurrentStep();
 				
 				return;
 			}
