@@ -1197,6 +1197,12 @@ public sealed class GameListener : IGameListener
 
     PrefabSpawner.SpawnById(auxModelId, (spawnedModel =>
     {
+      if (spawnedModel == null)
+      {
+        Debug.LogWarning("Failed to spawn trap model prefab with modelId " + auxModelId);
+        return;
+      }
+
       if (imr != null)
       {
         spawnedModel.transform.parent = imr.transform;
