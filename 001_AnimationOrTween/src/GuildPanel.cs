@@ -394,6 +394,7 @@ public class GuildPanel : NGPanel
     
     private void OnGuildJoinSuccessful(string guildName, string guildId)
     {
+        GameController.Instance.UIManager.HideWaitSpinner();
         GameController.Instance.UIManager.ShowMessageBox(
             PriroRex.String("JOINEDGUILD_TITLE"),
             PriroRex.String("JOINEDGUILD_DESCRIPTION_SUCCESSFUL"),

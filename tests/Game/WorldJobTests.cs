@@ -142,6 +142,8 @@ namespace Tests.Jobs
                 panel.OnJoinGuildButtonClicked();
                 h.RunUntil(() => h.MessageText != null);
                 Assert.Equal(PriroRex.String("JOINEDGUILD_DESCRIPTION_SUCCESSFUL"), h.MessageText);
+                // The join's wait ends with its reply, so no false connection failure follows it.
+                Assert.False(h.Controller.UIManager.WaitSpinnerIsActive);
                 ClickBoxButton("buttonOne");
                 // The panel opens again on the player's own guild: two members, and Leave in place of Join.
                 h.RunUntil(() => panel.GetComponentsInChildren<GuildMemberListItem>().Length == 2);
