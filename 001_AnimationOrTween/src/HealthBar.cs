@@ -8,6 +8,7 @@ class HealthBar : MonoBehaviour
 {
     [SerializeField] private RatioBar ratioBar;
     [SerializeField] private DrainingBar drainingBar;
+    private Item observedAvatar;
 
     void Start()
     {
@@ -19,11 +20,21 @@ class HealthBar : MonoBehaviour
     void OnDestroy()
     {
         GameController.Instance.RemoveAvatarSetEventWatcher(OnAvatarSet);
+        if (observedAvatar != null)
+        {
+            observedAvatar.Health.RemoveObserver(OnHealthChanged);
+            observedAvatar = null;
+        }
     }
 
     void OnAvatarSet(MyItem avatar)
     {
-        ((Item)avatar).Health.AddObserver(OnHealthChanged);
+        if (observedAvatar != null)
+        {
+            observedAvatar.Health.RemoveObserver(OnHealthChanged);
+        }
+        observedAvatar = (Item)avatar;
+        observedAvatar.Health.AddObserver(OnHealthChanged);
     }
 
     void OnHealthChanged(Item avatar)
