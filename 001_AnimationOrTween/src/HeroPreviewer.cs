@@ -286,6 +286,12 @@ public class HeroPreviewer : MonoBehaviour
 			return;
 		}
 
+		if (previewHeroDef == null)
+		{
+			Util.SmartDestroy(spawnedObject);
+			return;
+		}
+
 		previewObject = spawnedObject;
 
 		CharacterSoundController characterSoundController = spawnedObject.GetComponent<CharacterSoundController>();
