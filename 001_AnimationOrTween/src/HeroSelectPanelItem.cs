@@ -48,10 +48,12 @@ public class HeroSelectPanelItem : MonoBehaviour
 			levelLabel.text = PriroRex.String("UI_LevelValue", "Invalid hero level");
 		}
 
-		// lvlDef is dereferenced here without a check, even though the label above handles a null
-		// lvlDef.
-		healthLabel.text = PriroRex.Number(HeroHelper.CalculateHeroMaxHP(heroDefinition, evolutionLevel, lvlDef.Level));
-		attackLabel.text = PriroRex.Number(HeroHelper.CalculateHeroAttackPower(heroDefinition, evolutionLevel, lvlDef.Level));
+		// Health and attack depend on the level, so they are only filled when lvlDef is known.
+		if (lvlDef != null)
+		{
+			healthLabel.text = PriroRex.Number(HeroHelper.CalculateHeroMaxHP(heroDefinition, evolutionLevel, lvlDef.Level));
+			attackLabel.text = PriroRex.Number(HeroHelper.CalculateHeroAttackPower(heroDefinition, evolutionLevel, lvlDef.Level));
+		}
 		float affinityMod = RpgStatController.Instance.Stats.GetHeroAffinityStrength(heroDefinition.AffinityType, heroDefinition.Rarity);
 		// Affinity strength is a fraction shown as a rounded percent, e.g. 0.255 is shown as 26%.
 		affinityLabel.text = PriroRex.String("UI_PERCENT", PriroRex.Number(Mathf.RoundToInt(affinityMod * 100)));
