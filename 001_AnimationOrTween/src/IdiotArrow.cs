@@ -171,10 +171,9 @@ public sealed partial class IdiotArrow
 		}
 
 
-		// The crumb is a direction scaled to 250 units from the world origin, not from
-		// startPosition.
+		// The crumb lies 250 units from startPosition along that direction.
 		gradientVector.Normalize();
-		Vector3 crumb = gradientVector * 250f;
+		Vector3 crumb = startPosition + gradientVector * 250f;
 
 		return crumb;
 	}
