@@ -230,12 +230,16 @@ public abstract class ItemModelResponder : MonoBehaviour
         if (equipment != null)
         {
             Item.Equippables.RemoveObserver(OnEquipmentChanged);
+            Item.WeaponAnimType.RemoveObserver(OnWeaponAnimTypeChanged);
         }
 
         if (CharacterSounds != null)
         {
             Item.AudioSet.RemoveObserver(OnAudioSetChanged);
         }
+
+        Item.ThrowableModelGuid.RemoveObserver(OnThrowableModelGuidChanged);
+        Item.CarriableModelGuid.RemoveObserver(OnCarriableModelGuidChanged);
     }
 
     /// <summary>
@@ -1062,7 +1066,10 @@ public abstract class ItemModelResponder : MonoBehaviour
             return;
         }
 
-        CharacterSounds.PlayClipForContext(AudioContext.Aggro, 2.0f, false, false);
+        if (CharacterSounds != null)
+        {
+            CharacterSounds.PlayClipForContext(AudioContext.Aggro, 2.0f, false, false);
+        }
     }
 
     public void SetModelScale(Vector3 scale)
@@ -1105,7 +1112,10 @@ public abstract class ItemModelResponder : MonoBehaviour
     {
         AudioContext emoteContext = Util.GetEmoteAudioContext(emoteDef.Animation);
 
-        CharacterSounds.PlayClipForContext(emoteContext, 1.0f, true, false);
+        if (CharacterSounds != null)
+        {
+            CharacterSounds.PlayClipForContext(emoteContext, 1.0f, true, false);
+        }
     }
     #endregion
 }
