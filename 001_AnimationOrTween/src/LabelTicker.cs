@@ -197,7 +197,9 @@ public class LabelTicker : MonoBehaviour
         }
         else
         {
-            return string.Format(formatString, isInteger ? (int)val : val);
+            return formatString.Contains("{")
+                ? string.Format(formatString, isInteger ? (int)val : val)
+                : (isInteger ? (int)val : val).ToString(formatString);
         }
     }
 
