@@ -58,7 +58,7 @@ public class LevelUpEffect : MonoBehaviour
             // The cleanup coroutine runs on its own object because deactivating this panel would
             // stop coroutines started here.
             GameObject coSpawner = new GameObject("_levelUpEffect destroyer: " + effectObject.name);
-            MonoBehaviour mb = coSpawner.AddComponent<MonoBehaviour>();
+            MonoBehaviour mb = coSpawner.AddComponent<CoroutineHost>();
             mb.StartCoroutine(this.UpdateEffect(coSpawner, effectObject));
         });
 
@@ -98,6 +98,10 @@ public class LevelUpEffect : MonoBehaviour
     {
         this.EnableTween(false);
         gameObject.SetActive(false);
+    }
+
+    private class CoroutineHost : MonoBehaviour
+    {
     }
 
     IEnumerator UpdateEffect(GameObject coSpawner, GameObject effect)
