@@ -43,7 +43,8 @@ internal class NGAbilityButton : MonoBehaviour
         icon.fillAmount = 1;
         icon.invert = true;
         icon.MakePixelPerfect();
-        // Each Init call adds one more SpellCast handler, and OnDestroy never removes it.
+        // Removing first keeps a single SpellCast handler across repeated Init calls; OnDestroy removes it.
+        GameController.Instance.Game.ServerEvents.SpellCast -= OnSpellCast;
         GameController.Instance.Game.ServerEvents.SpellCast += OnSpellCast;
     }
 
@@ -56,6 +57,7 @@ internal class NGAbilityButton : MonoBehaviour
     private void OnDestroy()
     {
         GameController.Instance.Game.ServerEvents.PlayerDied -= OnPlayerDied;
+        GameController.Instance.Game.ServerEvents.SpellCast -= OnSpellCast;
         GameController.Instance.RemoveAvatarSetEventWatcher(OnAvatarSet);
     }
 
