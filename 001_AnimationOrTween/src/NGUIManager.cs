@@ -129,6 +129,7 @@ public sealed class NGUIManager
 
     private MenuState currentMenuState;
     private Stack<NGPanel> menuStack = new Stack<NGPanel>();
+    private Stack<bool> menuOffsetStack = new Stack<bool>();
     public event Action<WaitForServer.ServerTransactionType> ServerUpdateReceived;
     private int currentOffsetZ = 0;
     public event Action<NGPanel> OnPanelPushed;
@@ -310,6 +311,7 @@ public sealed class NGUIManager
             this.nguiCamera.allowMultiTouch = false;
         }
         this.menuStack.Push(panel);
+        this.menuOffsetStack.Push(!exclusive);
 
         SetMenuVisible(panel, true);
 
@@ -432,6 +434,7 @@ public sealed class NGUIManager
         }
 
         NGPanel panel = this.menuStack.Pop();
+        bool hadOffset = this.menuOffsetStack.Pop();
         // A null entry has still been removed from the stack, so HUD input is only restored when
         // that empties it.
         if (panel == null)
@@ -447,10 +450,13 @@ public sealed class NGUIManager
 
         SetMenuVisible(panel, false);
 
-        // The pop reverses the push offset on every pop, including exclusive panels that never
-        // received one, and the clamp keeps the running offset from going above zero. Example: one
-        // non-exclusive push gives -150, and two pops give 0 and then 0 again rather than 150.
-        currentOffsetZ = Mathf.Min(0, currentOffsetZ -= offsetIncrimentZ);
+        // The pop reverses the push offset only for panels that received one, and the clamp keeps
+        // the running offset from going above zero. Example: one non-exclusive push gives -150,
+        // and its pop gives 0.
+        if (hadOffset)
+        {
+            currentOffsetZ = Mathf.Min(0, currentOffsetZ -= offsetIncrimentZ);
+        }
 
         if (this.menuStack.Count > 0)
         {
