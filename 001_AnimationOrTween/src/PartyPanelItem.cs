@@ -93,6 +93,7 @@ public class PartyPanelItem : NGPanel
             return;
         }
 
+        healthPercentage = (float)health / (float)maxHealth;
         if (this.HealthBar != null)
         {
             // A maxHealth of zero gives a float division by zero, which yields infinity or NaN,
