@@ -430,8 +430,8 @@ public class PriroRex
 		// like any other.
 		using (CsvReader csv = new CsvReader(new StringReader(csvData), false))
 		{
-			// A row with only a key gets a null value instead of throwing; such keys are stored
-			// with a null translation.
+			// A row with only a key gets a null value instead of throwing; such rows are skipped
+			// so the key itself is returned.
 			csv.MissingFieldAction = MissingFieldAction.ReplaceByNull;
 
 			while (csv.ReadNextRecord())
@@ -457,6 +457,11 @@ public class PriroRex
 				catch (MalformedCsvException e)
 				{
 					Debug.LogWarning("malformed CSV Exception on value for key "+key+": "+e.Message);
+					continue;
+				}
+				
+				if(value == null)
+				{
 					continue;
 				}
 				
