@@ -23,7 +23,16 @@ public class SceneWorldManager : MonoBehaviour
 	
 	public void RefreshLevelParent()
   {
-	  this.SetNewCurrentLevelParent( currentWorldParent );
+	  GameObject current = this.currentWorldParent;
+	  this.currentWorldParent = null;
+	  try
+	  {
+	    this.SetNewCurrentLevelParent( current );
+	  }
+	  finally
+	  {
+	    this.currentWorldParent = current;
+	  }
 	}
 	
 	public void SetNewCurrentLevelParent(GameObject newParent)
