@@ -115,8 +115,8 @@ public class ScrollViewPool : MonoBehaviour
 			
 			onInitializeItem(go, startIndex + i);
 			
-			// Vertical grids store a positive cell height, and the scroll logic moves down with
-			// this offset, so only UITable layouts get the negative y offset.
+			// A vertical grid's offset is its cell height negated, so, like the UITable y offset,
+			// it moves down.
 			Vector3 offset = gridCellSize;
 			if (mTable != null) {
 				var itemBounds = NGUIMath.CalculateRelativeWidgetBounds(previous.transform, true);
@@ -153,7 +153,7 @@ public class ScrollViewPool : MonoBehaviour
 			break;
 		case UIScrollView.Movement.Vertical:
 			if (mGrid != null)
-				gridCellSize = new Vector2(0, mGrid.cellHeight);
+				gridCellSize = new Vector2(0, -mGrid.cellHeight);
 			break;
 		default:
 			Debug.LogError("UIScrollView Movement " + mScroll.movement + " is not supported");
