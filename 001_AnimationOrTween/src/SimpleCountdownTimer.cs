@@ -68,6 +68,7 @@ public class SimpleCountdownTimer : MonoBehaviour
                 {
                     label.text = PriroRex.Number(absoluteDisplay);
                     currentDisplay = absoluteDisplay;
+                    ShowLabel();
                 }
             } else {
                 // The currentDisplay check means a timer that never showed a number stays active.
