@@ -363,11 +363,13 @@ public class SocialFriendsPanel : NGPanel
 	}
 	
 	/// <summary>
-	/// Subscribes before issuing the request so the reply cannot be missed. The success and failure
-	/// handlers both unsubscribe, and that is the only place the handlers are removed.
+	/// Subscribes before issuing the request so the reply cannot be missed. Any earlier subscription
+	/// is removed first, and the success and failure handlers both unsubscribe.
 	/// </summary>
 	void GetFacebookFriendsData()
 	{
+		GameController.Instance.Game.ServerEvents.FacebookFriendsDataReceived -= GetFacebookFriendsDataSuccess;
+		GameController.Instance.Game.ServerEvents.FacebookFriendsDataFailure -= GetFacebookFriendsDataFailure;
 		GameController.Instance.Game.ServerEvents.FacebookFriendsDataReceived += GetFacebookFriendsDataSuccess;
 		GameController.Instance.Game.ServerEvents.FacebookFriendsDataFailure += GetFacebookFriendsDataFailure;
 		facebookFriendsData.Clear();
@@ -432,6 +434,8 @@ public class SocialFriendsPanel : NGPanel
 	
 	void GetGameCenterFriendsData()
 	{
+		GameController.Instance.Game.ServerEvents.GameCenterFriendsDataReceived -= GetGameCenterFriendsDataSuccess;
+		GameController.Instance.Game.ServerEvents.GameCenterFriendsDataFailure -= GetGameCenterFriendsDataFailure;
 		GameController.Instance.Game.ServerEvents.GameCenterFriendsDataReceived += GetGameCenterFriendsDataSuccess;
 		GameController.Instance.Game.ServerEvents.GameCenterFriendsDataFailure += GetGameCenterFriendsDataFailure;
 		gameCenterFriendsData.Clear();
