@@ -165,6 +165,12 @@ public class SummonSlot : MonoBehaviour
 		// The countdown coroutine is started by string name, so it must be stopped by the same
 		// name; a renamed method would leave it running.
 		StopCoroutine("UpdateWaitForSummon");
+		// Disabling ends the unlock animation early, so apply its final state now.
+		if (isDoingFlourish)
+		{
+			isDoingFlourish = false;
+			SetLockedState(LockedState.Unlocked);
+		}
     }
     #endregion CORE
 

@@ -168,7 +168,12 @@ namespace Tests.Jobs
                 Assert.True(unlockCost > 0);
                 // The slot opens, the wait ends and the balance shown follows the charge.
                 slots[1].OnUnlockButtonPressed();
-                h.RunUntil(() => slots[1].IsUnlocked && !h.Controller.UIManager.WaitSpinnerIsActive && h.Controller.PremiumCurrencyHelper.CurrentBalance == record.Premium);
+                h.RunUntil(() => slots[1].IsUnlocked);
+                // Closed during the unlock's flourish and opened again, the slot takes crystals.
+                panel.OnBackButtonClicked();
+                panel = OpenSummonPanel(h);
+                h.RunUntil(() => !h.Controller.UIManager.WaitSpinnerIsActive && h.Controller.PremiumCurrencyHelper.CurrentBalance == record.Premium);
+                Assert.True(slots[1].CrystalSlot.DragDropEnabled);
                 Assert.Equal(premium - unlockCost, record.Premium);
                 premium = record.Premium;
 
