@@ -87,6 +87,7 @@ public class TutorialManager : MonoBehaviour
         bool completedFromLocal = PlayerPrefs.GetInt(completeCheckPrefKey, 0) == 1;
         if (completedFromLocal)
         {
+            completedTutorials.Add(tutorialTypeName);
             Operations.CompleteTutorial(tutorialTypeName);
             PlayerPrefs.DeleteKey(completeCheckPrefKey);
             return false;
@@ -118,6 +119,12 @@ public class TutorialManager : MonoBehaviour
         }
 
         // Reached when nothing needs to run, so the callback still fires immediately.
+        if (Current != null)
+        {
+            Current = null;
+            GameController.Instance.UIManager.DisableAndroidBackButton = false;
+            MessageBox.StackPaused = false;
+        }
         if (tutorialCompletedCallback != null)
         {
             tutorialCompletedCallback();
