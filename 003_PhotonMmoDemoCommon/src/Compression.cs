@@ -102,7 +102,7 @@ namespace Photon.MmoDemo.Common
         {
             // Maps min to -32767 and scales linearly towards max. In [-15, 15], 1.583 gives 65535
             // * 16.583 / 30 - 32767, which is about 3458.
-            return (short)(65535f * (value - min)/(max - min) - 32767f);
+            return (short)Math.Min(65535f * (value - min)/(max - min) - 32767f, 32767f);
         }
 
         /// <summary>Gets a float from a short.</summary>
