@@ -17,6 +17,7 @@ internal class LowHealthEffect : MonoBehaviour
     private float currentHealth;
     private float maxHealth;
     private bool running;
+    private Photon.MmoDemo.Client.MyItem observedAvatar;
 
     private void Awake()
     {
@@ -26,8 +27,24 @@ internal class LowHealthEffect : MonoBehaviour
         GameController.Instance.AddAvatarSetEventWatcher(OnAvatarSet);
     }
 
+    private void OnDestroy()
+    {
+        GameController.Instance.RemoveAvatarSetEventWatcher(OnAvatarSet);
+        if (observedAvatar != null)
+        {
+            observedAvatar.Health.RemoveObserver(OnPlayerHealthChanged);
+            observedAvatar.MaxHealth.RemoveObserver(OnPlayerHealthChanged);
+        }
+    }
+
     private void OnAvatarSet(Photon.MmoDemo.Client.MyItem avatar)
     {
+        if (observedAvatar != null)
+        {
+            observedAvatar.Health.RemoveObserver(OnPlayerHealthChanged);
+            observedAvatar.MaxHealth.RemoveObserver(OnPlayerHealthChanged);
+        }
+        observedAvatar = avatar;
         avatar.Health.AddObserver(OnPlayerHealthChanged);
         avatar.MaxHealth.AddObserver(OnPlayerHealthChanged);
     }
