@@ -80,18 +80,15 @@ namespace Photon.MmoDemo.Client.GameStateStrategies
 
         public static void HandleAchievementData(Game game, IDictionary eventData)
         {
-            const byte AchievementKey = 159;
-            const byte LocalTimeKey = 120;
-
             // Both time values are read before the null check. A missing key or null value
             // therefore throws even when there is no achievement data.
-            var achievementData = (Dictionary<object, object>[])eventData[AchievementKey];
-            var missionLocalTime = (long)eventData[(byte)164];
-            var serverTime = (long)eventData[LocalTimeKey];
+            var achievementData = (Dictionary<object, object>[])eventData[(byte)ParameterCode.CurrentAchievementData];
+            var timeUntilNextDaily = (long)eventData[(byte)ParameterCode.TimeDeltaUntilNextDaily];
+            var timeUntilNextEvent = (long)eventData[(byte)ParameterCode.EventEndDateOffset];
             if(achievementData != null)
             {
                 // Times are in ticks: 10,000,000 ticks is one second.
-                game.ServerEvents.OnGetUserAchievementData(achievementData.Select(x=> ClientAchievementData.FromDictionary(x)).ToList(), TimeSpan.FromTicks(missionLocalTime), TimeSpan.FromTicks(serverTime));
+                game.ServerEvents.OnGetUserAchievementData(achievementData.Select(x=> ClientAchievementData.FromDictionary(x)).ToList(), TimeSpan.FromTicks(timeUntilNextDaily), TimeSpan.FromTicks(timeUntilNextEvent));
             }
         }
 
