@@ -33,7 +33,7 @@ class HealthBar : MonoBehaviour
         {
             observedAvatar.Health.RemoveObserver(OnHealthChanged);
         }
-        observedAvatar = (Item)avatar;
+        observedAvatar = avatar;
         observedAvatar.Health.AddObserver(OnHealthChanged);
     }
 
