@@ -338,10 +338,6 @@ public sealed class AssetLoader
         public LoadAssetDelegate LoadAssetDelegate { get; set; }
     }
 
-    private class CoroutineHost : MonoBehaviour
-    {
-    }
-
     private class AssetRequestHolder
     {
         public AssetBundleRequest Request { get; set; }

@@ -35,7 +35,7 @@ public class CharacterEffectController : MonoBehaviour
             // A separate carrier object runs the cleanup coroutine, so the effect is still removed
             // after this character is destroyed.
             GameObject coSpawner = new GameObject( "_particle destroyer: " + spawnedObject.name );
-            coSpawner.AddComponent<CharacterEffectController>().StartCoroutine( UpdateEffect( coSpawner, spawnedObject ) );
+            coSpawner.AddComponent<CoroutineHost>().StartCoroutine( UpdateEffect( coSpawner, spawnedObject ) );
         } );
     }
 	

@@ -9,11 +9,6 @@ using UnityEngine;
 public class FileDownloader
 {
     private GameObject tmpGo;
-
-    private class CoroutineHost : MonoBehaviour
-    {
-    }
-
     public event Action<float> OnProgressUpdate;
     public event Action<WWW> OnLoad;
     public event Action<string> OnError;

@@ -100,10 +100,6 @@ public class LevelUpEffect : MonoBehaviour
         gameObject.SetActive(false);
     }
 
-    private class CoroutineHost : MonoBehaviour
-    {
-    }
-
     IEnumerator UpdateEffect(GameObject coSpawner, GameObject effect)
     {
         yield return new WaitForSeconds(5.0f);
