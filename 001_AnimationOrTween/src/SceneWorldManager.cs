@@ -23,16 +23,10 @@ public class SceneWorldManager : MonoBehaviour
 	
 	public void RefreshLevelParent()
   {
+	  // Cleared first, so the current parent is not skipped as already shown.
 	  GameObject current = this.currentWorldParent;
 	  this.currentWorldParent = null;
-	  try
-	  {
-	    this.SetNewCurrentLevelParent( current );
-	  }
-	  finally
-	  {
-	    this.currentWorldParent = current;
-	  }
+	  this.SetNewCurrentLevelParent( current );
 	}
 	
 	public void SetNewCurrentLevelParent(GameObject newParent)
