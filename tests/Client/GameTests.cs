@@ -275,6 +275,25 @@ namespace Tests.Client
         }
 
         [Fact]
+        public void APeerNoticeKeepsTheSessionWhileConnectedAndInTheWorld()
+        {
+            // A queue warning, as the Photon library reports one under load; the stand-in raises none.
+            var queueWarning = (StatusCode)1033;
+            using (var s = new Session())
+            {
+                List<SerializableGuild> guilds = null;
+                s.Game.ServerEvents.GuildListReceived += (list, openOnly) => guilds = list;
+                s.Game.ServerEvents.Connected += () => s.Game.OnStatusChanged(queueWarning);
+                s.EnterWorld();
+                s.Game.OnStatusChanged(queueWarning);
+                Operations.SearchGuilds("ow");
+                s.Until(() => guilds != null);
+
+                Assert.Equal(GameState.WorldEntered, s.Game.State);
+            }
+        }
+
+        [Fact]
         public void RefusedAuthenticationRaisesItsEventOrDisconnects()
         {
             var refusals = new Queue<ReturnCode>(new[] { ReturnCode.AlreadyBanned, ReturnCode.ErrorRequestNoAccess });

@@ -140,8 +140,8 @@ namespace Photon.MmoDemo.Client.GameStateStrategies
 
         public void OnPeerStatusCallback(Game game, StatusCode returnCode)
         {
-            // Every status reported while connected, not only the listed disconnect codes, is
-            // logged as an error and ends the session.
+            // Every status reported while connected is logged as an error; only the disconnect
+            // codes and an exception, which closes the connection, end the session.
             switch (returnCode)
             {
                 case StatusCode.TimeoutDisconnect:
@@ -149,12 +149,12 @@ namespace Photon.MmoDemo.Client.GameStateStrategies
                 case StatusCode.DisconnectByServerUserLimit:
                 case StatusCode.DisconnectByServerLogic:
                 case StatusCode.Disconnect:
+                case StatusCode.Exception:
                     game.DebugReturn(DebugLevel.ERROR, "Connected.OnPeerStatusCallback(): " + returnCode);
                     game.SetDisconnected(returnCode);
                     break;
                 default:
                     game.DebugReturn(DebugLevel.ERROR, "Connected.OnPeerStatusCallback(): " + returnCode);
-                    game.SetDisconnected(returnCode);
                     break;
             }
         }

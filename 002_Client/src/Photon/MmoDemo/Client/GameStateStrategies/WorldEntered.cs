@@ -575,12 +575,17 @@ namespace Photon.MmoDemo.Client.GameStateStrategies
                 case StatusCode.DisconnectByServer:
                     game.DebugReturn(DebugLevel.WARNING, "WorldEntered.OnPeerStatusCallback(): " + returnCode);
                     break;
-                default:
+                case StatusCode.DisconnectByServerUserLimit:
+                case StatusCode.DisconnectByServerLogic:
+                case StatusCode.Exception:
                     game.DebugReturn(DebugLevel.ERROR, "WorldEntered.OnPeerStatusCallback(): " + returnCode);
                     break;
+                default:
+                    game.DebugReturn(DebugLevel.ERROR, "WorldEntered.OnPeerStatusCallback(): " + returnCode);
+                    return;
             }
-            // Any status that reaches this callback puts the game into the disconnected state. The
-            // switch above only chooses how loudly it is logged.
+            // Each status listed above puts the game into the disconnected state; the switch chooses
+            // how loudly it is logged. Any other status is a notice, and the session goes on.
             game.SetDisconnected(returnCode);
         }
 
